@@ -1,0 +1,11 @@
+using System;
+
+namespace Valrolin.mylife.WebService.Data.Exceptions.Employer
+{
+    public class cWrongCredentialsException : Exception
+    {
+        public cWrongCredentialsException(string ptMessage) : base(ptMessage)
+        {
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using Valrolin.mylife.Core.Common;
+
+namespace Valrolin.mylife.Client.CommonUI.Converter
+{
+   /// <summary>
+   /// Maps eChartScaling to checkbox state by comparing the enum name with the parameter.
+   /// </summary>
+   public class cChartScalingToBooleanConverter : IValueConverter
+    {
+        public object Convert(object poBoundValue, Type poTargetType, object poParameter, CultureInfo poCulture)
+        {
+            var loChartScaling = (eChartScaling)poBoundValue;
+            string lsParameter = (poParameter.ToString());
+
+            if (loChartScaling.ToString().Equals(lsParameter))
+                return true;
+            return false;
+        }
+
+        public object ConvertBack(object poCheckboxState, Type poTargetType, object poParameter, CultureInfo poCulture)
+        {
+            var lbCheckboxState = (Boolean)poCheckboxState;
+
+            // The non-short-circuit & still evaluates both sides. Only a checked Automatic box
+            // gives Automatic; every other case gives Individual.
+            if ((poParameter.ToString()).Equals(eChartScaling.Automatic.ToString()) & lbCheckboxState)
+            {
+                return eChartScaling.Automatic;
+            }
+
+            return eChartScaling.Individual;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Valrolin.mylife.Client.Entities.DataSheet;
+
+namespace Valrolin.mylife.Client.CommonUI.Messages
+{
+    /// <summary>
+    /// Marker message with no data; receivers react to its type alone.
+    /// </summary>
+    public class cPatientSubViewMessage
+    {
+    }
+}

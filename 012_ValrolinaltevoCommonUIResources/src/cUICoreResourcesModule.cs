@@ -1,0 +1,18 @@
+using Autofac;
+
+namespace Valrolin.altevo.CommonUIResources
+{
+    /// <summary>
+    /// Autofac module for this library; registers nothing, adding it to a container changes no
+    /// registrations.
+    /// </summary>
+    public class cUICoreResourcesModule : Module
+    {
+        /// <summary>
+        /// Deliberately empty.
+        /// </summary>
+        protected override void Load(ContainerBuilder poContainerBuilder)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Valrolin.mylife.Core.Common;
+
+namespace Valrolin.mylife.Client.Entities.Validators;
+
+/// <summary>
+/// Holds the blood glucose unit that validation currently works in.
+/// </summary>
+public interface IBloodGlucoseValidator
+{
+  eBloodGlucoseUnit CurrentBloodGlucoseUnit { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace Valrolin.mylife.Apps.Services.RestCloud.Model
+{
+    public class cAPIUser : cBaseEntity
+    {
+        public string APIKey { get; set; }
+
+        public string Name { get; set; }
+
+        public bool Blocked { get; set; }
+    }
+}

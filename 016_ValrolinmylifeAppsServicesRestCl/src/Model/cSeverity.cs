@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Valrolin.mylife.Apps.Services.RestCloud.Model
+{
+    public class cSeverity
+    {
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+
+        public List<cVersion> Versions {get; set;}
+    }
+}

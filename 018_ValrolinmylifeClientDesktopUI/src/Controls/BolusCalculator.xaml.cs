@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace Valrolin.mylife.Client.DesktopUI.Controls
+{
+    
+    public partial class BolusCalculator : UserControl
+    {
+        public BolusCalculator()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Valrolin.mylife.Client.CommonUI;
+using System.Windows.Controls;
+
+namespace Valrolin.mylife.Client.DesktopUI.Controls
+{
+    public partial class SetupWizardUnits : UserControl
+    {
+        /// <summary>
+        /// The view model comes from the DataContext; no code-behind logic runs here.
+        /// </summary>
+        public SetupWizardUnits()
+        {
+            InitializeComponent();
+        }
+    }
+}

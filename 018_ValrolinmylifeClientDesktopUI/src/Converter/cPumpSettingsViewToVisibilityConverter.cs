@@ -1,0 +1,55 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Pages;
+
+namespace Valrolin.mylife.Client.DesktopUI.Converter
+{
+    public class cPumpSettingsViewToVisibilityConverter : IValueConverter
+    {
+        public object Convert(object poValue, Type poTargetType, object poParameter, System.Globalization.CultureInfo poCulture)
+        {
+            // A null view collapses every panel until the view model sets one.
+            if (poValue == null)
+                return Visibility.Collapsed;
+
+            var loPumpSettingsView = (PumpSettingsView)poValue;
+
+            if (loPumpSettingsView == PumpSettingsView.RapidActing)
+            {
+                // The "boluscalc" parameter marks content shared by the RapidActing and Basal
+                // views; it stays hidden in BasalCompare.
+                if (poParameter.ToString().Equals(PumpSettingsView.RapidActing.ToString()) ||
+                    poParameter.ToString().Equals("boluscalc"))
+                    return Visibility.Visible;
+
+                return Visibility.Collapsed;
+            }
+
+            if (loPumpSettingsView == PumpSettingsView.Basal)
+            {
+                if (poParameter.ToString().Equals(PumpSettingsView.Basal.ToString()) ||
+                    poParameter.ToString().Equals("boluscalc"))
+                    return Visibility.Visible;
+
+                return Visibility.Collapsed;
+            }
+
+            if (loPumpSettingsView == PumpSettingsView.BasalCompare)
+            {
+                if (poParameter.ToString().Equals(PumpSettingsView.BasalCompare.ToString()))
+                    return Visibility.Visible;
+
+                return Visibility.Collapsed;
+            }
+
+            // Any other view value collapses everything.
+            return Visibility.Collapsed;
+        }
+        
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

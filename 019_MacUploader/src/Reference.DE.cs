@@ -1,0 +1,36 @@
+#pragma warning disable 1591
+
+using System;
+using System.ServiceModel;
+
+
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.ServiceContractAttribute(ConfigurationName="IUserLocationService")]
+public interface IUserLocationService {
+    
+    [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/IUserLocationService/UserExists", ReplyAction="http://tempuri.org/IUserLocationService/UserExistsResponse")]
+    System.IAsyncResult BeginUserExists(string login, System.AsyncCallback callback, object asyncState);
+    
+    bool EndUserExists(System.IAsyncResult result);
+    
+    [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/IUserLocationService/GetUserServer", ReplyAction="http://tempuri.org/IUserLocationService/GetUserServerResponse")]
+    System.IAsyncResult BeginGetUserServer(string login, System.AsyncCallback callback, object asyncState);
+    
+    string EndGetUserServer(System.IAsyncResult result);
+    
+    [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/IUserLocationService/GetUser", ReplyAction="http://tempuri.org/IUserLocationService/GetUserResponse")]
+    System.IAsyncResult BeginGetUser(string login, System.AsyncCallback callback, object asyncState);
+    
+    string EndGetUser(System.IAsyncResult result);
+    
+    [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/IUserLocationService/AddUser", ReplyAction="http://tempuri.org/IUserLocationService/AddUserResponse")]
+    System.IAsyncResult BeginAddUser(string login, string country, System.AsyncCallback callback, object asyncState);
+    
+    bool EndAddUser(System.IAsyncResult result);
+    
+    [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/IUserLocationService/GetCountry", ReplyAction="http://tempuri.org/IUserLocationService/GetCountryResponse")]
+    System.IAsyncResult BeginGetCountry(string country, System.AsyncCallback callback, object asyncState);
+    
+    string EndGetCountry(System.IAsyncResult result);
+}
+#pragma warning restore 1591
