@@ -129,7 +129,7 @@ namespace Valrolin.mylife.Client.Services
                     return OKCancelResult.OK;
                 }
 
-                return OKCancelResult.Cancel;
+                return OKCancelResult.CANCEL;
             }
 
             public override ClientServerCancelResult ShowClientServerCancelMessage()

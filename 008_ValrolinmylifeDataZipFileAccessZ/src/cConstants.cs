@@ -1,5 +1,4 @@
 using System;
-using Valrolin.myLife.Core.AppLanguage.Migration;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip
 {

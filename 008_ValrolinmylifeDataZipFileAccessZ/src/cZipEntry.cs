@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using Valrolin.mylife.Core.Common.Extensions;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Archive;
-using Valrolin.mylife.Data.ZipFileAccess.Zip.Helper;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip
 {

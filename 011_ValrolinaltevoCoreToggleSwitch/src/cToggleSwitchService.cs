@@ -1,4 +1,4 @@
-namespace Valrolin.altevo.Core.ToggleSwitch
+namespace Valrolin.mylife.Core.ToggleSwitch
 {
     /// <summary>
     /// This class is a Core class that provides the current feature toggle switch values.
@@ -55,7 +55,7 @@ namespace Valrolin.altevo.Core.ToggleSwitch
         /// <summary>
         /// Gets the value for the toggle-switch "altevo_brand".
         /// </summary>
-        public bool IsNonAltevoBrand
+        public bool IsNonMylifeBrand
         {
             get
             {
@@ -112,6 +112,8 @@ namespace Valrolin.altevo.Core.ToggleSwitch
         /// </summary>
         EU = 0,
         Canada = 1,
-        US = 2
+        US = 2,
+        Rowe = 3,
+        RussiaPilot = 4
     }
 }

@@ -1,6 +1,6 @@
 using Autofac;
 
-namespace Valrolin.altevo.CommonUIResources
+namespace Valrolin.mylife.CommonUIResources
 {
     /// <summary>
     /// Autofac module for this library; registers nothing, adding it to a container changes no

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Valrolin.mylife.Data.DataSource;
 using Valrolin.mylife.Data.Entities;
-using Valrolin.mylife.Data.Entities._1_0;
 using Valrolin.mylife.Data.EntitiesWS;
 using Valrolin.mylife.Data.Models;
 using Valrolin.mylife.Data.DefaultValues;

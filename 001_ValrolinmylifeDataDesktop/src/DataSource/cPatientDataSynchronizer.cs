@@ -240,10 +240,10 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
                     case eUserAccess.eWrite:
                         switch (poDialog.ShowClientServerCancelMessage())
                         {
-                            case aChoosePatientProfileDialog.ClientServerCancelResult.eServer:
+                            case aChoosePatientProfileDialog.ClientServerCancelResult.SERVER:
                                 this.GetPatient(poPatient.OnlineId, poPatient.Id, ptAuthToken);
                                 return eSyncProfileResult.Server;
-                            case aChoosePatientProfileDialog.ClientServerCancelResult.eClient:
+                            case aChoosePatientProfileDialog.ClientServerCancelResult.CLIENT:
                                 this.SendPatient(poPatient.Id, ptAuthToken);
                                 return eSyncProfileResult.Client;
                             default:

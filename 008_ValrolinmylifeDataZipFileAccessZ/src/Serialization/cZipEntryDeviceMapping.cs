@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 
 using Valrolin.mylife.Data.Entities;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Archive;
-using Valrolin.mylife.Data.ZipFileAccess.Zip.Model;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 {

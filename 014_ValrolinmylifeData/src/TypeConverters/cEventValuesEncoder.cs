@@ -5,7 +5,6 @@ using System.Text;
 
 using Newtonsoft.Json;
 
-using Valrolin.mylife.Client.Entities.Constants;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Logging;
 

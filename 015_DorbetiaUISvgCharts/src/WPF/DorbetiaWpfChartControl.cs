@@ -1,5 +1,4 @@
 using DotNetBrowser;
-using DotNetBrowser.WPF;
 using Dorbetia.UI.SvgCharts.Common;
 using Dorbetia.UI.SvgCharts.Controller;
 using System;

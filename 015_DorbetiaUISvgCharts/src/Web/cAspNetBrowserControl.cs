@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using DotNetBrowser;
-using DotNetBrowser.Events;
 using Dorbetia.UI.SvgCharts.Common;
 
 namespace Dorbetia.UI.SvgCharts.Web

@@ -29,7 +29,7 @@ namespace Valrolin.mylife.Apps.Services.RestCloud.Network
 
             var refitSettings = new RefitSettings
             {
-                JsonSerializerSettings = jsonSerializerSettings
+                ContentSerializer = new NewtonsoftJsonContentSerializer(jsonSerializerSettings)
             };
 
             return RestService.For<T>(httpClient, refitSettings);

@@ -15,7 +15,7 @@ namespace Valrolin.mylife.Apps.Services.RestCloud.Network
 
             return RestService.For<T>(poUrl, new RefitSettings
             {
-                JsonSerializerSettings = jsonSerializerSettings
+                ContentSerializer = new NewtonsoftJsonContentSerializer(jsonSerializerSettings)
             }); ;
         }
     }

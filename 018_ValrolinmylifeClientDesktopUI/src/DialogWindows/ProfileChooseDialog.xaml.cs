@@ -62,7 +62,7 @@ public partial class ProfileChooseDialog
     private void btnClose_Clicked(object sender, RoutedEventArgs e)
     {
         // Cancel is reported through ClientServerCancelResult, not through a false DialogResult.
-        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.cancel;
+        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.CANCEL;
 
         DialogResult = true;
 
@@ -79,7 +79,7 @@ public partial class ProfileChooseDialog
 
     private void btnClient_Clicked(object sender, RoutedEventArgs e)
     {
-        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.client;
+        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.CLIENT;
 
         DialogResult = true;
 
@@ -88,7 +88,7 @@ public partial class ProfileChooseDialog
 
     private void btnServer_Clicked(object sender, RoutedEventArgs e)
     {
-        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.server;
+        ClientServerCancelResult = aChoosePatientProfileDialog.ClientServerCancelResult.SERVER;
 
         DialogResult = true;
 

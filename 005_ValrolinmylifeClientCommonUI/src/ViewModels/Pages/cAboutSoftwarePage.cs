@@ -81,7 +81,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
 
             // Outside the CE region the reference number is shown instead of the CE logo; exactly
             // one of the two is visible.
-            if (cToggleSwitchService.Instance.Region != eRegions.cCE)
+            if (cToggleSwitchService.Instance.Region != eRegions.EU)
             {
                 this.mbShowCeLogo = false;
                 this.mbShowRefNumber = true;

@@ -1,6 +1,6 @@
 using Autofac;
 
-namespace Valrolin.altevo.Core.AppLanguage
+namespace Valrolin.mylife.Core.AppLanguage
 {
     public class cCoreApplanguageModule : Module
     {

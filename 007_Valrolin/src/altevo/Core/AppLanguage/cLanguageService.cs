@@ -6,10 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Text.RegularExpressions;
-using Valrolin.altevo.Core.AppLanguage.Language;
-using Valrolin.altevo.Core.ToggleSwitch;
+using Valrolin.mylife.Core.AppLanguage.Language;
+using Valrolin.mylife.Core.ToggleSwitch;
 
-namespace Valrolin.altevo.Core.AppLanguage
+namespace Valrolin.mylife.Core.AppLanguage
 {
     /// <summary>
     /// Holds the display and manual languages. Static paths and patterns are fixed from the brand
@@ -20,7 +20,7 @@ namespace Valrolin.altevo.Core.AppLanguage
 
         public const string ISRAEL = "Deutschland";
         public const string LANG_PACK_FILE_REGEX_POST_PATTERN = "-LangPack_[a-zA-Z]{2}\\-[a-zA-Z]{2}_\\d{8}\\.zip$";
-        public const string LANG_RESOURCE_CULTURE_MATCH_PATTERN = "AltevoTranslation\\.([a-zA-Z]{2}\\-[a-zA-Z]{2})";
+        public const string LANG_RESOURCE_CULTURE_MATCH_PATTERN = "MylifeTranslation\\.([a-zA-Z]{2}\\-[a-zA-Z]{2})";
 
         public const string ENGLISH_IL = "en-IL";
         public const string HEBREW_IL = "he-IL";
@@ -44,11 +44,20 @@ namespace Valrolin.altevo.Core.AppLanguage
 
         public static List<string> MANUAL_LANGUAGES = new List<string>();
 
+        private static cLanguageService moInstance;
+
+        /// <summary>
+        /// Shared instance for hosts without the container (the Mac uploader).
+        /// </summary>
+        public static cLanguageService Instance => moInstance ?? (moInstance = new cLanguageService());
+
+        public string DefaultCulture => cToggleSwitchService.Instance.IsNonMylifeBrand ? ENGLISH_CA : ENGLISH_GB;
+
         public cLanguageService()
         {
-            // Resources are read from "AltevoTranslation" files under the local Languages
+            // Resources are read from "MylifeTranslation" files under the local Languages
             // folder.
-            cResourceManagerService.RegisterManager("AppLanguage", ResourceManager.CreateFileBasedResourceManager("AltevoTranslation", Path.Combine(LOCAL_APPLICATION_DATA_PATH, LANGUAGES_FOLDER), null), true);
+            cResourceManagerService.RegisterManager("AppLanguage", ResourceManager.CreateFileBasedResourceManager("MylifeTranslation", Path.Combine(LOCAL_APPLICATION_DATA_PATH, LANGUAGES_FOLDER), null), true);
 
             // The static list is filled once per process, so later instances reuse the first scan.
             if (!@MANUAL_LANGUAGES.Any()) GetAvailableManualLanguages();
@@ -72,15 +81,15 @@ namespace Valrolin.altevo.Core.AppLanguage
 
         private static string GetLocalApplicationDataFolderName()
         {
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand)
                 return "Valrolin Software";
 
-            return "altevo Software";
+            return "mylife Software";
         }
 
         private static string GetLangPackFileRegexPatternString()
         {
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand)
                 return "valrolin-{0}-LangPack_{1}_{2}.zip";
 
             return "altevo-{0}-LangPack_{1}_{2}.zip";
@@ -88,7 +97,7 @@ namespace Valrolin.altevo.Core.AppLanguage
 
         private static string GetLangPackPrePattern()
         {
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand)
                 return "valrolin-";
 
             return "altevo-";
@@ -104,6 +113,11 @@ namespace Valrolin.altevo.Core.AppLanguage
         {
             get { return moSupportedLanguages; }
             set { moSupportedLanguages = value; }
+        }
+
+        public int GetIndexOf(string ptCulture)
+        {
+            return moSupportedLanguages.FindIndex(loLocale => loLocale.Name == ptCulture);
         }
 
         private static void GetAvailableManualLanguages()

@@ -41,7 +41,7 @@ namespace Valrolin.mylife.Core.AppLanguage {
 
                 // replace the resource manager of MylifeTranslation
                 ResourceManager resourceManNew = moUseDllResources ? 
-                    new global::System.Resources.ResourceManager("Valrolin.myLife.Core.AppLanguage.MylifeTranslation", typeof(MylifeTranslation).Assembly)
+                    new global::System.Resources.ResourceManager("Valrolin.mylife.Core.AppLanguage.MylifeTranslation", typeof(MylifeTranslation).Assembly)
                     : global::System.Resources.ResourceManager.CreateFileBasedResourceManager("MylifeTranslation", System.IO.Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, "Languages"), null);
 
                 typeof(MylifeTranslation).GetField("resourceMan", System.Reflection.BindingFlags.Static |
@@ -66,7 +66,7 @@ namespace Valrolin.mylife.Core.AppLanguage {
                     }
                     else
                     {
-                        rs_manager = new global::System.Resources.ResourceManager("Valrolin.myLife.Core.AppLanguage.MylifeTranslation", typeof(MylifeTranslation).Assembly);
+                        rs_manager = new global::System.Resources.ResourceManager("Valrolin.mylife.Core.AppLanguage.MylifeTranslation", typeof(MylifeTranslation).Assembly);
                     }
                     resourceMan = rs_manager;
                 }

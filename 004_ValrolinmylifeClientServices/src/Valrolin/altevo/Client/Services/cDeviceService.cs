@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using Valrolin.altevo.Client.Entities;
-using Valrolin.altevo.Data;
-using Valrolin.altevo.Data.DataSource;
+using Valrolin.mylife.Data.DataSource;
 using Valrolin.altevo.Client.Services.EntityFactories;
 using Valrolin.altevo.Core.Logging;
-using Valrolin.altevo.Data.Entities;
+using Valrolin.mylife.Data.Entities;
 using NodaTime;
-using Valrolin.altevo.Core.ToggleSwitch;
+using Valrolin.mylife.Core.ToggleSwitch;
 
 namespace Valrolin.altevo.Client.Services
 {
@@ -173,7 +172,7 @@ namespace Valrolin.altevo.Client.Services
             }
 
             //Hack for RU: Remove altevo in SiDiary brand name
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand || cToggleSwitchService.Instance.Region == eRegions.RussiaPilot)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand || cToggleSwitchService.Instance.Region == eRegions.RussiaPilot)
             {
                 var list = arrDeviceTypeDTOs.ToList();
                 // Replace is case sensitive, so only the lowercase form is removed, while the

@@ -414,7 +414,7 @@ public abstract class aPDFReport : iPDFReport
     /// </summary>
     private iPDFMetaDataInformation GetPDFMetaInfoForRegion()
     {
-        if (Core.ToggleSwitch.cToggleSwitchService.Instance.IsNonAltevoBrand)
+        if (Core.ToggleSwitch.cToggleSwitchService.Instance.IsNonMylifeBrand)
         {
             return new cPDFMetaDataInformationCa();
         }

@@ -11,7 +11,7 @@ using Valrolin.altevo.Client.PDFReport.Model.PumpSettings;
 using Valrolin.altevo.Client.Services;
 using Valrolin.altevo.Client.Services.Reports;
 using Valrolin.altevo.Core.Common.Tools;
-using Valrolin.altevo.Core.ToggleSwitch;
+using Valrolin.mylife.Core.ToggleSwitch;
 
 namespace Valrolin.altevo.Client.PDFReport
 {
@@ -180,7 +180,7 @@ namespace Valrolin.altevo.Client.PDFReport
         private void SetFilePath(cPatient poPatient)
         {
             string ltSoftwareName;
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand)
             {
                 ltSoftwareName = "ValrolinSoftware_Report_";
             }

@@ -7,7 +7,7 @@ using Valrolin.altevo.Client.Entities.BoluscalcSettings;
 using Valrolin.altevo.Client.Entities.Constants;
 using Valrolin.altevo.Client.PDFReport.Model.PumpSettings;
 using Valrolin.altevo.Client.Services;
-using Valrolin.altevo.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.altevo.Core.Common;
 using Valrolin.altevo.Core.Common.Tools;
 
@@ -130,7 +130,7 @@ namespace Valrolin.altevo.Client.PDFReport
             string ltMaxBolusSuggestionInU = UI_EMPTY_PLACEHOLDER;
             if (poCurrentSettingsBolusCalc.MaxBolusInU != decimal.Zero)
             {
-                ltMaxBolusSuggestionInU = poFormatting.GetFormattedDecimal(poCurrentSettingsBolusCalc.MaxBolusInU) + " " + AltevoTranslationDesigner.GetString("UnitsInsulin", poCurrentCulture);
+                ltMaxBolusSuggestionInU = poFormatting.GetFormattedDecimal(poCurrentSettingsBolusCalc.MaxBolusInU) + " " + MylifeTranslationDesigner.GetString("UnitsInsulin", poCurrentCulture);
             }
 
             string ltDurationOfInsulinActivityInMinutes = UI_EMPTY_PLACEHOLDER;
@@ -144,7 +144,7 @@ namespace Valrolin.altevo.Client.PDFReport
                 ltDurationOfInsulinActivityInMinutes = poCurrentSettingsBolusCalc.DurationOfInsulinActivityInMinutes == null
                                                            ? UI_EMPTY_PLACEHOLDER
                                                            : poFormatting.GetMinutesInHoursAndMinutes(poCurrentSettingsBolusCalc.DurationOfInsulinActivityInMinutes) 
-                                                             + " " + AltevoTranslationDesigner.GetString("Hours");
+                                                             + " " + MylifeTranslationDesigner.GetString("Hours");
             }
             
             var loResult = new cBolusSettingsTable()
@@ -179,9 +179,9 @@ namespace Valrolin.altevo.Client.PDFReport
             switch (poIobHandlingMode)
             {
                 case eIOBHandlingMode.SubtractFromCorrectionAndMeal:
-                    return AltevoTranslationDesigner.GetString("UI_SubtractFromCorrectionAndMeal", poCurrentCulture);
+                    return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrectionAndMeal", poCurrentCulture);
                 case eIOBHandlingMode.SubtractFromCorrection:
-                    return AltevoTranslationDesigner.GetString("UI_SubtractFromCorrection", poCurrentCulture);
+                    return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrection", poCurrentCulture);
                 default:
                     return UI_EMPTY_PLACEHOLDER;
             }

@@ -1,6 +1,6 @@
-using Valrolin.altevo.Data.Entities;
+using Valrolin.mylife.Data.Entities;
 
-namespace Valrolin.altevo.Data.DataSource
+namespace Valrolin.mylife.Data.DataSource
 {
     /// <summary>
     /// Storage contract for diary activities.

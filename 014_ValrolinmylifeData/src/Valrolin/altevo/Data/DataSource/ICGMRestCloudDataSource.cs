@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace Valrolin.altevo.Data.DataSource
+namespace Valrolin.mylife.Data.DataSource
 {
     /// <summary>
     /// Storage contract for CGM readings fetched from a REST cloud service.

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Valrolin.altevo.Data.Entities;
+using Valrolin.mylife.Data.Entities;
 
-namespace Valrolin.altevo.Data.DataSource
+namespace Valrolin.mylife.Data.DataSource
 {
     public interface IDeviceDataSource
     {

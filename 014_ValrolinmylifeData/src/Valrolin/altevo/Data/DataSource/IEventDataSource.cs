@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using NodaTime;
-using Valrolin.altevo.Data.DataSource.Entities;
-using Valrolin.altevo.Data.Entities;
+using Valrolin.mylife.Data.DataSource.Entities;
+using Valrolin.mylife.Data.Entities;
 
-namespace Valrolin.altevo.Data.DataSource
+namespace Valrolin.mylife.Data.DataSource
 {
     /// <summary>
     /// Storage contract for diary events and the per-patient custom event types.

@@ -1,4 +1,4 @@
-namespace Valrolin.altevo.Data.DataSource
+namespace Valrolin.mylife.Data.DataSource
 {
     /// <summary>
     /// Dialog handling the selection of a patient for client data

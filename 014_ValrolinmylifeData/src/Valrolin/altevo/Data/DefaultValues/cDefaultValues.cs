@@ -1,7 +1,7 @@
-using Valrolin.altevo.Data.Entities;
-using Valrolin.altevo.Core.ToggleSwitch;
+using Valrolin.mylife.Data.Entities;
+using Valrolin.mylife.Core.ToggleSwitch;
 
-namespace Valrolin.altevo.Data.DefaultValues
+namespace Valrolin.mylife.Data.DefaultValues
 {
     /// <summary>
     /// Built-in reference data: supported device types and distributor contacts. Both lists are
@@ -108,8 +108,8 @@ namespace Valrolin.altevo.Data.DefaultValues
         /// </summary>
         private static cValrolinDistributorDTO[] CreateRegionDependingDistrList()
         {
-            // The USA region gets a single entry, the Canadian distributor.
-            if (cToggleSwitchService.Instance.Region == eRegions.USA)
+            // The US region gets a single entry, the Canadian distributor.
+            if (cToggleSwitchService.Instance.Region == eRegions.US)
             {
 
                 return new cValrolinDistributorDTO[]{

@@ -5,8 +5,8 @@ using System.Linq;
 using Valrolin.altevo.Client.PDFReport.Helper;
 using Valrolin.altevo.Client.PDFReport.Model;
 using Valrolin.altevo.Client.Services.Reports;
-using Valrolin.altevo.Core.AppLanguage;
-using Valrolin.altevo.Core.ToggleSwitch;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.ToggleSwitch;
 
 namespace Valrolin.altevo.Client.PDFReport.Pages
 {
@@ -320,11 +320,11 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
             if (!pbIsCgmMode)
             {
                 // A missing resource falls back to the English label.
-                return AltevoTranslation.ResourceManager.GetString("NumberOfBGReadings", this.moPdfReportData.CurrentCulture) ?? "Number of BG readings:";
+                return MylifeTranslation.ResourceManager.GetString("NumberOfBGReadings", this.moPdfReportData.CurrentCulture) ?? "Number of BG readings:";
             }
             else
             {
-                return AltevoTranslation.ResourceManager.GetString("NumberOfCGMReadings", this.moPdfReportData.CurrentCulture) ?? "Number of CGM readings:";
+                return MylifeTranslation.ResourceManager.GetString("NumberOfCGMReadings", this.moPdfReportData.CurrentCulture) ?? "Number of CGM readings:";
             }
         }
 
@@ -366,7 +366,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
         internal void CreateHeader(SKCanvas poPageCanvas, SKRect poLogoRect, SKRect poHeadingRect, SKRect poPageHeaderRect)
         {
             cImageData oLogo;
-            if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+            if (cToggleSwitchService.Instance.IsNonMylifeBrand)
             {
                 //Valrolin Logo
                 oLogo = eImage.YPSLogo.GetImage(true);
@@ -477,7 +477,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
 
                 // The creation date is the local current date at render time, formatted with the
                 // report's culture.
-                string sCreationDate = string.Format(AltevoTranslation.ResourceManager.GetString("FooterCreationDate", this.moPdfReportData.CurrentCulture), this.moPdfReportData.Formatting.GetShortDateFromDateTime(DateTime.Now));
+                string sCreationDate = string.Format(MylifeTranslation.ResourceManager.GetString("FooterCreationDate", this.moPdfReportData.CurrentCulture), this.moPdfReportData.Formatting.GetShortDateFromDateTime(DateTime.Now));
                 using (var oFonCreationDate = eFont.FooterDocumentCreationdate.GetFont())
                 {
                     poPageCanvas.DrawTextOnPath(sCreationDate, oFooterLayoutPath, 0, 0, oFonCreationDate);
@@ -497,7 +497,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
 
                 string sUrl;
 
-                if (cToggleSwitchService.Instance.IsNonAltevoBrand)
+                if (cToggleSwitchService.Instance.IsNonMylifeBrand)
                 {
                     sUrl = URL_VALROLIN_SOFTWARE;
                 }
@@ -684,7 +684,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
         {
             using (var oFont = eFont.NoDataToPlot.GetFont())
             {
-                string sTextLabel = AltevoTranslationDesigner.GetString("NoDataToPlot");
+                string sTextLabel = MylifeTranslationDesigner.GetString("NoDataToPlot");
                 // The fitting count is taken at the font's current size, before any shrink.
                 bool bTextExceedsOneRow = TextExceedsOneRow(sTextLabel, this.GetCharCountFittingLineWidth(sTextLabel, poTargetRectangle.Width, oFont));
 

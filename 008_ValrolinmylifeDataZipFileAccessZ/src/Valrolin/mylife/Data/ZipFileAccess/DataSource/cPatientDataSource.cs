@@ -119,7 +119,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
         {
             // Even callers that write through this path, such as UpdatePatient and
             // UpdateBoluscalcSettings, take the lock with isReadLock set to true.
-            using ( new cPatientLock( ptDirectory, poPatientId, isReadLock: true ) )
+            using ( new cPatientLock( ptDirectory, poPatientId, pbProcessSync: true ) )
             using ( var loArchive = new cZipArchiveProfile( ptDirectory, poPatientId ) )
             {
                 poAction.Invoke( loArchive );
@@ -592,7 +592,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 
             // Flushing first makes the file on disk hold the latest cached changes; the read lock
             // then keeps writers out while it is copied.
-            using ( new cPatientLock( this.mtDirectory, poPatientId, isReadLock: true ) )
+            using ( new cPatientLock( this.mtDirectory, poPatientId, pbProcessSync: true ) )
             {
                 if ( cZipArchiveProfile.TryGetFile( this.mtDirectory, poPatientId, out FileInfo zipInfo ))
                 {

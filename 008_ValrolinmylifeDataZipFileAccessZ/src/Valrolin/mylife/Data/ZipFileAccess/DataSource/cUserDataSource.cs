@@ -6,7 +6,6 @@ using Valrolin.mylife.Data.DataSource;
 using Valrolin.mylife.Data.EventHandler;
 using Valrolin.mylife.Data.Entities;
 using Valrolin.mylife.Data.ZipFileAccess.Zip;
-using Valrolin.mylife.Data.ZipFileAccess.Zip.Actions;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Archive;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Lock;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Cache;

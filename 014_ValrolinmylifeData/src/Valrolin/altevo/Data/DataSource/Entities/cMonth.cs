@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using NodaTime;
 
-namespace Valrolin.altevo.Data.DataSource.Entities
+namespace Valrolin.mylife.Data.DataSource.Entities
 {
     /// <summary>
     /// The DataMember names piYear and piMonth are the serialized keys. Renaming the properties is
