@@ -180,7 +180,7 @@ namespace Valrolin.altevo.Client.PDFReport
             {
                 case eIOBHandlingMode.SubtractFromCorrectionAndMeal:
                     return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrectionAndMeal", poCurrentCulture);
-                case eIOBHandlingMode.SubtractFromCorrection:
+                case eIOBHandlingMode.SubtractFromCorrectionOnly:
                     return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrection", poCurrentCulture);
                 default:
                     return UI_EMPTY_PLACEHOLDER;
