@@ -140,7 +140,7 @@ namespace Valrolin.mylife.WebService.Data
 
 
         /// <summary>
-        /// Returns the ACCESS value stored on the active mapping, or NONE when no active mapping
+        /// Returns the ACCESS value stored on the active mapping, or eNone when no active mapping
         /// exists.
         /// </summary>
         public static eUserAccess GetAccess(Guid poUserId, Guid poPatientId)
@@ -150,7 +150,7 @@ namespace Valrolin.mylife.WebService.Data
                 return (eUserAccess)loRow.ACCESS;
             }
 
-            return eUserAccess.NONE;
+            return eUserAccess.eNone;
         }
 
 

@@ -1,0 +1,8 @@
+namespace Valrolin.mylife.Core.Common.Tools
+{
+    public enum eAverageOrMedian
+    {
+        Average,
+        Median
+    }
+}
