@@ -72,6 +72,17 @@ namespace Valrolin.mylife.Core.Common
             return peUnit == eBloodGlucoseUnit.MmolL ? 1 : 0;
         }
 
+        public static bool operator ==(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl == poRight.mdValueInMgDl;
+        public static bool operator !=(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl != poRight.mdValueInMgDl;
+        public static bool operator <(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl < poRight.mdValueInMgDl;
+        public static bool operator >(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl > poRight.mdValueInMgDl;
+        public static bool operator <=(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl <= poRight.mdValueInMgDl;
+        public static bool operator >=(sBloodGlucose poLeft, sBloodGlucose poRight) => poLeft.mdValueInMgDl >= poRight.mdValueInMgDl;
+
+        public override bool Equals(object poOther) => poOther is sBloodGlucose loOther && this == loOther;
+
+        public override int GetHashCode() => mdValueInMgDl.GetHashCode();
+
         public override string ToString()
         {
             return mdValueInMgDl.ToString();

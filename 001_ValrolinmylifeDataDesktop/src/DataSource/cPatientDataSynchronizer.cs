@@ -11,7 +11,7 @@ using Valrolin.mylife.Data.Desktop.SyncServiceReference;
 using Valrolin.mylife.Data.EntitiesWS;
 using Valrolin.mylife.Data.EventHandler;
 using Valrolin.mylife.Data.Entities;
-using Valrolin.mylife.Data.ZipFileAccess;
+using Valrolin.mylife.Data.ZipFileAccess.Zip;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Archive;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Exception;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Lock;
@@ -183,7 +183,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
         {
             byte[] loPatientBytes;
 
-            if (this.moPatientDataSource.TryGetPatientZipFileContent(poPatientId, out loPatientBytes, mbUseCache: this.mbUseCache))
+            if (this.moPatientDataSource.TryGetPatientZipFileContent(poPatientId, out loPatientBytes, cConstants.LAST_VERSION, pbUseCache: this.mbUseCache))
                 this.moWebServiceProxy.GetSyncService().SendPatient(loPatientBytes, ptAuthToken);
             else
                 throw new InvalidOperationException("Local Patient " + poPatientId.ToString() + " can not be read");
@@ -348,7 +348,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
             byte[] laEventBytes = default;
             foreach (var loMonth in poMonths)
             {
-                this.moEventDataSource.TryGetEventZipFileContent(poPatientId, loMonth, ref laEventBytes, mbUseCache: this.mbUseCache);
+                this.moEventDataSource.TryGetEventZipFileContent(poPatientId, loMonth, out laEventBytes, cConstants.LAST_VERSION, pbUseCache: this.mbUseCache);
                 // The month key is year and month zero-padded; Year 987, Month 4 gives "098704".
                 var tMonthRep = $"{loMonth.Year:D4}{loMonth.Month:D2}";
                 var laCurrentEventBytes = loSyncService.SyncEvents(poOnlinePatientId, tMonthRep, laEventBytes, ptAuthToken);
@@ -375,7 +375,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
                 if (!pbSendOnly)
                 {
                     loList.ForEach(loEvent => loEvent.PatientId = poPatientId);
-                    this.moEventDataSource.PutEvents(poPatientId, loMonth, loList, mbUseCache: this.mbUseCache);
+                    this.moEventDataSource.PutEvents(poPatientId, loMonth, loList, pbUseCache: this.mbUseCache);
                 }
             }
         }
@@ -387,7 +387,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
         private cPatientDTO SynchronizePatientDataSendOnly(cPatientDTO poPatient, String ptAuthToken)
         {
             // load local patient
-            if (!this.moPatientDataSource.TryGetPatientZipFileContent(poPatient.Id, out var laPatientBytes, mbUseCache: mbUseCache))
+            if (!this.moPatientDataSource.TryGetPatientZipFileContent(poPatient.Id, out var laPatientBytes, cConstants.LAST_VERSION, pbUseCache: mbUseCache))
                 throw new InvalidOperationException("patient file must exist: " + poPatient.Id.ToString());
 
             // start / create syncsession
@@ -522,7 +522,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
 
                 // save sync state to patient
                 loPatient.LastClientSyncTimeStamp = DateTime.UtcNow;
-                this.moPatientDataSource.UpdatePatient(loPatient, mbUseCache: this.mbUseCache);
+                this.moPatientDataSource.UpdatePatient(loPatient, pbUseCache: this.mbUseCache);
                 this.FlushCaches(poPatientId);
                 // The profile archive's write time is set to the sync time, which is what
                 // IsNewerThan in SyncProfile compares against.
@@ -550,7 +550,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
                     //remove patient data (if created as new patient)
                     if (!bSuccess && loPatientDir != null)
                     {
-                        this.moPatientDataSource.DeletePatientById(soLastPatientId, mbUseCache: this.mbUseCache);
+                        this.moPatientDataSource.DeletePatientById(soLastPatientId, pbUseCache: this.mbUseCache);
                     }
                 }
                 else

@@ -7,6 +7,7 @@ using Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
 {
+    using Entities = Valrolin.mylife.Data.Entities;
     /// <summary>
     /// Per-patient readout archive, stored as devicereadout_&lt;patientId&gt;_&lt;crc&gt;.mylife.
     /// </summary>

@@ -7,6 +7,7 @@ using Valrolin.mylife.Data.ZipFileAccess.Zip.Archive;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 {
+  using Entities = Valrolin.mylife.Data.Entities;
   /// <summary>
   /// Reads and writes event lists per format version; every event gets its checksum routine
   /// attached on load and its CRC32 recomputed on save.

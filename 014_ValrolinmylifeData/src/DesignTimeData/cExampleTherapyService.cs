@@ -72,11 +72,11 @@ namespace Valrolin.mylife.Data.DesignTimeData
 			{
 				PatientTherapyId = Guid.NewGuid(),
 				PatientId = poPatientId,
-				DiabetesTherapyType = moConverters.DiabetesTherapyTypeConverter.ToInt(eDiabetesTherapyType.NONE),
+				DiabetesTherapyType = moConverters.DiabetesTherapyTypeConverter.ToInt(eDiabetesTherapyType.NoInput),
 				DiagnosisDate = null,
 				TherapyStart = null,
 				TherapyEnd = null,
-				DiabetesType = moConverters.DiabetesTypeConverter.ToInt(eDiabetesType.None)
+				DiabetesType = moConverters.DiabetesTypeConverter.ToInt(eDiabetesType.NoInput)
 			};
 		}
 

@@ -31,7 +31,7 @@ namespace Valrolin.mylife.Data.TypeConverters
         /// The text is read with cDecimalConverter.ToDecimal as an mg/dL value, so unparsable text
         /// becomes 0 mg/dL.
         /// </summary>
-        public sBloodGlucose ToBloodGlucose(string ptValue, eBGValueType peBgValueType)
+        public sBloodGlucose ToBloodGlucose(string ptValue, eBGValueType peBgValueType = eBGValueType.Unknown)
         {
             return sBloodGlucose.FromMgDl(cDecimalConverter.ToDecimal(ptValue), peBgValueType);
         }

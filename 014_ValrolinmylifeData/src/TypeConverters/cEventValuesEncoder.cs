@@ -5,6 +5,7 @@ using System.Text;
 
 using Newtonsoft.Json;
 
+using Valrolin.mylife.Client.Entities.Constants;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Logging;
 
@@ -435,15 +436,15 @@ namespace Valrolin.mylife.Data.TypeConverters
 
 
         /// <summary>
-        /// Unknown and DoNotSubtractFromCorrectionAndMeal both store the same text, so Unknown
-        /// reads back as DoNotSubtractFromCorrectionAndMeal.
+        /// Unknown and SubtractFromCorrectionAndMeal both store the same text, so Unknown
+        /// reads back as SubtractFromCorrectionAndMeal.
         /// </summary>
         private static string GetIOBHandlingModeAsText(eIOBHandlingMode peValue)
         {
             switch (peValue)
             {
                 case eIOBHandlingMode.Unknown:
-                case eIOBHandlingMode.DoNotSubtractFromCorrectionAndMeal:
+                case eIOBHandlingMode.SubtractFromCorrectionAndMeal:
                     {
                         return SUBTRACT_FROM_MEAL_AND_CORRECTION;
                     }
@@ -462,7 +463,7 @@ namespace Valrolin.mylife.Data.TypeConverters
 
         /// <summary>
         /// Empty text, null and the meal-and-correction text all decode to
-        /// DoNotSubtractFromCorrectionAndMeal. Only an unrecognised string gives Unknown.
+        /// SubtractFromCorrectionAndMeal. Only an unrecognised string gives Unknown.
         /// </summary>
         private static eIOBHandlingMode GetIOBHandlingMode(string ptSerializedValue)
         {
@@ -477,7 +478,7 @@ namespace Valrolin.mylife.Data.TypeConverters
                 case SUBTRACT_FROM_MEAL_AND_CORRECTION:
                 case null:
                     {
-                        return eIOBHandlingMode.DoNotSubtractFromCorrectionAndMeal;
+                        return eIOBHandlingMode.SubtractFromCorrectionAndMeal;
                     }
 
                 default:

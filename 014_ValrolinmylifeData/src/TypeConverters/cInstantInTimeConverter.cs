@@ -10,12 +10,12 @@ namespace Valrolin.mylife.Data.TypeConverters
     {
         public long ToLong(Instant pValue)
         {
-            return pValue.Ticks;
+            return pValue.ToUnixTimeTicks();
         }
 
         public Instant ToInstant(long pValue)
         {
-            return new Instant(pValue);
+            return Instant.FromUnixTimeTicks(pValue);
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Windows;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.mylife.Core.Common.Encoding;
 
 namespace Valrolin.mylife.Client.DesktopUI.DialogWindows
 {

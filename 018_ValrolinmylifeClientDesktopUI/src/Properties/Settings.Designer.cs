@@ -52,7 +52,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Windows")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Desktop")]
         public global::Valrolin.mylife.Core.Common.ePlatform Platform {
             get {
                 return ((global::Valrolin.mylife.Core.Common.ePlatform)(this["Platform"]));

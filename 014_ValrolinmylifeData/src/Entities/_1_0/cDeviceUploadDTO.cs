@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Valrolin.mylife.Core.Common.Resources;
 
 namespace Valrolin.mylife.Data.Entities._1_0
 {

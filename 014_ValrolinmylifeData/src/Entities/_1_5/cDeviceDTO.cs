@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Valrolin.mylife.Core.Common.Resources;
 using Valrolin.mylife.Data.Entities._1_0;
 
 namespace Valrolin.mylife.Data.Entities._1_5

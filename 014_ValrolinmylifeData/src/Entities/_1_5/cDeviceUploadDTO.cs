@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Valrolin.mylife.Core.Common.Resources;
 using Valrolin.mylife.Data.Entities._1_0;
 
 namespace Valrolin.mylife.Data.Entities._1_5

@@ -239,7 +239,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 			loClonedEvent.Deleted = true;
 			// The original instant is taken from the event's own date, so a delete stays in the
 			// same month. The event must still be non-deleted there, or UpdateEvent throws.
-			UpdateEvent(loClonedEvent, new Instant(loClonedEvent.EventDateTime)); //updates the event but with Deleted flag to true
+			UpdateEvent(loClonedEvent, Instant.FromUnixTimeTicks(loClonedEvent.EventDateTime)); //updates the event but with Deleted flag to true
 		}
 
 		public cEventDTO[] GetEvents(System.Guid poPatientId)
@@ -371,8 +371,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 
 			var loStartMonth = new cMonth(poDateInterval.Start);
 			var loEndMonth = new cMonth(poDateInterval.End);
-			var llStart = poDateInterval.Start.Ticks;
-			var llEnd = poDateInterval.End.Ticks;
+			var llStart = poDateInterval.Start.ToUnixTimeTicks();
+			var llEnd = poDateInterval.End.ToUnixTimeTicks();
 			// The interval is half-open: events exactly at End are excluded. The months from Start
 			// to End may reach one month past the last matching event; the tick check removes
 			// those extras.

@@ -118,7 +118,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
         internal static void AccessZipFileDirectly( string ptDirectory, Guid poPatientId, Action<cZipArchiveProfile> poAction )
         {
             // Even callers that write through this path, such as UpdatePatient and
-            // UpdateBoluscalcSettings, take the lock with isReadLock set to true.
+            // UpdateBoluscalcSettings, take the lock with pbProcessSync set to true.
             using ( new cPatientLock( ptDirectory, poPatientId, pbProcessSync: true ) )
             using ( var loArchive = new cZipArchiveProfile( ptDirectory, poPatientId ) )
             {

@@ -23,7 +23,7 @@ namespace Valrolin.mylife.Data.DataSource.Entities
         /// not DateTime ticks.
         /// </summary>
         public cMonth(long plNodaTimeTicks)
-            : this(new Instant(plNodaTimeTicks))
+            : this(Instant.FromUnixTimeTicks(plNodaTimeTicks))
         {
         }
 
