@@ -1,5 +1,5 @@
 using AppKit;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 using MacUploader.Unio.Exceptions;
 using MacUploader.QuarovoPump.Exceptions;
 using System;
@@ -323,7 +323,7 @@ namespace MacUploader
                 cQuarovoPumpImport loTempQuarovoPumpImport = new cQuarovoPumpImport();
                 if (loTempQuarovoPumpImport.GetYpsopumpMode()) { 
 
-                    loTempQuarovoPumpImport.disconnectAndClose(donotCountError: true);
+                    loTempQuarovoPumpImport.disconnectAndClose(doReset: true);
                 
                 }
 
@@ -351,7 +351,7 @@ namespace MacUploader
             cQuarovoPumpImport loQuarovoPumpImport = new cQuarovoPumpImport();
             if (loQuarovoPumpImport.GetYpsopumpMode())
             {
-                loQuarovoPumpImport.disconnectAndClose(donotCountError: true);
+                loQuarovoPumpImport.disconnectAndClose(doReset: true);
             }
            
             DismissController(this);

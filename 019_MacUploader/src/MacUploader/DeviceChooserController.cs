@@ -29,8 +29,8 @@ namespace MacUploader
         {
             base.ViewDidLoad();
 
-            cmdCancel.SetTitleWithMnemonic(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Cancel);
-            cmdImport.SetTitleWithMnemonic(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.ImportDataNevertheless);
+            cmdCancel.SetTitleWithMnemonic(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Cancel);
+            cmdImport.SetTitleWithMnemonic(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.ImportDataNevertheless);
             setcboDeviceChooser();
 
             Instance = this;
@@ -50,7 +50,7 @@ namespace MacUploader
                 SelectedSerialNumber = SerialNumberList.First();
                 for (int i = 0; i < SerialNumberList.Count; i++)
                 {
-                    cboDeviceChooser.AddItem("QuarovoPump " + Valrolin.myLife.Core.AppLanguage.MylifeTranslation.SerialNumber + " " + SerialNumberList.ElementAt(i));
+                    cboDeviceChooser.AddItem("QuarovoPump " + Valrolin.mylife.Core.AppLanguage.MylifeTranslation.SerialNumber + " " + SerialNumberList.ElementAt(i));
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace MacUploader
                         {
                             poQuarovoPumpImport.disconnectAndClose(true);
                             ProgressDialogController.Instance.Dismiss();
-                            cDialog.ShowDialog(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.UserNotAuthenticated);
+                            cDialog.ShowDialog(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.UserNotAuthenticated);
                             this.Dismiss();
                         });
                     }
@@ -155,7 +155,7 @@ namespace MacUploader
                 poQuarovoPumpImport.disconnectAndClose(true);
                 InvokeOnMainThread(delegate
                 {
-                    cDialog.ShowDialog(string.Format(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, pumpException.Message));
+                    cDialog.ShowDialog(string.Format(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, pumpException.Message));
                     this.Dismiss();
                 });
             }
@@ -207,7 +207,7 @@ namespace MacUploader
                         as ProgressDialogController;
 
                     PresentViewControllerAsSheet(ProgressDialogController);
-                    ProgressDialogController.Instance.setDiaText(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.ReadingDataFromDevice);
+                    ProgressDialogController.Instance.setDiaText(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.ReadingDataFromDevice);
                 });
             });
 
@@ -265,7 +265,7 @@ namespace MacUploader
                                 {
                                     ProgressDialogController.Instance.Dismiss();
 
-                                    cDialog.ShowDialog(string.Format(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, QuarovoPump.Exceptions.cPumpException.ErrorSubject.ENCRYPT_DIALOG));
+                                    cDialog.ShowDialog(string.Format(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, QuarovoPump.Exceptions.cPumpException.ErrorSubject.ENCRYPT_DIALOG));
                                     this.Dismiss();
                                 });
                             }
@@ -296,7 +296,7 @@ namespace MacUploader
                     }
                     InvokeOnMainThread(delegate
                     {
-                        cDialog.ShowDialog(string.Format(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, pumpException.Message));
+                        cDialog.ShowDialog(string.Format(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Error_ReadingOutPump, pumpException.Message));
                         this.Dismiss();
                     });
                 }
@@ -311,7 +311,7 @@ namespace MacUploader
                     {
                         ProgressDialogController.Instance.Dismiss();
 
-                        cDialog.ShowDialog(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.SyncFailedMac + System.Environment.NewLine + "(" + ex.Message + ")");
+                        cDialog.ShowDialog(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.SyncFailedMac + System.Environment.NewLine + "(" + ex.Message + ")");
                         this.Dismiss();
                     });
                 }

@@ -21,10 +21,10 @@ namespace MacUploader
         {
             base.ViewDidLoad();
 
-            lblKey.StringValue = Valrolin.myLife.Core.AppLanguage.MylifeTranslation.BluetoothPasskey;
-            lblNotificationText.StringValue = Valrolin.myLife.Core.AppLanguage.MylifeTranslation.PleaseEnterBluetooth;
-            cmdSubmit.SetTitleWithMnemonic(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Confirm);
-            cmdCancel.SetTitleWithMnemonic(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Cancel);
+            lblKey.StringValue = Valrolin.mylife.Core.AppLanguage.MylifeTranslation.BluetoothPasskey;
+            lblNotificationText.StringValue = Valrolin.mylife.Core.AppLanguage.MylifeTranslation.PleaseEnterBluetooth;
+            cmdSubmit.SetTitleWithMnemonic(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Confirm);
+            cmdCancel.SetTitleWithMnemonic(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Cancel);
 
             Util.WriteToFile("EncryptionController");
         }
@@ -81,7 +81,7 @@ namespace MacUploader
                         as ProgressDialogController;
 
                     PresentViewControllerAsSheet(ProgressDialogController);
-                    ProgressDialogController.Instance.setDiaText(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.ReadingDataFromDevice);
+                    ProgressDialogController.Instance.setDiaText(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.ReadingDataFromDevice);
                 });
 
                 cQuarovoPumpImport lpQuarovoPumpImport = new cQuarovoPumpImport();
@@ -127,7 +127,7 @@ namespace MacUploader
                                 InvokeOnMainThread(delegate
                                 {
                                     ProgressDialogController.Instance.Dismiss();
-                                    cDialog.ShowDialog(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.UserNotAuthenticated);
+                                    cDialog.ShowDialog(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.UserNotAuthenticated);
                                     this.Dismiss();
                                 });
                             }
@@ -154,7 +154,7 @@ namespace MacUploader
                     {
                         ProgressDialogController.Instance.Dismiss();
 
-                        cDialog.ShowDialog(Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Error_BluetoothPasskeyInvalid);
+                        cDialog.ShowDialog(Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Error_BluetoothPasskeyInvalid);
 
                         this.Dismiss();
 

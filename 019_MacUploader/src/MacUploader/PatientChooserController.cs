@@ -5,7 +5,7 @@ using AppKit;
 using System.Linq;
 using System.Threading.Tasks;
 using Foundation;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 using System.Diagnostics;
 
 namespace MacUploader
@@ -76,11 +76,11 @@ namespace MacUploader
         void cmdCancelAction(NSObject sender)
         {
             // A fresh importer is created only to ask the mode; in pump mode the connection is
-            // closed without counting it as an error.
+            // closed and the dongle reset.
             cQuarovoPumpImport loQuarovoPumpImport = new cQuarovoPumpImport();
             if (loQuarovoPumpImport.GetYpsopumpMode())
             {
-                loQuarovoPumpImport.disconnectAndClose(donotCountError: true);
+                loQuarovoPumpImport.disconnectAndClose(doReset: true);
             }
             
             DismissController(this);

@@ -1,7 +1,7 @@
 using System;
 using Foundation;
 using AppKit;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 
 namespace MacUploader
 {

@@ -1,5 +1,5 @@
 using MacUploader.Unio.Exceptions;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;

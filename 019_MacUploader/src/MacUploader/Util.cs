@@ -2,7 +2,6 @@ using AppKit;
 using Foundation;
 using System;
 using System.IO;
-using CoreGraphics;
 
 namespace MacUploader
 {

@@ -6,7 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using MacUploader.Unio.Exceptions;
 using MacUploader.QuarovoPump.Exceptions;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage.Language;
 
 namespace MacUploader
 {

@@ -1,7 +1,7 @@
 using System;
 using AppKit;
 using Foundation;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Runtime.Serialization.Json;
@@ -224,9 +224,9 @@ namespace MacUploader
 
 						cPumpImportResult loResult = await loQuarovoPumpImport.importYpsopumpData ();
 
-							// Any result other than IMPORT_COMPLETE is turned into its stored
+							// Any result other than SUCCESSFUL is turned into its stored
 							// exception so the catch blocks below build the error message.
-							if (loResult.ImportResult != cPumpImportResult.ePumpImportResult.IMPORT_COMPLETE) {
+							if (loResult.ImportResult != cPumpImportResult.ePumpImportResult.SUCCESSFUL) {
 								throw loResult.Exception;
 							}
 

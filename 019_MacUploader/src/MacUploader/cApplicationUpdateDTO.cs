@@ -4,7 +4,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Runtime.Serialization;
-using Valrolin.myLife.Common.Class.DataTransferObject;
 
 namespace MacUploader
 {

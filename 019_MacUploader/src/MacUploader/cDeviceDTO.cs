@@ -1,11 +1,9 @@
 /**
  * @file    DTObject.cs
  */
-using Valrolin.myLife.Common.Class.DataTransferObject;
 using System;
 using System.Runtime.Serialization;
 using System.ServiceModel;
-using Valrolin.myLife.Common.Service;
 namespace MacUploader
 {
     /**

@@ -3,7 +3,7 @@
  */
 using System;
 using AppKit;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 
 namespace MacUploader
 {

@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using MacUploader.QuarovoPump.Exceptions;
-using Valrolin.myLife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage;
 
 namespace MacUploader
 {

@@ -1,3 +1,4 @@
+using Valrolin.mylife.Core.AppLanguage;
 using MacUploader.Encryption;
 
 namespace MacUploader
@@ -91,7 +92,7 @@ namespace MacUploader
         public void ChangeCulture(string ptCulture)
         {
             CurrentCulture = ptCulture;
-            Valrolin.myLife.Core.AppLanguage.MylifeTranslation.Culture = CurrentCultureInfo;
+            Valrolin.mylife.Core.AppLanguage.MylifeTranslation.Culture = CurrentCultureInfo;
 
             System.Threading.Thread.CurrentThread.CurrentCulture = CurrentCultureInfo;
             System.Threading.Thread.CurrentThread.CurrentUICulture = CurrentCultureInfo;

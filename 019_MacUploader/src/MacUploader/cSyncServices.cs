@@ -81,6 +81,11 @@ namespace MacUploader
 
         private string GetURLToServer(bool pbIsLiveSystem)
         {
+            // A server named in the user defaults (key "ServerURL") stands for both systems.
+            var ltConfiguredServer = Foundation.NSUserDefaults.StandardUserDefaults.StringForKey("ServerURL");
+            if (!string.IsNullOrWhiteSpace(ltConfiguredServer))
+                return ltConfiguredServer;
+
             // The region comes from the toggle switch service. Only Canada and EU are mapped, and
             // any other region throws. Test systems use http and live systems use https.
             if (cToggleSwitchService.Instance.Region == eRegions.Canada)

@@ -1,7 +1,6 @@
 /**
  * @file    cToggleSwitchService.cs
  */
-using Valrolin.myLife.Common.Class.Constants;
 
 namespace MacUploader
 {

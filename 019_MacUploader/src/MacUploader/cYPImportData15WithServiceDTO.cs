@@ -1,6 +1,4 @@
 using MacUploader;
-using Valrolin.myLife.Common.Class.DataTransferObject;
-using Valrolin.myLife.Common.Class.Util.DataPackageConverter.ByteArray;
 
 namespace MacUploader
 {
