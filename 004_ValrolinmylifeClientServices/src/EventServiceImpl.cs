@@ -77,7 +77,7 @@ namespace Valrolin.mylife.Client.Services
             
             // The stored date-time is read as an Instant and its date is taken in UTC, not in
             // local time.
-            var loEventInstant = new NodaTime.Instant(loEventDTO.EventDateTime);
+            var loEventInstant = NodaTime.Instant.FromUnixTimeTicks(loEventDTO.EventDateTime);
             LocalDate? loLocalEventDate = loEventInstant.InUtc().LocalDateTime.Date;
 
             // Zero returns the last event's own date. A negative value, which is the default,
@@ -108,7 +108,7 @@ namespace Valrolin.mylife.Client.Services
 
         private bool IsEventDoublet(cEventDTO poEvent)
         {
-            var loInstant = new Instant(poEvent.EventDateTime);
+            var loInstant = Instant.FromUnixTimeTicks(poEvent.EventDateTime);
             // This one-tick interval contains only the event's exact instant, so the stored lookup
             // covers just that timestamp.
             var loInterval = new Interval(loInstant, loInstant.PlusTicks(1));
@@ -137,7 +137,7 @@ namespace Valrolin.mylife.Client.Services
                 else
                 {
                     string lsMessage = "Removed event doublet - " + Environment.NewLine +
-                        "DateTime: " + moDateTimeService.GetAsLocalDateTime(new Instant(loEvent.EventDateTime)).ToString() + " " + Environment.NewLine +
+                        "DateTime: " + moDateTimeService.GetAsLocalDateTime(Instant.FromUnixTimeTicks(loEvent.EventDateTime)).ToString() + " " + Environment.NewLine +
                         "Event Type: " + loEvent.EventTypeId.ToString();
 
                     aLogger.LogWarning(this,lsMessage);

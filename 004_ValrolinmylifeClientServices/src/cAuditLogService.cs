@@ -48,7 +48,7 @@ namespace Valrolin.mylife.Client.Services
 
          foreach (cActivity loActivity in laAuditedPatients)
          {
-            if (loActivity.Activity == eActivities.Selected || loActivity.Activity == eActivities.New || loActivity.Activity == eActivities.Updated)
+            if (loActivity.Activity == eActivities.SelectedPatient || loActivity.Activity == eActivities.AddedPatient || loActivity.Activity == eActivities.EditedPatient)
             {
                // Activities with an empty patient id are ignored so they cannot occupy a slot in
                // the list.
@@ -57,7 +57,7 @@ namespace Valrolin.mylife.Client.Services
                   laFixedSizeQueueSelectedPatientId.Enqueue(loActivity.PatientID);
                }
             }
-            else if (loActivity.Activity == eActivities.Deleted)
+            else if (loActivity.Activity == eActivities.DeletedPatient)
             {
                if (loActivity.PatientID != Guid.Empty.ToString())
                {

@@ -1,15 +1,10 @@
 using Autofac;
 
-using Valrolin.mylife.Core.Interfaces;
-using Valrolin.mylife.Core.Services;
 
-using Valrolin.mylife.Client.Common.Services;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Services.EntityFactories;
 using Valrolin.mylife.Client.Services.Formatting;
-using Valrolin.mylife.Client.Services.RestCloud;
 
-using Valrolin.mylife.Client.Services.DataCache;
 
 
 namespace Valrolin.mylife.Client.Services

@@ -30,7 +30,7 @@ namespace Valrolin.mylife.Client.Services
       {
          get
          {
-            return moClock.Now;
+            return moClock.GetCurrentInstant();
          }
       }
 
@@ -91,7 +91,7 @@ namespace Valrolin.mylife.Client.Services
          
          // Input is NodaTime ticks since the Unix epoch (100 ns units), not DateTime ticks; the
          // result counts ticks since local midnight.
-         return Instant.FromTicksSinceUnixEpoch(pValue).InZone(loDateTimeZone).TickOfDay;
+         return Instant.FromUnixTimeTicks(pValue).InZone(loDateTimeZone).TickOfDay;
       }
 
       public int DayOfWeekInCurrentTimeZoneFor(long pValue)
@@ -99,7 +99,7 @@ namespace Valrolin.mylife.Client.Services
          var loDateTimeZone = moExecutionContext.ExecutionContextDateTimeZone;
 
          // The cast gives NodaTime's IsoDayOfWeek number, where Monday is 1 and Sunday is 7.
-         return (int)Instant.FromTicksSinceUnixEpoch(pValue).InZone(loDateTimeZone).DayOfWeek;
+         return (int)Instant.FromUnixTimeTicks(pValue).InZone(loDateTimeZone).DayOfWeek;
       }
 
 

@@ -4,11 +4,7 @@ using System.IO;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Logging;
-using Valrolin.mylife.Data.DAL;
-using Valrolin.mylife.Data.DALInterface;
-using Valrolin.mylife.Data.DTO;
 using Valrolin.mylife.Data.EntitiesWS;
-using Valrolin.mylife.Data.ViewModel;
 using Valrolin.mylife.Client.Entities;
 
 namespace Valrolin.mylife.Client.Services
@@ -386,7 +382,7 @@ namespace Valrolin.mylife.Client.Services
         }
 
         /// <summary>
-        /// Writes the text with no newline added, so the caller must include any line break.
+        /// Writes the text as one line, ending it with a newline.
         /// </summary>
         public void TextFileAppendLine(string ptFileLocation, string ptLineToAppend)
         {
@@ -401,7 +397,7 @@ namespace Valrolin.mylife.Client.Services
                 }
                 using (StreamWriter writer = new StreamWriter(ptFileLocation, true))
                 {
-                    writer.Write(ptLineToAppend);
+                    writer.WriteLine(ptLineToAppend);
                     writer.Close();
                 }
             }

@@ -17,6 +17,29 @@ namespace Valrolin.mylife.Client.Services
 
         private List<cEventType> moManufacturerEventTypes;
 
+        // Event type ids, as the device importers write them.
+        public const int BloodGlucoseMeasurementId = 2;
+        public const int TotalDailyInsulinId = 3;
+        public const int mcTypeIdBasalProfileTemp = 4;
+        public const int MealBolusId = 5;
+        public const int BolusExtended = 6;
+        public const int BolusCombined = 7;
+        public const int FoodId = 8;
+        public const int ExerciseId = 9;
+        public const int BlockAlarmOffId = 14;
+        public const int DateChangedId = 15;
+        public const int TimeChangedId = 16;
+        public const int mcTypeIdBasalRate = 17;
+        public const int BlockAlarmOnId = 18;
+        public const int OtherMeasurementId = 19;
+        public const int PrimingFinishedId = 20;
+        public const int PumpModeChangedId = 21;
+        public const int BasalInsulinId = 22;
+        public const int mcTypeIdMotionDetected = 23;
+        public const int mcTypeIdPauseDetected = 24;
+        public const int mcTypeIdInitiatedFromSystemCommon = 28;
+        public const int mcTypeIdInitiatedFromSystemCommonFirmware = 29;
+
         /// <summary>
         /// Ids 1, 2 and 27 are glucose values. 27 has no entry in the label list, so it is
         /// classified but never listed.

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
-using Valrolin.mylife.Client.Common.Services;
-using Valrolin.mylife.Client.Services.RestCloud;
 
 namespace Valrolin.mylife.Client.Services
 {

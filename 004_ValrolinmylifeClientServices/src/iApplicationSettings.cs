@@ -5,9 +5,9 @@ namespace Valrolin.mylife.Client.Services
     /// </summary>
     public enum eQuarovoPumpBlueToothAdapterType
     {
-        NotSpecified = 0,
-        QuarovoPumpBleAdapter = 1,
-        StandardBleAdapter = 2
+        DoNotUse = 0,
+        BLED112 = 1,
+        WindowsBlueToothLeApi = 2
     }
 
     public interface iApplicationSettings

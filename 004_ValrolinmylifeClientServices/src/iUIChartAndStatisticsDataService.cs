@@ -5,7 +5,6 @@ using NodaTime;
 
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.mylife.Client.Entities.Legend;
 using Valrolin.mylife.Core.Common;
 
 

@@ -11,7 +11,7 @@ namespace Valrolin.mylife.Client.CommonUI
 	/// Registers this assembly's types as singletons, except those that need their own registration
 	/// below.
 	/// </summary>
-	public class cClientCommonUiModule : Module
+	public class cClientCommonUiModule : Autofac.Module
 	{
 		protected override void Load(ContainerBuilder poContainerBuilder)
 		{

@@ -5,7 +5,6 @@ using Valrolin.mylife.Client.PDFReport.Pages;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.BoluscalcSettings;
-using Valrolin.mylife.Client.Entities.InsulinPump;
 using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;

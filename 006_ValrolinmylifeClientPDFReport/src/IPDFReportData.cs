@@ -7,7 +7,6 @@ using Valrolin.mylife.Client.PDFReport.Pages;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.mylife.Client.Services.DataAggregators;
 using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Core.Common.Tools;
 

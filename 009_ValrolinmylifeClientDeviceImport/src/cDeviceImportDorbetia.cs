@@ -14,7 +14,6 @@ using Valrolin.mylife.Core.Logging;
 using Valrolin.mylife.Client.DeviceImport.Models;
 using Valrolin.mylife.Client.DeviceImport.Exceptions;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.mylife.Data.Models.ClientData;
 using Valrolin.mylife.Core.Common;
 
 namespace Valrolin.mylife.Client.DeviceImport

@@ -41,7 +41,7 @@ namespace Valrolin.mylife.Client.DeviceImport
         /// </summary>
         public void OnDeviceTimeChanged(Instant pdtEventTime, Instant pdtNewTime)
         {
-            Duration difference = Duration.FromTicks(pdtNewTime.Ticks - pdtEventTime.Ticks);
+            Duration difference = Duration.FromTicks(pdtNewTime.ToUnixTimeTicks() - pdtEventTime.ToUnixTimeTicks());
             this.mdtDevice = this.mdtDevice.Minus(difference);
             this.UpdateTimeDifference();
         }
@@ -67,12 +67,12 @@ namespace Valrolin.mylife.Client.DeviceImport
         {
             // The tolerance applies in both directions; a difference of exactly 5 minutes does not
             // count.
-            return (Math.Abs(this.CurrentTimeDifference.Ticks) > this.moTimeDifferenceTolerance.Ticks);
+            return (Math.Abs(this.CurrentTimeDifference.BclCompatibleTicks) > this.moTimeDifferenceTolerance.BclCompatibleTicks);
         }
 
         private void UpdateTimeDifference()
         {
-            this.CurrentTimeDifference = Duration.FromTicks((long) (this.mdtPc.Ticks - this.mdtDevice.Ticks));
+            this.CurrentTimeDifference = Duration.FromTicks((long) (this.mdtPc.ToUnixTimeTicks() - this.mdtDevice.ToUnixTimeTicks()));
         }
     }
 }

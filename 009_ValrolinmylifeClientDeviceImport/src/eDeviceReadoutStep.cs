@@ -5,6 +5,7 @@ namespace Valrolin.mylife.Client.DeviceImport
    /// </summary>
    public enum eDeviceReadoutStep
    {
+      NotConnected,
       /// <summary>
       /// The connecting
       /// </summary>

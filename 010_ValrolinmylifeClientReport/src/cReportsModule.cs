@@ -1,11 +1,10 @@
 using Autofac;
 using System.Reflection;
-using Valrolin.mylife.Client.Report.Code.Interface;
 using Valrolin.mylife.Client.Report.SuccessReport;
 
 namespace Valrolin.mylife.Client.Report
 {
-	public class cReportsModule : Module
+	public class cReportsModule : Autofac.Module
 	{
     #region Overrides
 

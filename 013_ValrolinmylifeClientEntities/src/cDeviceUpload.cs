@@ -118,11 +118,11 @@ namespace Valrolin.mylife.Client.Entities
 			switch (peQuarovoPumpVersion)
 			{
 				// Generations 2.0 and 2.5 share the cQuarovoPumpSettings15 layout.
-				case eQuarovoPumpVersion.GenerationTwoPointFive:
-				case eQuarovoPumpVersion.GenerationTwoPointZero:
+				case eQuarovoPumpVersion.QuarovoPumpDose:
+				case eQuarovoPumpVersion.QuarovoPump15:
 					this.YpsopumpSettings = new cQuarovoPumpSettings15();
 					break;
-				case eQuarovoPumpVersion.GenerationOnePointOne:
+				case eQuarovoPumpVersion.QuarovoPump:
 					this.YpsopumpSettings = new cQuarovoPumpSettings11();
 					break;
 				// An unlisted version leaves YpsopumpSettings null without an error, so a later

@@ -59,9 +59,9 @@ namespace Valrolin.mylife.Client.Entities
 			{
 				return new cPatientTherapy(Guid.NewGuid(),
 				                           Guid.Empty,
-				                           eDiabetesTherapyType.NoneStated,
+				                           eDiabetesTherapyType.NoInput,
 				                           null,
-				                           eDiabetesType.Unknown,
+				                           eDiabetesType.NoInput,
 				                           String.Empty,
 				                           String.Empty,
 				                           String.Empty,
@@ -212,7 +212,7 @@ namespace Valrolin.mylife.Client.Entities
 		{
 			get
 			{
-				return DiabetesTherapyType == eDiabetesTherapyType.ConventionalOrPenTherapy;
+				return DiabetesTherapyType == eDiabetesTherapyType.MDI;
 			}
 		}
 		public bool TherapyNeedsTwoInsulinTypes

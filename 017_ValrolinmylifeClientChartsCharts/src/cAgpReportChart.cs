@@ -322,7 +322,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
         {
             // This text comes from GetString, not the JS-encoded version, and is inserted into
             // already encoded patterns.
-            string BloodGlucoseUnit = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.mgdl ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
+            string BloodGlucoseUnit = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
             this.BrowserControl.ExecuteScript(
                         string.Format(
                         "ChartAdapter.setLabel('{0}', '{1}');",

@@ -1,5 +1,4 @@
 using NodaTime;
-using Dorbetia.UI.SvgCharts.Core;
 using Dorbetia.UI.SvgCharts.Helper;
 using Dorbetia.UI.SvgCharts.Model;
 using System;
@@ -11,17 +10,10 @@ using Valrolin.mylife.Client.Charts.Charts.Helper;
 using Valrolin.mylife.Client.Charts.Charts.Models;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.myLife.Client.Entities.Event.Bg;
-using Valrolin.mylife.Client.Services.ApplicationData;
-using Valrolin.mylife.Client.Services.Formatters;
 using Valrolin.mylife.Client.Services.Reports;
-using Valrolin.mylife.Client.Services.Reports.Statistics;
-using Valrolin.mylife.Client.Services.UserSettings;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.mylife.Core.BusinessEntities.Event.View.Bg;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Extensions;
-using Valrolin.mylife.Core.Common.Helper;
 namespace Valrolin.mylife.Client.Charts.Charts
 {
     public class cDashboardChart : cMylifeChart
@@ -75,10 +67,10 @@ namespace Valrolin.mylife.Client.Charts.Charts
 
             // Every value sent to the script is in the preferred unit, so the axis, the ranges and
             // the rounding all follow this choice.
-            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MilligramsPerDL)
+            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 bgScaling.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl");
-                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Scale100PercentOfData)
+                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     // With scaling to 100 percent of the data the axis ends lower; otherwise it
                     // covers the wider fixed range.
@@ -104,7 +96,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             {
                 bgScaling.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
 
-                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Scale100PercentOfData)
+                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     // Same two scaling choices as for mg/dL, with a coarser step to suit the
                     // smaller numbers.
@@ -184,10 +176,10 @@ namespace Valrolin.mylife.Client.Charts.Charts
             statsOptions.DateTimeService = ChartData.DateTimeService;
             statsOptions.PreferredNutritionUnit = ChartData.UserPreferences.PreferredNutritionUnit;
             statsOptions.UserPreferenecs = ChartData.UserPreferences;
-            statsOptions.SetOption(eStatisticsValue.BgAverage);
-            statsOptions.SetOption(eStatisticsValue.BgInRange);
-            statsOptions.SetOption(eStatisticsValue.Hypo);
-            statsOptions.SetOption(eStatisticsValue.BgMedian);
+            statsOptions.SetOption(eStatisticsValue.BgAverageValue);
+            statsOptions.SetOption(eStatisticsValue.BgRanges);
+            statsOptions.SetOption(eStatisticsValue.BgRanges);
+            statsOptions.SetOption(eStatisticsValue.BGMedianMiddlePerHour);
 
 
             // The calculator must exist before this call, which is why Prepare creates it before
@@ -259,7 +251,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             var hypo = ChartData.PatientProfile.GlucoseHypo;
             // The low limit is taken in the preferred unit so that it compares directly with the y
             // values of the chart items, which are in that unit.
-            var hyposLimit = ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MilligramsPerDL ?
+            var hyposLimit = ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ?
                                 (float)hypo.AsMgDl :
                                 (float)hypo.AsMmolL;
 
@@ -298,7 +290,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             //Get target range
             cBgRange targetRange = new cBgRange();
 
-            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MilligramsPerDL)
+            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 targetRange.from = ChartData.PatientProfile.GlucoseTargetLower.AsMgDl;
                 targetRange.to = ChartData.PatientProfile.GlucoseTargetUpper.AsMgDl;

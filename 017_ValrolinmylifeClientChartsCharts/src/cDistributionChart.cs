@@ -91,8 +91,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
             stats.InclusiveLower = new NodaTime.LocalDate(loDateFrom.Year, loDateFrom.Month, loDateFrom.Day);
             stats.InclusiveUpper = new NodaTime.LocalDate(loDateTo.Year, loDateTo.Month, loDateTo.Day);
             stats.PreferredNutritionUnit = ChartData.UserPreferences.PreferredNutritionUnit;
-            stats.SetOption(eStatisticsValue.BolusEvents);
-            stats.SetOption(eStatisticsValue.BasalEvents);
+            stats.SetOption(eStatisticsValue.BolusBasalRatePerDay);
+            stats.SetOption(eStatisticsValue.BolusBasalRatePerDay);
 
             // Bolus and basal events are requested together with the glucose statistics for the
             // same inclusive date range.
@@ -102,10 +102,10 @@ namespace Valrolin.mylife.Client.Charts.Charts
             var loPathRange = new cBgRange();
             // The axis label, maximum and step depend on the preferred unit and the chart scaling.
             // The target bounds are read in the same unit, so they match the plotted values.
-            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.eMgDl)
+            if (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 loBgRange.label = string.Format(MylifeTranslationDesigner.GetJSEncodedString("GlucoseWithUnit"), MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl"));
-                if (ChartData.UserPreferences.ChartScaling == eChartScaling.eSmall)
+                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     loBgRange.max = 400;
                 }
@@ -122,7 +122,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             else
             {
                 loBgRange.label = string.Format(MylifeTranslationDesigner.GetJSEncodedString("GlucoseWithUnit"), MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol"));
-                if (ChartData.UserPreferences.ChartScaling == eChartScaling.eSmall)
+                if (ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     loBgRange.max = 22;
                 }
@@ -168,7 +168,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             {
                 // The item's x holds Unix seconds. It is turned into a local date and time through
                 // the chart's date-time service before the period is taken from it.
-                var loInstant = NodaTime.Instant.FromSecondsSinceUnixEpoch(System.Convert.ToInt64(loEvent.x));
+                var loInstant = NodaTime.Instant.FromUnixTimeSeconds(System.Convert.ToInt64(loEvent.x));
                 var loDateTime = ChartData.DateTimeService.InstantToDateTime(loInstant);
                 var loValue = System.Convert.ToInt32(loEvent.y);
 

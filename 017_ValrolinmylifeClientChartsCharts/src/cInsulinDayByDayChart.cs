@@ -132,8 +132,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
             options.InclusiveLower = new LocalDate(loDateFrom.Year, loDateFrom.Month, loDateFrom.Day);
             options.InclusiveUpper = new LocalDate(loDateTo.Year, loDateTo.Month, loDateTo.Day);
             options.PreferredNutritionUnit = this.ChartData.UserPreferences.PreferredNutritionUnit;
-            options.SetOption(eStatisticsValue.InsulindeliveryNoUnits);
-            options.SetOption(eStatisticsValue.BasalInsulin);
+            options.SetOption(eStatisticsValue.BolusBasalRatePerDay);
+            options.SetOption(eStatisticsValue.BolusBasalRatePerDay);
             this.moStatsCalculator.Process(
                 this.ChartData.EventList.ToArray(),
                 options,
@@ -231,7 +231,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
                 var enPatientType = this.ChartData.PatientTherapy.DiabetesTherapyType;
                 // Pen mode here comes from the therapy type. The script's pen-mode flag comes from
                 // ChartData.IsPenMode instead.
-                var lbPenMode = enPatientType == eDiabetesTherapyType.Pen;
+                var lbPenMode = enPatientType == eDiabetesTherapyType.MDI;
 
                 var loBasalEvents = loReportCommon.GetBasalRateEvents(loEvents, lbPenMode);
                 var loPreviousBasalEvents = loReportCommon.GetBasalRateEvents(loEvents, lbPenMode);
@@ -337,7 +337,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
                     options.InclusiveLower = new LocalDate(poCurrent.Year, poCurrent.Month, poCurrent.Day);
                     options.InclusiveUpper = new LocalDate(poCurrent.Year, poCurrent.Month, poCurrent.Day);
                     options.PreferredNutritionUnit = this.ChartData.UserPreferences.PreferredNutritionUnit;
-                    options.SetOption(eStatisticsValue.InsulindeliveryNoUnits);
+                    options.SetOption(eStatisticsValue.BolusBasalRatePerDay);
                     loCalculator.Process(
                         pcolInterpolatedBasalList.ToArray(),
                         options,

@@ -102,8 +102,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
             calculationOptions.InclusiveLower = new LocalDate(startSearchDate.Year, startSearchDate.Month, startSearchDate.Day);
             calculationOptions.InclusiveUpper = new LocalDate(endSearchDate.Year, endSearchDate.Month, endSearchDate.Day);
             calculationOptions.PreferredNutritionUnit = ChartData.UserPreferences.PreferredNutritionUnit;
-            calculationOptions.SetOption(eStatisticsValue.TotalDailyInsulin);
-            calculationOptions.SetOption(eStatisticsValue.MealBoliStatistics);
+            calculationOptions.SetOption(eStatisticsValue.BolusBasalRatePerDay);
+            calculationOptions.SetOption(eStatisticsValue.BolusBasalRatePerDay);
 
             // This must run before ExportInsulinData; otherwise Result still holds the previous
             // range or is not set at all.

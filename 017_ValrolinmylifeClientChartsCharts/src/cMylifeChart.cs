@@ -126,12 +126,12 @@ namespace Valrolin.mylife.Client.Charts.Charts
             loOptions.PatientProfile = ChartData.PatientProfile;
             loOptions.PreferredNutritionUnit = ChartData.UserPreferences.PreferredNutritionUnit;
             loOptions.UserPreferenecs = ChartData.UserPreferences;
-            loOptions.SetOption(eStatisticsValue.Average);
-            loOptions.SetOption(eStatisticsValue.Median);
-            loOptions.SetOption(eStatisticsValue.NbrHypos3);
-            loOptions.SetOption(eStatisticsValue.NbrHighs200);
-            loOptions.SetOption(eStatisticsValue.Days);
-            loOptions.SetOption(eStatisticsValue.Records);
+            loOptions.SetOption(eStatisticsValue.BgAverageValue);
+            loOptions.SetOption(eStatisticsValue.BGMedianMiddlePerHour);
+            loOptions.SetOption(eStatisticsValue.BgRanges);
+            loOptions.SetOption(eStatisticsValue.BgRanges);
+            loOptions.SetOption(eStatisticsValue.NumberOfDays);
+            loOptions.SetOption(eStatisticsValue.BgReadingsCount);
 
             if (pbFirstPeriod)
             {

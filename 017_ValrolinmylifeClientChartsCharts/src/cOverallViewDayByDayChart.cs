@@ -5,7 +5,6 @@ using NodaTime;
 using Dorbetia.UI.SvgCharts.Helper;
 using System;
 using System.Collections.Generic;
-using static Dorbetia.UI.SvgCharts.Helper.cDateTimeHelper;
 
 namespace Valrolin.mylife.Client.Charts.Charts
 {
@@ -63,8 +62,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
             lConverter.GetExtededBolusItems(ChartData.EventList);
             lConverter.GetBasalRateItems(ChartData.EventList, false);
 
-            this.BrowserControl.ExecuteScript($"OverallView.setDateFrom({ToUnixTime(ldFrom)});");
-            this.BrowserControl.ExecuteScript($"OverallView.setDateTo({ToUnixTime(ldUpTo)});");
+            this.BrowserControl.ExecuteScript($"OverallView.setDateFrom({ldFrom.ToUnixTime()});");
+            this.BrowserControl.ExecuteScript($"OverallView.setDateTo({ldUpTo.ToUnixTime()});");
 
             var lDayItems = new List<Models.cDayChartItem>();
             // The stop value is 00:01 on DateTo, so the loop makes one item for each day including
@@ -76,7 +75,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
 
                 var lDayItem = new Models.cDayChartItem
                 {
-                    date = ToUnixTime(ldDate),
+                    date = ldDate.ToUnixTime(),
                     dateLabel = ChartData.Formatting.GetShortDate(lLocalDate),
                     dayLabel = ChartData.Formatting.GetDayOfWeek(lLocalDate)
                 };

@@ -68,7 +68,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
                 ExportChartData();
             }
 
-            var lBgUnit = ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MilligramPerDeciliter
+            var lBgUnit = ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL
                 ? " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl")
                 : " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
 

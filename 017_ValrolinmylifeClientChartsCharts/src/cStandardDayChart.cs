@@ -8,8 +8,6 @@ namespace Valrolin.mylife.Client.Charts.Charts
     using Valrolin.mylife.Client.Charts.Charts.Helper;
     using Valrolin.mylife.Client.Charts.Charts.Models;
     using Valrolin.mylife.Client.Entities;
-    using Valrolin.mylife.Client.Entities.Entities.Events;
-    using Valrolin.mylife.Client.Entities.Enums;
 
     #endregion imports
 

@@ -47,12 +47,12 @@ namespace Valrolin.mylife.Client.Charts.Charts
             string UnitText = "";
             // Any unit other than mg/dl is treated as mmol/l.
             if (this.ChartData.UserPreferences.PreferredBloodGlucoseUnit ==
-                eBloodGlucoseUnit.MG_PER_DL)
+                eBloodGlucoseUnit.MG_DL)
             {
                 unit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl");
                 // Low scaling sets a top of 400 mg/dl, otherwise 600, with gridlines every 100 and
                 // whole numbers.
-                unit.max = this.ChartData.UserPreferences.ChartScaling == eChartScaling.Low ? 400 : 600;
+                unit.max = this.ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic ? 400 : 600;
                 unit.step = 100;
                 unit.rounding = 0;
 
@@ -70,7 +70,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
                 unit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
                 // Low scaling sets a top of 22 mmol/l, otherwise 33, with gridlines every 5 and
                 // one decimal.
-                unit.max = this.ChartData.UserPreferences.ChartScaling == eChartScaling.Low ? 22 : 33;
+                unit.max = this.ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic ? 22 : 33;
                 unit.step = 5;
                 unit.rounding = 1;
 
@@ -112,7 +112,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
         {
             // mazTitle is a plain GetString result put into the JS-encoded pattern, so a quote in
             // the unit name is not escaped.
-            var mazTitle = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_PER_DL ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
+            var mazTitle = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
             // Average and standard deviation labels include the unit so the numbers can be read
             // without the axis.
             this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "AVERAGE_U", string.Format(MylifeTranslationDesigner.GetJSEncodedString("AverageWithUnit"), mazTitle)));

@@ -46,12 +46,12 @@ namespace Valrolin.mylife.Client.Charts.Charts
             cBgRange bgRange = new cBgRange();
             // Axis maximum, step and rounding depend on the unit: mg/dL uses whole numbers with a
             // step of 100, mmol/L uses one decimal with a step of 5.
-            if (this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.mgdl)
+            if (this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 loBsSeriesItemUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl");
                 // Any scaling other than Standard widens the axis, to 600 for mg/dL or 33 for
                 // mmol/L.
-                if (this.ChartData.UserPreferences.ChartScaling == eChartScaling.Standard)
+                if (this.ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                     loBsSeriesItemUnit.max = 400;
                 else
                     loBsSeriesItemUnit.max = 600;
@@ -66,7 +66,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             else
             {
                 loBsSeriesItemUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
-                if (this.ChartData.UserPreferences.ChartScaling == eChartScaling.Standard)
+                if (this.ChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                     loBsSeriesItemUnit.max = 22;
                 else
                     loBsSeriesItemUnit.max = 33;
@@ -100,7 +100,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
         /// </summary>
         private void InitLabels()
         {
-            string s_preferred_bg_unit = (this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.mgdl) ?
+            string s_preferred_bg_unit = (this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL) ?
                     MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
             // This label is formatted from the raw translation and is not JS-encoded like the
             // labels below it.
@@ -149,12 +149,12 @@ namespace Valrolin.mylife.Client.Charts.Charts
             // Each period gets its own options object, both asking for the overwritten calculator
             // bolus percentage.
             var oStatisticsCalcOptions = new cStatisticsCalculationOptions();
-            oStatisticsCalcOptions.SetOption(eStatisticsValue.CalculatedBolusOverwrittenPct);
+            oStatisticsCalcOptions.SetOption(eStatisticsValue.BolusBasalRatePerDay);
             // true selects the first period and false the second, using the same calculator.
             var oStatisticsResults = GetStatisticsResult(true, moStatsCalculator, oStatisticsCalcOptions);
 
             var oStatisticsCalcOptionsSecondPeriod = new cStatisticsCalculationOptions();
-            oStatisticsCalcOptionsSecondPeriod.SetOption(eStatisticsValue.CalculatedBolusOverwrittenPct);
+            oStatisticsCalcOptionsSecondPeriod.SetOption(eStatisticsValue.BolusBasalRatePerDay);
             var oStatisticsResultsSecondPeriod = GetStatisticsResult(false, moStatsCalculator, oStatisticsCalcOptionsSecondPeriod);
 
             // Median data is sent only for the Median choice; any other value sends the Middle

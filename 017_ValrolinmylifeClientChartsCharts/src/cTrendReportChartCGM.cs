@@ -98,7 +98,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             // Plain GetString is used for the unit, and the result is inserted into a JS-encoded
             // template. Any quote in the unit text would end up inside the script string without
             // encoding.
-            String ltBGUnit = (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MgDl) ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
+            String ltBGUnit = (ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL) ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
             BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "AVERAGE_U", string.Format(MylifeTranslationDesigner.GetJSEncodedString("AverageWithUnit"), ltBGUnit)));
 
             BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "STAND_DIFF", string.Format(MylifeTranslationDesigner.GetJSEncodedString("SdtDevWithUnit"), ltBGUnit)));
@@ -232,7 +232,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             BrowserControl.ExecuteScript(string.Format("AgpReport.setAmPmUnitLbl('{0}', '{1}');", MylifeTranslationDesigner.GetJSEncodedString("TimeAM"), MylifeTranslationDesigner.GetJSEncodedString("TimePM")));
 
             cStatisticsCalculationOptions lrStatsOptions = new cStatisticsCalculationOptions();
-            lrStatsOptions.SetOption(eStatisticsValue.ComparedAgpRangePercentages);
+            lrStatsOptions.SetOption(eStatisticsValue.AGPRanges);
 
             // The bool chooses which period the statistics are computed for: true gives the first
             // period and false gives the second. Each call gets its own options object that
@@ -240,7 +240,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             cStatisticsResult lrStatisticResultFirstPeriod = GetStatisticsResult(true, moStatsCalculator, lrStatsOptions);
 
             cStatisticsCalculationOptions lrStatsOptions2 = new cStatisticsCalculationOptions();
-            lrStatsOptions2.SetOption(eStatisticsValue.ComparedAgpRangePercentages);
+            lrStatsOptions2.SetOption(eStatisticsValue.AGPRanges);
 
             cStatisticsResult lrStatisticResultSecondPeriod = GetStatisticsResult(false, moStatsCalculator, lrStatsOptions2);
 

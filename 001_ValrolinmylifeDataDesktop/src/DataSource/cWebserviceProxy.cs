@@ -3,6 +3,8 @@ using Valrolin.mylife.Core.Logging;
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Configuration;
+using System.Configuration;
 namespace Valrolin.mylife.Data.Desktop.DataSource {
     /// <summary>
     /// Single instance of this class should be used to create service clients to talk to the webservices
@@ -73,13 +75,24 @@ namespace Valrolin.mylife.Data.Desktop.DataSource {
             moRestCloudServiceAddress = new EndpointAddress(lcBaseUrl);
 
             if (lcBaseUrl.ToLower().StartsWith(Uri.UriSchemeHttps)) {
-                // WSHttpBinding(string) reads the named binding from the app config, so both names
-                // must exist there.
-                moWSBindingMTOM = new WSHttpBinding(SETTING_WS_HTTPS_BINDING_MTOM);
+                // The named binding is read from the app config, so both names must exist there.
+                moWSBindingMTOM = WSHttpBindingFromConfig(SETTING_WS_HTTPS_BINDING_MTOM);
             } else {
-                moWSBindingMTOM = new WSHttpBinding(SETTING_WS_HTTP_BINDING_MTOM);
+                moWSBindingMTOM = WSHttpBindingFromConfig(SETTING_WS_HTTP_BINDING_MTOM);
             }
 
+        }
+
+        /// <summary>
+        /// What WSHttpBinding(string) does for the settings the config sets (Mono's WCF implements
+        /// neither that constructor nor ApplyConfiguration).
+        /// </summary>
+        private static WSHttpBinding WSHttpBindingFromConfig(string ptName) {
+            var loElement = ((BindingsSection) ConfigurationManager.GetSection("system.serviceModel/bindings")).WSHttpBinding.Bindings[ptName];
+            var loBinding = new WSHttpBinding(loElement.Security.Mode) { MessageEncoding = loElement.MessageEncoding, MaxReceivedMessageSize = loElement.MaxReceivedMessageSize };
+            loBinding.ReaderQuotas.MaxArrayLength = loElement.ReaderQuotas.MaxArrayLength;
+            loBinding.ReaderQuotas.MaxStringContentLength = loElement.ReaderQuotas.MaxStringContentLength;
+            return loBinding;
         }
 
         /// <summary>

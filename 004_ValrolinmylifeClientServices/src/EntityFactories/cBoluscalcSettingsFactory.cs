@@ -70,7 +70,7 @@ public class cBoluscalcSettingsFactory
             ICRatio = loICRatioList,
             TargetBG = loTargetBGList,
             CorrectionFactor = loCorrectionFactorList,
-            IOBHandlingMode = (Constants.eIOBHandlingMode)poData.IOBHandlingMode,
+            IOBHandlingMode = (Entities.Constants.eIOBHandlingMode)poData.IOBHandlingMode,
         };
 
         return loResult;

@@ -45,7 +45,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 // ToDataTransport writes both of them, so they must stay paired.
                 var loBgEvent = new cEventBg()
                 {
-                    Value = this.moConverters.BloodGlucoseConverter.ToBloodGlucose(poEvent.Value, poEvent.BgValueType)
+                    Value = this.moConverters.BloodGlucoseConverter.ToBloodGlucose(poEvent.Value, (eBGValueType)poEvent.BgValueType)
                 };
 
                 loEvent = loBgEvent;
@@ -59,7 +59,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
 
                 loEvent = loIobEvent;
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdCarbs)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.FoodId)
             {
                 var loBgEvent = new cEventCarb()
                 {
@@ -68,7 +68,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
 
                 loEvent = loBgEvent;
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdBolus)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.MealBolusId)
             {
                 // A standard bolus keeps every figure in the encoded InformationFromDevice text,
                 // not in Value. Value is ignored for this type.
@@ -83,7 +83,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 decimal ldblSuggestedCorrectionBolus;
                 decimal ldblSuggestedMealBolus;
                 decimal ldblIOB;
-                int liCarbs;
+                decimal liCarbs;
                 decimal ldblICRatio;
                 decimal ldblBGValue;
                 decimal ldblTargetBGValue;
@@ -112,8 +112,8 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                     out ldblCorrectionFactor,
                     out ldblDurationInsulinActivity, // [min]
                     out ldblIOB,
-                    out ldblBgCorrectionInU,
                     out ldblIobAdjustmentInU,
+                    out ldblBgCorrectionInU,
                     out leIOBHandlingMode);
 
                 loBolusEvent.AmountOfBolus = ldblAmountOfBolus;
@@ -136,7 +136,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
 
                 loEvent = loBolusEvent;
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdExtendedBolus)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.BolusExtended)
             {
                 // The extended bolus decodes the same fields as a standard bolus, plus
                 // DurationInMin, which comes second in the decoder's parameter list.
@@ -150,7 +150,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 eBolusType lenumBolusType;
                 decimal ldblSuggestedMealBolus;
                 decimal ldblSuggestedCorrectionBolus;
-                int liCarbs;
+                decimal liCarbs;
                 decimal ldblICRatio;
                 decimal ldblBGValue;
                 decimal ldblTargetBGValue;
@@ -178,8 +178,8 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                     out ldblCorrectionFactor,
                     out ldblDurationInsulinActivity, // [min]
                     out ldblIOB,
-                    out ldblBgCorrectionInU,
                     out ldblIobAdjustmentInU,
+                    out ldblBgCorrectionInU,
                     out leIOBHandlingMode);
 
                 loEventExtendedBolus.AmountOfBolus = ldblAmountOfBolus;
@@ -203,7 +203,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
 
                 loEvent = loEventExtendedBolus;
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdCombinedBolus)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.BolusCombined)
             {
                 // The combined bolus adds the immediate part and a duration. The decoder expects
                 // AmountOfBolus, then AmountOfBolusImmediate, then DurationInMin.
@@ -218,7 +218,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 eBolusType lenumBolusType;
                 decimal ldblSuggestedMealBolus;
                 decimal ldblSuggestedCorrectionBolus;
-                int liCarbs;
+                decimal liCarbs;
                 decimal ldblICRatio;
                 decimal ldblBGValue;
                 decimal ldblTargetBGValue;
@@ -247,8 +247,8 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                     out ldblCorrectionFactor,
                     out ldblDurationInsulinActivity, // [min]
                     out ldblIOB,
-                    out ldblBgCorrectionInU, 
                     out ldblIobAdjustmentInU,
+                    out ldblBgCorrectionInU,
                     out leIOBHandlingMode);
 
                 // The assignment order here has no effect. Each property is set exactly once from
@@ -285,7 +285,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 cEventValuesEncoder.DecodeBasalRateEventValues(poEvent.InformationFromDevice, out ldblBasalRate, out lblIsGlobalTempProfile);
                 loEvent = new cEventBasalRate(ldblBasalRate, lblIsGlobalTempProfile);
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdBasal)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.BasalInsulinId)
             {
                 // A plain basal event is the only basal kind whose amount is read from Value
                 // instead of the device text.
@@ -301,37 +301,37 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 cEventValuesEncoder.DecodeBasalBasalProfileTempEventValues(poEvent.InformationFromDevice, out ldblValue, out ldblDurationInMin, out ldblEstimatedBasalRate);
                 loEvent = new cEventBasalProfileTemp(ldblValue, ldblDurationInMin, ldblEstimatedBasalRate);
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdStatusInvasive)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.PrimingFinishedId)
             {
                 // Status, motion-detected and pause-detected records all become
                 // cEventPrimingFinished, parsed from the JSON in InformationFromDevice.
                 loEvent = cEventPrimingFinished.FromJson(poEvent.InformationFromDevice);
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdInformation)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.BlockAlarmOnId)
             {
                 // Information, device-warning and error records map to the same
                 // localized-information class, and their Value is not kept on the event.
                 loEvent = new cEventLocalizedInformation();
             }
-            else if (poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdDeviceWarning)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.BlockAlarmOffId)
             {
                 loEvent = new cEventLocalizedInformation();
             }
-            else if (cManufacturerEventTypes.mcTypeIdDateChanged == poEvent.EventTypeId)
+            else if (cManufacturerEventTypes.DateChangedId == poEvent.EventTypeId)
             {
                 loEvent = new cEventDateChanged();
             }
-            else if (cManufacturerEventTypes.mcTypeIdTimeChanged == poEvent.EventTypeId)
+            else if (cManufacturerEventTypes.TimeChangedId == poEvent.EventTypeId)
             {
                 loEvent = new cEventTimeChanged();
             }
-            else if ((cManufacturerEventTypes.mcTypeIdTotalDailyInsulin == poEvent.EventTypeId))
+            else if ((cManufacturerEventTypes.TotalDailyInsulinId == poEvent.EventTypeId))
             {
                 // This is the only constructor that receives both the device text and the raw
                 // Value.
                 loEvent = new cEventTotalDailyInsulin(poEvent.InformationFromDevice, poEvent.Value);
             }
-            else if (cManufacturerEventTypes.mcTypeIdError == poEvent.EventTypeId)
+            else if (cManufacturerEventTypes.PumpModeChangedId == poEvent.EventTypeId)
             {
                 loEvent = new cEventLocalizedInformation();
             }
@@ -399,7 +399,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                                                            EventId = poEventId,
                                                            PatientId = poPatientId,
                                                            EventDateTime = moConverters.InstantInTimeConverter.ToLong(pdtEventDateTime),
-                                                           LastEditTimeStamp = new NodaTime.Instant().Ticks,
+                                                           LastEditTimeStamp = new NodaTime.Instant().ToUnixTimeTicks(),
                                                            EventSourceIsManualEntry = pbIsManual,
                                                            EventTypeId = piEventTypeId,
                                                            InformationFromDevice = ptInformationFromDevice,

@@ -81,12 +81,12 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 		}
 
 		public string GetPatientHeightWithUnitAbbrev(sHeight poHeight) {
-			string ptUnitAbbrev = moUserPreferences.PreferredHeightUnit == eHeightUnit.Centimeter ? MylifeTranslationDesigner.GetString("CentimetersAbbrev") : MylifeTranslationDesigner.GetString("FeetAbbrev");
+			string ptUnitAbbrev = moUserPreferences.PreferredHeightUnit == eHeightUnit.METRIC ? MylifeTranslationDesigner.GetString("CentimetersAbbrev") : MylifeTranslationDesigner.GetString("FeetAbbrev");
 			return $"{poHeight.GetAsTextInUnits(moUserPreferences.PreferredHeightUnit)} {ptUnitAbbrev}";
 		}
 
 		public string GetPatientWeightWithUnitAbbrev(sWeight poWeight) {
-			string ptUnitAbbrev = moUserPreferences.PreferredWeightUnit == eWeightUnit.Kilogram ? MylifeTranslationDesigner.GetString("KilogramAbbrev") : MylifeTranslationDesigner.GetString("PoundAbbrev");
+			string ptUnitAbbrev = moUserPreferences.PreferredWeightUnit == eWeightUnit.METRIC ? MylifeTranslationDesigner.GetString("KilogramAbbrev") : MylifeTranslationDesigner.GetString("PoundAbbrev");
 			return $"{poWeight.GetAsTextInUnits(moUserPreferences.PreferredWeightUnit)} {ptUnitAbbrev}";
 		}
 
@@ -174,7 +174,7 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 		public string GetShortDayOfWeek(LocalDate pdtDate) {
 			// NodaTime gives ISO numbers, Monday 1 through Sunday 7; a value outside those falls
 			// back to the raw number.
-			int liDayOfWeek = pdtDate.DayOfWeek;
+			int liDayOfWeek = (int)pdtDate.DayOfWeek;
 
 			switch (liDayOfWeek) {
 			case (int) IsoDayOfWeek.Monday:
@@ -197,7 +197,7 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 		}
 
 		public string GetDayOfWeek(LocalDate pdtDate) {
-			int liDayOfWeek = pdtDate.DayOfWeek;
+			int liDayOfWeek = (int)pdtDate.DayOfWeek;
 
 			switch (liDayOfWeek) {
 			case (int) IsoDayOfWeek.Monday:
@@ -253,7 +253,7 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 		public string Get24H()
 		{
 			// Label for the end of day on a time axis, depending on the time format preference.
-			if (moUserPreferences.PreferredTimeFormat == eTimeFormat.TwelveHours)
+			if (moUserPreferences.PreferredTimeFormat == eTimeFormat.AmPm)
 			{
 				return "12:00 PM";
 			}
@@ -264,7 +264,7 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 		}
 
 		public string GetFormattedTime(LocalTime pdtTime) {
-			if (moUserPreferences.PreferredTimeFormat == eTimeFormat.TwentyFourHours) {
+			if (moUserPreferences.PreferredTimeFormat == eTimeFormat.Format24) {
 				return GetFormattedTime24h(pdtTime);
 			}
 			// Strips the leading zero of the padded hour, so "09:30 PM" becomes "9:30 PM".

@@ -139,7 +139,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
       // Cancelled boluses of unspecified type are not counted here, yet their amount is still
       // added to the daily totals below.
-      if (poBolusEvent.Cancelled && poBolusEvent.BolusType != eBolusType.Unspecified)
+      if (poBolusEvent.Cancelled && poBolusEvent.BolusType != eBolusType.Unknown)
       {
         miCancelledBolusAmount++;
       }
@@ -259,14 +259,14 @@ namespace Valrolin.mylife.Client.Services.Reports
       {
         miAmountMealBolus++;
       }
-      else if (peBolusType == eBolusType.Combined)
+      else if (peBolusType == eBolusType.MealWithCorrection)
       {
         miAmountCombinedBolus++;
       }
 
       // Every typed bolus counts toward MealBolusCount and MealBolusInsulinAmount, including
       // correction and combined ones.
-      if (peBolusType != eBolusType.Unspecified)
+      if (peBolusType != eBolusType.Unknown)
       {
         miMealBolusTotalCount++;
         mdMealCorrectionBolusAmountInsulin += pdInsulinAmount;
@@ -546,7 +546,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
         // Ticks are 100 ns units, so a rate in units per hour times ticks, divided by
         // 36,000,000,000 ticks per hour, gives units. For example, 0.5 U/h over 24 h gives 12 U.
-        ldecTicksDifference = loNextEventTime.Ticks - leBasalRate.EventDateTime.Ticks;
+        ldecTicksDifference = loNextEventTime.ToUnixTimeTicks() - leBasalRate.EventDateTime.ToUnixTimeTicks();
         ldecSum += ldecTicksDifference * leBasalRate.BasalRate;
 
         loNextEventTime = leBasalRate.EventDateTime;

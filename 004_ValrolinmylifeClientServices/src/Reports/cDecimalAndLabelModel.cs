@@ -30,7 +30,7 @@ namespace Valrolin.mylife.Client.Services.Reports
             Value = pdValue;
         }
 
-        public cDecimalAndLabelModel(String ptLabel, Decimal pdValue, Int32 piEventKindId, String ptLabel2)
+        public cDecimalAndLabelModel(String ptLabel, Decimal pdValue, Int32 piEventKindId, String ptLabel2 = null)
         {
             Label = ptLabel;
             Value = pdValue;

@@ -1,5 +1,4 @@
 using System;
-using Valrolin.mylife.Data.ValueSets;
 using NodaTime;
 using GalaSoft.MvvmLight;
 

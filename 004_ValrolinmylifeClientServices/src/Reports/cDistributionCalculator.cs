@@ -51,7 +51,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
             // Periods are matched against the time of day in the current time zone, so a reading's
             // bucket follows the local clock, not the stored instant.
-            long lTickOfDay = moDateTimeService.TickOfDayInCurrentTimeZoneFor(poBgEvent.EventDateTime.Ticks);
+            long lTickOfDay = moDateTimeService.TickOfDayInCurrentTimeZoneFor(poBgEvent.EventDateTime.ToUnixTimeTicks());
 
             UpdateDetailedRangeFor(poBgEvent, lTickOfDay);
         }

@@ -33,7 +33,7 @@ namespace Valrolin.mylife.Client.Services.Reports
             // = 6.887.
             decimal prAvg = moBGValues.Select(loEvent => moFormatting.GetBloodGlucoseInPreferredUnits(loEvent)).Average();
 
-            if (poResult.PreferredBgUnit == eBloodGlucoseUnit.MgPerDl)
+            if (poResult.PreferredBgUnit == eBloodGlucoseUnit.MG_DL)
             {
                 poResult.GMI = 3.31M + prAvg * 0.02392M;
             }

@@ -155,7 +155,7 @@ namespace Valrolin.mylife.Client.Services.Reports
                     prAverage = System.Math.Round(prAverage / BGEvents.Count, 0);
                 }
 
-                return new sBloodGlucose(prAverage, eBGValueType.Measurement);
+                return new sBloodGlucose(prAverage, eBGValueType.GlucoseConcentrationInMGDL);
             }
         }
 

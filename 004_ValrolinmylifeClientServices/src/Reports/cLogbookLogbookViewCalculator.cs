@@ -82,7 +82,7 @@ namespace Valrolin.mylife.Client.Services.Reports
             }
 
             // The unit is fixed here because only the insulin totals are read from this result.
-            cStatisticsResult statisticsResult = new cStatisticsResult(eBloodGlucoseUnit.MgPerDl);
+            cStatisticsResult statisticsResult = new cStatisticsResult(eBloodGlucoseUnit.MG_DL);
             olBolusCalculator.FillResult(statisticsResult);
             // Days and insulin totals are paired by position, relying on the dictionary
             // enumerating in insertion order. A date mismatch is logged and rethrown. An index

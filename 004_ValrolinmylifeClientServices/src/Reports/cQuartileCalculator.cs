@@ -133,7 +133,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
 		private decimal GetBloodGlucoseValueInUserSetting(cEventBg poBGEvent)
 		{
-			if (moOptions.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.mmol_L)
+			if (moOptions.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MmolL)
 			{
 				return poBGEvent.Value.AsMmolL;
 			}

@@ -1,16 +1,11 @@
 using GalaSoft.MvvmLight.Messaging;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Report;
-using Valrolin.mylife.Core.Messages;
-using Valrolin.mylife.Data.ValueSets;
-using Valrolin.mylife.Resources;
 using NodaTime;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Valrolin.myLife.Client.Services;
 using Valrolin.mylife.Core.Common;
-using Valrolin.mylife.Data.Language;
 using Valrolin.mylife.Client.Entities;
 
 namespace Valrolin.mylife.Client.Services.Reports

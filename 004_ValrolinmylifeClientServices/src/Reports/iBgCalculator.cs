@@ -8,6 +8,9 @@ namespace Valrolin.mylife.Client.Services.Reports
     /// </summary>
     internal interface iBgCalculator
     {
+        /// <summary>
+        /// Called once per blood glucose event before FillResult writes totals into the result.
+        /// </summary>
         void ProcessEvent(cEventBg poBgEvent);
         void FillResult(cStatisticsResult poResult);
         void SetLabelTexts(cStatisticsResult poResult);

@@ -142,7 +142,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
             // The preferred units decide how the presenter renders each event's Value and Unit
             // text.
             var peBloodGlucoseUnit = moExecutionContext.GetUserPreferences().PreferredBloodGlucoseUnit;
-            eNutritionUnit peNutritionUnit = moExecutionContext.UserPreferences.PreferredNutritionUnit;
+            eNutritionUnit peNutritionUnit = moExecutionContext.GetUserPreferences().PreferredNutritionUnit;
 
             var paEventTypes = moEventService.GetPatientEventTypes(poPatientId);
 

@@ -3,10 +3,8 @@ using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Reports;
 using Valrolin.mylife.Client.Charts.Charts;
 using Valrolin.mylife.Client.Entities;
-using Valrolin.mylife.Client.Entities.BasalRate;
 using Valrolin.mylife.Client.Entities.BoluscalcSettings;
 using Valrolin.mylife.Client.Entities.Constants;
-using Valrolin.mylife.Client.Entities.Culture;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.PDFReport;
 using Valrolin.mylife.Client.PDFReport.Model;
@@ -97,21 +95,21 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 				laEventMachesSecondRange = GetAllMatchingEvents(parrPagesToPrint, poSelectedFilterSettings, poSelectedDateSecondary, poCurrentPatient);
 			}
 
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.OverallViewTimerangeChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
-			PreparePDFDataParrPages(lcolPageData, ePDFReportPage.LogbookTable, null, parrPagesToPrint);
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.OverallView, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
+			PreparePDFDataParrPages(lcolPageData, ePDFReportPage.LogbookPage, null, parrPagesToPrint);
 
-			PreparePDFDataParrPages(lcolPageData, ePDFReportPage.Statistic, null, parrPagesToPrint);
+			PreparePDFDataParrPages(lcolPageData, ePDFReportPage.DailySummary, null, parrPagesToPrint);
 
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.StandardDayChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.TrendChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.DistributionChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, laDistEvents, null, parrPagesToPrint);
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.StandardDayView, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.AGPView, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null, null, parrPagesToPrint);
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.DistributionView, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, laDistEvents, null, parrPagesToPrint);
 			// Both insulin pages fill the same list, so which of them runs last does not matter.
 			// They query the same range with the current filter, not poSelectedFilterSettings.
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.InsulinReportChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null,
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.InsulinReport, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null,
 				() => { lcolInsulinEvents = GetInsulinReportEvents(poCurrentPatient, poSelectedDate); }, parrPagesToPrint);
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.InsulinDayByDayChart, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null,
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.InsulinDayByDayReport, poSelectedDate, null, poSelectedFilterSettings, poCurrentPatient, laEventMatches, null,
 				() => { lcolInsulinEvents = GetInsulinReportEvents(poCurrentPatient, poSelectedDate); }, parrPagesToPrint);
-			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.SecondaryTrendChart, poSelectedDate, poSelectedDateSecondary, poSelectedFilterSettings, poCurrentPatient, laEventMatches, laEventMachesSecondRange, null, parrPagesToPrint);
+			await PreparePDFDataSVGPagesAsync(lcolPageData, ePDFReportPage.TrendReport, poSelectedDate, poSelectedDateSecondary, poSelectedFilterSettings, poCurrentPatient, laEventMatches, laEventMachesSecondRange, null, parrPagesToPrint);
 
 			// The page entry is added before the callback runs. If the callback throws, the page
 			// list already holds a PumpSettings entry.
@@ -142,7 +140,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 					{
 						loPumpDeviceUpload = moDeviceService
 							.GetDeviceUploads(poCurrentPatient.Id, loUpload => loUpload.DeviceTypeId == (int)eDeviceType.Pump)
-							.OrderByDescending(d => d.UploadDateTime.Ticks)
+							.OrderByDescending(d => d.UploadDateTime.ToUnixTimeTicks())
 							.FirstOrDefault();
 					}
 				}
@@ -151,7 +149,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 				// There is no bolus table when no settings exist or when IOB handling is turned
 				// off.
-				if (loCurrentBolusCalcSettings == null || loCurrentBolusCalcSettings.IOBHandlingMode == eIOBHandlingMode.NoIOBHandling)
+				if (loCurrentBolusCalcSettings == null || loCurrentBolusCalcSettings.IOBHandlingMode == eIOBHandlingMode.None)
 				{
 					loBolusTable = null;
 				}
@@ -252,28 +250,28 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 			// Event type IDs are merged across the chosen pages without duplicates. The overall
 			// view is added first and without a check, because the list is still empty at that
 			// point.
-			if (poPages.Contains(ePDFReportPage.OverallViewTimerangeChart))
+			if (poPages.Contains(ePDFReportPage.OverallView))
 				lcolAllEventTypesNeeded.AddRange(moUIChartDataAndStatisticsService.GetEventTypesForOverallView(poDateServiceModel.DateFrom!.Value, poDateServiceModel.DateTo!.Value));
 
-			if (poPages.Contains(ePDFReportPage.DistributionChart))
+			if (poPages.Contains(ePDFReportPage.DistributionView))
 				lcolAllEventTypesNeeded.AddRange(
 					moUIChartDataAndStatisticsService.GetEventTypesForDistributionView().Where(p => !lcolAllEventTypesNeeded.Contains(p)));
 
-			if (poPages.Contains(ePDFReportPage.StandardDayChart))
+			if (poPages.Contains(ePDFReportPage.StandardDayView))
 				lcolAllEventTypesNeeded.AddRange(
 					moUIChartDataAndStatisticsService.GetEventTypesForStandardDayView().Where(p => !lcolAllEventTypesNeeded.Contains(p)));
 
-			if (poPages.Contains(ePDFReportPage.InsulinReportChart))
+			if (poPages.Contains(ePDFReportPage.InsulinReport))
 				lcolAllEventTypesNeeded.AddRange(
 					moUIChartDataAndStatisticsService.GetEventTypesForInsulinReportPage().Where(p => !lcolAllEventTypesNeeded.Contains(p)));
 
-			if (poPages.Contains(ePDFReportPage.TrendChart))
+			if (poPages.Contains(ePDFReportPage.AGPView))
 				lcolAllEventTypesNeeded.AddRange(
 					moUIChartDataAndStatisticsService.GetEventTypesForTrendReport().Where(p => !lcolAllEventTypesNeeded.Contains(p)));
 
 			// The secondary trend page uses the same event types as the main trend page, so a
 			// second range gets matching events.
-			if (poPages.Contains(ePDFReportPage.SecondaryTrendChart))
+			if (poPages.Contains(ePDFReportPage.TrendReport))
 				lcolAllEventTypesNeeded.AddRange(
 					moUIChartDataAndStatisticsService.GetEventTypesForTrendReport().Where(p => !lcolAllEventTypesNeeded.Contains(p)));
 
@@ -297,27 +295,27 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 			// add specific chart to list
 			switch (poPage)
 			{
-				case ePDFReportPage.DistributionChart:
+				case ePDFReportPage.DistributionView:
 					loCharts.Add(new cDistributionChart());
 					break;
 
-				case ePDFReportPage.InsulinReportChart:
+				case ePDFReportPage.InsulinReport:
 					loCharts.Add(new cInsulinReportChart());
 					break;
 
-				case ePDFReportPage.InsulinDayByDayChart:
+				case ePDFReportPage.InsulinDayByDayReport:
 					loCharts.Add(new cInsulinDayByDayChart());
 					break;
 
-				case ePDFReportPage.OverallViewTimerangeChart:
+				case ePDFReportPage.OverallView:
 					loCharts.Add(new cOverallViewTimerangeChart());
 					break;
 
-				case ePDFReportPage.StandardDayChart:
+				case ePDFReportPage.StandardDayView:
 					loCharts.Add(new cStandardDayChart());
 					break;
 
-				case ePDFReportPage.SecondaryTrendChart:
+				case ePDFReportPage.TrendReport:
 					if (poPatient.IsCGMModeActive())
 					{
 						loCharts.Add(new cTrendReportChartCGM());
@@ -328,7 +326,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 					}
 					break;
 
-				case ePDFReportPage.TrendChart:
+				case ePDFReportPage.AGPView:
 					if (lbIsModalView)
 					{
 						loCharts.Add(new cModalViewChart());
@@ -358,13 +356,13 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 			{
 				switch (poPage)
 				{
-					case ePDFReportPage.InsulinDayByDayChart:
-					case ePDFReportPage.InsulinReportChart:
+					case ePDFReportPage.InsulinDayByDayReport:
+					case ePDFReportPage.InsulinReport:
 						{
 							var loPreferences = moExecutionContext.GetUserPreferences();
 							var lbIsCgmModeActive = poPatient.IsCGMModeActive();
 							// extend chart data for export
-							if (poPage == ePDFReportPage.InsulinDayByDayChart)
+							if (poPage == ePDFReportPage.InsulinDayByDayReport)
 							{
 								// Insulin Day By Day
 								loChartData = InitChartDataForExport(poFilterSettings, poDateServiceModel, null, poPatient, false, paEvents, null, loPreferences, lbIsCgmModeActive);
@@ -383,13 +381,13 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 									var loServiceModel = new SelectedDateServiceModel { SelectedKindOfDateRange = eDateRangeKind.PersonalDateRange, DateFrom = laRow[0], DateTo = laRow[1] };
 
-									long llStartTicks = moDateTimeService.DateTimeToInstant(laRow[0]).Ticks;
+									long llStartTicks = moDateTimeService.DateTimeToInstant(laRow[0]).ToUnixTimeTicks();
 									// The end day is included by moving the exclusive upper bound
 									// to midnight of the following day. CGM events are left out of
 									// the weekly insulin charts.
-									long llEndTicks = moDateTimeService.DateTimeToInstant(laRow[1].AddDays(1)).Ticks;
+									long llEndTicks = moDateTimeService.DateTimeToInstant(laRow[1].AddDays(1)).ToUnixTimeTicks();
 
-									var loEventsWeek = paEvents.Where(e => e.EventDateTime.Ticks >= llStartTicks && e.EventDateTime.Ticks < llEndTicks && (e.GetType() != typeof(cEventCgm))).ToList();
+									var loEventsWeek = paEvents.Where(e => e.EventDateTime.ToUnixTimeTicks() >= llStartTicks && e.EventDateTime.ToUnixTimeTicks() < llEndTicks && (e.GetType() != typeof(cEventCgm))).ToList();
 
 									loChartData = InitChartDataForExport(poFilterSettings, loServiceModel, null, poPatient, false, loEventsWeek, null, loPreferences, lbIsCgmModeActive);
 									loChart.ChartData = loChartData;
@@ -410,7 +408,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 				}
 			}
 			// Modal View and Trends share the same reporting page
-			if (poPage == ePDFReportPage.TrendChart && !lbIsModalView)
+			if (poPage == ePDFReportPage.AGPView && !lbIsModalView)
 			{
 				// remove the full range day by day chart from export
 				loExport.RemoveAt(1);
@@ -507,7 +505,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 				SecondaryEventList = plstEventsSecond,
 				DisplayValues = pbDisplayChartValues,
 				IsCGMMode = pbIsCgmModeActive ?? poPatient.IsCGMModeActive(),
-				IsPenMode = ((eDiabetesTherapyType)poPatient.PatientTherapy.DiabetesTherapyType) == eDiabetesTherapyType.Pen
+				IsPenMode = ((eDiabetesTherapyType)poPatient.PatientTherapy.DiabetesTherapyType) == eDiabetesTherapyType.MDI
 			};
 
 		private List<cEvent> GetInsulinReportEvents(cPatient poCurrentPatient, SelectedDateServiceModel poSelectedDate)
@@ -542,15 +540,15 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 			var loStatisticType = new List<eStatisticsValue>();
 
 			// OverallView
-			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.OverallViewTimerangeChart, false);
+			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.OverallView, false);
 			// DistributionView
-			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.DistributionChart, true);
+			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.DistributionView, true);
 			// Daybyday
-			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.StandardDayChart, true);
+			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.StandardDayView, true);
 			// Insulin
-			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.InsulinReportChart, true);
+			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.InsulinReport, true);
 			// Trend
-			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.TrendChart, true);
+			GetStatisticsForPDFReportParrPages(parrPagesToPrint, loStatisticType, ePDFReportPage.AGPView, true);
 
 			var laStatistics = moUIChartDataAndStatisticsService.GetStatisticsResultsFor(paEvents,
 				loCurrentDateServiceModel.DateFrom!.Value,

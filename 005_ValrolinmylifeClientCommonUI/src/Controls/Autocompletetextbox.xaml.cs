@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.SortingComparer;
 using Valrolin.mylife.Client.CommonUI.UIServices;

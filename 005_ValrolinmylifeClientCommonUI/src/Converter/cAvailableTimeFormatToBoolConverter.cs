@@ -31,10 +31,10 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             {
                 // Only a checked button whose parameter is the twelve-hour name yields twelve-hour
                 // mode.
-                if (lsParameter == eTimeFormat.TwelveHourMode.ToString())
-                    return eTimeFormat.TwelveHourMode;
+                if (lsParameter == eTimeFormat.AmPm.ToString())
+                    return eTimeFormat.AmPm;
             }
-            return eTimeFormat.TwentyFourHourMode;
+            return eTimeFormat.Format24;
         }
     }
 }

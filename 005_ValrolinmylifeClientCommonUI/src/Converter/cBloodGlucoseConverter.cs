@@ -43,7 +43,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 eBloodGlucoseUnit lBloodGlucoseUnit = (eBloodGlucoseUnit)paValues[1];
                 meBloodGlucoseUnit = lBloodGlucoseUnit;
 
-                if (lBloodGlucoseUnit != eBloodGlucoseUnit.None)
+                if (lBloodGlucoseUnit != eBloodGlucoseUnit.Undefined)
                 {
                     String format;
 
@@ -55,7 +55,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                     else
                     {
                         // The poParamater may overwrite the format for a specific case
-                        format = lBloodGlucoseUnit == eBloodGlucoseUnit.MilligramPerDeciliter ? "{0:N0}" : "{0:N1}";
+                        format = lBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? "{0:N0}" : "{0:N1}";
                     }
 
                     return string.Format(format,                    
@@ -84,10 +84,10 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             // Unit None, or a ConvertBack before any Convert, throws.
             switch (meBloodGlucoseUnit)
             {
-                case eBloodGlucoseUnit.MilligramPerDeciliter:
+                case eBloodGlucoseUnit.MG_DL:
                     return new object[] { sBloodGlucose.FromMgDl(lBloodGlucose) };
 
-                case eBloodGlucoseUnit.MillimolPerLiter:
+                case eBloodGlucoseUnit.MmolL:
                     return new object[] { sBloodGlucose.FromMmolL(lBloodGlucose) };
 
                 default:

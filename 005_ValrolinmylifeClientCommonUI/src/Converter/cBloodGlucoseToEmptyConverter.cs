@@ -39,7 +39,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                     }
                     else
                     {
-                        if (lBloodGlucoseUnit == eBloodGlucoseUnit.MgdL)
+                        if (lBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
                             lsFormatString = "{0:N0}";
                         else
                             lsFormatString = "{0:N1}";
@@ -71,7 +71,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
            
             switch (meBloodGlucoseUnit)
             {
-                case eBloodGlucoseUnit.MgdL:
+                case eBloodGlucoseUnit.MG_DL:
                     return new object[] { sBloodGlucose.FromMgDl(ldecresult) };
                 case eBloodGlucoseUnit.MmolL:
                     return new object[] { sBloodGlucose.FromMmolL(ldecresult) };

@@ -34,7 +34,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 if (lsParameter == eBloodGlucoseUnit.MmolL.ToString())
                     return eBloodGlucoseUnit.MmolL;
             }
-            return eBloodGlucoseUnit.MgdL;
+            return eBloodGlucoseUnit.MG_DL;
         }
     }
 }

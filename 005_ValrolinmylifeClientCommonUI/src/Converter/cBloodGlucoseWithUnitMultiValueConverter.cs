@@ -39,7 +39,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                     {
                         // Mg/dL shows whole numbers and mmol/L shows one decimal: 120 becomes
                         // "120", 6.65 becomes "6.7" in an invariant-style culture.
-                        if (lBloodGlucoseUnit == eBloodGlucoseUnit.MgdL)
+                        if (lBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
                             lsFormatString = "{0:N0}";
                         else
                             lsFormatString = "{0:N1}";

@@ -21,18 +21,18 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
 
             switch (lDiabetesIndicatorChange)
             {
-                // Improved shows a downward arrow and Bad an upward arrow, so lower values read as
+                // Improved shows a downward arrow and Worsened an upward arrow, so lower values read as
                 // better.
                 case eDiabetesIndicatorChange.Improved:
                     lsImageName = "ArrowDown.png";
                     break;
-                case eDiabetesIndicatorChange.Similar:
+                case eDiabetesIndicatorChange.NoChange:
                     lsImageName = "ArrowEqual.png";
                     break;
-                case eDiabetesIndicatorChange.Bad:
+                case eDiabetesIndicatorChange.Worsened:
                     lsImageName = "ArrowUp.png";
                     break;
-                case eDiabetesIndicatorChange.NotAvailable:
+                case eDiabetesIndicatorChange.Unknown:
                 default:
                     break;
             }

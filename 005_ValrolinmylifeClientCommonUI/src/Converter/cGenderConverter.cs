@@ -20,7 +20,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
         {
             switch ((eGender)value)
             {
-                case eGender.NoAnswer:
+                case eGender.eUnknown:
                     return MylifeTranslationDesigner.GetString("Choose");
                 case eGender.Female:
                     return MylifeTranslationDesigner.GetString("Female");
@@ -49,7 +49,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 return new object[] { eGender.Male };
             }
 
-            return new object[] { eGender.NoAnswer };
+            return new object[] { eGender.eUnknown };
         }
 
         #endregion

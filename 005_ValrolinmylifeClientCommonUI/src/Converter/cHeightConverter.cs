@@ -42,7 +42,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             }
 
             this.meHeightUnit = (eHeightUnit)values[1];
-            if (this.meHeightUnit == eHeightUnit.Feet)
+            if (this.meHeightUnit == eHeightUnit.IMPERIAL)
             {
                 // Show the feet
                 this.mtHeight = ((sHeight)values[0]).AsFeet.ToString();
@@ -87,10 +87,10 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 {
                     switch (this.meHeightUnit)
                     {
-                        case eHeightUnit.Centimeter:
+                        case eHeightUnit.METRIC:
                             return new object[] { sHeight.FromCentimeters(lHeight) };
 
-                        case eHeightUnit.Feet:
+                        case eHeightUnit.IMPERIAL:
 
                             // Feet input is accepted only if it round-trips to text of the same
                             // length. Otherwise the raw text is returned unchanged.

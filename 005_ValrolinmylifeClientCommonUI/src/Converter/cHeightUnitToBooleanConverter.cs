@@ -29,10 +29,10 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             // gives Inch.
             if (boolValue)
             {
-                if (lsParameter == eHeightUnit.CentiMeter.ToString())
-                    return eHeightUnit.CentiMeter;
+                if (lsParameter == eHeightUnit.METRIC.ToString())
+                    return eHeightUnit.METRIC;
             }
-            return eHeightUnit.Inch;
+            return eHeightUnit.IMPERIAL;
         }
     }
 }

@@ -46,12 +46,12 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
 
             switch (meWeightUnit)
             {
-                case eWeightUnit.Kg:
+                case eWeightUnit.METRIC:
                     {
                         lvResultWeight = new object[] { sWeight.FromKilograms(lcNumber) };
                     }
                     break;
-                case eWeightUnit.Lb:
+                case eWeightUnit.IMPERIAL:
                     {
                         lvResultWeight = new object[] { sWeight.FromPounds(lcNumber) };
                     }

@@ -43,13 +43,13 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             // unchecked Kg box, gives Lb.
             if (lbIsKG)
             {                
-                if (leWeightUnit == eWeightUnit.Kg.ToString())
+                if (leWeightUnit == eWeightUnit.METRIC.ToString())
                 {
-                    return eWeightUnit.Kg;
+                    return eWeightUnit.METRIC;
                 }
             }
             
-            return eWeightUnit.Lb;
+            return eWeightUnit.IMPERIAL;
         }
     }
 }

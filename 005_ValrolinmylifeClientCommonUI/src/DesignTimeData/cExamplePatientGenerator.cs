@@ -5,7 +5,6 @@ using NodaTime;
 using NodaTime.TimeZones;
 using Valrolin.mylife.Client.Report.Calculator;
 using Valrolin.mylife.Client.CommonUI.Models;
-using Valrolin.mylife.Client.CommonUI.Util;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Constants;
 using Valrolin.mylife.Client.Entities.Event;
@@ -57,7 +56,7 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "QuarovoPump"));
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "G6"));
 
-			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.BasalBolus));
+			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.CSII));
 			// Only the first and fourth patients have their ids returned; the second and third are
 			// created and filled with events but are not listed.
 			exampleFilesNames.Add(loPatients.Last().Id.ToString());
@@ -66,15 +65,15 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "QuarovoPump"));
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "Unio Neva"));
 
-			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.BasalBolus));
+			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.CSII));
 
 			poDevices = new List<cDeviceType>();
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "Unio Neva"));
-			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.BolusOnly));
+			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.MDI));
 
 			poDevices = new List<cDeviceType>();
 			poDevices.Add(poDeviceTypes.Find(e => e.Name == "G6"));
-			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.BolusOnly));
+			loPatients.Add(GeneratePatient(poDevices, eDiabetesType.Diabetes1, eDiabetesTherapyType.MDI));
 			exampleFilesNames.Add(loPatients.Last().Id.ToString());
 
 			// Events are generated only after all patients exist, and each patient is passed in as
@@ -87,7 +86,7 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 		}
 
 
-		public cPatient GeneratePatient(List<cDeviceType> poDeviceTypes = null, eDiabetesType peDiabetesType = eDiabetesType.Diabetes1, eDiabetesTherapyType peDiabetesTherapyType = eDiabetesTherapyType.BasalBolus)
+		public cPatient GeneratePatient(List<cDeviceType> poDeviceTypes = null, eDiabetesType peDiabetesType = eDiabetesType.Diabetes1, eDiabetesTherapyType peDiabetesTherapyType = eDiabetesTherapyType.CSII)
 		{
 			int     liFirstNamesFemaleCount    = cPersonNameExamples.FirstNamesFemale.Count();
 			int     liFirstNamesMaleCount      = cPersonNameExamples.FirstNamesMale.Count();
@@ -222,7 +221,7 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 			}
 			
 
-			if (poPatient.PatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.BolusOnly)
+			if (poPatient.PatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.MDI)
 			{
 				loEventList.AddRange(GenerateBasalEvents(poPatient.Id, loLowerRange, loUpperRange));
 			}
@@ -382,31 +381,31 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 				decimal bolus                           = DecimalRandom(min, max, 1);
 				Instant liDateTime                      = time.PlusTicks(LongRandom(timeOffSet1_min, timeOffSet1_max));
 
-				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Normal)));
+				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Unknown)));
 				loEvents.Add(CreateCarbEvent(poPatientId, BolusToCarb(bolus), liDateTime.PlusTicks(LongRandom(min_6, min_3))));
 
 				bolus = DecimalRandom(min, max, 1);
 				liDateTime = time.PlusTicks(LongRandom(timeoffset3_min, timeoffset3_max));
 
-				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Normal)));
+				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Unknown)));
 				loEvents.Add(CreateCarbEvent(poPatientId, BolusToCarb(bolus), liDateTime.PlusTicks(LongRandom(min_6, min_3))));
 
 				
 				bolus = DecimalRandom(min, max, 1);
 				liDateTime = time.PlusTicks(LongRandom(timeoffset5_min, timeoffset5_max));
 
-				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Normal)));
+				loEvents.Add((CreateBolusEvent(poPatientId, bolus, liDateTime, liBolusKindInt == 0 ? liBolusKindArray[liAdditionalBolusOfSpecialFoodModeInt] : liBolusKindArray[0], eBolusType.Unknown)));
 				loEvents.Add(CreateCarbEvent(poPatientId, BolusToCarb(bolus), liDateTime.PlusTicks(LongRandom(min_6, min_3))));
 
 				// Each correction bolus, one at 10 to 11 h and one at 16 to 17 h, appears with a
 				// 50 % chance and is always kind 5.
 				if (moRandom.Next(2) == 1)
 				{
-					loEvents.Add(CreateBolusEvent(poPatientId, DecimalRandom(min, max, 1), time.PlusTicks(LongRandom(timeoffset2_min, timeoffset2_max)), liBolusKindArray[0], eBolusType.CorrectionBasalInsulinEvent));
+					loEvents.Add(CreateBolusEvent(poPatientId, DecimalRandom(min, max, 1), time.PlusTicks(LongRandom(timeoffset2_min, timeoffset2_max)), liBolusKindArray[0], eBolusType.Correction));
 				}
 				if (moRandom.Next(2) == 1)
 				{
-					loEvents.Add(CreateBolusEvent(poPatientId, DecimalRandom(min, max, 1), time.PlusTicks(LongRandom(timeoffset4_min, timeoffset4_max)), liBolusKindArray[0], eBolusType.CorrectionBasalInsulinEvent));
+					loEvents.Add(CreateBolusEvent(poPatientId, DecimalRandom(min, max, 1), time.PlusTicks(LongRandom(timeoffset4_min, timeoffset4_max)), liBolusKindArray[0], eBolusType.Correction));
 				}
 			}
 
@@ -486,7 +485,7 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 		public string GetEncodedBolusValues(decimal pdBolusValue, int piBolusKind, eBolusType piBolusType)
 		{
 			// Correction boluses use IOB handling mode CreateChild. All other boluses use Adopt.
-			int     iob_handling            = (piBolusType == eBolusType.CorrectionBasalInsulinEvent) ? (int)eIOBHandlingMode.CreateChild : (int)eIOBHandlingMode.Adopt;
+			int     iob_handling            = (piBolusType == eBolusType.Correction) ? (int)eIOBHandlingMode.CreateChild : (int)eIOBHandlingMode.Adopt;
 
 			if (piBolusKind == 6)
 			{
@@ -689,9 +688,9 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 
 			// One alarm per week, shifted by -1 to +1 days and 0 to 1379 minutes from the week's
 			// start.
-			for (Instant loDate = poLowerRange; loDate < poUpperRange; loDate = loDate.Plus(Duration.FromStandardDays(7)))
+			for (Instant loDate = poLowerRange; loDate < poUpperRange; loDate = loDate.Plus(Duration.FromDays(7)))
 			{
-				Instant liEventTimeAlarm = loDate.Plus(Duration.FromStandardDays(moRandom.Next(time_offset_min, time_offset_max))).Plus(Duration.FromMinutes(moRandom.Next(time_offset_min2, time_offset_max2)));
+				Instant liEventTimeAlarm = loDate.Plus(Duration.FromDays(moRandom.Next(time_offset_min, time_offset_max))).Plus(Duration.FromMinutes(moRandom.Next(time_offset_min2, time_offset_max2)));
 				loEvents.Add(CreateAlarmEvent(poPatientId, liEventTimeAlarm));
 
 				// Priming follows 5 minutes after the alarm, with an amount of 1.5 units.

@@ -1,5 +1,3 @@
-using Valrolin.mylife.Client.Entities.DataSheet;
-
 namespace Valrolin.mylife.Client.CommonUI.Messages
 {
     /// <summary>

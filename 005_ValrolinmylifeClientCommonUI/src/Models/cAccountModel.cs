@@ -1,5 +1,3 @@
-using Valrolin.mylife.Client.Entities.Account;
-
 namespace Valrolin.mylife.Client.CommonUI.Models
 {
 	/// <summary>

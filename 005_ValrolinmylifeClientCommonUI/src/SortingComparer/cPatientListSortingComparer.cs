@@ -55,7 +55,7 @@ namespace Valrolin.mylife.Client.CommonUI.SortingComparer
         {
             // Each branch returns the ascending order for one column. Descending is derived from
             // it in Compare.
-            if (mtColumnNameToSort.Equals(ePatientListCol.DateOfBirthAndAge))
+            if (mtColumnNameToSort.Equals(ePatientListCol.DateOfBirth))
             {
                 // Only year, month and day are copied, so any time part of the birth date plays no
                 // role in the order.
@@ -113,7 +113,7 @@ namespace Valrolin.mylife.Client.CommonUI.SortingComparer
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Device5, poSecondPresenter.Device5);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.DiabetesTheraphyTypeText))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.DiabetesTherapyType))
             {
                 // If either patient has no therapy record, the pair counts as equal for this
                 // column.
@@ -139,7 +139,7 @@ namespace Valrolin.mylife.Client.CommonUI.SortingComparer
                 }
 
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.DiabetesTypeText))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.DiabetesType))
             {
                 if (poFirstPresenter.Patient.PatientTherapy == null || poSecondPresenter.Patient.PatientTherapy == null)
                     return 0;
@@ -169,7 +169,7 @@ namespace Valrolin.mylife.Client.CommonUI.SortingComparer
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.FirstName, poSecondPresenter.Patient.FirstName);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.GenderText))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.Gender))
             {
                 // Gender is ordered by enum value, not by its shown text.
                 if (poFirstPresenter.Patient.Gender < poSecondPresenter.Patient.Gender)
@@ -218,25 +218,25 @@ namespace Valrolin.mylife.Client.CommonUI.SortingComparer
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.MiddleName, poSecondPresenter.Patient.MiddleName);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.Physician))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.NameOfPhysician))
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Physician, poSecondPresenter.Physician);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.Remarks))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.Notes))
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.Notes, poSecondPresenter.Patient.Notes);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.Registration))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.PatientID))
             {
                 // The registration column is ordered by the patient Id, using the same invariant
                 // string comparison as the text columns.
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.Id, poSecondPresenter.Patient.Id);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.Telephone1))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.PhoneNumber1))
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.PhoneNumber1, poSecondPresenter.Patient.PhoneNumber1);
             }
-            else if (mtColumnNameToSort.Equals(ePatientListCol.Telephone2))
+            else if (mtColumnNameToSort.Equals(ePatientListCol.PhoneNumber2))
             {
                 return StringComparer.InvariantCulture.Compare(poFirstPresenter.Patient.PhoneNumber2, poSecondPresenter.Patient.PhoneNumber2);
             }

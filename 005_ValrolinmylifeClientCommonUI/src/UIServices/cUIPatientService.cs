@@ -9,7 +9,6 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
     using Services;
     using System.Threading.Tasks;
     using ViewModels.EntityPresenters;
-    using Valrolin.mylife.Client.Entities.AuditLogEntities;
     using Valrolin.mylife.Core.Common;
     using Valrolin.mylife.Core.Common.Tools;
     using Valrolin.mylife.Core.Logging;
@@ -230,7 +229,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
 
         public List<cPatientPresenter> LoadAllPatientsFromStorage()
         {
-            List<cPatient> loPatients = moPatientService.GetPatients();
+            List<cPatient> loPatients = moPatientService.GetPatients().ToList();
 
             foreach (cPatient lpPatient in loPatients)
             {
@@ -528,5 +527,67 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
                 ActivePatientChanged(moActivePatient);
             }
         }
+    }
+
+    /// <summary>
+    /// Raised with the presenter of the newly active patient.
+    /// </summary>
+    public delegate void ActivePatientChangedDelegate(cPatientPresenter poChangedPatient);
+    /// <summary>
+    /// Raised when permission to switch the active patient toggles.
+    /// </summary>
+    public delegate void PatientChangeAvailableChangedDelegate(bool pbCanChangeActivePatient);
+    public delegate void PatientDataChangedDelegate();
+
+    public interface iUIPatientService
+    {
+        /// <summary>
+        /// Placeholder presenter used when no patient is active, so callers avoid null checks.
+        /// </summary>
+        cPatientPresenter NullPatient { get; }
+
+        cPatientPresenter GetActivePatient();
+        List<cPatientPresenter> GetAllPatients();
+        void DeletePatient(cPatient poPatient);
+        void AddPatient(cPatientPresenter poAddedPatient);
+        void AddPatient(cPatient poAddedPatient);
+        /// <summary>
+        /// Returns false when the switch is not done, such as while patient change is unavailable.
+        /// </summary>
+        bool ChangePatient(cPatientPresenter poPatient);
+
+        event PatientDataChangedDelegate PatientDataChanged;
+        event ActivePatientChangedDelegate ActivePatientChanged;
+        event PatientChangeAvailableChangedDelegate PatientChangeAvailableChanged;
+
+        /// <summary>
+        /// Returns the stored therapy, which callers should use instead of the argument.
+        /// </summary>
+        cPatientTherapy UpdatePatientTherapy(cPatientTherapy poPatientTherapy);
+        void UpdatePatient(cPatient poPatient);
+        void SelectPatientByID(Guid poPatientID);
+        cPatientPresenter[] FindPatientsBy(string ptSearchTerm);
+        cPatientPresenter GetPatientByID(Guid poPatientId);
+        cPatientProfile UpdateProfile(cPatientProfile poProfile);
+        /// <summary>
+        /// Returns at most piAmountOfPatients of the most recently chosen patients.
+        /// </summary>
+        List<cPatientPresenter> GetLastXSelectedPatients(uint piAmountOfPatients);
+        List<cPatientPresenter> LoadAllPatientsFromStorage();
+        void ReLoadCurrentPatientFromStorage();
+        /// <summary>
+        /// Returns false when no local patient has that online ID.
+        /// </summary>
+        bool SelectPatientByOnlineID(Guid poOnlinePatientId);
+        cBoluscalcSettings GetCurrentBolusCalcSettings(Guid poPatientId);
+        /// <summary>
+        /// Pages lock switching with false and must set true again to unlock it.
+        /// </summary>
+        void SetPatientChangeAvailability(bool pbIsPatientChangeAvailable);
+        bool IsPatientChangeAvailable();
+        /// <summary>
+        /// Switch path used by the import service, kept apart from ChangePatient.
+        /// </summary>
+        void ChangePatientFromImportService(cPatientPresenter poPatient);
     }
 }

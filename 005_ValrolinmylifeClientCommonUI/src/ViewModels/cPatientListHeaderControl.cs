@@ -90,31 +90,31 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels
         public bool Device1AndSerialNo
         {
             get => mbDevice1AndSerialNo;
-            set => SetPropertyFor(() => Device1AndSerialNo, ref mbDevice1AndSerialNo, value, ePatientListCol.Device1AndSerialNo);
+            set => SetPropertyFor(() => Device1AndSerialNo, ref mbDevice1AndSerialNo, value, ePatientListCol.Device1);
         }
 
         public bool Device2AndSerialNo
         {
             get => mbDevice2AndSerialNo;
-            set => SetPropertyFor(() => Device2AndSerialNo, ref mbDevice2AndSerialNo, value, ePatientListCol.Device2AndSerialNo);
+            set => SetPropertyFor(() => Device2AndSerialNo, ref mbDevice2AndSerialNo, value, ePatientListCol.Device2);
         }
 
         public bool Device3AndSerialNo
         {
             get => mbDevice3AndSerialNo;
-            set => SetPropertyFor(() => Device3AndSerialNo, ref mbDevice3AndSerialNo, value, ePatientListCol.Device3AndSerialNo);
+            set => SetPropertyFor(() => Device3AndSerialNo, ref mbDevice3AndSerialNo, value, ePatientListCol.Device3);
         }
 
         public bool Device4AndSerialNo
         {
             get => mbDevice4AndSerialNo;
-            set => SetPropertyFor(() => Device4AndSerialNo, ref mbDevice4AndSerialNo, value, ePatientListCol.Device4AndSerialNo);
+            set => SetPropertyFor(() => Device4AndSerialNo, ref mbDevice4AndSerialNo, value, ePatientListCol.Device4);
         }
 
         public bool Device5AndSerialNo
         {
             get => mbDevice5AndSerialNo;
-            set => SetPropertyFor(() => Device5AndSerialNo, ref mbDevice5AndSerialNo, value, ePatientListCol.Device5AndSerialNo);
+            set => SetPropertyFor(() => Device5AndSerialNo, ref mbDevice5AndSerialNo, value, ePatientListCol.Device5);
         }
 
         public bool DiabetesTherapyType
@@ -249,11 +249,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels
             mbLongActingInsulin = moTableSetup.IsVisible(ePatientListCol.LongActingInsulin.AsText(), false);
             mbShortActingInsulin = moTableSetup.IsVisible(ePatientListCol.ShortActingInsulin.AsText(), false);
             mbNotes = moTableSetup.IsVisible(ePatientListCol.Notes.AsText(), false);
-            mbDevice1AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device1AndSerialNo.AsText(), false);
-            mbDevice2AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device2AndSerialNo.AsText(), false);
-            mbDevice3AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device3AndSerialNo.AsText(), false);
-            mbDevice4AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device4AndSerialNo.AsText(), false);
-            mbDevice5AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device5AndSerialNo.AsText(), false);
+            mbDevice1AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device1.AsText(), false);
+            mbDevice2AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device2.AsText(), false);
+            mbDevice3AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device3.AsText(), false);
+            mbDevice4AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device4.AsText(), false);
+            mbDevice5AndSerialNo = moTableSetup.IsVisible(ePatientListCol.Device5.AsText(), false);
 
             // A null property name tells bindings that every property may have changed, so one
             // notification refreshes all 23 columns at once.

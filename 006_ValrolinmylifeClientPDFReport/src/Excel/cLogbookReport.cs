@@ -9,7 +9,6 @@ using Valrolin.mylife.Client.PDFReport.Pages;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Client.Entities;
-using Valrolin.mylife.Client.PDFReport.Chart.Donut;
 using NodaTime;
 
 namespace Valrolin.mylife.Client.PDFReport.Excel

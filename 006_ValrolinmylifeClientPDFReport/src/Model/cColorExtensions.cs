@@ -1,7 +1,6 @@
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
-using Valrolin.myLife.Client.DeviceImport;
 
 namespace Valrolin.mylife.Client.PDFReport.Model
 {

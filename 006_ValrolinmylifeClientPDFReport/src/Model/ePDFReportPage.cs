@@ -14,7 +14,7 @@ namespace Valrolin.mylife.Client.PDFReport.Model
         InsulinReport,
         InsulinDayByDayReport,
         TrendReport,
-        PumpSetting,
+        PumpSettings,
         DailySummary
     }
 }

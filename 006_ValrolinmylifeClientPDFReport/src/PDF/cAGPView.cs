@@ -7,7 +7,7 @@ namespace Valrolin.mylife.Client.PDFReport.PDF;
 using Entities;
 using Helper;
 using mylife.Core.AppLanguage;
-using mylife.Core.Common.Tools;
+using Valrolin.mylife.Core.Common.Tools;
 using Pages;
 using System;
 using System.Collections.Generic;

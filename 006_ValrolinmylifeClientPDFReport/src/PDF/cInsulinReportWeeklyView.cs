@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Valrolin.mylife.Client.Entities.Dto.Entities;
 using Valrolin.mylife.Client.PDFReport.Helper;
 using Valrolin.mylife.Client.PDFReport.Model;
 using Valrolin.mylife.Client.PDFReport.Pages;
@@ -693,7 +692,7 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
             // The unit text depends on the user's preferred nutrition unit. It is formatted into
             // the carbohydrate label.
             string ptFoodIntakeUnit =
-                moPdfReportData.UserPreferences.PreferredNutritionUnit == eNutritionUnit.Carbohydrates
+                moPdfReportData.UserPreferences.PreferredNutritionUnit == eNutritionUnit.BE
                     ? MylifeTranslation.ResourceManager.GetString("FoodIntakeBE",
                         moPdfReportData.CurrentCulture)
                     : MylifeTranslation.ResourceManager.GetString("FoodIntakeG",

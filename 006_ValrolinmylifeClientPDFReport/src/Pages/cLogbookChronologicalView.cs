@@ -6,17 +6,14 @@ using System.Linq;
 using NodaTime;
 using SkiaSharp;
 using Svg.Skia;
-using Valrolin.mylife.Client.Diagnosis;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Extensions;
 using Valrolin.mylife.Client.PDFReport.Helper;
 using Valrolin.mylife.Client.PDFReport.Model;
 using Valrolin.mylife.Client.PDFReport.Model.ChronologicalChart;
-using Valrolin.mylife.Client.Services.Utils;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Logging;
-using Valrolin.myLife.Core.AppLanguage;
 
 namespace Valrolin.mylife.Client.PDFReport.Pages
 {

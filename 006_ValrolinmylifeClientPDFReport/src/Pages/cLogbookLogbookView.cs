@@ -130,7 +130,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             {
                 switch (PageFormat)
                 {
-                    case ePageFormat.A4:
+                    case ePageFormat.DinA4:
                         // On A4 the gap between timelines is MARKER_UNDER_TABLE_SIZE (15). All
                         // other formats use 12.
                         return MARKER_UNDER_TABLE_SIZE;
@@ -336,7 +336,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
         protected void DrawTimeLineChart(SKCanvas poPageCanvas, SKRect poRefRect, SKRect poNoteRect, bool pbDrawChart, cTimeLineChartData poChartData)
         {
             int[] larrXAxisValues;
-            if (moPdfReportData.UserPreferences.PreferredTimeFormat == eTimeFormat.HH24_mm)
+            if (moPdfReportData.UserPreferences.PreferredTimeFormat == eTimeFormat.Format24)
             {
                 larrXAxisValues = Enumerable.Range(0, HoursOfDayLabelCount).ToArray();
             }
@@ -372,7 +372,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                 DrawBolusValues(poPageCanvas, poChartData.Data, moPdfReportData.CurrentCulture);
             }
 
-            if (moPdfReportData.Patient.PatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.Pump)
+            if (moPdfReportData.Patient.PatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.CSII)
             {
                 if (poChartData.Data.PrintablePumpBasalValues.HasValues)
                 {
@@ -1295,14 +1295,14 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
             AddIconAndLabelToRectangle(poPageCanvas, CarbsRect, eImage.TimelineCarbsLabel.GetImage(), MylifeTranslation.ResourceManager.GetString("TimeLineCarbs", moPdfReportData.CurrentCulture));
             eImage poBolusIcon = eImage.TimelineBolusPumpLabel;
-            if (peTherapyType == eDiabetesTherapyType.Pen)
+            if (peTherapyType == eDiabetesTherapyType.MDI)
             {
                 poBolusIcon = eImage.TimelineBolusPenLabel;
             }
             AddIconAndLabelToRectangle(poPageCanvas, BolusRect, poBolusIcon.GetImage(), MylifeTranslation.ResourceManager.GetString("Bolus", moPdfReportData.CurrentCulture));
 
             cImageData poBasalIcon;
-            if (peTherapyType == eDiabetesTherapyType.Pump)
+            if (peTherapyType == eDiabetesTherapyType.CSII)
             {
                 poBasalIcon = eImage.TimelineBasalLabel.GetImage();
             }

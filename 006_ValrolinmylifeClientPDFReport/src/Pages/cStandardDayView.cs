@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using SkiaSharp;
-using Valrolin.mylife.Client.DeviceImport.code.Scale;
 using Valrolin.mylife.Client.PDFReport.Helper;
 using Valrolin.mylife.Client.PDFReport.Model;
 using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.myLife.Presentation.Resources.Localization;
-using Valrolin.myLife.View.Common;
 
 namespace Valrolin.mylife.Client.PDFReport.Pages
 {

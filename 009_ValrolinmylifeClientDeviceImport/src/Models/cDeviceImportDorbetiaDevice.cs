@@ -11,7 +11,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Models
       public enum eSDConnectionType
       {
          ComPort = 0,
-         USBPort = 1,
+         USB = 1,
          FileImport = 2,
 
          /// <summary>

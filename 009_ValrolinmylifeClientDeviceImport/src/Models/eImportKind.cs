@@ -8,6 +8,6 @@ namespace Valrolin.mylife.Client.DeviceImport.Models
       /// <summary>
       /// Selects the pump readout path or the blood glucose meter path.
       /// </summary>
-      ImportFromQuarovoPump, ImportFromBGMeter
+      QuarovoPump, OtherDevices
    }
 }

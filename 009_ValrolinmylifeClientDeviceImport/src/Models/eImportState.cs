@@ -9,12 +9,12 @@ namespace Valrolin.mylife.Client.DeviceImport.Models
       ///    Indicates that the import process was initialized and now is waiting for the user
       ///    select the patient to import data to.
       /// </summary>
-      Initialized,
+      None,
 
       /// <summary>
       ///    Indicates, that the import process is running.
       /// </summary>
-      Ready,
+      Importing,
 
       /// <summary>
       /// Indicates, that the import process is preparing for reading and checking data
@@ -34,11 +34,11 @@ namespace Valrolin.mylife.Client.DeviceImport.Models
       /// <summary>
       /// Indicates, that the import process was finished successfully
       /// </summary>
-      ReadingDataFinished,
+      ImportEnded,
 
       /// <summary>
       /// Indicates, that the import process currently is saving data
       /// </summary>
-      Saving
+      ImportVerificationDone
    }
 }

@@ -68,7 +68,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Models
       public static sDeviceImportDataValue FromEncodedInformation(
          int piEventTypeId,
          string ptInformationFromDevice,
-         string ptMarkers)
+         string ptMarkers = null)
       {
          return new sDeviceImportDataValue
          {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Valrolin.mylife.Client.Entities.Enums;
 using Valrolin.mylife.Core.Common;
-using Valrolin.mylife.Core.Entities;
 using Valrolin.mylife.Core.Logging;
 using NodaTime;
 using System.IO;
@@ -280,12 +278,12 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                         if (lsValue.ToUpper().Equals(IMPORT_BG_VALUE_LOW))
                         {
                             lfValue = BG_LOW_OMNIPOD;
-                            ValueType = (int)eBG_ValueType.BG_VALUE_TYPE_LOW;
+                            ValueType = (int)eBGValueType.Low;
                         }
                         else if (lsValue.ToUpper().Equals(IMPORT_BG_VALUE_HIGH))
                         {
                             lfValue = BG_HIGH_OMNIPOD;
-                            ValueType = (int)eBG_ValueType.BG_VALUE_TYPE_HIGH;
+                            ValueType = (int)eBGValueType.High;
                         }
                         else
                         {
@@ -296,7 +294,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                     }
                     else
                     {
-                        ValueType = (int)eBG_ValueType.BG_VALUE_TYPE_NORMAL;
+                        ValueType = (int)eBGValueType.GlucoseConcentrationInMGDL;
                     }
 
                     Value = lfValue;
@@ -339,7 +337,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                 }
 
                 cDeviceImportMeterData loResult = new cDeviceImportMeterData();
-                loResult.DataType = (int)cDeviceImportMeterData.eDeviceImportMeterDataType.DATA_TYPE_BG;
+                loResult.DataType = (int)cDeviceImportMeterData.eSDDataType.BloodGlucoseinMGDL;
                 loResult.Timestamp = this.EventDateTime.ToDateTimeUnspecified();
                 // Packed as value;valueType;marker;manual, e.g. "20;1;;0" for a LOW reading
                 // without tags; a marker containing ';' would shift the fields.
@@ -394,7 +392,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
             {
                 return new cDeviceImportMeterData()
                 {
-                    DataType = (int)cDeviceImportMeterData.eDeviceImportMeterDataType.DATA_TYPE_EVENTMARKER,
+                    DataType = (int)cDeviceImportMeterData.eSDDataType.EventMarker,
                     IsMylifeData = true,
                     Timestamp = this.EventDateTime.ToDateTimeUnspecified(),
                     Value = this.MarkerType.ToString() + ";" + this.Value
@@ -575,19 +573,19 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 
                 if (lbMealBolus == true && lbCorrectionBolus == true)
                 {
-                    BolusType = eBolusType.COMBINATION;
+                    BolusType = eBolusType.MealWithCorrection;
                 }
                 else if (lbMealBolus == true)
                 {
-                    BolusType = eBolusType.MEAL;
+                    BolusType = eBolusType.Meal;
                 }
                 else if (lbCorrectionBolus == true)
                 {
-                    BolusType = eBolusType.CORRECTION;
+                    BolusType = eBolusType.Correction;
                 }
                 else
                 {
-                    BolusType = eBolusType.UNKNOWN;
+                    BolusType = eBolusType.Unknown;
                 }
             }
         }

@@ -4,13 +4,11 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Valrolin.mylife.Client.DeviceImport.Models;
-using Valrolin.mylife.Client.DeviceImport.OtherDevices.Data.OmnipodData;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Services.EntityFactories;
 using Valrolin.mylife.Core.Logging;
 using Valrolin.mylife.Data.Entities;
-using Valrolin.mylife.Data.HelperClasses;
 using Valrolin.mylife.Data.TypeConverters;
 using Valrolin.mylife.Data.TypeConverters.EventValuesCodec;
 using NodaTime;
@@ -262,7 +260,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 					delegate (cEventDTO loEvent)
 					{
 						LocalDateTime dtEvent 
-							= moDateTimeService.GetAsLocalDateTime(new Instant (loEvent.EventDateTime));
+							= moDateTimeService.GetAsLocalDateTime(Instant.FromUnixTimeTicks(loEvent.EventDateTime));
 						return 
 							loEvent.EventTypeId == EVENT_TYPE_BASAL_PROFILE
 							&& dtEvent.Hour == 0 && dtEvent.Minute == 0 && dtEvent.Second == 0;
@@ -342,7 +340,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 				string lsEventInfo = string.Empty;
 				string lsValue = string.Empty;
 				string lsOperator = null;
-				switch (loEventMarker.MarkerType)
+				switch ((cOmnipodMylifeDataReader.cEventMarkerOmnipod.eOmnipodMarkerType)loEventMarker.MarkerType)
 				{
 					case cOmnipodMylifeDataReader.cEventMarkerOmnipod.eOmnipodMarkerType.ACTIVATE:
 						liEventType = EVENT_TYPE_INSULIN_CHANGE_START;

@@ -233,14 +233,14 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                 decimal amount = 0.0m;
                 var withcalculatedBolus = false;
                 decimal embMaxBolus = 0.0m, embCarb = 0.0m, embCarbRatio = 0.0m, embBloodGLucose = 0.0m, embTargetGlucose = 0.0m, embInsulinSensitivity = 0.0m, embSuggBolus = 0.0m, embCorrBolus = 0.0m, embMealBolus = 0.0m, embPBR = 0.0m;
-                var embIOBMode = eIOBHandlingMode.IOBNotYetSet;
+                var embIOBMode = eIOBHandlingMode.Unknown;
                 // The timestamp must be the minute-truncated local time, or the calculated-bolus
                 // lookup misses.
                 withcalculatedBolus = getCalculatedValues(ref timestamp, ref type, out amount);
 
                 return cEventValuesEncoder.EncodeBolusEventValues(bolusAmount, withcalculatedBolus, amount, isCancelled, type,
                     embMaxBolus, embCarb, embCarbRatio, embBloodGLucose, embTargetGlucose, embInsulinSensitivity, embSuggBolus,
-                    embCorrBolus, embMealBolus, embPBR, embIOBMode);
+                    embCorrBolus, embMealBolus, embPBR, 0.0m, embIOBMode);
             }
 
             var oRegexBolusExtended = new Regex(cRegexBolusExtended);
@@ -252,7 +252,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                 var embType = eBolusType.Correction;
                 decimal embAmount = 0.0m;
                 decimal embMaxBolus = 0.0m, embCarb = 0.0m, embCarbRatio = 0.0m, embBloodGLucose = 0.0m, embTargetGlucose = 0.0m, embInsulinSensitivity = 0.0m, embSuggBolus = 0.0m, embCorrBolus = 0.0m, embMealBolus = 0.0m, embPBR = 0.0m;
-                var embIOBMode = eIOBHandlingMode.IOBNotYetSet;
+                var embIOBMode = eIOBHandlingMode.Unknown;
                 bool embWithCalc;
                 embWithCalc = getCalculatedValues(ref timestamp, ref embType, out embAmount);
 
@@ -270,7 +270,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
                 bool embCancelled = false;
                 return cEventValuesEncoder.EncodeBolusExtendedEventValues(bolusAmount, embDuration, embWithCalc, embAmount, embCancelled, embType,
                     embMaxBolus, embCarb, embCarbRatio, embBloodGLucose, embTargetGlucose, embInsulinSensitivity, embSuggBolus,
-                    embCorrBolus, embMealBolus, embPBR, embIOBMode);
+                    embCorrBolus, embMealBolus, embPBR, 0.0m, embIOBMode);
             }
 
             var oRegexBolusROMS = new Regex(cRegexBolusRom);
@@ -281,9 +281,9 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 
                 // corrections_amount + meal_amount
                 decimal bolusAmount = decimal.Parse(oBolusROMSMatch.Groups["corrBolus"].Value, oNFIDecimal) + decimal.Parse(oBolusROMSMatch.Groups["mealBolus"].Value, oNFIDecimal);
-                var type = eBolusType.Combined;
+                var type = eBolusType.MealWithCorrection;
                 decimal calculatedBolus = 0.0m, embMaxBolus = 0.0m, embCarb = 0.0m, embCarbRatio = 0.0m, embBloodGLucose = 0.0m, embTargetGlucose = 0.0m, embInsulinSensitivity = 0.0m, embSuggBolus = 0.0m, embCorrBolus = 0.0m, embMealBolus = 0.0m, embPBR = 0.0m;
-                var embIOBMode = eIOBHandlingMode.IOBNotYetSet;
+                var embIOBMode = eIOBHandlingMode.Unknown;
 
                 var isCancelled = moPreparedData.CancelledBoluses.Contains(timestamp);
                 bool embWithCalc;
@@ -292,7 +292,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 
                 return cEventValuesEncoder.EncodeBolusEventValues(bolusAmount, embWithCalc, calculatedBolus, isCancelled, type,
                     embMaxBolus, embCarb, embCarbRatio, embBloodGLucose, embTargetGlucose, embInsulinSensitivity, embSuggBolus,
-                    embCorrBolus, embMealBolus, embPBR, embIOBMode);
+                    embCorrBolus, embMealBolus, embPBR, 0.0m, embIOBMode);
             }
 
             aLogger.LogError(this, "bolus type could not be determined: " + bolusValue);

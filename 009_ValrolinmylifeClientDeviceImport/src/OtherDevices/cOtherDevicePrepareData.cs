@@ -40,7 +40,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
         public int DeviceTypeGUID { get; private set; }
 
 
-        public cOtherDevicePrepareData(cDeviceImportMeterData[] paDownloadData, string ptMylifeData, cDateTimeService poDateTimeService, int piDeviceTypeGuid, Language.cLocale poLocale)
+        public cOtherDevicePrepareData(cDeviceImportMeterData[] paDownloadData, string ptMylifeData, cDateTimeService poDateTimeService, int piDeviceTypeGuid, Core.AppLanguage.Language.cLocale poLocale)
         {
             if (piDeviceTypeGuid == 442 || piDeviceTypeGuid == 282 || piDeviceTypeGuid == 396  || piDeviceTypeGuid == 395)
             {

@@ -36,6 +36,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
         public override uint IndexOnDevice { get => miIndexOnDevice; }
         public override bool NotForIOB { get; set; }
+        public override bool IsRunning => false;
 
         public eQuarovoPumpVersion QuarovoPumpVersion { get; private set; }
 
@@ -123,7 +124,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                     Value1,
                                     false,
                                     0.0M, lbIsFoodBolus,
-                                    eBolusType.Normal, 0,
+                                    eBolusType.Unknown, 0,
                                     0.0M, 0.0M, 0.0M,
                                     0.0M, 0.0M, 0.0M, 0.0M, 0.0M,
                                     0.0M, 0.0M, eIOBHandlingMode.None));
@@ -144,7 +145,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                     false,
                                     0.0M,
                                     lbIsFoodBolus,
-                                    eBolusType.Normal,
+                                    eBolusType.Unknown,
                                     0,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M, 0.0M, 0.0M, 0.0M, eIOBHandlingMode.None));
                     }
 
@@ -171,7 +172,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                 false, 
                                 0.0M, 
                                 lbIsFoodBolus, 
-                                eBolusType.Normal, 
+                                eBolusType.Unknown, 
                                 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, eIOBHandlingMode.None));
                     }
 
@@ -180,11 +181,11 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                 case cCommonContants.eQuarovoPumpEventType.CARTRIDGE_PRIMED:
                     var lpPrimeEventType = 20;
 
-                    if (QuarovoPumpVersion != eQuarovoPumpVersion.Old && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.INFUSION_SET_PRIMED)
+                    if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.INFUSION_SET_PRIMED)
                     {
                         lpPrimeEventType = 23;
                     }
-                    else if (QuarovoPumpVersion != eQuarovoPumpVersion.Old && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.CARTRIDGE_PRIMED)
+                    else if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.CARTRIDGE_PRIMED)
                     {
                         lpPrimeEventType = 24;
                         Value1 /= 100M;
@@ -214,7 +215,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     return sDeviceImportDataValue.FromEncodedInformation(
                         18, 
                             cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.BASAL_PROFILE_CHANGED,
+                            cLocalizedMessageCodec.eResourceKey.IndicationBasalProfileChanged,
                             ltInactiveProfile,
                             ltActiveProfile
                             )
@@ -271,7 +272,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.BATTERY_EMPTY_ALARM));
+                            cLocalizedMessageCodec.eResourceKey.AlarmBatteryEmpty));
 
                 case cCommonContants.eQuarovoPumpEventType.ALARM:
                     return sDeviceImportDataValue.FromEncodedInformation(
@@ -284,7 +285,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.OCCLUSION_ALARM,
+                            cLocalizedMessageCodec.eResourceKey.AlarmOcclusion,
                             Value1,
                             Value2,
                             Value3));
@@ -293,13 +294,13 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.CARTRIDGE_EMPTY_ALARM));
+                            cLocalizedMessageCodec.eResourceKey.AlarmCartridgeEmpty));
 
                 case cCommonContants.eQuarovoPumpEventType.AUTO_OFF_ALARM:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.AUTO_OFF_ALARM));
+                            cLocalizedMessageCodec.eResourceKey.AlarmAutoStop));
 
                 case cCommonContants.eQuarovoPumpEventType.LOW_CARTRIDGE_ALARM:
                     return sDeviceImportDataValue.FromEncodedInformation(
@@ -312,7 +313,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
-                            cLocalizedMessageCodec.eResourceKey.NO_CARTRIDGE_ALARM));
+                            cLocalizedMessageCodec.eResourceKey.AlarmNoCartridge));
 
                 case cCommonContants.eQuarovoPumpEventType.LOW_BATTERY_ALARM:
                     return sDeviceImportDataValue.FromEncodedInformation(

@@ -154,7 +154,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             // branch throws.
             switch(miQuarovoPumpVersion){
                 case (YPSOPUMP_VERSION_10):{
-                    poResultDataSet.DeviceDataSet.InitializeYpsopumpSettingsByVersion(eQuarovoPumpVersion.QuarovoPump10);
+                    poResultDataSet.DeviceDataSet.InitializeYpsopumpSettingsByVersion(eQuarovoPumpVersion.QuarovoPump);
                     await LoadDataAsync10(poResultDataSet, poCancellationToken);
                     break;
                 }

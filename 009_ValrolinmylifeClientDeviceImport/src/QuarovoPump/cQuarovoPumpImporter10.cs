@@ -69,7 +69,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     break;
                 }
 
-                var lpEntry = poEntryFactory.GetEntry(eQuarovoPumpVersion.Old, moDateTimeService.ConvertToInstant(loEntryTimePart), liEntryType, liEntryValue1, liEntryValue2, liEntryValue3, liEventCounterNumber);
+                var lpEntry = poEntryFactory.GetEntry(eQuarovoPumpVersion.QuarovoPump, moDateTimeService.ConvertToInstant(loEntryTimePart), liEntryType, liEntryValue1, liEntryValue2, liEntryValue3, liEventCounterNumber);
                 if (lpEntry != null)
                 {
                     laResult.Add((cQuarovoPumpImportEntry) lpEntry);

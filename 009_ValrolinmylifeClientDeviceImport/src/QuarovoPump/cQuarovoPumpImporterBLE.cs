@@ -327,8 +327,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             // The pump time is read before the PC time is taken so the two timestamps are as close
             // together as possible. Both are stored with the import so later steps can compare the
             // device clock with the PC clock.
-            poResultDataSet.DeviceDateTimeOnReadout = bi.ConvertToInstant(ReadDeviceDateTime());
-            poResultDataSet.PcDateTimeOnReadout = bi.NowWithMillisTrimmed;
+            poResultDataSet.DeviceDateTimeOnReadout = moDateTimeService.ConvertToInstant(ReadDeviceDateTime());
+            poResultDataSet.PcDateTimeOnReadout = moDateTimeService.NowWithMillisTrimmed;
 
             // A keep-alive task runs only while the ownership check is in progress. That check may
             // wait on the user, and the task keeps the link busy during the wait.
@@ -337,7 +337,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
             // The serial number checked here comes from the device tuple passed to the
             // constructor. It is not read from the pump in this method.
-            var llOwnerChecked = EnsureCurrentPatientOwnsConnectedDevice(DeviceSerialNumber);
+            var llOwnerChecked = EnsureCurrentPatientOwnsConnectedDevice(DeviceSerialNumber, GetDeviceType().DeviceTypeId, poPatients);
             if (!llOwnerChecked)
             {
                 // If the current patient does not own the device, the readout is stopped and no
@@ -552,6 +552,12 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             CheckDllCallReturnValue(setAlarmEntryIndex(maBuffer, 2));
         }
 
+        protected override void SetAlarmEntryIndexSafeVar(int piIndex)
+        {
+            cQuarovoPumpImporterBLED112.CreateGLB_SAFE_VAR(piIndex, maBuffer);
+            CheckDllCallReturnValue(setAlarmEntryIndex(maBuffer, 8));
+        }
+
         /// <summary>
         /// Gets the amount of event entries in the quarovo pump. 
         /// </summary>
@@ -587,6 +593,12 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             CheckDllCallReturnValue(setEventEntryIndex(maBuffer, 2));
         }
 
+        protected override void SetEventEntryIndexSafeVar(int piIndex)
+        {
+            cQuarovoPumpImporterBLED112.CreateGLB_SAFE_VAR(piIndex, maBuffer);
+            CheckDllCallReturnValue(setEventEntryIndex(maBuffer, 8));
+        }
+
         /// <summary>
         /// Gets the amount of system entries in the quarovo pump. 
         /// </summary>
@@ -620,6 +632,12 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             maBuffer[0] = (byte)piIndex;
             maBuffer[1] = (byte)(piIndex >> 8);
             CheckDllCallReturnValue(setSystemEntryIndex(maBuffer, 2));
+        }
+
+        protected override void SetSystemEntryIndexSafeVar(int piIndex)
+        {
+            cQuarovoPumpImporterBLED112.CreateGLB_SAFE_VAR(piIndex, maBuffer);
+            CheckDllCallReturnValue(setSystemEntryIndex(maBuffer, 8));
         }
 
         /// <summary>

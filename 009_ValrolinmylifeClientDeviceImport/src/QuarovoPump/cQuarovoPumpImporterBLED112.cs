@@ -54,14 +54,14 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             }
 
             //Get date time from device and extrapolate PC date time
-            poResultDataSet.DeviceDateTimeOnReadout = bi.ConvertToInstant(GetDeviceDateTime());
-            poResultDataSet.PcDateTimeOnReadout = bi.NowWithMillisTrimmed;
+            poResultDataSet.DeviceDateTimeOnReadout = moDateTimeService.ConvertToInstant(GetDeviceDateTime());
+            poResultDataSet.PcDateTimeOnReadout = moDateTimeService.NowWithMillisTrimmed;
 
             // A keep-alive runs while the ownership check may wait on the user, so the link is not
             // dropped during that time.
             var loKeepAliveCanceller = new CancellationTokenSource();
             var loTask = KeepAliveAsync(loKeepAliveCanceller.Token);
-            if (!EnsureCurrentPatientOwnsConnectedDevice(DeviceSerialNumber))
+            if (!EnsureCurrentPatientOwnsConnectedDevice(DeviceSerialNumber, GetDeviceType().DeviceTypeId, null))
             {
                 // When ownership is refused, the keep-alive is not cancelled or awaited here
                 // before returning false.
@@ -111,7 +111,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                         var loResult = base.GetApplicationService().GetDialogService()
                             .ShowDialog(MylifeTranslation.Error,
                                 MylifeTranslation.Error_BluetoothPasskeyInvalid, true,
-                                TypeOfMessage.Error);
+                                TypeOfMessage.Error, null);
 
                         // The dialog result is compared with "is true", so a false or null result
                         // ends the import with false; only an explicit confirmation retries the
@@ -130,7 +130,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                         var loResult = GetApplicationService().GetDialogService()
                             .ShowDialog(MylifeTranslation.Error,
                                 MylifeTranslation.Error_BluetoothPasskeyInvalid, true,
-                                TypeOfMessage.Error);
+                                TypeOfMessage.Error, null);
                         if (loResult is true)
                         {
                             lbDeleteBonding = true;
@@ -456,7 +456,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
                 if (!loPasskeyWaitHandle.Wait())
                 {
-                    throw new cBLED112WaitException(eBLED112ErrorSubject.WAIT_FOR_PASSKEYREQUEST_OR_CONNECTIONSTATUSCHANGED);
+                    throw new cBLED112WaitException(eBLED112ErrorSubject.WAIT_FOR_PASSKEYREQUEST_OR_CONNECTIONSTATUSCHANGED, (int?)null);
                 }
 
                 var loV = loPasskeyWaitHandle.PopLastValue();

@@ -84,7 +84,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                         poDateTimeService, poEventFactory, poEventTypes, poFormatting, poOnUserActionNeededEvent,
                         poProcessMessageBoxRequest, poQuarovoPumpDeviceToUse.Item2.ToString(), poAuditLogService, poPatientService, this.moApplicationService, poMessageService);
 
-                case eQuarovoPumpBlueToothAdapterType.NativeBLE:
+                case eQuarovoPumpBlueToothAdapterType.WindowsBlueToothLeApi:
                     return new cQuarovoPumpImporterBLE(poSelectedPatientId, poDeviceService,
                         poDateTimeService, poEventFactory, poEventTypes, poFormatting, poOnUserActionNeededEvent,
                         poProcessMessageBoxRequest, poQuarovoPumpDeviceToUse, poAuditLogService, poPatientService, poApplicationService);

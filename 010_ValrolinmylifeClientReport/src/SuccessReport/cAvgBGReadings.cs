@@ -5,7 +5,6 @@ using System.Resources;
 using System.Text;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Report.Code;
-using Valrolin.mylife.Client.Report.Code.Interface;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 

@@ -237,7 +237,7 @@ namespace Valrolin.mylife.Client.Entities.BoluscalcSettings
 			moICRatio = new List<cBoluscalcSettingsICRatio>(),
 			moTargetBG = new List<cBoluscalcSettingsTargetBG>(),
 			moCorrectionFactor = new List<cBoluscalcSettingsCorrectionFactor>(),
-			meIOBHandlingMode = eIOBHandlingMode.SubtractedFromBolusSuggestion
+			meIOBHandlingMode = eIOBHandlingMode.SubtractFromCorrectionAndMeal
 		};
 		public static cBoluscalcSettings Null => moNullBoluscalcSettings;
 

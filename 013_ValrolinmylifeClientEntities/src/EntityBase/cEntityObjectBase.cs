@@ -93,7 +93,7 @@ namespace Valrolin.mylife.Client.Entities.EntityBase
 			return lbIsDirty;
 		}
 
-		public bool SetProperty<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression, ref T field, T newValue, bool makeDirty)
+		public bool SetProperty<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression, ref T field, T newValue, bool makeDirty = true)
 		{
 			// Equal values are ignored, so no dirty flag and no change notice; a null field always
 			// goes on to the setter.
@@ -197,7 +197,7 @@ namespace Valrolin.mylife.Client.Entities.EntityBase
 				moValidator = GetValidator();
 			}
 
-			var loResult = moValidator.Validate(this);
+			var loResult = moValidator.Validate(new ValidationContext<object>(this));
 			moValidationErrors = loResult.Errors;
 		}
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FluentValidation;
 using FluentValidation.Results;
 using Valrolin.mylife.Core.AppLanguage;
 
@@ -15,6 +16,14 @@ namespace Valrolin.mylife.Client.Entities.EntityBase
 			}
 
 			return MylifeTranslationDesigner.GetString("ValidationHeader");
+		}
+
+		/// <summary>
+		/// Message with format arguments: {0}, {1}... are filled when the rule is built.
+		/// </summary>
+		public static IRuleBuilderOptions<T, TProperty> WithMessage<T, TProperty>(this IRuleBuilderOptions<T, TProperty> poRule, string ptFormat, params object[] paArguments)
+		{
+			return DefaultValidatorOptions.WithMessage(poRule, string.Format(ptFormat, paArguments));
 		}
 	}
 }

@@ -28,10 +28,10 @@ namespace Valrolin.mylife.Client.Entities.Event
         {
             switch (peBloodGlucoseUnit)
             {
-                case eBloodGlucoseUnit.mg_dL:
+                case eBloodGlucoseUnit.MG_DL:
                     return new cEventBg() { Value = sBloodGlucose.FromMgDl(pdValue) };
 
-                case eBloodGlucoseUnit.mmol_L:
+                case eBloodGlucoseUnit.MmolL:
                     return new cEventBg() { Value = sBloodGlucose.FromMmolL(pdValue) };
 
                 default: throw new ArgumentOutOfRangeException(nameof(peBloodGlucoseUnit), peBloodGlucoseUnit, null);

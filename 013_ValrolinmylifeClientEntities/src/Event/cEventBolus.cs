@@ -5,7 +5,6 @@ using Valrolin.mylife.Client.Entities.Constants;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.mylife.Data.Tables;
 using static Valrolin.mylife.Data.TypeConverters.cEventValuesEncoder;
 
 namespace Valrolin.mylife.Client.Entities.Event
@@ -237,7 +236,7 @@ namespace Valrolin.mylife.Client.Entities.Event
                 // In this mode each part is listed only when it is above zero, so zero or negative
                 // values are dropped rather than shown as 0. In every other mode the fixed
                 // template below lists all values, zeros included.
-                if (IOBHandlingMode == eIOBHandlingMode.CurrentProgressiveIob)
+                if (IOBHandlingMode == eIOBHandlingMode.BolusCalculatorAdvised)
                 {
                     if (SuggestedCorrectionBolus > 0)
                     {
@@ -301,7 +300,7 @@ namespace Valrolin.mylife.Client.Entities.Event
                     }
 
                     // Any unit other than mg/dL falls through to the mmol/L branch.
-                    if (peBloodGlucoseUnit == eBloodGlucoseUnit.MgPerDl)
+                    if (peBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
                     {
                         if (oBG.AsMgDl > 0)
                         {
@@ -441,13 +440,13 @@ namespace Valrolin.mylife.Client.Entities.Event
                         " " + MylifeTranslationDesigner.GetString("UnitsInsulin") +
                         Environment.NewLine, CalculatedAmountOfBolus + " " +
                         MylifeTranslationDesigner.GetString("UnitsInsulin") +
-                        Environment.NewLine, (peBloodGlucoseUnit == eBloodGlucoseUnit.MgPerDl
+                        Environment.NewLine, (peBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL
                         ? oBG.AsMgDl
                         : oBG.AsMmolL) + " " + lcUnit + Environment.NewLine, (
-                        peBloodGlucoseUnit == eBloodGlucoseUnit.MgPerDl
+                        peBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL
                             ? oTargetBg.AsMgDl
                             : oTargetBg.AsMmolL) + " " + lcUnit + Environment.NewLine, (peBloodGlucoseUnit ==
-                                                                                        eBloodGlucoseUnit.MgPerDl
+                                                                                        eBloodGlucoseUnit.MG_DL
                         ? oCorrectionFactor.AsMgDl
                         : oCorrectionFactor.AsMmolL) + " " + lcUnit + " / " +
                         MylifeTranslationDesigner.GetString("UnitsInsulin") +

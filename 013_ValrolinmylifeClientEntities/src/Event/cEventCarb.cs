@@ -21,7 +21,7 @@ namespace Valrolin.mylife.Client.Entities.Event
         {
             switch (peNutritionUnit)
             {
-                case eNutritionUnit.g:
+                case eNutritionUnit.Carbohydrate:
                     return new cEventCarb() { Value = sNutrition.FromCarb(pdValue) };
 
                 case eNutritionUnit.BE:

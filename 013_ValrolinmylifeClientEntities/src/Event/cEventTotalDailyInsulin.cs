@@ -86,7 +86,7 @@ namespace Valrolin.mylife.Client.Entities.Event
         /// </summary>
         public cEventTotalDailyInsulin(string ptJson, string ptLegacyValue)
         {
-            if (!cTotalDailyInsulinEventCodec.TryDecode(ptJson, ref mdBolus, ref mdBasal, ref mdTotal, ref mbIsTotalOnly))
+            if (!cTotalDailyInsulinEventCodec.TryDecode(ptJson, out mdBolus, out mdBasal, out mdTotal, out mbIsTotalOnly))
             {
                 mdTotal = cDecimalConverter.ToDecimal(ptLegacyValue);
                 mbIsTotalOnly = true;

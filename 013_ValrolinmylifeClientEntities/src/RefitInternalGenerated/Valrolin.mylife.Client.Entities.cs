@@ -143,7 +143,7 @@ namespace Valrolin.mylife.Client.Entities
             // with 0.8 gets 16 h + 8 h = 24 h, giving 19.2.
             cBasalProgramEntry lastEntry = entries[entries.Length - 1];
             ticks = entries[0].Time.TickOfDay - global::NodaTime.LocalTime.FromTicksSinceMidnight(0L).TickOfDay;
-            ticks += global::NodaTime.Duration.FromStandardDays(1L).Ticks - lastEntry.Time.TickOfDay;
+            ticks += global::NodaTime.Duration.FromDays(1L).BclCompatibleTicks - lastEntry.Time.TickOfDay;
             decimal lastRate = getProfilB ? lastEntry.UnitsPerHourB : lastEntry.UnitsPerHour;
             dailyBasal += ticks / ticksPerHour * lastRate;
             return dailyBasal;
@@ -271,18 +271,18 @@ namespace Valrolin.mylife.Client.Entities
                 // An empty string counts only when pbReturn11IfEmpty is set.
                 if (global::System.Text.RegularExpressions.Regex.IsMatch(ptVersion, "^[a-zA-Z]01\\.0[01]\\.[0-9][0-9]$") || (pbReturn11IfEmpty && string.IsNullOrEmpty(ptVersion)))
                 {
-                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.V11;
+                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.QuarovoPump;
                 }
                 // First letter v, V, x or X, then 0, 6 or 9, then 2–4, e.g. "V02.10.05".
                 if (global::System.Text.RegularExpressions.Regex.IsMatch(ptVersion, "^[vVxX][069][2-4]\\.\\d\\d\\.\\d\\d$"))
                 {
-                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.V15;
+                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.QuarovoPump15;
                 }
                 // Same shape as the previous pattern but with 5 in the third place, e.g.
                 // "x95.01.00".
                 if (global::System.Text.RegularExpressions.Regex.IsMatch(ptVersion, "^[vVxX][069][5]\\.\\d\\d\\.\\d\\d$"))
                 {
-                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.V16;
+                    return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.QuarovoPumpDose;
                 }
             }
             return global::Valrolin.mylife.Core.Common.eQuarovoPumpVersion.Unknown;

@@ -10,7 +10,7 @@ namespace Valrolin.mylife.Client.Entities.Validators
 		public cEventValidator()
 		{
 			RuleFor( obj => obj.EventTypeId )
-				.Must(val => val != (int)Valrolin.mylife.Core.Common.Event.eEventType.Undefined );
+				.Must(val => val != (int)Valrolin.mylife.Core.Common.eEventType.Undefined );
 			// A null UserComment throws here while the rule is evaluated, and is not reported as a
 			// validation failure.
 			RuleFor( obj => obj.UserComment.Length )

@@ -1,6 +1,7 @@
 using FluentValidation;
 using FluentValidation.Results;
 using NodaTime;
+using Valrolin.mylife.Client.Entities.EntityBase;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 
@@ -64,14 +65,14 @@ namespace Valrolin.mylife.Client.Entities.Validators
             // treated as an open end at midnight.
             RuleFor(obj => obj.BeforeBreakfastTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.BeforeBreakfastTimeRangeTo.TickOfDay)
-                .When(obj => obj.BeforeBreakfastTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.BeforeBreakfastTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("BeforeBreakfast"));
 
             // When To is 00:00, the window must instead start no earlier than the next window's
             // start.
-            RuleFor(obj => obj.BeforeBreakfastTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.BeforeBreakfastTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.AfterBreakfastTimeRangeFrom)
-                .When(obj => obj.BeforeBreakfastTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.BeforeBreakfastTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("BeforeBreakfast"),
                     MylifeTranslationDesigner.GetString("AfterBreakfast"));
@@ -86,12 +87,12 @@ namespace Valrolin.mylife.Client.Entities.Validators
 
             RuleFor(obj => obj.AfterBreakfastTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.AfterBreakfastTimeRangeTo.TickOfDay)
-                .When(obj => obj.AfterBreakfastTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.AfterBreakfastTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("AfterBreakfast"));
 
-            RuleFor(obj => obj.AfterBreakfastTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.AfterBreakfastTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.AfterLunchTimeRangeFrom)
-                .When(obj => obj.AfterBreakfastTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.AfterBreakfastTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("AfterBreakfast"),
                     MylifeTranslationDesigner.GetString("BeforeLunch"));
@@ -104,12 +105,12 @@ namespace Valrolin.mylife.Client.Entities.Validators
 
             RuleFor(obj => obj.BeforeLunchTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.BeforeLunchTimeRangeTo.TickOfDay)
-                .When(obj => obj.BeforeLunchTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.BeforeLunchTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("BeforeLunch"));
 
-            RuleFor(obj => obj.BeforeLunchTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.BeforeLunchTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.AfterLunchTimeRangeFrom)
-                .When(obj => obj.BeforeLunchTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.BeforeLunchTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("BeforeLunch"),
                     MylifeTranslationDesigner.GetString("AfterLunch"));
@@ -122,7 +123,7 @@ namespace Valrolin.mylife.Client.Entities.Validators
 
             RuleFor(obj => obj.AfterLunchTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.AfterLunchTimeRangeTo.TickOfDay)
-                .When(obj => obj.AfterLunchTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.AfterLunchTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("AfterLunch"));
 
             RuleFor(obj => obj.AfterLunchTimeRangeTo.TickOfDay)
@@ -133,19 +134,19 @@ namespace Valrolin.mylife.Client.Entities.Validators
 
             RuleFor(obj => obj.BeforeDinnerTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.BeforeDinnerTimeRangeTo.TickOfDay)
-                .When(obj => obj.BeforeDinnerTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.BeforeDinnerTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("BeforeDinner"));
 
-            RuleFor(obj => obj.BeforeDinnerTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.BeforeDinnerTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.AfterDinnerTimeRangeFrom)
-                .When(obj => obj.BeforeDinnerTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.BeforeDinnerTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("BeforeDinner"),
                     MylifeTranslationDesigner.GetString("AfterDinner"));
 
-            RuleFor(obj => obj.AfterLunchTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.AfterLunchTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.AfterDinnerTimeRangeFrom)
-                .When(obj => obj.AfterLunchTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.AfterLunchTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("AfterLunch"),
                     MylifeTranslationDesigner.GetString("BeforeDinner"));
@@ -158,7 +159,7 @@ namespace Valrolin.mylife.Client.Entities.Validators
 
             RuleFor(obj => obj.AfterDinnerTimeRangeFrom.TickOfDay)
                 .LessThanOrEqualTo(obj => obj.AfterDinnerTimeRangeTo.TickOfDay)
-                .When(obj => obj.AfterDinnerTimeRangeTo.LocalDateTime.TimeOfDay != new LocalTime(0, 0))
+                .When(obj => obj.AfterDinnerTimeRangeTo != new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.CheckEntry, MylifeTranslationDesigner.GetString("AfterDinner"));
 
             // Skipped when night starts before lunch, which means the night window begins after
@@ -172,9 +173,9 @@ namespace Valrolin.mylife.Client.Entities.Validators
                     MylifeTranslationDesigner.GetString("NightTime"));
 
             // After-dinner ending at 00:00 must start no earlier than the night start.
-            RuleFor(obj => obj.AfterDinnerTimeRangeFrom.LocalDateTime.TimeOfDay)
+            RuleFor(obj => obj.AfterDinnerTimeRangeFrom)
                 .GreaterThanOrEqualTo(obj => obj.NightTimeRangeFrom)
-                .When(obj => obj.AfterDinnerTimeRangeTo.LocalDateTime.TimeOfDay == new LocalTime(0, 0))
+                .When(obj => obj.AfterDinnerTimeRangeTo == new LocalTime(0, 0))
                 .WithMessage(ErrorMessages.TimeRanges, 
                     MylifeTranslationDesigner.GetString("AfterDinner"),
                     MylifeTranslationDesigner.GetString("NightTime"));
@@ -362,7 +363,7 @@ namespace Valrolin.mylife.Client.Entities.Validators
             {
                 if (meCurrentBLoodGlucoseUnit == eBloodGlucoseUnit.Undefined)
                 {
-                    return eBloodGlucoseUnit.MmolPerLiter;
+                    return eBloodGlucoseUnit.MmolL;
                 }
                 return meCurrentBLoodGlucoseUnit;
             }

@@ -16,7 +16,7 @@ namespace Valrolin.mylife.Client.Entities.Validators
 		{
 			RuleFor(obj => obj.FirstName).NotEmpty().WithMessage(MylifeTranslationDesigner.GetString("PleaseEnterAFirstnameValidation"));
 			RuleFor(obj => obj.LastName).NotEmpty().WithMessage(MylifeTranslationDesigner.GetString("PleaseEnterALastnameValidation"));
-			RuleFor(obj => obj.Gender).NotEqual(eGender.Unknown).WithMessage(ErrorMessages.Gender);
+			RuleFor(obj => obj.Gender).NotEqual(eGender.eUnknown).WithMessage(ErrorMessages.Gender);
 			RuleFor(obj => obj.DateOfBirth).Must(DateNotInFuture).WithMessage(MylifeTranslationDesigner.GetString("BirthdateValidation"));
 		}
 

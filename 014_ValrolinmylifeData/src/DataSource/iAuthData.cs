@@ -5,17 +5,17 @@ namespace Valrolin.mylife.Data.DataSource
     public enum eAuthStatus
     {
         /// <summary>
-        /// Zero is the default, so an unset status reads as UNKNOWN rather than SUCCESS.
+        /// Zero is the default, so an unset status reads as LoginInProgress rather than LoginSuccess.
         /// </summary>
-        UNKNOWN = 0,
-        SUCCESS = 1,
+        LoginInProgress = 0,
+        LoginSuccess = 1,
         /// <summary>
-        /// Members after SUCCESS take implicit values 2 through 5; reordering changes their
+        /// Members after LoginSuccess take implicit values 2 through 5; reordering changes their
         /// numbers.
         /// </summary>
-        WRONG_CREDS,
-        USER_NOT_FOUND,
-        SURGERY_NOT_PERMITTED,
+        WrongCredentials,
+        AuthenticationFailed,
+        WrongPlatform,
         TECHNICAL_FAILURE
     }
 

@@ -19,5 +19,17 @@ namespace Valrolin.mylife.Data.EntitiesWS
 
 		[DataMember(Name = "IsNew")]
 		public bool IsNew { get; set; }
+
+		/// <summary>
+		/// The online id of the patient.
+		/// </summary>
+		[DataMember(Name = "PatientId")]
+		public System.Guid PatientId { get; set; }
+
+		/// <summary>
+		/// Set when the pairing was removed online, so the local copy is deleted.
+		/// </summary>
+		[DataMember(Name = "Deleted")]
+		public bool Deleted { get; set; }
 	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using Valrolin.mylife.Client.Charts.Charts.Models;
-using Valrolin.mylife.Client.Services.Utils;
 using Dorbetia.UI.SvgCharts.Helper;
 
 namespace Valrolin.mylife.Client.Charts.Charts.Helper

@@ -35,11 +35,11 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
         private void SetPatientSettings(cPatientProfile poPatientProfile, cUserPreferences poUserPreferences)
         {
             // Every unit other than mg/dL falls back to mmol/L.
-            if (poUserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MGDL)
+            if (poUserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 mBgUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl");
                 // The low-range scaling caps the axis at 400 mg/dL, and any other scaling at 600.
-                if (poUserPreferences.ChartScaling == eChartScaling.GLUCOSE_LOW_RANGE) mBgUnit.max = 400;
+                if (poUserPreferences.ChartScaling == eChartScaling.Automatic) mBgUnit.max = 400;
                 else mBgUnit.max = 600;
                 mBgUnit.step = mdBgUnitMgdlStep;
                 // mg/dL values are shown as whole numbers, while mmol/L values keep one decimal.
@@ -59,7 +59,7 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
             {
                 mBgUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
                 // 22 and 33 mmol/L are the counterparts of the 400 and 600 mg/dL caps.
-                if (poUserPreferences.ChartScaling == eChartScaling.GLUCOSE_LOW_RANGE) mBgUnit.max = 22;
+                if (poUserPreferences.ChartScaling == eChartScaling.Automatic) mBgUnit.max = 22;
                 else mBgUnit.max = 33;
 
                 mBgUnit.step = mdBgMmmolStep;

@@ -37,10 +37,10 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
             cBgRange moBgRange = new cBgRange();
             string tUsedBGRange = "";
 
-            if (poChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MgDl)
+            if (poChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 moBgUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl");
-                if (poChartData.UserPreferences.ChartScaling == eChartScaling.Narrow)
+                if (poChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     moBgUnit.max = 400;
                 }
@@ -66,7 +66,7 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
             else
             {
                 moBgUnit.label = MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
-                if (poChartData.UserPreferences.ChartScaling == eChartScaling.Narrow)
+                if (poChartData.UserPreferences.ChartScaling == eChartScaling.Automatic)
                 {
                     moBgUnit.max = 22;
                 }

@@ -358,7 +358,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
 
             if (loSystemCulture.TwoLetterISOLanguageName.ToLower().Equals("it") || loSystemCulture.TwoLetterISOLanguageName.ToLower().Equals("fr"))
             {
-                poUserPreferences.PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MMOL_L;
+                poUserPreferences.PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MmolL;
             }
         }
 

@@ -1,6 +1,5 @@
 using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Modules;
-using Valrolin.mylife.Core.Common.Resources;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

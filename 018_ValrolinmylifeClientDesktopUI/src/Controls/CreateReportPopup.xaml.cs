@@ -544,9 +544,8 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             loDates = (SelectedReportTimeRange == eDateRangeKind.CustomRange) ? loMainWindow.DateSelectionService.GetCurrentDateRange() : loMainWindow.DateSelectionService.GetDateModelWithoutUpdatingService(SelectedReportTimeRange.Value);
 
             var lePDFPages = GetSelectedPages();
-            // A comparison period is only needed when the Analysis page, which comes from the
-            // TrendReport checkbox, is included.
-            if (lePDFPages.Contains(ePDFReportPage.Analysis))
+            // A comparison period is only needed when the TrendReport page is included.
+            if (lePDFPages.Contains(ePDFReportPage.TrendReport))
             {
 
                 // Only on the trend page does the window hold a second custom range that can be
@@ -581,7 +580,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
                 loReportTypes.Add(eReportType.PDF);
 
             var lePDFPages = GetSelectedPages();
-            if (lePDFPages.Length == 1 && lePDFPages.First() == ePDFReportPage.LogBook && CSV)
+            if (lePDFPages.Length == 1 && lePDFPages.First() == ePDFReportPage.LogbookPage && CSV)
                 loReportTypes.Add(eReportType.CSV);
 
             return loReportTypes.ToArray();
@@ -593,14 +592,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         /// </summary>
         private ePDFReportPage[] GetSelectedPages()
         {
-            // Some checkboxes map to other page names: InsulinReport covers
-            // WeeklyTreatmentAnalysis and Insulin, TrendReport covers Analysis, and DailySummary
-            // covers Totals.
+            // The InsulinReport checkbox covers the weekly and the day-by-day insulin pages.
             List<ePDFReportPage> loPDFReportPages = new List<ePDFReportPage>()
             {
-                ePDFReportPage.Distribution, ePDFReportPage.WeeklyTreatmentAnalysis, ePDFReportPage.Insulin, ePDFReportPage.LogBook,
-                ePDFReportPage.OverallView, ePDFReportPage.PumpSettings, ePDFReportPage.StandardDay, ePDFReportPage.AGP,
-                ePDFReportPage.Analysis, ePDFReportPage.Totals
+                ePDFReportPage.DistributionView, ePDFReportPage.InsulinReport, ePDFReportPage.InsulinDayByDayReport, ePDFReportPage.LogbookPage,
+                ePDFReportPage.OverallView, ePDFReportPage.PumpSettings, ePDFReportPage.StandardDayView, ePDFReportPage.AGPView,
+                ePDFReportPage.TrendReport, ePDFReportPage.DailySummary
             };
 
             if
@@ -609,24 +606,24 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
                 // The standard set is fixed and does not depend on the checkbox state.
                 loPDFReportPages.Clear();
 
-                loPDFReportPages.Add(ePDFReportPage.WeeklyTreatmentAnalysis);
-                loPDFReportPages.Add(ePDFReportPage.Insulin);
-                loPDFReportPages.Add(ePDFReportPage.AGP);
+                loPDFReportPages.Add(ePDFReportPage.InsulinReport);
+                loPDFReportPages.Add(ePDFReportPage.InsulinDayByDayReport);
+                loPDFReportPages.Add(ePDFReportPage.AGPView);
                 loPDFReportPages.Add(ePDFReportPage.PumpSettings);
             }
             else if (!AllReports)
             {
                 if (!Distribution)
-                    loPDFReportPages.Remove(ePDFReportPage.Distribution);
+                    loPDFReportPages.Remove(ePDFReportPage.DistributionView);
 
                 if (!InsulinReport)
                 {
-                    loPDFReportPages.Remove(ePDFReportPage.WeeklyTreatmentAnalysis);
-                    loPDFReportPages.Remove(ePDFReportPage.Insulin);
+                    loPDFReportPages.Remove(ePDFReportPage.InsulinReport);
+                    loPDFReportPages.Remove(ePDFReportPage.InsulinDayByDayReport);
                 }
 
                 if (!Logbook)
-                    loPDFReportPages.Remove(ePDFReportPage.LogBook);
+                    loPDFReportPages.Remove(ePDFReportPage.LogbookPage);
 
                 if (!OverallView)
                     loPDFReportPages.Remove(ePDFReportPage.OverallView);
@@ -635,16 +632,16 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
                     loPDFReportPages.Remove(ePDFReportPage.PumpSettings);
 
                 if (!StandardDay)
-                    loPDFReportPages.Remove(ePDFReportPage.StandardDay);
+                    loPDFReportPages.Remove(ePDFReportPage.StandardDayView);
 
                 if (!AGP)
-                    loPDFReportPages.Remove(ePDFReportPage.AGP);
+                    loPDFReportPages.Remove(ePDFReportPage.AGPView);
 
                 if (!TrendReport)
-                    loPDFReportPages.Remove(ePDFReportPage.Analysis);
+                    loPDFReportPages.Remove(ePDFReportPage.TrendReport);
 
                 if (!DailySummary)
-                    loPDFReportPages.Remove(ePDFReportPage.Totals);
+                    loPDFReportPages.Remove(ePDFReportPage.DailySummary);
             }
             else
             {
@@ -652,7 +649,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
                 // matches the disabled StandardDay checkbox.
                 if (IsCGMMode())
                 {
-                    loPDFReportPages.Remove(ePDFReportPage.StandardDay);
+                    loPDFReportPages.Remove(ePDFReportPage.StandardDayView);
                 }
             }
 

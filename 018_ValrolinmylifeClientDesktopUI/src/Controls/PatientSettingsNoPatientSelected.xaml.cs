@@ -50,7 +50,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
         private void SetNames() {
             // The names given to the columns come from ePatientListCol, so they match the column
             // identifiers used to save the table setup and for sorting.
-            DataGridUtil.SetName(this.PatientIDColumn,       ePatientListCol.PatientNo.AsText());
+            DataGridUtil.SetName(this.PatientIDColumn,       ePatientListCol.PatientID.AsText());
             DataGridUtil.SetName(this.FirstNameColumn,       ePatientListCol.FirstName.AsText());
             DataGridUtil.SetName(this.MiddleNameColumn,      ePatientListCol.MiddleName.AsText());
             DataGridUtil.SetName(this.LastNameColumn,        ePatientListCol.LastName.AsText());
@@ -64,9 +64,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
             DataGridUtil.SetName(this.PhoneColumn2,          ePatientListCol.PhoneNumber2.AsText());
             DataGridUtil.SetName(this.NameOfPhysicianColumn, ePatientListCol.NameOfPhysician.AsText());
             DataGridUtil.SetName(this.DiabetesTherapyType,   ePatientListCol.DiabetesTherapyType.AsText());
-            DataGridUtil.SetName(this.InsulinColumn,         ePatientListCol.InsulinType.AsText());
-            DataGridUtil.SetName(this.ShortActingInsulinColumn, ePatientListCol.InsulinShortActing.AsText());
-            DataGridUtil.SetName(this.LongActingInsulinColumn,  ePatientListCol.InsulinLongActing.AsText());
+            DataGridUtil.SetName(this.InsulinColumn,         ePatientListCol.Insulin.AsText());
+            DataGridUtil.SetName(this.ShortActingInsulinColumn, ePatientListCol.ShortActingInsulin.AsText());
+            DataGridUtil.SetName(this.LongActingInsulinColumn,  ePatientListCol.LongActingInsulin.AsText());
             DataGridUtil.SetName(this.NotesColumn,           ePatientListCol.Notes.AsText());
             DataGridUtil.SetName(this.Device1Column,          ePatientListCol.Device1.AsText());
             DataGridUtil.SetName(this.Device2Column,          ePatientListCol.Device2.AsText());

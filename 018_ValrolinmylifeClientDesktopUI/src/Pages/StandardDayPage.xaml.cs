@@ -342,9 +342,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
             foreach (var loEvent in poEventList)
             {
                 // ReSharper disable once StringLiteralTypo
-                if (loEvent.EventTypeId == (int)cEvent.eEventType.CGM ||
-                    loEvent.EventTypeId == (int)cEvent.eEventType.Glucose ||
-                    loEvent.EventTypeId == (int)cEvent.eEventType.Glucose_controlsol)
+                if (loEvent.EventTypeId == (int)Core.Common.eEventType.CGM ||
+                    loEvent.EventTypeId == (int)Core.Common.eEventType.Glucose ||
+                    loEvent.EventTypeId == (int)Core.Common.eEventType.Glucose_controlsol)
                 {
                     liGlucoseEventCount++;
                 }

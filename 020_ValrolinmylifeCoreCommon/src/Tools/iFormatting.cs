@@ -17,7 +17,7 @@ namespace Valrolin.mylife.Core.Common.Tools
 
         string GetFormattedDecimal(decimal pdValue);
 
-        string GetFormattedDecimal(decimal pdValue, int piDecimalPlaces);
+        string GetFormattedDecimal(decimal pdValue, int displayedDecimalPlaces);
 
         decimal GetBloodGlucoseInPreferredUnits(sBloodGlucose poValue);
 

@@ -42,7 +42,7 @@ namespace Valrolin.mylife.Client.Services.Reports.Distribution
             {
                 decimal dMiddle = (this.Upper + this.Lower) / 2;
 
-                if (this.mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.mmol_l)
+                if (this.mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MmolL)
                 {
                     dMiddle = sBloodGlucose.FromMgDl(dMiddle).AsMmolL;
                 }
@@ -104,7 +104,7 @@ namespace Valrolin.mylife.Client.Services.Reports.Distribution
                 decimal dLower = this.Lower;
 
                 // Convert mg/dl values to mmol/l
-                if (this.mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.mmol_l)
+                if (this.mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MmolL)
                 {
                     dLower = sBloodGlucose.FromMgDl(dLower).AsMmolL;
                     dUpper = sBloodGlucose.FromMgDl(dUpper).AsMmolL;

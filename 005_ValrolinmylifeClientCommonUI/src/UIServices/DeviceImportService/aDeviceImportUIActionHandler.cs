@@ -54,27 +54,27 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
         {
             switch (poEventArgs.ActionKind)
             {
-                case cDeviceImportUiActionEventArgs.eActionKind.eSelectionEmptyAndOwnerNotSelected:
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectOwnerWhenSelectionEmpty:
                     OnActionRequiredSelectionEmptyAndOwnerNotSelected(poEventArgs);
                     break;
 
-                case cDeviceImportUiActionEventArgs.eActionKind.eDeviceMappedToOtherPatient:
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectOwnerOrAssignNewOwner:
                     OnActionRequiredWhenDeviceMappedToOtherPatient(poEventArgs);
                     break;
 
-                case cDeviceImportUiActionEventArgs.eActionKind.eDeviceNotMapped:
+                case cDeviceImportUiActionEventArgs.eActionKind.AssignOwner:
                     OnActionRequiredWhenDeviceNotMapped(poEventArgs);
                     break;
 
-                case cDeviceImportUiActionEventArgs.eActionKind.eDataToBeFixed:
+                case cDeviceImportUiActionEventArgs.eActionKind.CorrectImportEventData:
                     OnActionRequiredWhenImportDataToBeFixed(poEventArgs);
                     break;
 
-                case cDeviceImportUiActionEventArgs.eActionKind.eSelectOtherDeviceType:
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectOtherDeviceTypeForDataImport:
                     OnActionRequiredSelectOtherDeviceImportType(poEventArgs);
                     break;
 
-                case cDeviceImportUiActionEventArgs.eActionKind.eSelectQuarovoPump:
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectQuarovoPump:
                     OnActionRequiredSelectQuarovoPump(poEventArgs);
                     break;
 
@@ -96,14 +96,14 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             var lodPcDateTimeOnReadout = poEventArgs.DeviceImportData.PcDateTimeOnReadout;
             // Duration() makes the difference absolute, so a device running 12 minutes fast or 12
             // minutes slow both give 12 minutes.
-            var lodTimeDifference = Duration.FromTicks(lodPcDateTimeOnReadout.Ticks - lodDeviceDateTimeOnReadout.Ticks).ToTimeSpan().Duration();
+            var lodTimeDifference = Duration.FromTicks(lodPcDateTimeOnReadout.ToUnixTimeTicks() - lodDeviceDateTimeOnReadout.ToUnixTimeTicks()).ToTimeSpan().Duration();
             
             // Exactly ten minutes or less is accepted silently.
             if (lodTimeDifference > TimeSpan.FromMinutes(10))
             {
                 var lsDeviceDateAndTime = moFormatting.GetShortDateAndTime(moDateTimeService.GetAsLocalDateTime(lodDeviceDateTimeOnReadout));
                 var lsLocalDateAndTime = moFormatting.GetShortDateAndTime(moDateTimeService.GetAsLocalDateTime(lodPcDateTimeOnReadout));
-                var lbOK = moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("ImportTimeDoesNotMatch") +  Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnDevice") + ":" + "\t" + lsDeviceDateAndTime + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnPC") + ":" + "\t" + lsLocalDateAndTime + Environment.NewLine, TypeOfMessage.eQuestion, MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("Cancel"), true);
+                var lbOK = moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("ImportTimeDoesNotMatch") +  Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnDevice") + ":" + "\t" + lsDeviceDateAndTime + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnPC") + ":" + "\t" + lsLocalDateAndTime + Environment.NewLine, TypeOfMessage.Question, MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("Cancel"), true);
                 // Closing the question without confirming counts as a cancel.
                 poEventArgs.UserCanceledAction = lbOK == false;
             }
@@ -135,7 +135,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
         {
             var loDevice = poEventArgs.Device;
             loDevice.DeviceId = Guid.NewGuid();
-            var loExecutionContext = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IExecutionContext>();
+            var loExecutionContext = CommonServiceLocator.ServiceLocator.Current.GetInstance<IExecutionContext>();
             var loLanguageService = loExecutionContext.LanguageService;
             var loDeviceMappedResult = moApplicationService.GetDialogService().ShowDeviceNotMapped(loDevice, moFormatting, moDeviceService, moMessageService, moUIPatientService, loExecutionContext, loLanguageService);
             poEventArgs.DeviceOwnerId = loDeviceMappedResult.DeviceOwnerId;
@@ -163,7 +163,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             // The device-type collection is indexed by type id here.
             var lsDeviceNameAndSerialNumber = loTypes[liDeviceType].Name + " " + lsSerialNumber;
 
-            var lbYesChange =  moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("DeviceAssignedToAnotherPatient"), MylifeTranslationDesigner.GetString("ConnectedDevice") + ": " + lsDeviceNameAndSerialNumber + " " + Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeSelectedPatient") + Environment.NewLine + MylifeTranslationDesigner.GetString("SelectedPatient") + ": " + lsPatientFullContactName + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeTo") + ": " + lsPatientName + Environment.NewLine + Environment.NewLine, TypeOfMessage.eQuestion, MylifeTranslationDesigner.GetString("Change"), MylifeTranslationDesigner.GetString("Cancel"), true);
+            var lbYesChange =  moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("DeviceAssignedToAnotherPatient"), MylifeTranslationDesigner.GetString("ConnectedDevice") + ": " + lsDeviceNameAndSerialNumber + " " + Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeSelectedPatient") + Environment.NewLine + MylifeTranslationDesigner.GetString("SelectedPatient") + ": " + lsPatientFullContactName + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeTo") + ": " + lsPatientName + Environment.NewLine + Environment.NewLine, TypeOfMessage.Question, MylifeTranslationDesigner.GetString("Change"), MylifeTranslationDesigner.GetString("Cancel"), true);
             if (lbYesChange)
             {
                 var loPatientToSwitchTo = moUIPatientService.GetPatientByID(poEventArgs.DeviceOwnerId);
@@ -190,7 +190,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             var fullNameOfPatient = patient.PatientFullName;
             var deviceOwnerId = patient.PatientId;
 
-            var lbYes = moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Confirmation"), string.Format(MylifeTranslationDesigner.GetString("Message_SelectOwnerXAndImportDataFromDevice"), fullNameOfPatient, poEventArgs.DeviceSerialNo), TypeOfMessage.eQuestion, true);
+            var lbYes = moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Confirmation"), string.Format(MylifeTranslationDesigner.GetString("Message_SelectOwnerXAndImportDataFromDevice"), fullNameOfPatient, poEventArgs.DeviceSerialNo), TypeOfMessage.Question, true);
 
             if (lbYes)
             {

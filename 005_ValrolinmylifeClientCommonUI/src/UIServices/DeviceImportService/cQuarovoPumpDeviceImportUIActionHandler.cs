@@ -1,7 +1,5 @@
 using System;
-using Valrolin.mylife.Client.DeviceImport.Interfaces;
 using Valrolin.mylife.Client.DeviceImport.Models;
-using Valrolin.mylife.Client.DeviceImport.Services;
 using Valrolin.mylife.Client.Services;
 using cDateTimeService = Valrolin.mylife.Client.Services.cDateTimeService;
 using Valrolin.mylife.Core.Common.Tools;

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Windows;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using System.IO;
 using Valrolin.mylife.Client.Entities;
 
@@ -93,20 +94,20 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             
             switch (moDeviceImportStateNotifier.CurrentImportState)
             {
-                case eImportState.eImporting:
+                case eImportState.Importing:
                     // The cancel action of the waiting screen stops the running import.
                     moWaitingForImportToComplete = new cWaitingForDeviceReadOutToComplete(() => { moDeviceImportApi.StopImportProcedure(); });
                     Messenger.Default.Send(moWaitingForImportToComplete, cWaitingForDeviceReadOutToComplete.MESSEGENER_TOKEN_WAITING_FOR_IMPORT);
                     break;
                 
-                case eImportState.ePostProcessing:
+                case eImportState.DataHasBeenRead:
                     if (moWaitingForImportToComplete != null)
                     {
                         moWaitingForImportToComplete.CancelButtonVisible = true;
                     }
                     break;
 
-                case eImportState.eFinished:
+                case eImportState.ImportEnded:
 
                     if (moWaitingForImportToComplete != null)
                     {
@@ -253,7 +254,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             if (LOCK_IMPORT)
             {
                 moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Information"), MylifeTranslationDesigner.GetString("Err_SyncIsRunning"),
-                    TypeOfMessage.eOk);
+                    TypeOfMessage.None);
                 return;
             }
             try
@@ -264,7 +265,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
                 // imports.
                 using (new cBGMDeviceImportUIActionHandler(poBGMeter, moDeviceImportApi, moUIPatientService, moMessageService, moDeviceService, moApplicationService, moFormatting, moDateTimeService))
                 {
-                    await moDeviceImportApi.ExecuteImportProcedure(moUIPatientService.GetActivePatient().PatientId, eImportKind.eBgMeter);
+                    await moDeviceImportApi.ExecuteImportProcedure(moUIPatientService.GetActivePatient().PatientId, eImportKind.OtherDevices);
                 }
             }
             finally
@@ -289,7 +290,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             {
                 moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Information"),
                     MylifeTranslationDesigner.GetString("Err_SyncIsRunning"),
-                    TypeOfMessage.eOk);
+                    TypeOfMessage.None);
                 return;
             }
             // The patient id is captured before the import begins, so the import keeps using it
@@ -302,7 +303,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
                 moUIPatientService.SetPatientChangeAvailability(false);
                 using (new cQuarovoPumpDeviceImportUIActionHandler(poPump.SerialNumber, poPump.MacAddress, pbAldreadyDiscovered, moDeviceImportApi, moUIPatientService, moMessageService, moDeviceService, moApplicationService, moFormatting, moDateTimeService))
                 {
-                    await moDeviceImportApi.ExecuteImportProcedure(loActivePatientId, eImportKind.eQuarovoPump);
+                    await moDeviceImportApi.ExecuteImportProcedure(loActivePatientId, eImportKind.QuarovoPump);
                 }
             }
             catch(Exception e)
@@ -326,37 +327,37 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
 
             switch (poDialogMessageEventArgs.Image)
             {
-                case eMessageBoxImage.eError:
-                    loTypeOfMessage = TypeOfMessage.eError;
+                case eMessageBoxImage.Error:
+                    loTypeOfMessage = TypeOfMessage.Error;
                     break;
 
-                case eMessageBoxImage.eQuestion:
-                    loTypeOfMessage = TypeOfMessage.eQuestion;
+                case eMessageBoxImage.Question:
+                    loTypeOfMessage = TypeOfMessage.Question;
                     break;
 
-                case eMessageBoxImage.eWarning:
-                    loTypeOfMessage = TypeOfMessage.eWarning;
+                case eMessageBoxImage.Warning:
+                    loTypeOfMessage = TypeOfMessage.Warning;
                     break;
 
-                case eMessageBoxImage.eInformation:
-                    loTypeOfMessage = TypeOfMessage.eInformation;
+                case eMessageBoxImage.Information:
+                    loTypeOfMessage = TypeOfMessage.Information;
                     break;
 
                 default:
                     // Image values not listed here fall back to a plain OK message.
-                    loTypeOfMessage = TypeOfMessage.eOk;
+                    loTypeOfMessage = TypeOfMessage.None;
                     break;
             }
 
-            var lbButtonYesNo = (eMessageBoxButton.eOk != poDialogMessageEventArgs.Button);
+            var lbButtonYesNo = (eMessageBoxButton.OK != poDialogMessageEventArgs.Button);
 
             if (moMessageService.DisplayMessage(poDialogMessageEventArgs.Caption, poDialogMessageEventArgs.Content, loTypeOfMessage, lbButtonYesNo))
             {
-                poDialogMessageEventArgs.Result = eMessageBoxResult.eOk_Yes;
+                poDialogMessageEventArgs.Result = eMessageBoxResult.OK;
             }
             else
             {
-                poDialogMessageEventArgs.Result = eMessageBoxResult.eCancel_No;
+                poDialogMessageEventArgs.Result = eMessageBoxResult.Cancel;
             }
         }
 
@@ -374,7 +375,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
         /// </summary>
         private bool IsPortSelectionNeeded(cDeviceImportDorbetiaDevice poSelectedBGM)
         {
-            return poSelectedBGM.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.eComPort || poSelectedBGM.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.eUsb;
+            return poSelectedBGM.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.ComPort || poSelectedBGM.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.USB;
         }
     }
 }

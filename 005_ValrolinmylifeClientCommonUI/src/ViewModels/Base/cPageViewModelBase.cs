@@ -3,9 +3,7 @@ using GalaSoft.MvvmLight;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common.Tools;
 using NodaTime;
-using Valrolin.mylife.Core.Common.Tools.NodaTimeExtensions;
 using GalaSoft.MvvmLight.Messaging;
-using Valrolin.myLife.Client.Entities.Navigation;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.UIServices;
 

@@ -9,6 +9,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Base
         // ReSharper disable once InconsistentNaming
         // ReSharper disable once VariableHidesOuterVariable
         protected cLanguageService gk;
+        protected cLanguageService LanguageService => gk;
 
         [Obsolete("This constructor is only added, that the viewmodel can be referenced from a usercontrol in xaml. Do NOT use it in code, it will raise an Exception!", false)]
         protected cViewModelBase()

@@ -30,18 +30,18 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             this.moDateTimeService = poDateTimeService;
             this.moListOfMonths = new List<string>
             {
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.January)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.February)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.March)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.April)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.May)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.June)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.July)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.August)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.September)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.Oktober)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.November)),
-                MylifeTranslationDesigner.GetString(nameof(Core.Common.Application.Resources.Lang.December))
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.January)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.February)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.March)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.April)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.May)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.June)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.July)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.August)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.September)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.Oktober)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.November)),
+                MylifeTranslationDesigner.GetString(nameof(MylifeTranslation.December))
             };
 
             var tdtNow = this.moDateTimeService.NowWithTrimmedMillisAsLocalDateTime.ToDateTimeUnspecified();

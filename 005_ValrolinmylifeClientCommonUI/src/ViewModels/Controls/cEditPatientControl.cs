@@ -109,7 +109,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 SelectedGender = moGenderValues.First();
             }
-            else if (moPatient.Gender == eGender.female)
+            else if (moPatient.Gender == eGender.Female)
             {
                 SelectedGender = moGenderValues.ElementAt(1);
             }
@@ -191,13 +191,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 // Gender is found by an ordinal comparison of the translated display text. Any
                 // entry that matches neither translation, including "Choose", maps to eUnknown,
                 // and validation then rejects eUnknown.
-                if (String.CompareOrdinal(value.Model, eGender.male.GetTranslation()) == 0)
+                if (String.CompareOrdinal(value.Model, eGender.Male.GetTranslation()) == 0)
                 {
-                    lenGender = eGender.male;
+                    lenGender = eGender.Male;
                 }
-                else if (String.CompareOrdinal(value.Model, eGender.female.GetTranslation()) == 0)
+                else if (String.CompareOrdinal(value.Model, eGender.Female.GetTranslation()) == 0)
                 {
-                    lenGender = eGender.female;
+                    lenGender = eGender.Female;
                 }
                 moPatient.Gender = lenGender;
             }
@@ -328,12 +328,12 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 {
                     moPatient.PatientConsentConfirmedDate = mdtPatientConsentTimeStamp;
                 }
-                var leActivityType = eActivities.PatientAdded;
+                var leActivityType = eActivities.AddedPatient;
                 lActivity = cActivity.GetActivityFromPatient(moPatient, leActivityType);
             }
             else //Edited Patient
             {
-                var leActivityType = eActivities.PatientEdited;
+                var leActivityType = eActivities.EditedPatient;
                 // An edit is logged from the state before the edit, while an addition is logged
                 // from the new patient.
                 lActivity = cActivity.GetActivityFromPatient(moOldPatient, leActivityType);
@@ -373,7 +373,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 if (lbPatientExists != null && lbPatientExists.Value)
                 {
                     if (lPatient!=null)
-                        moAuditlogService.AddActivity(cActivity.GetActivityFromPatient(lPatient.Patient, eActivities.PatientSelected));
+                        moAuditlogService.AddActivity(cActivity.GetActivityFromPatient(lPatient.Patient, eActivities.SelectedPatient));
                     moUIPatientService.SelectPatientByID(lPatient.Patient.Id);
 
                     // After switching patients, the app navigates to the dashboard.

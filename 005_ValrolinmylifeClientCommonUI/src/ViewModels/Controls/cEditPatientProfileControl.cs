@@ -31,6 +31,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         private bool mbContinuousValidationEnabled;
         private cPatientProfile moProfileBackup;
         private readonly iFormatting moFormatting;
+        private cLanguageService mtLanguageService;
         private readonly cPatientProfile moPatientProfile;
         private readonly eBloodGlucoseUnit mePreferredBloodGlucoseUnit;
         private readonly eTimeFormat mePreferredTimeFormat;
@@ -819,7 +820,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             // The minimum for the target lower bound is compared in the user's own unit. In mg/dL
             // it is 60; in mmol/L it is 3.3. This way the boundary is the number the user actually
             // sees.
-            if (PreferredBloodGlucoseUnit == eBloodGlucoseUnit.mg_dL)
+            if (PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
                 if (moPatientProfile.GlucoseTargetLower.AsMgDl < sBloodGlucose.FromMgDl((decimal)60).AsMgDl)
                 {

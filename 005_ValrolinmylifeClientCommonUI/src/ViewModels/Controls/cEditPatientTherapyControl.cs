@@ -113,7 +113,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       {
         MylifeTranslationDesigner.GetString("Choose"),
         eDiabetesType.Type2Diabetes.GetTranslation(),
-        eDiabetesType.Type1Diabetes.GetTranslation(),
+        eDiabetesType.Diabetes1.GetTranslation(),
         eDiabetesType.GestationalDiabetes.GetTranslation(),
         eDiabetesType.Other.GetTranslation()
       }, (IComparer<string>)new cNoSortingComparer());
@@ -123,7 +123,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(0);
       else if (this.moPatientTherapy.DiabetesType == eDiabetesType.Type2Diabetes)
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(1);
-      else if (this.moPatientTherapy.DiabetesType == eDiabetesType.Type1Diabetes)
+      else if (this.moPatientTherapy.DiabetesType == eDiabetesType.Diabetes1)
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(2);
       else if (this.moPatientTherapy.DiabetesType == eDiabetesType.GestationalDiabetes)
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(3);

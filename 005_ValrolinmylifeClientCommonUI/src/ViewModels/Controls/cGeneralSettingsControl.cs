@@ -111,9 +111,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 // The 400 mg/dL bound is formatted in the unit currently selected, with the
                 // translated unit name appended.
                 var lowerBoundChartSetting = sBloodGlucose.FromMgDl(400);
-                return (SelectedBloodGlucoseUnit == eBloodGlucoseUnit.mmol
-                            ? lowerBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.mmol) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol")
-                            : lowerBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.mg_dl) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl"));
+                return (SelectedBloodGlucoseUnit == eBloodGlucoseUnit.MmolL
+                            ? lowerBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.MmolL) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol")
+                            : lowerBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.MG_DL) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl"));
             }
         }
 
@@ -130,9 +130,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 // The 600 mg/dL bound is formatted the same way as the lower one.
                 var upperBoundChartSetting = sBloodGlucose.FromMgDl(600);
-                return (SelectedBloodGlucoseUnit == eBloodGlucoseUnit.mmol
-                            ? upperBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.mmol) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol")
-                            : upperBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.mg_dl) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl"));
+                return (SelectedBloodGlucoseUnit == eBloodGlucoseUnit.MmolL
+                            ? upperBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.MmolL) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol")
+                            : upperBoundChartSetting.GetAsTextInUnits(eBloodGlucoseUnit.MG_DL) + " " + MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl"));
             }
         }
 
@@ -325,6 +325,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
 
         #region Combobox – Units
+        private eBloodGlucoseUnit meSelectedBloodGlucoseUnit;
+        private eWeightUnit meSelectedWeightUnit;
+        private eHeightUnit meSelectedHeightUnit;
+        private eTimeFormat meSelectedTimeFormat;
 
         public eBloodGlucoseUnit SelectedBloodGlucoseUnit
         {
@@ -571,7 +575,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 // If the update throws, the exception is shown and the baseline stays as it was.
                 // The pending edits remain on screen.
-                moExecutionContext.UpdateUserPreferencesTo(moNewSettings, backupCopy: true);
+                moExecutionContext.UpdateUserPreferencesTo(moNewSettings, pbCalledFromSettings: true);
             }
             catch (Exception oExc)
             {
@@ -590,7 +594,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             // application's own assembly is started and this one is asked to shut down.
             if (mbDirectoryPathHasChanged)
             {
-                moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("RestartRequired"), MylifeTranslationDesigner.GetString("RestartApplication"), TypeOfMessage.Info, false);
+                moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("RestartRequired"), MylifeTranslationDesigner.GetString("RestartApplication"), TypeOfMessage.Information, false);
                 Process.Start(System.Windows.Application.ResourceAssembly.Location);
                 System.Windows.Application.Current.Shutdown();
             }

@@ -376,7 +376,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                             var accountPath = cCommonContants.LOCAL_APPLICATION_DATA_PATH; 
                             cMylifeProtocolParser.STARTUP_PATIENT_ONLINE_GUID = Guid.Empty;
                             cMylifeProtocolParser.STARTUP_DEVICETYPE = string.Empty;
-                            var result = moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("AccountsDiffer"), string.Format(MylifeTranslationDesigner.GetString("AccountsDifferContent"), accountPath), TypeOfMessage.Errormessage, true);
+                            var result = moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("AccountsDiffer"), string.Format(MylifeTranslationDesigner.GetString("AccountsDifferContent"), accountPath), TypeOfMessage.Error, true);
                             // Confirming the message sends the user to the settings page.
                             // Dismissing it leaves no patient selected.
                             if(result)
@@ -435,7 +435,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 if(moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Error"),
                     MylifeTranslationDesigner.GetString("PatientFolderNotFound"),
-                        TypeOfMessage.Errormessage, true) == true )
+                        TypeOfMessage.Error, true) == true )
                 {
                     System.Windows.Forms.FolderBrowserDialog loFolderDialog = new System.Windows.Forms.FolderBrowserDialog();
                     var loPreferences = moExecutionContext.GetUserPreferences();

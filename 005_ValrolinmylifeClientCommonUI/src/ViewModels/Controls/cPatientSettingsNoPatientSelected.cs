@@ -1,7 +1,6 @@
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.Controls;
 using Valrolin.mylife.Client.CommonUI.Messages;
-using Valrolin.mylife.Client.CommonUI.Misc;
 using Valrolin.mylife.Client.CommonUI.SortingComparer;
 using Valrolin.mylife.Client.CommonUI.UIServices;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Base;
@@ -335,7 +334,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 // The audit entry is written before the delete, so it exists even if deletion then
                 // fails.
-                this.moAuditLogService.AddActivity(cActivity.GetActivityFromPatient(loPatient, eActivities.PatientDeleted, ""));
+                this.moAuditLogService.AddActivity(cActivity.GetActivityFromPatient(loPatient, eActivities.DeletedPatient, ""));
             }
             this.moUIPatientService.DeletePatient(loPatient);
             var loPatientList = this.moUIPatientService.GetAllPatients();
@@ -358,7 +357,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         private bool ConfirmDeletePatient()
         {
             string lcMessageContent = string.Format(MylifeTranslation.AreYouSureYouWantToDeletePatientX, this.SelectedObject.Model.PatientNameWithBirthDate);
-            return this.moMessageService.DisplayMessage(MylifeTranslation.ConfirmDelete, lcMessageContent, TypeOfMessage.YesNo, true);
+            return this.moMessageService.DisplayMessage(MylifeTranslation.ConfirmDelete, lcMessageContent, TypeOfMessage.Question, true);
         }
 
         public cModelSorter<cPatientPresenter> PatientsCollection { get; private set; }
@@ -408,7 +407,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             Messenger.Default.Send<cNavigateToViewModelMessage>(new cNavigateToViewModelMessage() { GoToViewModel = typeof(cDashboardPage) });
             if (this.SelectedObject != null && this.SelectedObject.Model.Patient != null)
             {
-                this.moAuditLogService.AddActivity(cActivity.GetActivityFromPatient(this.SelectedObject.Model.Patient, eActivities.PatientOpening, ""));
+                this.moAuditLogService.AddActivity(cActivity.GetActivityFromPatient(this.SelectedObject.Model.Patient, eActivities.SelectedPatient, ""));
             }
            
         }

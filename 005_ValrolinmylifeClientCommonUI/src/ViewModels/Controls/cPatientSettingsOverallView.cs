@@ -3,7 +3,6 @@ using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Base;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Pages;
-using Valrolin.mylife.Client.CommonUI.Views.Pages;
 using Valrolin.mylife.Client.Entities.BoluscalcSettings;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;

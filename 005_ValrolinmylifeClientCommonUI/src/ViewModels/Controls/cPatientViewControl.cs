@@ -353,7 +353,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                     // scaled just like a glucose reading.
                     var loBg = new sBloodGlucose(poCorrectionFactor.CorrectionFactorValueInMgPerDlPerU, eBGValueType.GlucoseConcentrationInMGDL);
                     decimal lnBg;
-                    if (mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MMOL)
+                    if (mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MmolL)
                     {
                         lnBg = loBg.AsMmolL;
                     }
@@ -399,7 +399,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                     var loBg = new sBloodGlucose(poTargetBG.TargetBGValueInMgPerDl, eBGValueType.GlucoseConcentrationInMGDL);
                     decimal  lnBg;
 
-                    if (mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MMOL)
+                    if (mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MmolL)
                     {
                         lnBg = loBg.AsMmolL;
                     }

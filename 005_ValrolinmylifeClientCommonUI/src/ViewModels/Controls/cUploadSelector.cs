@@ -4,7 +4,7 @@ using System.Dynamic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.SortingComparer;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;

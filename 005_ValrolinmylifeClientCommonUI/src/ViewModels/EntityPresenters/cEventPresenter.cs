@@ -8,7 +8,6 @@ using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.mylife.Core.DI;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
 {
@@ -416,7 +415,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
               return MylifeTranslationDesigner.GetString("BGLow");
 
             //show decimal point only if blood glucose values are displayed in mmol/l
-            if (mePreferredBgUnit == eBloodGlucoseUnit.mg_dl)
+            if (mePreferredBgUnit == eBloodGlucoseUnit.MG_DL)
             {
               //no decimal
               return Math.Round(Event.GetValueAsDecimal(moFormatting), 0).ToString();

@@ -1,6 +1,5 @@
 using System;
 using Valrolin.mylife.Client.PDFReport.Model;
-using Valrolin.mylife.Core.DI;
 using Valrolin.mylife.Core.Common.Tools;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters

@@ -5,7 +5,6 @@ using Valrolin.mylife.Client.Report.Calculator;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.mylife.Core.DI;
 using Valrolin.mylife.Core.Logging;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters

@@ -292,7 +292,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 // holds the one-byte placeholder.
                 string tSupTicketID = await this.moOnlineDataSource.SendSupportDetails(loSupInfoFile, loSettingsFile, loSystemInfo, (int)this.moApplicationService.GetPlatform(), loUserPrefs.InstallationCountryName);
 
-                this.moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("SupportTicket"), string.Format(MylifeTranslationDesigner.GetString("SupportMessage"), tSupTicketID), TypeOfMessage.Info, false);
+                this.moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("SupportTicket"), string.Format(MylifeTranslationDesigner.GetString("SupportMessage"), tSupTicketID), TypeOfMessage.Information, false);
             }
             catch (Exception loEx)
             {

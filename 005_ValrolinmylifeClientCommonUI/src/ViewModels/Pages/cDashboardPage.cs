@@ -9,14 +9,12 @@ using System.Threading.Tasks;
 using System.Windows.Data;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.Messages;
-using Valrolin.mylife.Client.CommonUI.Services;
 using Valrolin.mylife.Client.CommonUI.UIServices;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Base;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Reports;
 using Valrolin.mylife.Client.Entities;
-using Valrolin.mylife.Client.Entities.Enums;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
@@ -234,9 +232,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             // this branch and its info message no longer run on later constructions.
             if (userPreferences.PreferredNutritionUnit == eNutritionUnit.BreadUnit)
             {
-                userPreferences.PreferredNutritionUnit = eNutritionUnit.CarbohydrateExchange;
+                userPreferences.PreferredNutritionUnit = eNutritionUnit.BE;
                 moExecutionContext.UpdateUserPreferencesTo(userPreferences, false);
-                moMessagingService.DisplayMessage(string.Empty, MylifeTranslationDesigner.GetString("NoBEUnitAvailable"), TypeOfMessage.Info);
+                moMessagingService.DisplayMessage(string.Empty, MylifeTranslationDesigner.GetString("NoBEUnitAvailable"), TypeOfMessage.Information);
             }
             // Blocks the constructor for up to ten minutes while the patient list syncs. When the
             // sync preconditions fail, tStartSynch stays null and there is no wait. The flag
@@ -340,9 +338,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
 
                     // Only a positive answer navigates to the dashboard switch in settings. Either
                     // way the method returns without a device import.
-                    if (await moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("AccountsDiffer"),
+                    if (moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("AccountsDiffer"),
                         string.Format(MylifeTranslationDesigner.GetString("AccountsDifferContent"), lsAccount),
-                        TypeOfMessage.StayBack))
+                        TypeOfMessage.Question))
                     {
                         MessengerInstance.Send(new cNavigateToViewModelMessage()
                         {

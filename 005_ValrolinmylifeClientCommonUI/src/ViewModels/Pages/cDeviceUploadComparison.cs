@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight;
-using Valrolin.mylife.Client.CommonUI.Code.Helper;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;

@@ -399,7 +399,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             // Always carbohydrates, whatever the user's preferred nutrition unit.
             get
             {
-               return eNutritionUnit.CARBS;
+               return eNutritionUnit.Carbohydrate;
             }
         }
 
@@ -828,7 +828,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                                 item =>
                                 new cEventPresenter(
                                     item,
-                                    this.moFormatting,
+                                    moFormatting,
                                     this.moDateTimeService,
                                     loPatientEventTypeCollection,
                                     lePreferredBGUnit,
@@ -860,7 +860,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                             this.moDateTimeService.DateTimeToLocalDate(this.DateControl.DateFrom.Value),
                             this.moDateTimeService.DateTimeToLocalDate(this.DateControl.DateTo.Value),
                             this.moDateTimeService,
-                            this.moFormatting,
+                            moFormatting,
                             loPatient.Patient.PatientProfile);
                     }
                     else
@@ -873,7 +873,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                             this.moDateTimeService.DateTimeToLocalDate(this.DateControl.DateFrom.Value),
                             this.moDateTimeService.DateTimeToLocalDate(this.DateControl.DateTo.Value),
                             this.moDateTimeService,
-                            this.moFormatting,
+                            moFormatting,
                             loPatient.Patient.PatientProfile);
                     }
                 }
@@ -1221,7 +1221,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
 
             cEventPresenter loNewEvent = new cEventPresenter(
                 poEvent,
-                this.moFormatting,
+                moFormatting,
                 this.moDateTimeService,
                 loPatientEventTypeCollection,
                 lePreferredBGUnit,

@@ -25,9 +25,7 @@ using Valrolin.mylife.Core.Logging;
 using Valrolin.mylife.Core.Common.Tools;
 using Microsoft.Win32;
 using Valrolin.mylife.Client.CommonUI.Code;
-using Valrolin.mylife.Client.PDFReport.cnt;
 using Valrolin.mylife.Client.PDFReport.Model;
-using Valrolin.mylife.Client.PDFReport.PageContents;
 using Valrolin.mylife.Core.ToggleSwitch;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages

@@ -15,8 +15,6 @@ using Valrolin.mylife.Client.CommonUI.Converter;
 using Valrolin.mylife.Client.Charts.Charts;
 using GalaSoft.MvvmLight.Command;
 using Valrolin.mylife.Client.Services.Reports;
-using Valrolin.mylife.Data.Entities.Extensions;
-using Valrolin.mylife.Client.Services.Constants;
 using Valrolin.mylife.Client.CommonUI.Messages;
 
 
@@ -296,7 +294,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         
         private bool IsPatientPenMode(cPatient poPatient)
         {
-            return poPatient.PatientTherapy.DiabetesTherapyType == global::Valrolin.mylife.Core.Common.eDiabetesTherapyType.ePenTreatment;
+            return poPatient.PatientTherapy.DiabetesTherapyType == global::Valrolin.mylife.Core.Common.eDiabetesTherapyType.MDI;
         }
 
         private cStatisticsResult moStatistics;

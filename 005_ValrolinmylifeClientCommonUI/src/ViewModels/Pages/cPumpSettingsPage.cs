@@ -5,13 +5,8 @@ using System.Linq;
 using System.Windows;
 using NodaTime;
 using Valrolin.mylife.Client.CommonUI.Code;
-using Valrolin.mylife.Client.CommonUI.Code.Device;
-using Valrolin.mylife.Client.CommonUI.DialogModel;
-using Valrolin.mylife.Client.CommonUI.DialogModel.ShowDetails;
-using Valrolin.mylife.Client.CommonUI.Resources;
 using Valrolin.mylife.Client.CommonUI.SortingComparer;
 using Valrolin.mylife.Client.CommonUI.UIServices;
-using Valrolin.mylife.Client.CommonUI.UIServices.BloodGlucoseRangeBE;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Base;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.Entities;
@@ -24,8 +19,6 @@ using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
 using Valrolin.mylife.Core.Common.Time;
-using Valrolin.mylife.Core.Common.Tools.ActionTrigger;
-using Valrolin.mylife.Core.Common.Tools.ApplicationFuncLogging;
 using Valrolin.mylife.Core.Logging;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
@@ -442,9 +435,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         {
             switch (poBolusCalcSettings.IOBHandlingMode)
             {
-                case eIOBHandlingMode.UseOnlyIOBForCorrection:
+                case eIOBHandlingMode.SubtractFromCorrectionAndMeal:
                     return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrectionAndMeal");
-                case eIOBHandlingMode.UseAllIOBForCorrectionAndMeal:
+                case eIOBHandlingMode.SubtractFromCorrectionOnly:
                     return MylifeTranslationDesigner.GetString("UI_SubtractFromCorrection");
                 default:
                     return MylifeTranslationDesigner.GetString("NoContextDefined");
@@ -464,7 +457,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         /// </summary>
         private void SetEmptyRow(CalcType poCalcType)
         {
-            var tsTimePeriod = moExecutionContext.GetUserPreferences().PreferredTimeFormat == eTimeFormat.HH_MM_am_pm ? "12:00am - 11:59pm" : "00:00 - 24:00";
+            var tsTimePeriod = moExecutionContext.GetUserPreferences().PreferredTimeFormat == eTimeFormat.AmPm ? "12:00am - 11:59pm" : "00:00 - 24:00";
             var tsTime = cConstantsPC.EMPTY_PLACEHOLDER;
 
             switch (poCalcType)
@@ -568,7 +561,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         {
             var tcBloodGlucose = new sBloodGlucose(pdValue);
             var tsTranslation = mePreferredBloodGlucoseUnit.GetTranslation();
-            return mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.mgdl ? string.Format("{0} {1}", tcBloodGlucose.AsMgDl, tsTranslation) : string.Format("{0} {1}", tcBloodGlucose.AsMmolL, tsTranslation);
+            return mePreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? string.Format("{0} {1}", tcBloodGlucose.AsMgDl, tsTranslation) : string.Format("{0} {1}", tcBloodGlucose.AsMmolL, tsTranslation);
         }
 
         private string GetBCTimeRangeFormat(long poStartTime, long poEndTime)
@@ -599,7 +592,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         private string GetTime(LocalTime poLocalTime)
         {
             var tdDateTime = new DateTime(1991, 11, 06, poLocalTime.Hour, poLocalTime.Minute, poLocalTime.Second);
-            return moExecutionContext.GetUserPreferences().PreferredTimeFormat == eTimeFormat.HH_MM_am_pm ? tdDateTime.ToString("hh:mm tt", CultureInfo.InvariantCulture) : tdDateTime.ToString("HH:mm", CultureInfo.InvariantCulture);
+            return moExecutionContext.GetUserPreferences().PreferredTimeFormat == eTimeFormat.AmPm ? tdDateTime.ToString("hh:mm tt", CultureInfo.InvariantCulture) : tdDateTime.ToString("HH:mm", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

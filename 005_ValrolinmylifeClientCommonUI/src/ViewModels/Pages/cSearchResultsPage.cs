@@ -256,7 +256,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 }
                 // Reached only when both results are events, because CompareByType returned 0 and
                 // they are not both patients.
-                return CompareLongs(x.EventPresenter.Event.EventDateTime.Ticks, y.EventPresenter.Event.EventDateTime.Ticks);
+                return CompareLongs(x.EventPresenter.Event.EventDateTime.ToUnixTimeTicks(), y.EventPresenter.Event.EventDateTime.ToUnixTimeTicks());
             }
 
             private int CompareByTypeAndName(cSearchResultPresenter x, cSearchResultPresenter y)
@@ -286,7 +286,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                     return liResult;
                 }
 
-                return CompareLongs(x.Event.EventDateTime.Ticks, y.Event.EventDateTime.Ticks);
+                return CompareLongs(x.Event.EventDateTime.ToUnixTimeTicks(), y.Event.EventDateTime.ToUnixTimeTicks());
             }
 
             /// <summary>
@@ -402,7 +402,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             var loPreferredNutritionUnit = moExecutionContext.GetUserPreferences().PreferredNutritionUnit;
             //Search in all events
             cSearchResultPresenter[] searchResultPresenters = Array.ConvertAll(
-                moEventService.FindEventsBy(ptSearchTerm, poPatientId), item => new cSearchResultPresenter(new cEventPresenter(item, moFormatting, moDateTimeService, loEventTypes, lePreferredBGUnit, loPreferredNutritionUnit), null, ptSearchTerm));
+                moEventService.FindEventsBy(ptSearchTerm, poPatientId), item => new cSearchResultPresenter(new cEventPresenter(item, gj, moDateTimeService, loEventTypes, lePreferredBGUnit, loPreferredNutritionUnit), null, ptSearchTerm));
             // The list is cleared before filling, so each search replaces the previous results
             // instead of adding to them.
             moMatchingObjects.Clear();

@@ -141,13 +141,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         {
             if (peSelectedView == eSettingsViews.General)
             {
-                CurrentView = new cGeneralSettingsControl(moFormatting, moLanguageService, moExecutionContext,
+                CurrentView = new cGeneralSettingsControl(gk, gj, moExecutionContext,
                     moOnlineService, moPatientPage, moMessageService, moDataSources.GetDistributorDataSource(),
                     moManufacturerEventTypes, moPatientService);
             }
             else if (peSelectedView == eSettingsViews.Dashboard)
             {
-                CurrentView = new cDashboardSettingsControl(moFormatting, moLanguageService, moExecutionContext,
+                CurrentView = new cDashboardSettingsControl(gk, gj, moExecutionContext,
                     moOnlineService, moPatientPage, moMessageService, moDataSources.GetDistributorDataSource(),
                     moManufacturerEventTypes, moPatientService);
             }
@@ -156,8 +156,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 // Preferences are read when the view is switched, so the profile editor uses the
                 // current default profile, glucose unit and time format.
                 cUserPreferences loPref = moExecutionContext.GetUserPreferences();
-                CurrentView = new cEditPatientProfileControl(moLanguageService, loPref.DefaultPatientProfile,
-                    loPref.PreferredBloodGlucoseUnit, loPref.PreferredTimeFormat, moFormatting, null, null, false, null, moExecutionContext, null, null);
+                CurrentView = new cEditPatientProfileControl(gj, loPref.DefaultPatientProfile,
+                    loPref.PreferredBloodGlucoseUnit, loPref.PreferredTimeFormat, gk, null, null, false, null, moExecutionContext, null, null);
             }
 
             SelectedView = peSelectedView;

@@ -177,7 +177,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Reports
 			List<cEventBg> pAfterEvents;
 	
 			// Only pre-meal and post-meal events are queried.
-			var minMealEvents = new[] { (int) cEvent.eEventType.PreMeal, (int) cEvent.eEventType.PostMeal }.ToArray();
+			var minMealEvents = new[] { (int) Core.Common.eEventType.PreMeal, (int) Core.Common.eEventType.PostMeal }.ToArray();
 			var pFilterPredicate = Valrolin.mylife.Client.Services.cDataSourcePredicates.GetEventsWithGivenEventTypeIDsQuery(
 				poPatient.PatientProfile, moFilterSettings, moDateTimeService, minMealEvents);
 	

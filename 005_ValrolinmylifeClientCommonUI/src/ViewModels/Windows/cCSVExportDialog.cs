@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
-using Valrolin.mylife.Client.Entities.EventTrackingClasses;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using System;

@@ -9,6 +9,7 @@ using System.Windows.Data;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using NodaTime;
+using Duration = NodaTime.Duration;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using Valrolin.mylife.Client.DeviceImport.Models;
@@ -58,8 +59,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
         {
             // Positive when the PC clock is ahead of the device clock, negative when the device is
             // ahead. For example, PC 10:15 and device 10:00 gives plus 15 minutes.
-            moClockDifferenceBetweenPcAndDevice = Duration.FromTicks(poDeviceImportData.PcDateTimeOnReadout.Ticks -
-                                                                     poDeviceImportData.DeviceDateTimeOnReadout.Ticks);
+            moClockDifferenceBetweenPcAndDevice = Duration.FromTicks(poDeviceImportData.PcDateTimeOnReadout.ToUnixTimeTicks() -
+                                                                     poDeviceImportData.DeviceDateTimeOnReadout.ToUnixTimeTicks());
             moDeviceImportData = poDeviceImportData;
             moFormatting = poFormatting;
             moDateTimeService = poDateTimeService;
@@ -270,7 +271,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             // window open.
             if (!moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("Warning"),
                 MylifeTranslationDesigner.GetString("Message_ClosingWindowWillCancelImport") + Environment.NewLine +
-                MylifeTranslationDesigner.GetString("Message_DoYouWantToCloseThisWindow"), TypeOfMessage.YesNo, true))
+                MylifeTranslationDesigner.GetString("Message_DoYouWantToCloseThisWindow"), TypeOfMessage.Question, true))
             {
                 return;
             }

@@ -136,7 +136,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                  ,MylifeTranslationDesigner.GetString("Message_ClosingWindowWillCancelImport")
                  +Environment.NewLine
                  +MylifeTranslationDesigner.GetString("Message_DoYouWantToCloseThisWindow")
-                 ,TypeOfMessage.WarningQuestion,true)) 
+                 ,TypeOfMessage.Question,true)) 
              {
                 CancelAction();
              }
@@ -148,7 +148,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                 MylifeTranslationDesigner.GetString("Confirmation"), 
                 string.Format(
                     MylifeTranslationDesigner.GetString("AreYouSureToChangeOwnerFromXToY"),
-                    moOwnerOfDevice.PatientFullName, moCurrentPatient.PatientFullName)))
+                    moOwnerOfDevice.PatientFullName, moCurrentPatient.PatientFullName), TypeOfMessage.Question, true))
             {
 
                 // Removed from the old owner before being added to the new one, so the device is

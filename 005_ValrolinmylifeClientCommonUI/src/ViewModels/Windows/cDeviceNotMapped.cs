@@ -143,7 +143,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                     MylifeTranslationDesigner.GetString("Message_ClosingWindowWillCancelImport")
                     +Environment.NewLine
                     +MylifeTranslationDesigner.GetString("Message_DoYouWantToCloseThisWindow"),
-                    TypeOfMessage.WarningQuestion,true);
+                    TypeOfMessage.Question,true);
         }
 
         private void OnAssignDeviceToCurrentPatientAction()

@@ -475,7 +475,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                     }
                     else if (Event.EventTypeId == cManufacturerEventTypes.FoodId)
                     {
-                        if (moPreferredNutritionUnit == eNutritionUnit.CarbonHydrateExchange)
+                        if (moPreferredNutritionUnit == eNutritionUnit.BE)
                         {
                             value = moFormatting.GetFormattedDecimal(RoundTo(result, 1));
                         }
@@ -606,10 +606,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                     // the amount.
                     if (mbIsNewEvent)
                     {
-                        eventAsBusinessEntity = cEventBolus.FromValue(result, eBolusType.MealBolus, false, false, 
+                        eventAsBusinessEntity = cEventBolus.FromValue(result, eBolusType.Meal, false, false, 
                             Decimal.Zero, Decimal.Zero, Decimal.Zero, Decimal.Zero, Decimal.Zero, 
                             Decimal.Zero, Decimal.Zero, Decimal.Zero, Decimal.Zero, Decimal.Zero,
-                            Decimal.Zero, Decimal.Zero, eIOBHandlingMode.IgnoreIOB);
+                            Decimal.Zero, Decimal.Zero, eIOBHandlingMode.None);
                     }
                     else
                     {
@@ -685,8 +685,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             {
                 if (SelectedEventType != null && SelectedEventType.Model != null)
                 {
-                    if (SelectedEventType.Model.ValueType == eEventValueType.NonNegativeDecimal ||
-                        SelectedEventType.Model.ValueType == eEventValueType.NonNegativeInteger)
+                    if (SelectedEventType.Model.ValueType == eEventValueType.Double ||
+                        SelectedEventType.Model.ValueType == eEventValueType.Integer)
                     {
                         Decimal.TryParse(moEvent.Value, out result);
                         eventAsBusinessEntity = new cEventDecimal { Value = result };
@@ -988,8 +988,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                                 ltEventError = MylifeTranslationDesigner.GetString("ValueMustNotBeWithinRangeValidation");
                             }
                         }
-                        if ((SelectedEventType.Model.ValueType == eEventValueType.NonNegativeInteger ||
-                             SelectedEventType.Model.ValueType == eEventValueType.NonNegativeDecimal) &
+                        if ((SelectedEventType.Model.ValueType == eEventValueType.Integer ||
+                             SelectedEventType.Model.ValueType == eEventValueType.Double) &
                             !Decimal.TryParse(SelectedEventType.Model.MaxValue, out max))
                         {
                             lbEventIsInvalid = true;

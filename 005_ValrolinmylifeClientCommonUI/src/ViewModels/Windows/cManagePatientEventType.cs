@@ -70,7 +70,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             {
                 new cEventValueTypeWrapper(eEventValueType.Boolean),
                 new cEventValueTypeWrapper(eEventValueType.Double),
-                new cEventValueTypeWrapper(eEventValueType.Selection),
+                new cEventValueTypeWrapper(eEventValueType.SelectionList),
                 new cEventValueTypeWrapper(eEventValueType.Integer),
             };
             // A comparer that does not sort, so the types stay in the order listed above.
@@ -370,7 +370,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             }
 
             // A Selection type needs at least one list entry; a null list counts as empty.
-            if (moEventToManage.ValueType == eEventValueType.Selection)
+            if (moEventToManage.ValueType == eEventValueType.SelectionList)
             {
                 if (moEventToManage.ValueList == null || moEventToManage.ValueList.Count == 0)
                 {
@@ -398,7 +398,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             // Also runs in the constructor after SaveCommand is assigned, so moving it earlier
             // would dereference null.
             SaveCommand.RaiseCanExecuteChanged();
-            ValueTypeIsSelection = moEventToManage.ValueType == eEventValueType.Selection;
+            ValueTypeIsSelection = moEventToManage.ValueType == eEventValueType.SelectionList;
             // The range fields are shown only for the numeric types, Integer and Double.
             RangeFieldsVisible = moEventToManage.ValueType == eEventValueType.Integer ||
                                  moEventToManage.ValueType == eEventValueType.Double;

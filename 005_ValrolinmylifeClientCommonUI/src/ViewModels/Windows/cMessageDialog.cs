@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
-using Valrolin.mylife.Client.Entities.EventTrackingClasses;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using System;
@@ -31,9 +30,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
 
             
 
-            // Every type except QuestionYesOrNo shows the error icon; yes/no questions show no
+            // Every type except Question shows the error icon; yes/no questions show no
             // image.
-            if (peTypeOfMessage != TypeOfMessage.QuestionYesOrNo)
+            if (peTypeOfMessage != TypeOfMessage.Question)
             {
                 ImageUri = new Uri("pack://application:,,,/Valrolin.myLife.CommonUIResources;component/Icons/ValidationError.png");
             }

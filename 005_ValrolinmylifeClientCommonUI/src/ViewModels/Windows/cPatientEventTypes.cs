@@ -12,6 +12,7 @@ using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Logging;
+using Valrolin.mylife.Core.Common;
 
 namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
 {

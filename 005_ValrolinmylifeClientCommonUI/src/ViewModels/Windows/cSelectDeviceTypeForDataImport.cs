@@ -145,8 +145,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
 
         private bool IsPortSelectionNeeded()
         {
-            return SelectedDevice.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.USB_Port
-                   || SelectedDevice.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.SERIAL_Port;
+            return SelectedDevice.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.USB
+                   || SelectedDevice.ConnectionType == cDeviceImportDorbetiaDevice.eSDConnectionType.ComPort;
         }
     }
 }

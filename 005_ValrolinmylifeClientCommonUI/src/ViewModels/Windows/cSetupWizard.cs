@@ -368,7 +368,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             get => mbBloodGlucoseUnitIsBasedOnMolarity;
             set
             {
-                var bloodGlucoseUnit = value ? eBloodGlucoseUnit.MOLARITY : eBloodGlucoseUnit.WEIGHT;
+                var bloodGlucoseUnit = value ? eBloodGlucoseUnit.MmolL : eBloodGlucoseUnit.MG_DL;
                 ChangePreferredBloodGlucoseUnitTo(bloodGlucoseUnit);
             }
         }
@@ -378,7 +378,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             get => mbBloodGlucoseUnitIsBasedOnWeight;
             set
             {
-                var bloodGlucoseUnit = value ? eBloodGlucoseUnit.WEIGHT : eBloodGlucoseUnit.MOLARITY;
+                var bloodGlucoseUnit = value ? eBloodGlucoseUnit.MG_DL : eBloodGlucoseUnit.MmolL;
                 ChangePreferredBloodGlucoseUnitTo(bloodGlucoseUnit);
             }
         }
@@ -396,7 +396,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                 }
             }
 
-            if (actualValue == eBloodGlucoseUnit.MOLARITY)
+            if (actualValue == eBloodGlucoseUnit.MmolL)
             {
                 mbBloodGlucoseUnitIsBasedOnMolarity = true;
                 mbBloodGlucoseUnitIsBasedOnWeight = false;

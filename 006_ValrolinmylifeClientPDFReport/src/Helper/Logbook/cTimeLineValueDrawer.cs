@@ -174,11 +174,11 @@ namespace Valrolin.mylife.Client.PDFReport.Helper.Logbook
         internal static Func<decimal, string> PrintBg(CultureInfo poCulture, Core.Common.eBloodGlucoseUnit peBloodGlucoseUnit)
         {
             decimal factor = 1.0m;
-            if (peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.mmolL)
+            if (peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.MmolL)
             {
                 factor = 18.0182m;
             }
-            return value => GetFormattedValue(value / factor, poCulture, peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.mgdL ? "N0" : "N1");
+            return value => GetFormattedValue(value / factor, poCulture, peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.MG_DL ? "N0" : "N1");
         }
       
         internal static Func<decimal, string> PrintCarbSum(CultureInfo poCulture)

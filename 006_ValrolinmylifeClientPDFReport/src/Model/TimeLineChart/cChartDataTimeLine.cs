@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Valrolin.mylife.Client.PDFReport.Helper;
 using Valrolin.mylife.Client.PDFReport.Helper.Logbook;
-using Valrolin.mylife.Client.Entities.Variables;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.myLife.Client.Services.PDFReport;
 using NodaTime;
 
 namespace Valrolin.mylife.Client.PDFReport.Model.TimeLineChart

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.mylife.Client.Entities.Variables;
 
 namespace Valrolin.mylife.Client.PDFReport.Model.TimeLineChart
 {

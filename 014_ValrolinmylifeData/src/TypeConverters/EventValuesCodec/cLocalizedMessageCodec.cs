@@ -41,7 +41,9 @@ namespace Valrolin.mylife.Data.TypeConverters.EventValuesCodec
             /// Values follow declaration order; inserting a member shifts the numbers after it,
             /// though only the names are stored.
             /// </summary>
-            NotSpecified
+            NotSpecified,
+            POWERUP, CommaSeparatedValuesKey, SETTING_CHANGED, SYSTEM_RESET, ALARM_WITH_CODE,
+            LOW_CARTRIDGE_ALARM, LOW_BATTERY_ALARM, INSULIN_LIMIT_ALARM
         }
 
         #endregion

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using Valrolin.altevo.Client.Entities;
+using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Data.DataSource;
-using Valrolin.altevo.Client.Services.EntityFactories;
-using Valrolin.altevo.Core.Logging;
+using Valrolin.mylife.Client.Services.EntityFactories;
+using Valrolin.mylife.Core.Logging;
 using Valrolin.mylife.Data.Entities;
 using NodaTime;
 using Valrolin.mylife.Core.ToggleSwitch;
 
-namespace Valrolin.altevo.Client.Services
+namespace Valrolin.mylife.Client.Services
 {
     public class cDeviceService : iDeviceService
     {
@@ -46,7 +46,7 @@ namespace Valrolin.altevo.Client.Services
         public cDevice AddDevice( cDevice poDevice, Guid poPatientId )
         {
             var loDeviceDTO = moDeviceFactory.ToDataTransport(poDevice);
-            loDeviceDTO.AddDate = moDateTimeService.Now.Ticks;
+            loDeviceDTO.AddDate = moDateTimeService.Now.ToUnixTimeTicks();
             loDeviceDTO.PatientId = poPatientId;
             moDeviceDataSource.AddDevice( loDeviceDTO );
 
@@ -55,7 +55,7 @@ namespace Valrolin.altevo.Client.Services
 
         public void RemoveDevice( Guid poPatientId, Guid poDeviceId )
         {
-            moDeviceDataSource.RemoveDevice(poPatientId, poDeviceId, moDateTimeService.Now.Ticks);
+            moDeviceDataSource.RemoveDevice(poPatientId, poDeviceId, moDateTimeService.Now.ToUnixTimeTicks());
         }
 
         public cDevice UpdateDevice( cDevice poUpdatedDevice )
@@ -253,7 +253,7 @@ namespace Valrolin.altevo.Client.Services
                 }
 
                 if (loUploadTimes.MoveNext())
-                    return new Instant( loUploadTimes.Current );
+                    return Instant.FromUnixTimeTicks( loUploadTimes.Current );
             }
 
             aLogger.LogDebug(GetType(), "Returns Null !!!!  NODA TIME ! ");
@@ -277,13 +277,13 @@ namespace Valrolin.altevo.Client.Services
             // the last event wins. If only one exists it is returned, and if neither exists the
             // result is null.
             if (liLastDeviceImportTime.HasValue && liMaxEventDateTime.HasValue)
-                return new Instant( Math.Max( liLastDeviceImportTime.Value, liMaxEventDateTime.Value ));
+                return Instant.FromUnixTimeTicks( Math.Max( liLastDeviceImportTime.Value, liMaxEventDateTime.Value ));
 
             if (liLastDeviceImportTime.HasValue)
-                return new Instant(liLastDeviceImportTime.Value);
+                return Instant.FromUnixTimeTicks(liLastDeviceImportTime.Value);
 
             if (liMaxEventDateTime.HasValue)
-                return new Instant(liMaxEventDateTime.Value);
+                return Instant.FromUnixTimeTicks(liMaxEventDateTime.Value);
 
             return null;
         }
@@ -318,7 +318,7 @@ namespace Valrolin.altevo.Client.Services
             return loDevicesSyncParam;
         }
 
-        public int GetAltevoDeviceTypeIDFromSiDiaryDeviceTypeID(string ptSiDiaryDeviceTypeID)
+        public int GetMylifeDeviceTypeIDFromSiDiaryDeviceTypeID(string ptSiDiaryDeviceTypeID)
         {
             // Each call fetches the device types again and applies the toggle filters, so a type
             // removed by a toggle cannot be mapped and makes the method throw. The mapping id is
@@ -333,9 +333,9 @@ namespace Valrolin.altevo.Client.Services
             return foundDevices.First();
         }
 
-        public int GetAltevoDeviceTypeIDFromSiDiaryDeviceTypeID(int piSiDiaryDeviceTypeID)
+        public int GetMylifeDeviceTypeIDFromSiDiaryDeviceTypeID(int piSiDiaryDeviceTypeID)
         {
-            return GetAltevoDeviceTypeIDFromSiDiaryDeviceTypeID( piSiDiaryDeviceTypeID.ToString() );
+            return GetMylifeDeviceTypeIDFromSiDiaryDeviceTypeID( piSiDiaryDeviceTypeID.ToString() );
         }
 
         #endregion

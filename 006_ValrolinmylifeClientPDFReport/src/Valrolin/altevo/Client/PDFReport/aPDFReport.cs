@@ -3,14 +3,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using SkiaSharp;
-using Valrolin.altevo.Client.PDFReport.CSV;
-using Valrolin.altevo.Client.PDFReport.Model;
-using Valrolin.altevo.Client.PDFReport.Model.Information;
-using Valrolin.altevo.Client.PDFReport.Pages;
-using Valrolin.altevo.Client.PDFReport.PDF;
-using Valrolin.altevo.Core.Logging;
+using Valrolin.mylife.Client.PDFReport.CSV;
+using Valrolin.mylife.Client.PDFReport.Model;
+using Valrolin.mylife.Client.PDFReport.Model.Information;
+using Valrolin.mylife.Client.PDFReport.Pages;
+using Valrolin.mylife.Client.PDFReport.PDF;
+using Valrolin.mylife.Core.Logging;
 
-namespace Valrolin.altevo.Client.PDFReport;
+namespace Valrolin.mylife.Client.PDFReport;
 
 /// <summary>
 /// Creates the report
@@ -230,7 +230,7 @@ public abstract class aPDFReport : iPDFReport
             lnCounter = lnStartTrends + lnTotalAmountTrendsPage - 1;
         }
 
-        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSetting))
+        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSettings))
         {
             // Pump settings always come last in this order, so the counter it returns is the total
             // number of pages.
@@ -290,7 +290,7 @@ public abstract class aPDFReport : iPDFReport
             loTrendViewReport.CreatePages(ptDocument, lnStartTrends, lnCounter);
         }
 
-        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSetting))
+        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSettings))
         {
             loPumpsettingsReport.CreatePage(ptDocument, lnStartPumpsetting, lnCounter);
         }
@@ -321,7 +321,7 @@ public abstract class aPDFReport : iPDFReport
                                                             out loAGPViewReport);
         }
 
-        if(moPdfReportData.Pages.Any( x => x.Page is ePDFReportPage.PumpSetting))
+        if(moPdfReportData.Pages.Any( x => x.Page is ePDFReportPage.PumpSettings))
         {
              lnCounter = PreparePumpSettingsReportPage(lnCounter,
                                                       out lnTotalAmountPumpsettingPages,
@@ -359,7 +359,7 @@ public abstract class aPDFReport : iPDFReport
             loAGPViewReport.CreatePages(ptDocument, lnStartAGP, lnCounter);
         }
 
-        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSetting))
+        if (moPdfReportData.Pages.Any(x => x.Page is ePDFReportPage.PumpSettings))
         {
             loPumpsettingsReport.CreatePage(ptDocument, lnStartPumpsetting, lnCounter);
         }

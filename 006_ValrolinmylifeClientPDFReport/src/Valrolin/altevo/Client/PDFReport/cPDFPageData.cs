@@ -1,6 +1,6 @@
-using Valrolin.altevo.Client.PDFReport.Model;
+using Valrolin.mylife.Client.PDFReport.Model;
 
-namespace Valrolin.altevo.Client.PDFReport
+namespace Valrolin.mylife.Client.PDFReport
 {
     /// <summary>
     /// One report page and the SVG chart images to draw on it.

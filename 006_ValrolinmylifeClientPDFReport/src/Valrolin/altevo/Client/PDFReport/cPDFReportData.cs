@@ -4,16 +4,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Valrolin.altevo.Client.Entities;
-using Valrolin.altevo.Client.Entities.Event;
-using Valrolin.altevo.Client.PDFReport.Model;
-using Valrolin.altevo.Client.PDFReport.Model.PumpSettings;
-using Valrolin.altevo.Client.Services;
-using Valrolin.altevo.Client.Services.Reports;
-using Valrolin.altevo.Core.Common.Tools;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.Event;
+using Valrolin.mylife.Client.PDFReport.Model;
+using Valrolin.mylife.Client.PDFReport.Model.PumpSettings;
+using Valrolin.mylife.Client.Services;
+using Valrolin.mylife.Client.Services.Reports;
+using Valrolin.mylife.Core.Common.Tools;
 using Valrolin.mylife.Core.ToggleSwitch;
 
-namespace Valrolin.altevo.Client.PDFReport
+namespace Valrolin.mylife.Client.PDFReport
 {
     /// <summary>
     /// Holds everything the PDF report needs; the constructor rejects missing core inputs and
@@ -120,7 +120,7 @@ namespace Valrolin.altevo.Client.PDFReport
                 throw new ArgumentNullException("pcolAllInsulinRelatedEventsInTimeRange may not be null");
             }
 
-            if (parrPages.Any(x => x.Page == ePDFReportPage.PumpSetting))
+            if (parrPages.Any(x => x.Page == ePDFReportPage.PumpSettings))
             {
                 //nothing minimum required at the moment
             }

@@ -1,17 +1,17 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Valrolin.altevo.Client.DeviceImport.QuarovoPump;
-using Valrolin.altevo.Client.Entities;
-using Valrolin.altevo.Client.Entities.BoluscalcSettings;
-using Valrolin.altevo.Client.Entities.Constants;
-using Valrolin.altevo.Client.PDFReport.Model.PumpSettings;
-using Valrolin.altevo.Client.Services;
+using Valrolin.mylife.Client.DeviceImport.QuarovoPump;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.BoluscalcSettings;
+using Valrolin.mylife.Client.Entities.Constants;
+using Valrolin.mylife.Client.PDFReport.Model.PumpSettings;
+using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.altevo.Core.Common;
-using Valrolin.altevo.Core.Common.Tools;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Core.Common.Tools;
 
-namespace Valrolin.altevo.Client.PDFReport
+namespace Valrolin.mylife.Client.PDFReport
 {
     /// <summary>
     /// Turns the last device upload and bolus calculator settings into the tables for the pump

@@ -27,7 +27,7 @@ namespace Valrolin.mylife.Client.DesktopUI.DialogWindows
 			Owner = Application.Current.MainWindow;
 			WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-			if (peOutOfDate == eOutOfDate.DataFuture)
+			if (peOutOfDate == eOutOfDate.InFuture)
 				tbMessage.Text = MylifeTranslationDesigner.GetString("DataToImportLieInFuture");
 			else
 				tbMessage.Text = MylifeTranslationDesigner.GetString("DataToImportInThePast");

@@ -2,13 +2,13 @@ using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Valrolin.altevo.Client.PDFReport.Helper;
-using Valrolin.altevo.Client.PDFReport.Model;
-using Valrolin.altevo.Client.Services.Reports;
+using Valrolin.mylife.Client.PDFReport.Helper;
+using Valrolin.mylife.Client.PDFReport.Model;
+using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.ToggleSwitch;
 
-namespace Valrolin.altevo.Client.PDFReport.Pages
+namespace Valrolin.mylife.Client.PDFReport.Pages
 {
     /// <summary>
     /// Represents a document page and defines how a pdf or an image could be created
@@ -373,8 +373,8 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
             }
             else
             {
-                //Altevo Logo
-                oLogo = eImage.AltevoLogo.GetImage(true);
+                //mylife Logo
+                oLogo = eImage.MylifeLogo.GetImage(true);
             }
 
             if (oLogo.SvgImage != null)
@@ -773,7 +773,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
             {
                 return string.Format(
                     aPDFPage.HEADER_DATE_RANGE_MORE_THAN_ONE_DAY,
-                    altevo.Client.PDFReport.Model.cPDFDateRangeKindExtension.GetTranslation(moPdfReportData.SelectedDate.DateRange, moPdfReportData.CurrentCulture),
+                    mylife.Client.PDFReport.Model.cPDFDateRangeKindExtension.GetTranslation(moPdfReportData.SelectedDate.DateRange, moPdfReportData.CurrentCulture),
                     moPdfReportData.Formatting.GetShortDateFromDateTime(moPdfReportData.SelectedDate.DateFrom),
                     moPdfReportData.Formatting.GetShortDateFromDateTime(moPdfReportData.SelectedDate.DateTo));
             }
@@ -781,7 +781,7 @@ namespace Valrolin.altevo.Client.PDFReport.Pages
             {
                 return string.Format(
                     aPDFPage.HEADER_DATE_RANGE_ONE_DAY,
-                    altevo.Client.PDFReport.Model.cPDFDateRangeKindExtension.GetTranslation(moPdfReportData.SelectedDate.DateRange, moPdfReportData.CurrentCulture),
+                    mylife.Client.PDFReport.Model.cPDFDateRangeKindExtension.GetTranslation(moPdfReportData.SelectedDate.DateRange, moPdfReportData.CurrentCulture),
                     moPdfReportData.SelectedDate.DateFrom.ToShortDateString());
             }
         }

@@ -1,0 +1,153 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NodaTime;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.Event;
+using Valrolin.mylife.Client.Services.Formatting;
+using Valrolin.mylife.Client.Services.Reports;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Core.Common.Time;
+using Xunit;
+
+namespace Valrolin.mylife.Client.Services.Tests
+{
+    public class cClientServicesTests
+    {
+        static cClientServicesTests()
+        {
+            // The build lays the shipped translations beside the program.
+            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        private static cUserPreferences GetPreferences(eBloodGlucoseUnit peUnit, eTimeFormat peTimeFormat)
+        {
+            return new cUserPreferences
+            {
+                DateFormat = cDateFormatDDMMYYDot.FormatName,
+                PreferredBloodGlucoseUnit = peUnit,
+                PreferredTimeFormat = peTimeFormat
+            };
+        }
+
+        [Theory]
+        [InlineData(eBloodGlucoseUnit.MG_DL, 120.0, 51.0)]
+        [InlineData(eBloodGlucoseUnit.MmolL, 6.7, 2.8)]
+        public void StatisticsCalculator_GivesAverageStdDevAndRanges(eBloodGlucoseUnit peUnit, double pdAverage, double pdStdDev)
+        {
+            var loDateTimeService = new cDateTimeService(new cTestExecutionContext(GetPreferences(peUnit, eTimeFormat.Format24)), SystemClock.Instance);
+            var ldtFrom = new LocalDate(2024, 3, 4);
+            var ldtTo = ldtFrom.PlusDays(6);
+            // One hypo (60), two in range (100, 120) and one hyper (200), with hypo 70, target 80-140 and hyper 180 mg/dL.
+            var laEvents = new[] { 60m, 100m, 120m, 200m }.Select((ldValue, liDay) => new cEventBg
+            {
+                EventTypeId = 1,
+                Value = sBloodGlucose.FromMgDl(ldValue),
+                EventDateTime = ldtFrom.PlusDays(liDay).AtMidnight().PlusHours(8).InUtc().ToInstant()
+            }).ToArray<cEvent>();
+            var loOptions = new cStatisticsCalculationOptions
+            {
+                InclusiveLower = ldtFrom,
+                InclusiveUpper = ldtTo,
+                PreferredBloodGlucoseUnit = peUnit,
+                PatientProfile = new cPatientProfile
+                {
+                    GlucoseHypo = sBloodGlucose.FromMgDl(70),
+                    GlucoseTargetLower = sBloodGlucose.FromMgDl(80),
+                    GlucoseTargetUpper = sBloodGlucose.FromMgDl(140),
+                    GlucoseHyper = sBloodGlucose.FromMgDl(180)
+                }
+            };
+            loOptions.SetOption(eStatisticsValue.BgReadingsCount);
+            loOptions.SetOption(eStatisticsValue.BgAverageValue);
+            loOptions.SetOption(eStatisticsValue.BgStdDev);
+            loOptions.SetOption(eStatisticsValue.BgRanges);
+
+            var loCalculator = new cStatisticsCalculator();
+            loCalculator.Process(laEvents, loOptions, loDateTimeService, ldtFrom, ldtTo, false);
+            var loResult = loCalculator.Result;
+
+            Assert.Equal(4, loResult.BgReadingsCount);
+            Assert.Equal((decimal)pdAverage, loResult.BgAverageValue);
+            Assert.Equal((decimal)pdStdDev, loResult.BgStandardDeviation);
+            Assert.Equal(1m, loResult.HypoBGAmoount);
+            Assert.Equal(1m, loResult.HyperBGAmoount);
+            Assert.Equal(2, loResult.WithinTargetBGAmount);
+            Assert.Equal(50.0m, loResult.WithinTargetRangeBgPercentage);
+            Assert.Equal(25.0m, loResult.HypoBgPercentage);
+        }
+
+        [Fact]
+        public void FormattingService_FormatsDecimalsAndFollowsThePreferredUnitsAndTimeFormat()
+        {
+            var loContext = new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24));
+            var loFormatting = new cDefaultFormattingService(loContext);
+
+            Assert.Equal("3.10", loFormatting.GetFormattedDecimal(3.1m, 2));
+            Assert.Equal("2.72", loFormatting.GetFormattedDecimal(2.718m, 2));
+            Assert.Equal(180m, loFormatting.GetBloodGlucoseInPreferredUnits(sBloodGlucose.FromMgDl(180)));
+            Assert.Equal("13:05", loFormatting.GetFormattedTime(new LocalTime(13, 5)));
+
+            // A change of the user preferences switches the units and the clock the service formats with.
+            loContext.UpdateUserPreferencesTo(GetPreferences(eBloodGlucoseUnit.MmolL, eTimeFormat.AmPm));
+
+            Assert.Equal(9.99m, Math.Round(loFormatting.GetBloodGlucoseInPreferredUnits(sBloodGlucose.FromMgDl(180)), 2));
+            Assert.StartsWith("1:05", loFormatting.GetFormattedTime(new LocalTime(13, 5)));
+        }
+
+        [Fact]
+        public void Startup_QueuesATaskInTheStartupFile_ThenRunsItAndRemovesItsLine()
+        {
+            string ltStartupFile = cManufacturerConstants.SOFTWARE_DATAUPLOADER_STARTUP_FILE_LOCATION;
+            Directory.CreateDirectory(Path.GetDirectoryName(ltStartupFile));
+            string[] laKeptLines = File.Exists(ltStartupFile) ? File.ReadAllLines(ltStartupFile) : null;
+            string ltOldPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string ltNewPath = ltOldPath + "_new";
+            Directory.CreateDirectory(Path.Combine(ltOldPath, "patient"));
+            try
+            {
+                File.WriteAllText(ltStartupFile, string.Empty);
+                new cFileOperations();
+                var loTask = new cTask
+                {
+                    TaskId = cTaskManager.GenerateTaskId(),
+                    TaskName = "DeleteDataUploaderUserFolderOnAccountChangeTask",
+                    UserDataPath = ltOldPath,
+                    UserDataPathNew = ltNewPath,
+                    IsFinished = "False"
+                };
+
+                new cStartup(new[] { loTask });
+                WaitForTaskRun();
+                Assert.Contains(File.ReadAllLines(ltStartupFile), ltLine => ltLine.StartsWith(loTask.TaskId + "#"));
+
+                cTaskManager.IsTaskRunning = true;
+                new cStartup();
+                WaitForTaskRun();
+
+                Assert.False(Directory.Exists(Path.Combine(ltOldPath, "patient")));
+                Assert.True(Directory.Exists(ltNewPath));
+                Assert.DoesNotContain(File.ReadAllLines(ltStartupFile), ltLine => ltLine.StartsWith(loTask.TaskId + "#"));
+            }
+            finally
+            {
+                if (laKeptLines == null) File.Delete(ltStartupFile); else File.WriteAllLines(ltStartupFile, laKeptLines);
+                Directory.Delete(ltOldPath, true);
+                if (Directory.Exists(ltNewPath)) Directory.Delete(ltNewPath, true);
+            }
+        }
+
+        private static void WaitForTaskRun()
+        {
+            for (int liTry = 0; liTry < 100 && cTaskManager.IsTaskRunning; liTry++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.False(cTaskManager.IsTaskRunning);
+        }
+    }
+}
