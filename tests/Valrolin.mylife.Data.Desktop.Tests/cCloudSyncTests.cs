@@ -57,7 +57,6 @@ namespace Valrolin.mylife.Data.Desktop.Tests
         public cCloudSyncTests()
         {
             // The error texts come from the language files the program copies there on first run.
-            cDbg.Hook();
             cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
             var loListener = new TcpListener(IPAddress.Loopback, 0);
             loListener.Start();

@@ -118,21 +118,21 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
         {
             switch (poEvent.EventTypeId)
             {
-                case cEvent.cEventType.TOTAL_DAILY_INSULIN:
+                case cManufacturerEventTypes.TotalDailyInsulinId:
                     cEventTotalDailyInsulin loTotalDailyInsulin = (cEventTotalDailyInsulin)poEvent;
                     SetTotalInsulinEventForDay(loTotalDailyInsulin);
                     break;
-                case cEvent.cEventType.BOLUS:
+                case cManufacturerEventTypes.MealBolusId:
                     cEventBolus loBolus = (cEventBolus)poEvent;
                     AddBolusForDay(loBolus.EventDateTime, 0, loBolus.AmountOfBolus);
                     break;
-                case cEvent.cEventType.EXTENDED_BOLUS:
+                case cManufacturerEventTypes.BolusExtended:
                     cEventExtendedBolus loExtendedBolus = (cEventExtendedBolus)poEvent;
                     AddBolusForDay(loExtendedBolus.EventDateTime, loExtendedBolus.DurationInMin, loExtendedBolus.AmountOfBolus);
                     break;
                 // The immediate part counts on the start day and the extended part on the end day,
                 // so the two parts can land on different days.
-                case cEvent.cEventType.COMBINED_BOLUS:
+                case cManufacturerEventTypes.BolusCombined:
                     cEventCombinedBolus loCombinedBolus = (cEventCombinedBolus)poEvent;
                     AddBolusForDay(loCombinedBolus.EventDateTime, 0, loCombinedBolus.AmountOfBolusImmediate);
                     AddBolusForDay(loCombinedBolus.EventDateTime, loCombinedBolus.DurationInMin, loCombinedBolus.AmountOfBolus);

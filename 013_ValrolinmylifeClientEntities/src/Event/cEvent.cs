@@ -132,17 +132,5 @@ namespace Valrolin.mylife.Client.Entities.Event
             return mbIsRunning;
         }
         #endregion Methods
-        #region Event type ids ====================================================================
-        /// <summary>
-        /// Ids of the insulin event types the device import adds up per day.
-        /// </summary>
-        public static class cEventType
-        {
-            public const int TOTAL_DAILY_INSULIN = 3;
-            public const int BOLUS = 5;
-            public const int EXTENDED_BOLUS = 6;
-            public const int COMBINED_BOLUS = 7;
-        }
-        #endregion Event type ids
     }
 }

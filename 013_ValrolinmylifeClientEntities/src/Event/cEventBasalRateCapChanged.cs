@@ -9,6 +9,8 @@ namespace Valrolin.mylife.Client.Entities.Event
     /// </summary>
     public class cEventBasalRateCapChanged : cEvent
     {
+        public new const int EventTypeId = 26;
+
         #region Public =============================================================================
         #region Methods ===========================================================================
         public override string GetFormattedInformationFromDevice()

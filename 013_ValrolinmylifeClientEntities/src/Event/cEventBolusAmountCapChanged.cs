@@ -8,6 +8,8 @@ namespace Valrolin.mylife.Client.Entities.Event
     /// </summary>
     public class cEventBolusAmountCapChanged : cEvent
     {
+        public new const int EventTypeId = 25;
+
         #region Public =============================================================================
         #region Methods ===========================================================================
         public override string GetFormattedInformationFromDevice()

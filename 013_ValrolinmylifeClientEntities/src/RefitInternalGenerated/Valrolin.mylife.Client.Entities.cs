@@ -332,6 +332,15 @@ namespace Valrolin.mylife.Client.Entities
     }
     public class cEventType : global::Valrolin.mylife.Client.Entities.EntityBase.cEntityViewModelBase, global::Valrolin.mylife.Client.Entities.IGenericTypeDefinition
     {
+        // Ids of the event types of the earlier type list that the reports still ask for; none of
+        // them is one of the manufacturer's ids (cManufacturerEventTypes).
+        public const int BloodGlucose = 101;
+        public const int InsulinBolus = 102;
+        public const int InsulinManualBolus = 103;
+        public const int NutritionCarbohydrates = 104;
+        public const int Exercise_old = 105;
+        public const int BolusAndBasalRate = 106;
+        public const int BolusAndBasalRatePump = 107;
         private bool mbIsUserDefined;
         private global::Valrolin.mylife.Core.Common.eEventValueType meValueType;
         private int miId;

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.Globalization;
+using NodaTime;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.AppLanguage.Language;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Core.Common.Time;
+
+namespace Valrolin.mylife.Client.Services
+{
+    /// <summary>
+    /// The settings a new installation starts with: the user and global preferences written on
+    /// first run, and the event types a new patient tracks.
+    /// </summary>
+    public static class cManufacturerDefaults
+    {
+        #region Public Methods
+
+        public static cUserPreferences GetDefaultPreferences()
+        {
+            return new cUserPreferences()
+            {
+                PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL,
+                PreferredNutritionUnit = eNutritionUnit.Carbohydrate,
+                PreferredWeightUnit = eWeightUnit.METRIC,
+                PreferredHeightUnit = eHeightUnit.METRIC,
+                PreferredTimeFormat = eTimeFormat.Format24,
+                DateFormat = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern,
+                UiLanguage = getWindowsLanguage(),
+                ManualLanguage = getWindowsLanguage(),
+                ChartScaling = eChartScaling.Automatic,
+                PatientsToDeleteOnline = new List<System.Guid>(),
+                IgnoredVersions = new List<string>(),
+                DefaultPatientProfile = GetDefaultPatientProfile()
+            };
+        }
+
+        public static cGlobalPreferences GetDefaultGlobalPreferences()
+        {
+            return new cGlobalPreferences()
+            {
+                SupportedLanguages = new List<cLocale>(cLanguageService.Instance.SupportedLanguages)
+            };
+        }
+
+        public static List<int> GetDefaultTrackedManufacturerEvents()
+        {
+            return new List<int>(cManufacturerEventTypes.GetBloodGlucoseEventTypes())
+            {
+                cManufacturerEventTypes.MealBolusId, cManufacturerEventTypes.BolusExtended, cManufacturerEventTypes.BolusCombined,
+                cManufacturerEventTypes.FoodId, cManufacturerEventTypes.ExerciseId, cManufacturerEventTypes.BasalInsulinId
+            };
+        }
+
+        public static cLocale getWindowsLanguage()
+        {
+            return new cLocale(CultureInfo.InstalledUICulture.Name);
+        }
+
+        #endregion
+
+
+        #region Private Methods
+
+        private static cPatientProfile GetDefaultPatientProfile()
+        {
+            return new cPatientProfile()
+            {
+                GlucoseHypo = sBloodGlucose.FromMgDl(70),
+                GlucoseTargetLower = sBloodGlucose.FromMgDl(70),
+                GlucoseTargetUpper = sBloodGlucose.FromMgDl(180),
+                GlucoseHyper = sBloodGlucose.FromMgDl(250),
+                ListOfTrackedEventTypeIDs = GetDefaultTrackedManufacturerEvents(),
+                NightTimeRangeFrom = new LocalTime(0, 0),
+                NightTimeRangeTo = new LocalTime(6, 0),
+                BeforeBreakfastTimeRangeFrom = new LocalTime(6, 0),
+                BeforeBreakfastTimeRangeTo = new LocalTime(8, 0),
+                AfterBreakfastTimeRangeFrom = new LocalTime(8, 0),
+                AfterBreakfastTimeRangeTo = new LocalTime(11, 0),
+                BeforeLunchTimeRangeFrom = new LocalTime(11, 0),
+                BeforeLunchTimeRangeTo = new LocalTime(13, 0),
+                AfterLunchTimeRangeFrom = new LocalTime(13, 0),
+                AfterLunchTimeRangeTo = new LocalTime(17, 0),
+                BeforeDinnerTimeRangeFrom = new LocalTime(17, 0),
+                BeforeDinnerTimeRangeTo = new LocalTime(19, 0),
+                AfterDinnerTimeRangeFrom = new LocalTime(19, 0),
+                AfterDinnerTimeRangeTo = new LocalTime(22, 0)
+            };
+        }
+
+        #endregion
+    }
+}
