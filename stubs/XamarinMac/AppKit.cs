@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Mac's host UI framework (AppKit): the members MacUploader calls, no more.
 // Views are plain objects holding their state; nothing is drawn. A sheet is "presented" by
-// loading its controller's view (ViewDidLoad) and calling ViewWillAppear; an alert is written to
-// the console.
+// loading its controller's view (ViewDidLoad), listing its window in NSApplication.Windows (as
+// AppKit lists sheets) and calling ViewWillAppear; an alert is written to the console.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,20 @@ namespace AppKit
         }
 
         /// <summary>
+        /// A window, or a sheet, is in Windows from the moment it is shown until it is closed.
+        /// </summary>
+        internal void Show(NSWindow poWindow, NSObject poSender)
+        {
+            lock (moWindows) { moWindows.Add(poWindow); }
+            poWindow.MakeKeyAndOrderFront(poSender);
+        }
+
+        internal void Close(NSWindow poWindow)
+        {
+            lock (moWindows) { moWindows.Remove(poWindow); }
+        }
+
+        /// <summary>
         /// Opens the main storyboard named in Info.plist (NSMainStoryboardFile), shows its initial
         /// window and tells the registered application delegate that launching has finished.
         /// </summary>
@@ -32,8 +46,7 @@ namespace AppKit
             var loStoryboard = new NSStoryboard(NSBundle.MainBundle.InfoDictionary["NSMainStoryboardFile"]?.ToString() ?? "Main");
             var loContent = loStoryboard.InstantiateInitialContentController();
             var loWindow = new NSWindow { ContentViewController = loContent };
-            lock (SharedApplication.moWindows) { SharedApplication.moWindows.Add(loWindow); }
-            loWindow.MakeKeyAndOrderFront(null);
+            SharedApplication.Show(loWindow, null);
 
             var loDelegateType = NSStoryboard.FindRegisteredType("AppDelegate");
             var loDelegate = loDelegateType == null ? null : (NSApplicationDelegate)Activator.CreateInstance(loDelegateType);
@@ -100,12 +113,12 @@ namespace AppKit
 
         public void PresentViewControllerAsSheet(NSViewController poController)
         {
-            var loSheet = new NSWindow { ContentViewController = poController };
-            loSheet.MakeKeyAndOrderFront(this);
+            NSApplication.SharedApplication.Show(new NSWindow { ContentViewController = poController }, this);
         }
 
         public void DismissViewController(NSViewController poController)
         {
+            NSApplication.SharedApplication.Close(poController.View.Window);
             poController.View.Window = null;
         }
 

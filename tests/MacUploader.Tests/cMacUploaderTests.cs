@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -11,6 +12,8 @@ using MacUploader;
 using MacUploader.Encryption;
 using MobileCloudStandIn;
 using Newtonsoft.Json;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Data.Entities;
 using Xunit;
 
 namespace MacUploader.Tests
@@ -24,6 +27,12 @@ namespace MacUploader.Tests
     {
         private const string LOGIN = "anna@example.com";
         private const string PASSWORD = "pw-1";
+        // The stand-in pump of stubs/PumpMeterNative.
+        private const int PUMP_SERIAL = 10001234;
+        private const string PUMP_PASSKEY = "123456";
+        private readonly TextWriter moConsoleBefore = Console.Out;
+        private readonly StringWriter moConsole = new StringWriter();
+        private readonly TextWriter moConsoleOut;
         private readonly cMobileCloudStandIn moCloud;
         private readonly Guid[] maPatients;
 
@@ -43,9 +52,15 @@ namespace MacUploader.Tests
             moCloud = new cMobileCloudStandIn(liPort);
             maPatients = moCloud.AddAccount(LOGIN, PASSWORD, "Anna Berg", "Ben Berg");
             NSUserDefaults.StandardUserDefaults.SetValueForKey(new NSString(moCloud.RootUrl), new NSString("ServerURL"));
+            moConsoleOut = TextWriter.Synchronized(moConsole);
+            Console.SetOut(moConsoleOut);
         }
 
-        public void Dispose() { moCloud.Dispose(); }
+        public void Dispose()
+        {
+            Console.SetOut(moConsoleBefore);
+            moCloud.Dispose();
+        }
 
         private static void Send(NSObject poController, string ptSelector)
         {
@@ -90,36 +105,99 @@ namespace MacUploader.Tests
             Assert.False(await cUIPatientService.Instance.UpdatePatientList());
         }
 
-        [Fact]
-        public async Task AddedPump_IsMatchedToItsPatient()
+        /// <summary>
+        /// As the user: Import on the main view, the stand-in pump found after the fixed 20 s
+        /// discovery, Import on the device chooser, the pump's passkey entered.
+        /// </summary>
+        private NSViewController ConnectPumpWithPasskey(string ptPasskey)
         {
-            await Login(PASSWORD);
-            Assert.True(await cUIPatientService.Instance.UpdatePatientList());
-            Assert.Null(cUIPatientService.Instance.GetPatientForDevice(1, "10001234", false));
+            NSApplication.Main(new string[0]);
+            var loMain = (ViewController)NSApplication.SharedApplication.Windows.Last().ContentViewController;
+            var loChooser = Sheet<DeviceChooserController>(() => Send(loMain, "cmdQuarovoPumpImportAction:"), 60);
+            var loEncryption = Sheet<EncryptionController>(() => Send(loChooser, "cmdImportAction:"), 20);
+            Outlet<NSTextField>(loEncryption, "txtKeyInput").StringValue = ptPasskey;
+            return loEncryption;
+        }
 
-            var loDevice = new cDeviceDTO { DeviceId = Guid.NewGuid(), PatientId = maPatients[1], DeviceTypeId = 1, SerialNumber = "10001234" };
-            Assert.True(await cSyncServices.Instance.addNewDeviceAsync(JsonConvert.SerializeObject(loDevice)));
-            await cUIPatientService.Instance.UpdatePatientList();
+        /// <summary>
+        /// Does what the user does and waits for the sheet of type T it opens.
+        /// </summary>
+        private static T Sheet<T>(Action poUserAction, int piSeconds) where T : NSViewController
+        {
+            var laBefore = NSApplication.SharedApplication.Windows;
+            poUserAction();
+            var loEnd = DateTime.Now.AddSeconds(piSeconds);
+            while (DateTime.Now < loEnd)
+            {
+                var loSheet = NSApplication.SharedApplication.Windows.Except(laBefore).Select(w => w.ContentViewController).OfType<T>().LastOrDefault();
+                if (loSheet != null)
+                    return loSheet;
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("no " + typeof(T).Name + " sheet");
+        }
 
-            Assert.Equal(maPatients[1], cUIPatientService.Instance.GetPatientForDevice(1, "10001234", false).PatientId);
-            Assert.Equal(new[] { "Anna Berg", "Ben Berg" }, cUIPatientService.Instance.GetPatientNames());
+        /// <summary>
+        /// Does what the user does and waits for the alert with this text (the stand-in writes alerts to the console).
+        /// </summary>
+        private void Alert(Action poUserAction, string ptText)
+        {
+            poUserAction();
+            var loEnd = DateTime.Now.AddSeconds(30);
+            while (DateTime.Now < loEnd && !ConsoleText().Contains(": " + ptText + Environment.NewLine))
+                Thread.Sleep(50);
+            Assert.Contains(": " + ptText + Environment.NewLine, ConsoleText());
+        }
+
+        private string ConsoleText()
+        {
+            // The synchronized writer locks itself while it writes.
+            lock (moConsoleOut) { return moConsole.ToString(); }
         }
 
         [Fact]
-        public async Task PumpData_IsUploadedToTheCloud()
+        public async Task PumpImport_ForThePatientOfThePump_UploadsThePumpData()
         {
             await Login(PASSWORD);
             await cUIPatientService.Instance.UpdatePatientList();
-            var loData = new cQuarovoPumpImportData15DTO { SerialNumber = new byte[] { 1, 2, 3, 4 }, Settings = new[] { new byte[] { 9 } } };
-            var loDone = new ManualResetEventSlim(false);
+            var loDevice = new cDeviceDTO { DeviceId = Guid.NewGuid(), PatientId = maPatients[0], DeviceTypeId = 1, SerialNumber = PUMP_SERIAL.ToString() };
+            Assert.True(await cSyncServices.Instance.addNewDeviceAsync(JsonConvert.SerializeObject(loDevice)));
+            var loEncryption = ConnectPumpWithPasskey(PUMP_PASSKEY);
 
-            cSyncServices.Instance.SendYpsopumpData15Async(maPatients[0], loData, cSyncServices.Instance.AuthUser.AuthToken, loDone);
-            loDone.Wait(TimeSpan.FromSeconds(30));
+            var loPatients = Sheet<PatientChooserController>(() => Send(loEncryption, "cmdSubmitAction:"), 20);
+            Alert(() => Send(loPatients, "cmdImportAction:"), MylifeTranslation.ImportCompleted);
 
-            Assert.False(cSyncServices.Instance.ServerError);
             var loUpload = Assert.Single(moCloud.Uploads);
             Assert.Equal(maPatients[0], loUpload.PatientId);
-            Assert.Contains(Convert.ToBase64String(loData.SerialNumber), loUpload.Data);
+            Assert.Equal("SendYPImportData15WithService", loUpload.Operation);
+            Assert.Contains(Convert.ToBase64String(BitConverter.GetBytes(PUMP_SERIAL)), loUpload.Data);
+        }
+
+        [Fact]
+        public async Task PumpImport_OfNoPatient_AssignsThePumpToTheChosenPatientAndUploads()
+        {
+            await Login(PASSWORD);
+            var loEncryption = ConnectPumpWithPasskey(PUMP_PASSKEY);
+            var loPatients = Sheet<PatientChooserController>(() => Send(loEncryption, "cmdSubmitAction:"), 20);
+
+            var loAssign = Sheet<AddPumpToPatientController>(() => Send(loPatients, "cmdImportAction:"), 20);
+            Outlet<NSPopUpButton>(loAssign, "cboPatientChooser").SelectItem(1);
+            Send(loAssign, "cboPatientChooserAction:");
+            Alert(() => Send(loAssign, "cmdAddDeviceToPatientAction:"), MylifeTranslation.ImportCompleted);
+
+            Assert.Equal(maPatients[1], Assert.Single(moCloud.Uploads).PatientId);
+            await cUIPatientService.Instance.UpdatePatientList();
+            Assert.Equal(maPatients[1], cUIPatientService.Instance.GetPatientForDevice(1, PUMP_SERIAL.ToString(), false).PatientId);
+        }
+
+        [Fact]
+        public async Task WrongPasskey_ShowsPasskeyInvalid()
+        {
+            await Login(PASSWORD);
+            var loEncryption = ConnectPumpWithPasskey("111111");
+
+            Alert(() => Send(loEncryption, "cmdSubmitAction:"), MylifeTranslation.Error_BluetoothPasskeyInvalid);
+            Assert.Empty(moCloud.Uploads);
         }
     }
 }

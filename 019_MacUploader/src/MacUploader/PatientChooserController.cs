@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Foundation;
 using Valrolin.mylife.Core.AppLanguage;
 using System.Diagnostics;
+using Valrolin.mylife.Data.EntitiesWS;
 
 namespace MacUploader
 {

@@ -8,6 +8,7 @@ using System.Runtime.Serialization.Json;
 using MacUploader.QuarovoPump.Exceptions;
 using System.Diagnostics;
 using MacUploader.Unio.Exceptions;
+using Valrolin.mylife.Data.EntitiesWS;
 
 namespace MacUploader
 {

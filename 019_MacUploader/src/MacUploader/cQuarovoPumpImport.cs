@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using MacUploader.QuarovoPump.Exceptions;
 using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Data.Entities;
 
 namespace MacUploader
 {

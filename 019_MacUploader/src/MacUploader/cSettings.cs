@@ -1,5 +1,6 @@
 using Valrolin.mylife.Core.AppLanguage;
 using MacUploader.Encryption;
+using Valrolin.mylife.Data.EntitiesWS;
 
 namespace MacUploader
 {

@@ -8,6 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.Text;
+using Valrolin.mylife.Data.Entities;
+using Valrolin.mylife.Data.EntitiesWS;
 
 namespace MacUploader
 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Valrolin.mylife.Data.Entities;
+using Valrolin.mylife.Data.EntitiesWS;
 
 namespace MacUploader
 {
