@@ -98,12 +98,6 @@ namespace MacUploader.Tests
             Assert.True(Outlet<NSTextField>(loMain, "lblRegisterLink").Hidden);
         }
 
-        [Fact]
-        public async Task WrongPassword_LoginFails()
-        {
-            await Login("wrong");
-            Assert.False(await cUIPatientService.Instance.UpdatePatientList());
-        }
 
         /// <summary>
         /// As the user: Import on the main view, the stand-in pump found after the fixed 20 s
@@ -197,6 +191,16 @@ namespace MacUploader.Tests
             var loEncryption = ConnectPumpWithPasskey("111111");
 
             Alert(() => Send(loEncryption, "cmdSubmitAction:"), MylifeTranslation.Error_BluetoothPasskeyInvalid);
+            Assert.Empty(moCloud.Uploads);
+        }
+
+        [Fact]
+        public async Task WrongPassword_ShowsUserNotAuthenticated()
+        {
+            await Login("wrong");
+            var loEncryption = ConnectPumpWithPasskey(PUMP_PASSKEY);
+
+            Alert(() => Send(loEncryption, "cmdSubmitAction:"), MylifeTranslation.UserNotAuthenticated);
             Assert.Empty(moCloud.Uploads);
         }
     }
