@@ -45,6 +45,7 @@ namespace Valrolin.mylife.Client.Services
 
 
             poContainerBuilder.RegisterType<cDateTimeService>().AsSelf();
+            poContainerBuilder.RegisterInstance(NodaTime.SystemClock.Instance).As<NodaTime.IClock>();
 
             // Registered here for IAuditLogService as a singleton; the later self registration
             // adds a second, separate singleton for the concrete type.

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI.Controls;
 using Valrolin.mylife.Client.CommonUI.Dialogs;
 using Valrolin.mylife.Client.CommonUI.Models;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using GalaSoft.MvvmLight.Messaging;
 using Valrolin.mylife.Client.CommonUI.Dialogs;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Pages;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Windows;
 using Valrolin.mylife.Client.DesktopUI.DialogWindows;
@@ -244,7 +245,7 @@ namespace Valrolin.mylife.Client.DesktopUI
             TypeOfMessage lTypeOfMessage;
 
             // Only an Ok-only button hides Cancel; every other button type shows it.
-            if (poMessage.Button == eMessageBoxButton.Ok)
+            if (poMessage.Button == eMessageBoxButton.OK)
             {
                 lbCancelButtonVisible = false;
             }
@@ -279,7 +280,7 @@ namespace Valrolin.mylife.Client.DesktopUI
                 var lbRetVal = poMessageDlg.ShowDialog();
                 if (lbRetVal.HasValue && lbRetVal.Value)
                 {
-                    loResult = eMessageBoxResult.Ok;
+                    loResult = eMessageBoxResult.OK;
                 }
                 else
                 {
@@ -289,12 +290,12 @@ namespace Valrolin.mylife.Client.DesktopUI
             else
             {
                 var poMessageDlg = new MessageDialog(poMessage.Caption, poMessage.Content,
-                    lbCancelButtonVisible, lTypeOfMessage, poMessage.MessageBoxOwner);
+                    lbCancelButtonVisible, lTypeOfMessage, poMessage.MessageBoxOwner as Window);
 
                 var lbRetVal = poMessageDlg.ShowDialog();
                 if (lbRetVal.HasValue && lbRetVal.Value)
                 {
-                    loResult = eMessageBoxResult.Ok;
+                    loResult = eMessageBoxResult.OK;
                 }
                 else
                 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using Autofac;
 using Autofac.Extras.CommonServiceLocator;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.Controls;

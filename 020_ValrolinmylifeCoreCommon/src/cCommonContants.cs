@@ -39,17 +39,12 @@ namespace Valrolin.mylife.Core.Common
             TempBasalStart, TempBasalFinished, TempBasalAdjusted, BolusDeliveryStop, TempBasalCanceled,
             TempBasalCanceledByPump, Alarm, PumpStop_2,
             PumpOcclusion, OutOfInsulin, LowBattery,
-            BasalSetting, BasalProfileA, BasalProfileB, PumpSuspended, PumpSuspended2, BasalAbsolute, BasalAbsolute2,
-            BasalUnknownRecord10, BasalPercentageChange, BasalPercentageChange2, PumpOn, BolusInsulin,
-            BolusOtpMealBolus, BolusCombinedOtpMealBolus, BolusCombinedOtpLightMealBolus, BolusCombinedOtpSnackBolus,
-            AlarmMessage, InfusionchangeOFF, AlarmResetMessageWarningAlarm, CarbohydrateEXchanges,
-            PUMP_MODE_CHANGED, DELIVERY_STATUS, STANDARD_BOLUS, NORMAL_BOLUS, QUICK_BOLUS, MANUAL_BOLUS, FORCED_BOLUS,
-            DELAYED_BOLUS, STANDARD_EXTENDED_BOLUS, NORMAL_EXTENDED_BOLUS, DELAYED_EXTENDED_BOLUS, TEMPORARY_BASAL_RATE,
-            TEMPORARY_BASAL_RATE_STOPPED, SELF_ADAPATION_INSULIN, COMBI_MANUAL, COMBI_STANDARD, COMBI_DELAYED,
-            INFUSION_SET_PRIMED, CARTRIDGE_PRIMED, POWERUP, MOD_BASAL_PROFILE, NEW_BAS_A, NEW_BAS_B, SETTING_CHANGED,
-            SYSTEM_RESET, BATTERY_EMPTY_ALARM, ALARM, OCCLUSION_ALARM, CARTRIDGE_EMPTY_ALARM, AUTO_OFF_ALARM,
-            LOW_CARTRIDGE_ALARM, NO_CARTRIDGE_ALARM, LOW_BATTERY_ALARM, INSULIN_LIMIT_ALARM, CHANGE_DATE, CHANGE_TIME,
-            TDD_AMOUNT, MODIFIED_BASAL_RATE_CAP, MODIFIED_BOLUS_AMOUNT_CAP
+            BasalAbsolute2, BasalUnknownRecord10, PumpOn, BolusOtpMealBolus, BolusCombinedOtpMealBolus,
+            BolusCombinedOtpLightMealBolus, BolusCombinedOtpSnackBolus, InfusionchangeOFF, AlarmResetMessageWarningAlarm,
+            CarbohydrateEXchanges, NORMAL_BOLUS, QUICK_BOLUS, MANUAL_BOLUS, FORCED_BOLUS, STANDARD_EXTENDED_BOLUS,
+            NORMAL_EXTENDED_BOLUS, DELAYED_EXTENDED_BOLUS, SELF_ADAPATION_INSULIN, COMBI_MANUAL, COMBI_STANDARD,
+            COMBI_DELAYED, SETTING_CHANGED, BATTERY_EMPTY_ALARM, AUTO_OFF_ALARM, LOW_CARTRIDGE_ALARM, NO_CARTRIDGE_ALARM,
+            INSULIN_LIMIT_ALARM, TDD_AMOUNT, MODIFIED_BASAL_RATE_CAP, MODIFIED_BOLUS_AMOUNT_CAP
         }
 
         #endregion pump history

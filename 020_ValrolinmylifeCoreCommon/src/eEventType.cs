@@ -9,14 +9,32 @@ namespace Valrolin.mylife.Core.Common
         Undefined = 0,
         Glucose_controlsol = 1,
         Glucose = 2,
+        TotalDailyInsulin = 3,
+        TemporaryBasal = 4,
         Bolus = 5,
         ExtendedBolus = 6,
         CombinedBolus = 7,
         Food = 8,
-        PreMeal = 10,
-        PostMeal = 11,
+        Exercise = 9,
+        PumpDeactivated = 12,
+        PumpActivated = 13,
+        Alarm = 14,
+        DateChanged = 15,
+        TimeChanged = 16,
         BasalRate = 17,
+        Indication = 18,
+        InsulinSetChange = 19,
+        PrimingFinished = 20,
+        Rewind = 21,
         Basal = 22,
-        CGM = 27
+        NeedlePriming = 24,
+        CGM = 27,
+        // Battery status and device information records: no importer in the tree writes these ids.
+        BatteryStatus = 30,
+        DeviceInformation = 31,
+        // Pre- and post-meal readings: no importer in the tree writes these ids (10 and 11 are the
+        // pod's activation ids).
+        PreMeal = 32,
+        PostMeal = 33
     }
 }

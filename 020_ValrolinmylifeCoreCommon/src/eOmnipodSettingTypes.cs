@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Valrolin.mylife.Core.Common
 {
     /// <summary>
@@ -12,5 +14,19 @@ namespace Valrolin.mylife.Core.Common
     /// </summary>
     public enum eExtendedBolusType
     {
+    }
+
+    public static class cOmnipodSettingTypesExtensions
+    {
+        // No member is named, so the text is the stored number.
+        public static string GetTranslation(this eTemporaryBasalType peType, CultureInfo poCulture)
+        {
+            return ((int)peType).ToString(poCulture);
+        }
+
+        public static string GetTranslation(this eExtendedBolusType peType, CultureInfo poCulture)
+        {
+            return ((int)peType).ToString(poCulture);
+        }
     }
 }

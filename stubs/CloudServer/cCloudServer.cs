@@ -231,7 +231,7 @@ namespace CloudServer
 
         #region Cloud and UserLocation
 
-        public string GetValrolinDistributorList(string authToken, DateTime lastUpdate) { AccountOf(authToken); return Distributors; }
+        public string GetValrolinDistributorList(string authToken, DateTime lastUpdate) { return Distributors; }
 
         public string CheckForUpdate(string authToken, int appPlatform, string appVersion, string language) { return UpdateInfo; }
 

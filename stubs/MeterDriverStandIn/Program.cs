@@ -1,7 +1,7 @@
 // Stands in for a Dorbetia meter driver program (<exe dir>\Device\<driver>.exe), which 009's
 // cDeviceImportDorbetia starts with the path of its [Properties] file. This stand-in reads no
 // meter: it creates the alive file, then writes the transfer file with the serial number and the
-// readings found beside it in StandInMeter.readings (first line the serial number, then one
+// readings found in StandInMeter.readings in its ConfigDir (first line the serial number, then one
 // "dd.MM.yyyy HH:mm;type;value" line per reading) and ends with Success=3.
 using System;
 using System.IO;
@@ -17,7 +17,7 @@ namespace StandInMeter
             string Get(string ptKey) => laProperties.Where(l => l.StartsWith(ptKey + "=")).Select(l => l.Substring(ptKey.Length + 1)).FirstOrDefault();
 
             File.WriteAllText(Get("AliveFile"), "alive");
-            var laReadings = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInMeter.readings"));
+            var laReadings = File.ReadAllLines(Get("ConfigDir") + "StandInMeter.readings");
             string ltNl = Environment.NewLine;
             File.WriteAllText(Get("TransferFile"), "[Data]" + ltNl + string.Join(ltNl, laReadings.Skip(1)) + ltNl +
                 "[Return]" + ltNl + "Serialnr=" + laReadings[0] + ltNl + "Success=3" + ltNl);

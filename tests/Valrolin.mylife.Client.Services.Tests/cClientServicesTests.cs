@@ -102,11 +102,11 @@ namespace Valrolin.mylife.Client.Services.Tests
         [Fact]
         public void Startup_QueuesATaskInTheStartupFile_ThenRunsItAndRemovesItsLine()
         {
-            string ltStartupFile = cManufacturerConstants.SOFTWARE_DATAUPLOADER_STARTUP_FILE_LOCATION;
-            Directory.CreateDirectory(Path.GetDirectoryName(ltStartupFile));
-            string[] laKeptLines = File.Exists(ltStartupFile) ? File.ReadAllLines(ltStartupFile) : null;
             string ltOldPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string ltNewPath = ltOldPath + "_new";
+            string ltStartupFile = ltOldPath + "_Startup.txt";
+            // The start-up file's place is fixed under the user's documents: pointed at a temporary file instead.
+            typeof(cManufacturerConstants).GetField(nameof(cManufacturerConstants.SOFTWARE_DATAUPLOADER_STARTUP_FILE_LOCATION)).SetValue(null, ltStartupFile);
             Directory.CreateDirectory(Path.Combine(ltOldPath, "patient"));
             try
             {
@@ -135,7 +135,7 @@ namespace Valrolin.mylife.Client.Services.Tests
             }
             finally
             {
-                if (laKeptLines == null) File.Delete(ltStartupFile); else File.WriteAllLines(ltStartupFile, laKeptLines);
+                File.Delete(ltStartupFile);
                 Directory.Delete(ltOldPath, true);
                 if (Directory.Exists(ltNewPath)) Directory.Delete(ltNewPath, true);
             }

@@ -49,6 +49,23 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             public IPatientDataSource Patients;
             public IEventDataSource Events;
             public IOnlineDataSource Online;
+            public Client.Services.ICgmDataCache Cgm;
+            public cDesktopDataSourceFactory Factory;
+        }
+
+        /// <summary>
+        /// The program's execution context as far as cDateTimeService reads it: the time zone.
+        /// </summary>
+        private class cUtcContext : Client.Services.IExecutionContext
+        {
+            public cLanguageService LanguageService => null;
+            public string UserId => "test";
+            public NodaTime.DateTimeZone ExecutionContextDateTimeZone => NodaTime.DateTimeZone.Utc;
+            public event Client.Services.UserPreferencesChangedDelegate UserPreferencesChanged { add { } remove { } }
+            public Client.Entities.cUserPreferences GetUserPreferences() => null;
+            public Client.Entities.cGlobalPreferences GetGlobalPreferences() => null;
+            public void UpdateGlobalPreferences(Client.Entities.cGlobalPreferences poPreferences) { }
+            public void UpdateUserPreferencesTo(Client.Entities.cUserPreferences poPreferences, bool pbCalledFromSettings = false) { }
         }
 
         private readonly string msRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -83,9 +100,10 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             var loBuilder = new ContainerBuilder();
             loBuilder.RegisterModule<cDesktopDataModule>();
             loBuilder.RegisterType<Client.Services.cCgmDataCache>().As<Client.Services.ICgmDataCache>().SingleInstance();
-            var loFactory = loBuilder.Build().Resolve<cDesktopDataSourceFactory>();
+            var loContainer = loBuilder.Build();
+            var loFactory = loContainer.Resolve<cDesktopDataSourceFactory>();
 
-            var loClient = new cClient { Dir = Path.Combine(msRoot, ptName) };
+            var loClient = new cClient { Dir = Path.Combine(msRoot, ptName), Factory = loFactory, Cgm = loContainer.Resolve<Client.Services.ICgmDataCache>() };
             string ltApp = Path.Combine(loClient.Dir, "app");
             Directory.CreateDirectory(ltApp);
             var loProfileEvents = new cProfileAsyncEvents();
@@ -94,7 +112,7 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             loClient.Events = loFactory.GetEventDataSource(loClient.Dir, loEventEvents, loProfileEvents);
             var loUsers = loFactory.GetUserDataSource(ltApp, loProfileEvents);
             loUsers.SaveUserPreferences(new cUserPreferencesDTO { UserId = "DESKTOPUSERID", WebserviceBaseUrl = moServer.RootUrl, InstallationCountryName = "Switzerland" });
-            loClient.Online = loFactory.GetOnlineDataSource(loClient.Dir, ltApp, LOGIN, loUsers.GetUserPreferences().WebserviceBaseUrl, "Switzerland", loProfileEvents, loProfileEvents, loEventEvents, null);
+            loClient.Online = loFactory.GetOnlineDataSource(loClient.Dir, ltApp, LOGIN, loUsers.GetUserPreferences().WebserviceBaseUrl, "Switzerland", loProfileEvents, loProfileEvents, loEventEvents, new Client.Services.cDateTimeService(new cUtcContext(), NodaTime.SystemClock.Instance));
             return loClient;
         }
 
@@ -182,6 +200,39 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             Assert.Equal(Guid.Empty, loA.Online.SynchronizePatientData(Guid.NewGuid(), loAuth, loDialog));
             Assert.True(loDialog.AuthErrorShown);
             Assert.Empty(moServer.PatientIds);
+        }
+
+        /// <summary>
+        /// The distributor list is stored as the server holds it, less the entries it marks deleted;
+        /// the program asks for it with its fixed token.
+        /// </summary>
+        [Fact]
+        public async System.Threading.Tasks.Task DistributorListIsStoredAsTheServerHoldsIt()
+        {
+            var loA = NewClient("a");
+            moServer.Distributors = "[{\"Id\":7,\"Name1\":\"Valrolin CH\",\"LastEditTimeStamp\":\"2021-03-01T00:00:00Z\"},{\"Id\":8,\"Name1\":\"Gone\",\"Deleted\":true}]";
+
+            Assert.True(await loA.Online.SyncDistributors("XYZ"));
+            Assert.Equal(new[] { (7, "Valrolin CH") }, loA.Online.GetValrolinDistributors().Select(d => (d.Id, d.Name1)));
+        }
+
+        /// <summary>
+        /// CGM readings through the factory's REST source at the REST cloud's address (cOnlineDataSource
+        /// asks the country service for it with task-based WCF calls, which Mono's WCF client cannot
+        /// make): the cloud answers encrypted, the readings land decrypted in the CGM cache.
+        /// </summary>
+        [Fact]
+        public async System.Threading.Tasks.Task CgmReadingsComeBackDecryptedIntoTheCache()
+        {
+            var loA = NewClient("a");
+            var loOnlineId = Guid.NewGuid();
+            moServer.CgmReadings = "[{\"Egv\":110,\"EgvSystemTime\":\"2021-03-02T08:00:00Z\"},{\"Egv\":140,\"EgvSystemTime\":\"2021-03-03T09:30:00Z\"}]";
+            var loRest = loA.Factory.GetRestCloudDataSource(null, null, null);
+            loRest.SetUrl(moServer.RestUrl);
+
+            await loRest.GetCGMReadings(loOnlineId, "token", new DateTime(2021, 3, 1), new DateTime(2021, 3, 4));
+
+            Assert.Equal(new uint[] { 110, 140 }, loA.Cgm.GetCgmEntries(new DateTime(2021, 3, 1), new DateTime(2021, 3, 4), loOnlineId).Select(r => r.Egv).OrderBy(e => e));
         }
     }
 }

@@ -158,7 +158,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
                 object[] lcParameter = null;
                 // Device details are decoded into English text templates here, independent of the
                 // UI language. Unmatched keys leave the text null, so no device text is added.
-                if (loEvent.EventTypeId == (int)cEventTypeEnum.BatteryStatus)
+                if (loEvent.EventTypeId == (int)eEventType.BatteryStatus)
                 {
                     if (EventValuesCodec.cLocalizedMessageCodec.TryDecode(loEvent.InformationFromDevice, out var peResourceKey, out lcParameter))
                     {
@@ -185,7 +185,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
                         }
                     }
                 }
-                else if (loEvent.EventTypeId == (int)cEventTypeEnum.PrimingFinished)
+                else if (loEvent.EventTypeId == (int)eEventType.PrimingFinished)
                 {
                     // The type check protects the cast below. An event of this type id but another
                     // class gets no device text.
@@ -195,7 +195,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
                         lcParameter = new Object[] { ((cEventPrimingFinished)loEvent).MotionStatus };
                     }
                 }
-                else if (loEvent.EventTypeId == (int)cEventTypeEnum.DeviceInformation)
+                else if (loEvent.EventTypeId == (int)eEventType.DeviceInformation)
                 {
                     // The decoded parameters must supply indices 0 and 1, or the format call below
                     // throws, which aborts the whole export through the catch in CreateCSVFiles.
@@ -400,10 +400,10 @@ namespace Valrolin.mylife.Client.CommonUI.Code
                 // between uploads.
                 switch (loDeviceUpload.DeviceTypeId)
                 {
-                    case (int)eDeviceTypeEnum.QuarovoPump:
+                    case (int)eDeviceType.Pump:
                         loSB.AppendLine(CreateSettingsYpsopump(loDeviceUpload, pbShowSerialNumber));
                         break;
-                    case (int)eDeviceTypeEnum.OmniPod:
+                    case (int)eDeviceType.OmniPod:
                         loSB.AppendLine(CreateSettingsOmnipod(loDeviceUpload, pbShowSerialNumber));
                         break;
                 }

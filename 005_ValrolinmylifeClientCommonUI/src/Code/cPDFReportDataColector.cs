@@ -197,10 +197,10 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 			List<cEventType> lcolEventTypes = moEventService.GetPatientEventTypes(poCurrentPatient.Id).TypeDefinitions;
 
-			return new cPDFReportData(loStatisticResult, poSelectedFilterSettings, poSelectedDate.ToPDFRange(), poCurrentPatient, moFormatting, moUserPreferences: loUserSettings, moDateTimeService: moDateTimeService,
-				plstInsulinReportEvents: lcolInsulinEvents,
-				moLogBookEntries: lcolLogBookEntries, plstEventTypes: lcolEventTypes,
-				BasalRateTable: loBasalTable, BolusSettingsTable: loBolusTable, pcolReportTypes: peReportType.ToList(), isStandardReport: pbIsStandardReport, paPageData: lcolPageData.ToArray());
+			return new cPDFReportData(loStatisticResult, poSelectedFilterSettings, poSelectedDate.ToPDFRange(), poCurrentPatient, moFormatting, loUserSettings, moDateTimeService,
+				lcolInsulinEvents,
+				lcolLogBookEntries, lcolEventTypes,
+				loBasalTable, loBolusTable, peReportType.ToList(), pbIsStandardReport, lcolPageData.ToArray());
 		}
 
 		private void PreparePDFDataParrPages(

@@ -62,7 +62,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 {
                     switch (lEvent.EventTypeId)
                     {
-                        case cManufacturerEventTypes.Bolus:
+                        case cManufacturerEventTypes.MealBolusId:
                             return Application.Current.FindResource("evtBolus");
 
                         case cManufacturerEventTypes.BolusCombined:
@@ -82,12 +82,12 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 return Application.Current.FindResource("BasalPump");
             }
 
-            if (cManufacturerEventTypes.Exercise == lEvent.EventTypeId)
+            if (cManufacturerEventTypes.ExerciseId == lEvent.EventTypeId)
             {
                 return Application.Current.FindResource("Exercise");
             }
 
-            if (cManufacturerEventTypes.Nutrition == lEvent.EventTypeId)
+            if (cManufacturerEventTypes.FoodId == lEvent.EventTypeId)
             {
                 return Application.Current.FindResource("Carbohydrate");
             }

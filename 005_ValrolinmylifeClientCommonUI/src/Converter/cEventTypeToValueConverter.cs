@@ -60,14 +60,14 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                                + MylifeTranslation.UnitsInsulin;
             }
 
-            if (cManufacturerEventTypes.Exercise == lEvent.EventTypeId)
+            if (cManufacturerEventTypes.ExerciseId == lEvent.EventTypeId)
             {
                 return lEvent.GetValueAsText(iConverter)
                                + " "
                                + MylifeTranslation.ExerciseDurationMin;
             }
 
-            if (cManufacturerEventTypes.Nutrition == lEvent.EventTypeId)
+            if (cManufacturerEventTypes.FoodId == lEvent.EventTypeId)
             {
                 return lEvent.GetValueAsText(iConverter)
                                + " "

@@ -643,11 +643,11 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 				{
 					if ((loEvent.EventTypeId == 5 || loEvent.EventTypeId == 7 || loEvent.EventTypeId == 6))
 					{
-						bolus  += loEvent.GetValueAsDecimal();
+						bolus  += loEvent.GetValueAsDecimal(null);
 					}
 					else
 					{
-						basal  += loEvent.GetValueAsDecimal();
+						basal  += loEvent.GetValueAsDecimal(null);
 					}
 				}
 

@@ -15,7 +15,7 @@ namespace Valrolin.mylife.Client.CommonUI.Dialogs
 		                    , string        ptContent
 		                    , bool          pbCancelIsVisible
 		                    , TypeOfMessage peTypeOfMessage
-		                    , Window        poOwner
+		                    , Window        poOwner = null
 		                    , string        ptPositivBtn = null
 		                    , string        ptNegativBtn = null )
 		{

@@ -413,26 +413,26 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             {
                 // Device and manual glucose tracking in the profile follows the filter; only a
                 // change in state adds or removes an id, so no duplicates are added.
-                bool lbDevicePrevChecked = moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Contains((long)EventTyps.DeviceGlucoseValue);
-                bool lbManualPrevChecked = moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Contains((long)EventTyps.ManualGlucoseValue);
+                bool lbDevicePrevChecked = moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Contains((int)eEventType.Glucose_controlsol);
+                bool lbManualPrevChecked = moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Contains((int)eEventType.Glucose);
 
                 //check of for difference and follow changes in filter
                 if (peFilterSettings.ShowDeviceGlucoseEntries && !lbDevicePrevChecked)
                 {
-                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Add((long)EventTyps.DeviceGlucoseValue);
+                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Add((int)eEventType.Glucose_controlsol);
                 }
                 else if (!peFilterSettings.ShowDeviceGlucoseEntries && lbDevicePrevChecked)
                 {
-                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Remove((long)EventTyps.DeviceGlucoseValue);
+                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Remove((int)eEventType.Glucose_controlsol);
                 }
 
                 if (peFilterSettings.ShowManualGlucoseEntries && !lbManualPrevChecked)
                 {
-                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Add((long)EventTyps.ManualGlucoseValue);
+                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Add((int)eEventType.Glucose);
                 }
                 else if (!peFilterSettings.ShowManualGlucoseEntries && lbManualPrevChecked)
                 {
-                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Remove((long)EventTyps.ManualGlucoseValue);
+                    moActivePatient.Patient.PatientProfile.ListOfTrackedEventTypeIDs.Remove((int)eEventType.Glucose);
                 }
 
                 // Keeps the cached presenter's profile the same as the active one, in case they

@@ -398,7 +398,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                     {
                         // Event types with an SVG icon keep the vector data and are drawn scaled.
                         // Other built-in types fall back to the default icon, turned into a bitmap
-                        // image.
+                        // image where it has one (the default icon is an SVG, so it stays vector).
                         if (ExistsSVG(loRow.EventTypeID))
                         {
                             poImageData = GetSkSVGForEventTypeID(loRow.EventTypeID);
@@ -406,7 +406,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                         else
                         {
                             poImageData = GetSkSVGForEventTypeID(loRow.EventTypeID);
-                            if (poImageData != null)
+                            if (poImageData?.Image != null)
                             {
                                 poImage = SKImage.FromBitmap(poImageData.Image);
                                 poImageData = null;
@@ -566,127 +566,127 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
         /// </summary>
         private cImageData? GetSkSVGForEventTypeID(int piEventTypeID, bool pbPenMode = false)
         {
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.CARBS)
+            if (piEventTypeID == (int)eEventType.Food)
             {
                 return ImageExtensions.GetImage(eImage.PDFCarbs, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.EXERCISE)
+            if (piEventTypeID == (int)eEventType.Exercise)
             {
                 return ImageExtensions.GetImage(eImage.PDFExercise, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBASAL)
+            if (piEventTypeID == (int)eEventType.Basal)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBasalLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.INSULIN_SETCHANGE)
+            if (piEventTypeID == (int)eEventType.InsulinSetChange)
             {
                 return ImageExtensions.GetImage(eImage.PDFInsulinSetChange, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBREPORT)
+            if (piEventTypeID == (int)eEventType.BasalRate)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBasalLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBSET)
+            if (piEventTypeID == (int)eEventType.BasalRate)
             {
                 return ImageExtensions.GetImage(eImage.PDFWhiteBg, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUS)
+            if (piEventTypeID == (int)eEventType.Bolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBoluEntryLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUEXTENDEDBOLUS)
+            if (piEventTypeID == (int)eEventType.ExtendedBolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBolusExtendedEntryLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUCOMBINEDBOLUS)
+            if (piEventTypeID == (int)eEventType.CombinedBolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBolusCombinationEntryLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUDATECHANGED)
+            if (piEventTypeID == (int)eEventType.DateChanged)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpDateChangedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTIMECHANGED)
+            if (piEventTypeID == (int)eEventType.TimeChanged)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpTimeChangedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSSTARTED)
+            if (piEventTypeID == (int)eEventType.Bolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBolucActiveLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSSTOPPED)
+            if (piEventTypeID == (int)eEventType.Bolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBolusStoppedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUACTIVATE)
+            if (piEventTypeID == (int)eEventType.PumpActivated)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpActivatedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUDEACTIVATE)
+            if (piEventTypeID == (int)eEventType.PumpDeactivated)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpDeactivatedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUCANNULAPRIMED)
+            if (piEventTypeID == (int)eEventType.NeedlePriming)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuCannulaPrimingLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUPRIMED)
+            if (piEventTypeID == (int)eEventType.PrimingFinished)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPrimingLIght, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPURESTARTED)
+            if (piEventTypeID == (int)eEventType.PumpActivated)
             {
                 return ImageExtensions.GetImage(eImage.PDFNoseLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBASALSTARTED)
+            if (piEventTypeID == (int)eEventType.BasalRate)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBasalALight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSCANCELED)
+            if (piEventTypeID == (int)eEventType.Bolus)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuBolusLight0180Arrow, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUALERTINDICATION)
+            if (piEventTypeID == (int)eEventType.Alarm)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpAlertLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBACTIVATED)
+            if (piEventTypeID == (int)eEventType.Indication)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuPumpIndicationLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUOCCLUSIONRETURN)
+            if (piEventTypeID == (int)eEventType.Rewind)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuRotReturenedLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBSTART)
+            if (piEventTypeID == (int)eEventType.TemporaryBasal)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuTemporaryBasalCLight, true);
             }
 
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTOTALINSULINDAY)
+            if (piEventTypeID == (int)eEventType.TotalDailyInsulin)
             {
                 return ImageExtensions.GetImage(eImage.PDFYpuTotalInsulinPerDayLight, true);
             }
@@ -699,32 +699,32 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
         /// </summary>
         private bool ExistsSVG(int piEventTypeID)
         {
-            if (piEventTypeID == (int)Common.GlobalEnums.eEventType.CARBS
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.EXERCISE
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBASAL
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.INSULIN_SETCHANGE
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBREPORT
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUCAL
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBSET
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUS
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUEXTENDEDBOLUS
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUCOMBINEDBOLUS
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUDATECHANGED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTIMECHANGED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSSTARTED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSSTOPPED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUACTIVATE
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUDEACTIVATE
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUCANNULAPRIMED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUPRIMED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPURESTARTED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBASALSTARTED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUBOLUSCANCELED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUALERTINDICATION
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBACTIVATED
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUOCCLUSIONRETURN
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTBSTART
-                || piEventTypeID == (int)Common.GlobalEnums.eEventType.YPUTOTALINSULINDAY)
+            if (piEventTypeID == (int)eEventType.Food
+                || piEventTypeID == (int)eEventType.Exercise
+                || piEventTypeID == (int)eEventType.Basal
+                || piEventTypeID == (int)eEventType.InsulinSetChange
+                || piEventTypeID == (int)eEventType.BasalRate
+                || piEventTypeID == (int)eEventType.Glucose
+                || piEventTypeID == (int)eEventType.BasalRate
+                || piEventTypeID == (int)eEventType.Bolus
+                || piEventTypeID == (int)eEventType.ExtendedBolus
+                || piEventTypeID == (int)eEventType.CombinedBolus
+                || piEventTypeID == (int)eEventType.DateChanged
+                || piEventTypeID == (int)eEventType.TimeChanged
+                || piEventTypeID == (int)eEventType.Bolus
+                || piEventTypeID == (int)eEventType.Bolus
+                || piEventTypeID == (int)eEventType.PumpActivated
+                || piEventTypeID == (int)eEventType.PumpDeactivated
+                || piEventTypeID == (int)eEventType.NeedlePriming
+                || piEventTypeID == (int)eEventType.PrimingFinished
+                || piEventTypeID == (int)eEventType.PumpActivated
+                || piEventTypeID == (int)eEventType.BasalRate
+                || piEventTypeID == (int)eEventType.Bolus
+                || piEventTypeID == (int)eEventType.Alarm
+                || piEventTypeID == (int)eEventType.Indication
+                || piEventTypeID == (int)eEventType.Rewind
+                || piEventTypeID == (int)eEventType.TemporaryBasal
+                || piEventTypeID == (int)eEventType.TotalDailyInsulin)
             {
                 return true;
             }

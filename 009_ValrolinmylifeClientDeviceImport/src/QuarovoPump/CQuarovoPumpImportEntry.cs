@@ -56,7 +56,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             int lpValue1 = (int)Value1;
             switch (QuarovoPumpEventType)
             {
-                case cCommonContants.eQuarovoPumpEventType.PUMP_MODE_CHANGED:
+                case cCommonContants.eQuarovoPumpEventType.PumpStop:
                     switch (lpValue1)
                     {
                         case PUMP_MODE_VALUE_OFF:
@@ -67,7 +67,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             throw new ArgumentException("Can not parse value for PUMP_MODE_CHANGED: " + lpValue1);
                     }
 
-                case cCommonContants.eQuarovoPumpEventType.DELIVERY_STATUS:
+                case cCommonContants.eQuarovoPumpEventType.PumpStop_2:
                     switch (lpValue1)
                     {
                         case DELIVERY_STATUS_INACTIVE:
@@ -109,14 +109,14 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             switch (QuarovoPumpEventType)
             {
                 // Bolus Events
-                case cCommonContants.eQuarovoPumpEventType.STANDARD_BOLUS:
+                case cCommonContants.eQuarovoPumpEventType.BolusDelivery:
                 case cCommonContants.eQuarovoPumpEventType.NORMAL_BOLUS:
                 case cCommonContants.eQuarovoPumpEventType.QUICK_BOLUS:
                 case cCommonContants.eQuarovoPumpEventType.MANUAL_BOLUS:
                 case cCommonContants.eQuarovoPumpEventType.FORCED_BOLUS:
-                case cCommonContants.eQuarovoPumpEventType.DELAYED_BOLUS:
+                case cCommonContants.eQuarovoPumpEventType.BolusDeliveryPostponed:
                     {
-                        bool lbIsFoodBolus = (QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.DELAYED_BOLUS) || (QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.FORCED_BOLUS);
+                        bool lbIsFoodBolus = (QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.BolusDeliveryPostponed) || (QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.FORCED_BOLUS);
 
                         return sDeviceImportDataValue.FromEncodedInformation(
                             5,
@@ -149,8 +149,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                     0,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M, 0.0M, 0.0M, 0.0M, eIOBHandlingMode.None));
                     }
 
-                case cCommonContants.eQuarovoPumpEventType.TEMPORARY_BASAL_RATE:
-                case cCommonContants.eQuarovoPumpEventType.TEMPORARY_BASAL_RATE_STOPPED:
+                case cCommonContants.eQuarovoPumpEventType.TempBasalStart:
+                case cCommonContants.eQuarovoPumpEventType.TempBasalFinished:
                 case cCommonContants.eQuarovoPumpEventType.SELF_ADAPATION_INSULIN:
                     {
                         return sDeviceImportDataValue.FromEncodedInformation(4, cEventValuesEncoder.EncodeBasalBasalProfileTempEventValues(Value1, Value2, 0M));
@@ -177,15 +177,15 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     }
 
                 // Prime Events
-                case cCommonContants.eQuarovoPumpEventType.INFUSION_SET_PRIMED:
-                case cCommonContants.eQuarovoPumpEventType.CARTRIDGE_PRIMED:
+                case cCommonContants.eQuarovoPumpEventType.InsertSetFilled:
+                case cCommonContants.eQuarovoPumpEventType.CartridgeChange:
                     var lpPrimeEventType = 20;
 
-                    if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.INFUSION_SET_PRIMED)
+                    if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.InsertSetFilled)
                     {
                         lpPrimeEventType = 23;
                     }
-                    else if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.CARTRIDGE_PRIMED)
+                    else if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.CartridgeChange)
                     {
                         lpPrimeEventType = 24;
                         Value1 /= 100M;
@@ -199,7 +199,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                               );
 
                 // System Events
-                case cCommonContants.eQuarovoPumpEventType.POWERUP:
+                case cCommonContants.eQuarovoPumpEventType.PumpOn:
                     {
                         return sDeviceImportDataValue.FromEncodedInformation(
                             18, 
@@ -210,7 +210,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     }
 
                 // Active Basal Profile changed
-                case cCommonContants.eQuarovoPumpEventType.MOD_BASAL_PROFILE:
+                case cCommonContants.eQuarovoPumpEventType.SelectBasalProfile:
                     GetProfiles(out ltActiveProfile, out ltInactiveProfile);
                     return sDeviceImportDataValue.FromEncodedInformation(
                         18, 
@@ -221,7 +221,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             )
                         );
 
-                case cCommonContants.eQuarovoPumpEventType.NEW_BAS_A:
+                case cCommonContants.eQuarovoPumpEventType.ChangeBasalProfileA:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         18, 
                         cLocalizedMessageCodec.Encode(
@@ -232,7 +232,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             Value3)
                         );
 
-                case cCommonContants.eQuarovoPumpEventType.NEW_BAS_B:
+                case cCommonContants.eQuarovoPumpEventType.ChangeBasalProfileB:
                     return    sDeviceImportDataValue.FromEncodedInformation
                               (
                               18, 
@@ -247,8 +247,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                               );
 
                 // Therapy active changed
-                case cCommonContants.eQuarovoPumpEventType.PUMP_MODE_CHANGED:
-                case cCommonContants.eQuarovoPumpEventType.DELIVERY_STATUS:
+                case cCommonContants.eQuarovoPumpEventType.PumpStop:
+                case cCommonContants.eQuarovoPumpEventType.PumpStop_2:
                     return sDeviceImportDataValue.FromValue(IsPumpActive()
                                                        ? 13
                                                        : 12, ((int)QuarovoPumpEventType).ToString());
@@ -261,7 +261,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             Value1,
                             Value2));
 
-                case cCommonContants.eQuarovoPumpEventType.SYSTEM_RESET:
+                case cCommonContants.eQuarovoPumpEventType.ResetPump:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         18,
                         cLocalizedMessageCodec.Encode(
@@ -274,14 +274,14 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                         cLocalizedMessageCodec.Encode(
                             cLocalizedMessageCodec.eResourceKey.AlarmBatteryEmpty));
 
-                case cCommonContants.eQuarovoPumpEventType.ALARM:
+                case cCommonContants.eQuarovoPumpEventType.Alarm:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14, 
                         cLocalizedMessageCodec.Encode(
                             cLocalizedMessageCodec.eResourceKey.ALARM_WITH_CODE,
                             Value1));
 
-                case cCommonContants.eQuarovoPumpEventType.OCCLUSION_ALARM:
+                case cCommonContants.eQuarovoPumpEventType.PumpOcclusion:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
@@ -290,7 +290,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             Value2,
                             Value3));
 
-                case cCommonContants.eQuarovoPumpEventType.CARTRIDGE_EMPTY_ALARM:
+                case cCommonContants.eQuarovoPumpEventType.OutOfInsulin:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
@@ -315,7 +315,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                         cLocalizedMessageCodec.Encode(
                             cLocalizedMessageCodec.eResourceKey.AlarmNoCartridge));
 
-                case cCommonContants.eQuarovoPumpEventType.LOW_BATTERY_ALARM:
+                case cCommonContants.eQuarovoPumpEventType.LowBattery:
                     return sDeviceImportDataValue.FromEncodedInformation(
                         14,
                         cLocalizedMessageCodec.Encode(
@@ -330,10 +330,10 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                             Value1));
 
                 // Date and Time change events
-                case cCommonContants.eQuarovoPumpEventType.CHANGE_DATE:
+                case cCommonContants.eQuarovoPumpEventType.DateChange:
                     return sDeviceImportDataValue.FromEncodedInformation(15, cDateChangedEventCodec.Encode(DateAfterChange));
 
-                case cCommonContants.eQuarovoPumpEventType.CHANGE_TIME:
+                case cCommonContants.eQuarovoPumpEventType.TimeChange:
                     return sDeviceImportDataValue.FromEncodedInformation(16, cTimeChangedEventCodec.Encode(TimeAfterChange));
 
                 // Total Insulin Amount

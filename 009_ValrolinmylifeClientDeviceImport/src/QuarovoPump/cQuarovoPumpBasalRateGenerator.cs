@@ -116,11 +116,11 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 			eQuarovoPumpEventType leEventTypePumpOff;
 			if (YpsopumpVersion == eQuarovoPumpVersion.QuarovoPump)
 			{
-				leEventTypePumpOff = eQuarovoPumpEventType.PumpSuspended;
+				leEventTypePumpOff = eQuarovoPumpEventType.PumpStop;
 			}
 			else
 			{
-				leEventTypePumpOff = eQuarovoPumpEventType.PumpSuspended2;
+				leEventTypePumpOff = eQuarovoPumpEventType.PumpStop_2;
 			}
 
 			foreach (var loEntry in moSortedReadoutEntries)
@@ -131,23 +131,23 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
 				switch (loEntry.QuarovoPumpEventType)
 				{
-				case eQuarovoPumpEventType.BasalSetting:
+				case eQuarovoPumpEventType.SelectBasalProfile:
 					GenerateBasalRatesEveryHour(loEntry.EventDateTime);
 					loEntry.GetProfiles(out var lsActiveProfile, out var lsInactiveProfile);
 					moQuarovoPumpBasalRateState.ActiveBasalProgramName = lsActiveProfile;
 					AddBasalRateEventIfPumpOn(loEntry.EventDateTime);
 					break;
 
-				case eQuarovoPumpEventType.BasalProfileA:
+				case eQuarovoPumpEventType.ChangeBasalProfileA:
 					ChangeBasalProgramEntry(loEntry, cQuarovoPumpImportEntry.BASAL_PROGRAM_A);
 					break;
 
-				case eQuarovoPumpEventType.BasalProfileB:
+				case eQuarovoPumpEventType.ChangeBasalProfileB:
 					ChangeBasalProgramEntry(loEntry, cQuarovoPumpImportEntry.BASAL_PROGRAM_B);
 					break;
 					
-				case eQuarovoPumpEventType.PumpSuspended:
-				case eQuarovoPumpEventType.PumpSuspended2:	// QUAROVO2 only.
+				case eQuarovoPumpEventType.PumpStop:
+				case eQuarovoPumpEventType.PumpStop_2:	// QUAROVO2 only.
 					// Both suspend types arrive as cases here, but only the one matching this pump
 					// version is acted on. The other is ignored.
 					if (loEntry.QuarovoPumpEventType == leEventTypePumpOff) // QUAROVO1 & QUAROVO2 separat behandeln.
@@ -169,14 +169,14 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 					}
 					break;
 
-				case eQuarovoPumpEventType.BasalAbsolute:
+				case eQuarovoPumpEventType.TempBasalStart:
 				case eQuarovoPumpEventType.BasalAbsolute2:
 				case eQuarovoPumpEventType.BasalUnknownRecord10:
 					GenerateBasalRatesEveryHour(loEntry.EventDateTime);
 					TempBasalActive = true;
 					TempBasalPercentage = (int)loEntry.Value1;
 					TempBasalStartTimestamp = loEntry.EventDateTime;
-					IsRunning = IsRunning || loEntry.QuarovoPumpEventType == eQuarovoPumpEventType.BasalAbsolute;
+					IsRunning = IsRunning || loEntry.QuarovoPumpEventType == eQuarovoPumpEventType.TempBasalStart;
 
 					// Value2 is the duration in minutes, e.g. Value2 = 90 ends the temporary rate
 					// 1.5 h after the event.
@@ -184,8 +184,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 					AddBasalRateEventIfPumpOn(loEntry.EventDateTime);
 					break;
 
-				case eQuarovoPumpEventType.BasalPercentageChange:
-				case eQuarovoPumpEventType.BasalPercentageChange2:
+				case eQuarovoPumpEventType.DateChange:
+				case eQuarovoPumpEventType.TimeChange:
 					// A clock change moves the running temporary window by the same amount, so it
 					// stays aligned with the new local time.
 					if (TempBasalActive)
@@ -193,7 +193,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 						Instant loShiftedTimestamp;
 						Duration loShiftDuration;
 
-						if (loEntry.QuarovoPumpEventType == eQuarovoPumpEventType.BasalPercentageChange)
+						if (loEntry.QuarovoPumpEventType == eQuarovoPumpEventType.DateChange)
 						{
 							loShiftedTimestamp = loEntry.EventDateTime;
 							var lLocalDateTime = moDateTimeService.GetAsLocalDateTime(loShiftedTimestamp);
@@ -220,7 +220,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 					break;
 	
 				case eQuarovoPumpEventType.PumpOn:
-				case eQuarovoPumpEventType.BolusInsulin:
+				case eQuarovoPumpEventType.BolusDelivery:
 				case eQuarovoPumpEventType.BolusOtpMealBolus:
 				case eQuarovoPumpEventType.BolusCombinedOtpMealBolus:
 				case eQuarovoPumpEventType.BolusCombinedOtpLightMealBolus:
@@ -234,7 +234,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 					}
 					break;
 
-				case eQuarovoPumpEventType.AlarmMessage:					
+				case eQuarovoPumpEventType.Alarm:					
 				case eQuarovoPumpEventType.OutOfInsulin:					
 				case eQuarovoPumpEventType.InfusionchangeOFF:
 				case eQuarovoPumpEventType.AlarmResetMessageWarningAlarm:

@@ -3,9 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Valrolin.mylife.Client.CommonUI.Code;
-using Valrolin.mylife.Client.DesktopUI.Props;
 using Valrolin.mylife.Client.Services;
-using Valrolin.myLife.Data.Desktop.Logger.Implementation.Log4NET;
 using Valrolin.mylife.Core.AppLanguage.Language;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
@@ -13,10 +11,8 @@ using Valrolin.mylife.Core.Logging;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Cache;
 using Valrolin.mylife.Data.DataSource;
 using Valrolin.mylife.Data.EventHandler;
-using Valrolin.mylife.Data.Updater;
 
 
-using Valrolin.mylife.WebService.Data.Webservices;
 
 namespace Valrolin.mylife.Client.DesktopUI.Code {
     /// <summary>

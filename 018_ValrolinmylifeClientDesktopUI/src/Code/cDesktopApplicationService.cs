@@ -89,7 +89,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code {
             try {
                 Process.Start(new System.Diagnostics.ProcessStartInfo(GetUserManualFilePath(poUserLanguage)) { UseShellExecute = true });
             } catch (Exception) {
-                moDialogService.ShowDialog(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("ManualNotOpened"), false, TypeOfMessage.mlERROR, this);
+                moDialogService.ShowDialog(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("ManualNotOpened"), false, TypeOfMessage.Error, this);
             }
         }
 
@@ -120,7 +120,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code {
                     try {
                         Process.Start(new ProcessStartInfo(path, commandLineParam) { UseShellExecute = true });
                     } catch (Exception) {
-                        moDialogService.ShowDialog(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("ManualNotOpened"), false, TypeOfMessage.mlERROR, this);
+                        moDialogService.ShowDialog(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("ManualNotOpened"), false, TypeOfMessage.Error, this);
                     }
                 }
             }

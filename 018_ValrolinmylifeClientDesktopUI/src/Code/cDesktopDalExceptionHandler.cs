@@ -67,7 +67,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code {
                 return;
             }
 
-            moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("Information"), MylifeTranslationDesigner.GetString("ReloadForEventDataNeeded"), TypeOfMessage.mlINFORMATION, false);
+            moMessagingService.DisplayMessage(MylifeTranslationDesigner.GetString("Information"), MylifeTranslationDesigner.GetString("ReloadForEventDataNeeded"), TypeOfMessage.Information, false);
         }
 
         private void DalOnExceptionHandler(Exception poException) {

@@ -1,5 +1,4 @@
 using System.Windows;
-using Valrolin.myLife.CommonUIResources.Fonts;
 using Valrolin.mylife.Client.CommonUI.Dialogs;
 using Valrolin.mylife.Client.DesktopUI.DialogWindows;
 using Valrolin.mylife.Client.Entities;

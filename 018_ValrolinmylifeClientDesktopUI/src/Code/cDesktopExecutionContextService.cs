@@ -126,7 +126,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
                     }
                     else
                     {
-                        moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("EnablePatientAdministrationQuestion"), TypeOfMessage.WARNING, false);
+                        moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Error"), MylifeTranslationDesigner.GetString("EnablePatientAdministrationQuestion"), TypeOfMessage.Warning, false);
                         poValue.AdministrationEnabled = true;
                     }
                 }

@@ -1,5 +1,4 @@
 using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
-using Valrolin.mylife.Client.CommonUI.ViewModels.Modules;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

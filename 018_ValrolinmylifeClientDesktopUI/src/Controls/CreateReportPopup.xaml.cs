@@ -27,7 +27,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         public CreateReportPopup()
         {
             InitializeComponent();
-            moUIPatientService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<iUIPatientService>();
+            moUIPatientService = CommonServiceLocator.ServiceLocator.Current.GetInstance<iUIPatientService>();
         }
 
         #region events
@@ -275,7 +275,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         /// </summary>
         public static readonly DependencyProperty SelectedReportTimeRangeProperty =
             DependencyProperty.Register("SelectedReportTimeRange", typeof(eDateRangeKind?), typeof(CreateReportPopup),
-                new PropertyMetadata(eDateRangeKind.CustomRange, SetCanCreateReportState));
+                new PropertyMetadata(eDateRangeKind.PersonalDateRange, SetCanCreateReportState));
 
         /// <summary>
         /// The three selection modes share PreSelectReports. Their radio buttons share one group,
@@ -541,7 +541,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
             // A custom range reuses the window's current dates. Any other kind is computed without
             // changing the window's own date selection.
-            loDates = (SelectedReportTimeRange == eDateRangeKind.CustomRange) ? loMainWindow.DateSelectionService.GetCurrentDateRange() : loMainWindow.DateSelectionService.GetDateModelWithoutUpdatingService(SelectedReportTimeRange.Value);
+            loDates = (SelectedReportTimeRange == eDateRangeKind.PersonalDateRange) ? loMainWindow.DateSelectionService.GetCurrentDateRange() : loMainWindow.DateSelectionService.GetDateModelWithoutUpdatingService(SelectedReportTimeRange.Value);
 
             var lePDFPages = GetSelectedPages();
             // A comparison period is only needed when the TrendReport page is included.
@@ -550,7 +550,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
                 // Only on the trend page does the window hold a second custom range that can be
                 // reused.
-                if (SelectedReportTimeRange == eDateRangeKind.CustomRange && loMainWindow.CurrentPageViewModel is cTrendReportPage)
+                if (SelectedReportTimeRange == eDateRangeKind.PersonalDateRange && loMainWindow.CurrentPageViewModel is cTrendReportPage)
                 {
                     loSecondaryDates = loMainWindow.DateSelectionService.GetCurrentSecondDateRange();
                 }

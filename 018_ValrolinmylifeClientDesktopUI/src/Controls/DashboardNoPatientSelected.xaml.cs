@@ -1,13 +1,10 @@
 using Valrolin.mylife.Client.CommonUI.Controls;
-using Valrolin.mylife.Client.CommonUI.Elements;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.myLife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common.Extensions;
 using Valrolin.mylife.Core.Common.Tools;
 using System.Windows;
 using System.Windows.Controls;
-using mylife.ViewModel;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {

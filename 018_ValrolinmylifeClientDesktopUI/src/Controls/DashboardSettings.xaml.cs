@@ -129,6 +129,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             oMessageDialog.ShowDialog();
         }
 
+        private void pbPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // PasswordBox.Password cannot be bound, so the typed password is handed on here.
+            if (DataContext is cDashboardSettingsControl vm) vm.OnlineAccountUserPassword = pbPassword.Password;
+        }
+
         private void Hyperlink_RequestNavigate(object sender,RequestNavigateEventArgs e)
         {
             try

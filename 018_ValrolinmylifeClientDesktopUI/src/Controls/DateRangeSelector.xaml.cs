@@ -8,18 +8,12 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.TextFormatting;
-using Valrolin.mylife.Client.CommonServices;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.SortingComparer;
-using Valrolin.myLife.Client.CommonUI.Resources;
 using GalaSoft.MvvmLight.Command;
 using Valrolin.mylife.Client.CommonUI.UIServices;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.mylife.Core.Logging.Contracts;
-using Valrolin.mylife.Core.Logging.Tools;
-using Valrolin.myLife.Core.AppLanguage.Contracts.Constants;
-using Container = Autofac.Container;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {
@@ -114,12 +108,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             var loRanges = new List<cDateRangeWrapper>
             {
                 new cDateRangeWrapper(eDateRangeKind.LastDay),
-                new cDateRangeWrapper(eDateRangeKind.LastWeek),
+                new cDateRangeWrapper(eDateRangeKind.Last7Days),
                 new cDateRangeWrapper(eDateRangeKind.LastMonth),
                 new cDateRangeWrapper(eDateRangeKind.Month),
                 new cDateRangeWrapper(eDateRangeKind.Year),
                 new cDateRangeWrapper(eDateRangeKind.ChartRange),
-                new cDateRangeWrapper(eDateRangeKind.UserDefined)
+                new cDateRangeWrapper(eDateRangeKind.PersonalDateRange)
             };
             AvailableDateRanges = new cModelSorter<cDateRangeWrapper>(loRanges,new cNoSortingComparer());
         }
@@ -483,7 +477,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             cPositionModel<cDateRangeWrapper> loModelWrapper = (cPositionModel<cDateRangeWrapper>)e.AddedItems[0];
             // UserDefined does not change the service right away. It opens the calendar pop-up,
             // and the range is applied later through SaveChangesCommand.
-            if (loModelWrapper.Model.DateRange== eDateRangeKind.UserDefined)
+            if (loModelWrapper.Model.DateRange== eDateRangeKind.PersonalDateRange)
             {
                 KalendarCurrentlyVisible = true;
             }

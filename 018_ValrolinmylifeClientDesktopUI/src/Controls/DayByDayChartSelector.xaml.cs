@@ -6,9 +6,7 @@ using Valrolin.mylife.Client.Charts.Charts;
 using Valrolin.mylife.Client.CommonUI.Converter;
 using Valrolin.mylife.Client.CommonUI.UIServices;
 using Valrolin.mylife.Client.Entities;
-using Valrolin.myLife.Core.AppLanguage.Manual;
 using Valrolin.mylife.Core.Common.Tools;
-using Valrolin.myLife.Data.Desktop;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {

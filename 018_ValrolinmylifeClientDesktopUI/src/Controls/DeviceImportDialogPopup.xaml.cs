@@ -161,7 +161,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
 					// Any non-pump device needs a numeric SiDiary mapping id; without one an error
 					// message is shown.
 					if (!int.TryParse( loDeviceImport.SelectedDeviceType?.SIDiaryDeviceTypeMappingId, out int liSIDiaryDeviceID)) {
-						MessageService.DisplayMessage( MylifeTranslationDesigner.GetString( "Error"), MylifeTranslationDesigner.GetString( "Error_Readout_G6_Device"), TypeOfMessage.ERROR);
+						MessageService.DisplayMessage( MylifeTranslationDesigner.GetString( "Error"), MylifeTranslationDesigner.GetString( "Error_Readout_G6_Device"), TypeOfMessage.Error);
 						return;
 					}
 					cBGDeviceModel loDeviceToImport = DeviceImportService.GetBGDeviceModelForSiDiaryDeviceID( liSIDiaryDeviceID);

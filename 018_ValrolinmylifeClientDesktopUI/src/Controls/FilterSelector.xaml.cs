@@ -192,7 +192,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
     private void UpdateRange(eDateRangeKind value)
     {
       // The calendar is shown only for a Personal range; every preset hides it.
-      KalendarCurrentlyVisible = value == eDateRangeKind.Personal;
+      KalendarCurrentlyVisible = value == eDateRangeKind.PersonalDateRange;
     }
 
     public cFilterSettings FilterSettings
@@ -291,7 +291,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
       // sends only its kind.
       if (mbDateHasChanged)
       {
-        if (DateRangeKind == eDateRangeKind.Personal)
+        if (DateRangeKind == eDateRangeKind.PersonalDateRange)
           DateService.UpdateDateRangeData(SelectedRange, false);
         else
           DateService.UpdateDateRangeKind(DateRangeKind);

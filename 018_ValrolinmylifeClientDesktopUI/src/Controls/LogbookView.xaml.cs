@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Valrolin.mylife.Client.CommonUI.Controls;
-using Valrolin.mylife.Client.DesktopUI.ViewModels;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {

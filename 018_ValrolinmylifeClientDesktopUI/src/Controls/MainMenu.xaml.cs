@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Valrolin.mylife.Client.CommonUI;
-using Valrolin.myLife.Client.CommonUI.Controls;
-using Valrolin.myLife.Client.CommonUI.Menu.MenuModels;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Valrolin.mylife.Client.CommonUI;
 using Valrolin.mylife.Client.CommonUI.Code;
-using Valrolin.mylife.Client.CommonUI.Code.SharedResourcesMetadataVisualizers;
 using Valrolin.mylife.Client.CommonUI.Controls;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;

@@ -5,7 +5,7 @@ using Valrolin.mylife.Core.Common.Tools;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
 
     public partial class TargetAndCorrectionAboveTable : UserControl
     {

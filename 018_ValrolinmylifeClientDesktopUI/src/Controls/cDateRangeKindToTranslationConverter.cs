@@ -27,7 +27,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
             if (loDateRangeKind == eDateRangeKind.LastMonth) return MylifeTranslation.LastMonth;
 
-            if (loDateRangeKind == eDateRangeKind.Last3Months) return MylifeTranslation.Last3Month;
+            if (loDateRangeKind == eDateRangeKind.Last3Month) return MylifeTranslation.Last3Month;
 
             // Any kind not listed above, including custom ranges, falls back to the personal date
             // range label.

@@ -31,7 +31,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         return true;
       if (loDateRangeKind == eDateRangeKind.Last3Month && ltParameter.ToLower().Trim().Equals("last3month"))
         return true;
-      if (loDateRangeKind == eDateRangeKind.Personal && ltParameter.ToLower().Trim().Equals("personal"))
+      if (loDateRangeKind == eDateRangeKind.PersonalDateRange && ltParameter.ToLower().Trim().Equals("personal"))
         return true;
 
       // A parameter that matches no kind, or names a different kind, gives false.
@@ -59,7 +59,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
       if (ltParameter.ToLower().Trim().Equals("last3month"))
         return eDateRangeKind.Last3Month;
       if (ltParameter.ToLower().Trim().Equals("personal"))
-        return eDateRangeKind.Personal;
+        return eDateRangeKind.PersonalDateRange;
 
       // An unknown parameter returns UnsetValue, so the binding leaves the source unchanged.
       return DependencyProperty.UnsetValue;

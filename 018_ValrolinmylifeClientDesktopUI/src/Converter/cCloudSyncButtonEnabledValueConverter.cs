@@ -20,7 +20,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         public object Convert(object poValue, Type poTargetType, object poParameter, CultureInfo poCulture)
         {
             // Every state except Unavailable shows the button.
-            if ((eCloudSyncState)poValue == eCloudSyncState.Unavailable)
+            if ((eCloudSyncState)poValue == eCloudSyncState.NotAvailable)
             {
                 return Visibility.Collapsed;
             }

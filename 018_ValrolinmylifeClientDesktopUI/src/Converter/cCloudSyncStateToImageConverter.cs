@@ -23,7 +23,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         case eCloudSyncState.LoggedIn:
           lsImageResource = "CloudSuccess";
           break;
-        case eCloudSyncState.Syncing:
+        case eCloudSyncState.IsSynchronizing:
           lsImageResource = "SyncArrows";
           break;
         case eCloudSyncState.ValidationError:

@@ -73,14 +73,14 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
             {
                 return eDateRangeKind.Last14Days;
             }
-            if (lsParameter == eDateRangeKind.Last30Days.ToString())
+            if (lsParameter == eDateRangeKind.LastMonth.ToString())
             {
-                return eDateRangeKind.Last30Days;
+                return eDateRangeKind.LastMonth;
             }
 
             // Any parameter that matches none of the names above, including a misspelled one, maps
             // to Last3Months.
-            return eDateRangeKind.Last3Months;
+            return eDateRangeKind.Last3Month;
         }
     }
 }

@@ -18,15 +18,15 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
 
             switch ((ePatientInvitationState)value)
             {
-                case ePatientInvitationState.accepted:
+                case ePatientInvitationState.Accepted:
                     // Resource keys must exist in application resources; FindResource throws if
                     // one is missing.
                     return Application.Current.FindResource("InvitePatientAccepted");
-                case ePatientInvitationState.declined:
+                case ePatientInvitationState.Declined:
                     return Application.Current.FindResource("InvitePatientDeclined");
-                case ePatientInvitationState.invited:
+                case ePatientInvitationState.InProgress:
                     return Application.Current.FindResource("InvitePatientInProgress");
-                case ePatientInvitationState.invitationnew:
+                case ePatientInvitationState.NotYetInvited:
                     return Application.Current.FindResource("InvitePatientNew");
                 // States without an icon, such as noInvitation, produce no image.
                 default:

@@ -14,7 +14,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
             {
                 return Visibility.Hidden;
             }
-            return  ((ePatientInvitationState)value==ePatientInvitationState.noInvitation) ? Visibility.Hidden : Visibility.Visible;
+            return  ((ePatientInvitationState)value==ePatientInvitationState.None) ? Visibility.Hidden : Visibility.Visible;
            
         }
 

@@ -26,18 +26,18 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
                 return Visibility.Collapsed;
             }
 
-            if (loPumpSettingsView == PumpSettingsView.Basal)
+            if (loPumpSettingsView == PumpSettingsView.Current)
             {
-                if (poParameter.ToString().Equals(PumpSettingsView.Basal.ToString()) ||
+                if (poParameter.ToString().Equals(PumpSettingsView.Current.ToString()) ||
                     poParameter.ToString().Equals("boluscalc"))
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;
             }
 
-            if (loPumpSettingsView == PumpSettingsView.BasalCompare)
+            if (loPumpSettingsView == PumpSettingsView.Comparison)
             {
-                if (poParameter.ToString().Equals(PumpSettingsView.BasalCompare.ToString()))
+                if (poParameter.ToString().Equals(PumpSettingsView.Comparison.ToString()))
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;

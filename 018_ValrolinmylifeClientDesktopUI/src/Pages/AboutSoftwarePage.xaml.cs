@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Autofac;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI;
 using Valrolin.mylife.Client.CommonUI.Code;
 using Valrolin.mylife.Client.CommonUI.Dialogs;
@@ -147,7 +147,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
                 var loDialog = new MessageDialog(MylifeTranslationDesigner.GetString("Error"),
                                                  ex.Message + " " + ex.InnerException,
                                                  false,
-                                                 Services.TypeOfMessage.error);
+                                                 Services.TypeOfMessage.Error);
                 loDialog.ShowDialog();
             }
         }

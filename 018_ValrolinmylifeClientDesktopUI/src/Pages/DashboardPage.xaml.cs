@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Autofac;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valrolin.mylife.Client.CommonUI;
 using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.DesktopUI.Controls;

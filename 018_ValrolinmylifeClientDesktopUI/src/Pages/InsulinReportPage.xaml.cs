@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Dorbetia.UI.SvgCharts.Common;
 using Dorbetia.UI.SvgCharts.WPF;
 using Valrolin.mylife.Client.CommonUI;

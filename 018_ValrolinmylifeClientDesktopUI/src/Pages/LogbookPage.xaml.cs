@@ -104,11 +104,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
             var cMainWindow = Application.Current.MainWindow.DataContext as cMainWindow;
             // If the main window's DataContext is not a cMainWindow, the sync check is skipped.
             // Unchecking the button keeps it from looking pressed when no window opens.
-            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.Synchronizing)
+            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.IsSynchronizing)
             {
                 this.btn_addEvent.IsChecked = false;
                 var dlg = new MessageDialog(MylifeTranslationDesigner.GetString("Information"),
-                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false);
+                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.Information, null);
                 dlg.ShowDialog();
                 return;
             }
@@ -134,11 +134,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
         private void addEvent_checked(object sender, RoutedEventArgs e)
         {
             var cMainWindow = Application.Current.MainWindow.DataContext as cMainWindow;
-            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.Synchronizing)
+            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.IsSynchronizing)
             {
                 this.btn_addEvent.IsChecked = false;
                 var dlg = new MessageDialog(MylifeTranslationDesigner.GetString("Information"),
-                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false);
+                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.Information, null);
                 dlg.ShowDialog();
                 return;
             }
@@ -227,11 +227,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
         private void LoChronological_EditEventEvent(object poSender, cEventPresenter poEventPresenter)
         {
             var cMainWindow = Application.Current.MainWindow.DataContext as cMainWindow;
-            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.Synchronizing)
+            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.IsSynchronizing)
             {
                 this.btn_addEvent.IsChecked = false;
                 var dlg = new MessageDialog(MylifeTranslationDesigner.GetString("Information"),
-                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.Default, Application.Current.MainWindow);
+                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.None, Application.Current.MainWindow);
                 dlg.ShowDialog();
                 return;
             }
@@ -273,11 +273,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
         private void patientEventTypes_checked(object poSender, RoutedEventArgs poEventArgs)
         {
             var cMainWindow = Application.Current.MainWindow.DataContext as cMainWindow;
-            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.Synchronizing)
+            if (cMainWindow != null && cMainWindow.CloudSyncState == eCloudSyncState.IsSynchronizing)
             {
                 this.btn_patientEventTypes.IsChecked = false;
                 var dlg = new MessageDialog(MylifeTranslationDesigner.GetString("Information"),
-                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.Default, Application.Current.MainWindow);
+                    MylifeTranslationDesigner.GetString("Err_SyncIsRunning"), false, TypeOfMessage.None, Application.Current.MainWindow);
                 dlg.ShowDialog();
                 return;
             }

@@ -71,7 +71,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
 
             switch (PoArgs)
             {
-                case eDayByDaySelectedView.All:
+                case eDayByDaySelectedView.TimeRange:
                     chart = new cOverallViewTimerangeChart();
                     break;
                 case eDayByDaySelectedView.SelectedDay:

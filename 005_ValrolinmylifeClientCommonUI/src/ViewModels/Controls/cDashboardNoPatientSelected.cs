@@ -241,7 +241,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             // The audit entry is written only when the presenter carries a patient.
             if (SelectedObject != null && SelectedObject.Model.Patient != null)
             {
-                moAuditlogService.AddActivity(cActivity.GetActivityFromPatient(SelectedObject.Model.Patient));
+                moAuditlogService.AddActivity(cActivity.GetActivityFromPatient(SelectedObject.Model.Patient, eActivities.SelectedPatient));
             }
         }
         #endregion

@@ -127,7 +127,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
 
         /// <summary>
         /// Switching views drops the reference to the other view model, so switching back builds a
-        /// new one with the current Patient. The patient view model is reused while it stays
+        /// new one. The patient view model is reused while it stays
         /// selected, but UpdateData runs on every call.
         /// </summary>
         private void SetView(eDashboardPage peDashboardPage)
@@ -138,8 +138,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 moNoPatientSelectedViewModel = null;
                 if (moPatientSelectedViewModel == null)
                 {
-                    // The view model receives Patient as it is at creation time.
-                    moPatientSelectedViewModel = new cDashboardPatientSelected(Patient, ReferenceData, moUIPatientService, moEventService, moUIDateSelectionService, moDateTimeService, moDashboardSuccessReport, moExecutionContext,
+                    moPatientSelectedViewModel = new cDashboardPatientSelected(LanguageService, Formatting, moUIPatientService, moEventService, moUIDateSelectionService, moDateTimeService, moDashboardSuccessReport, moExecutionContext,
                         moUIFilterService, moUIChartAndStatisticsDataService, moUISynchService);
                 }
                 moPatientSelectedViewModel.UpdateData();
@@ -151,7 +150,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 moPatientSelectedViewModel = null;
                 if (moNoPatientSelectedViewModel == null)
                 {
-                    moNoPatientSelectedViewModel = new cDashboardNoPatientSelected(Patient, moUIPatientService, moAuditlogService, moUIDeviceImportService, moMessagingService);
+                    moNoPatientSelectedViewModel = new cDashboardNoPatientSelected(LanguageService, moUIPatientService, moAuditlogService, moUIDeviceImportService, moMessagingService);
                 }
                 SelectedView = eDashboardPage.NoPatientSelected;
                 CurrentView = moNoPatientSelectedViewModel;

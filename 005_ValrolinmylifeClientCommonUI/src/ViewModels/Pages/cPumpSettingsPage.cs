@@ -361,7 +361,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             // ActiveBasalProfile is null here. InitUIForSelectedMainDevice sets it once an upload
             // is selected.
             LoadBolusCalculatorSettings(tcolSelectedPatient.Patient.Id);
-            var taUploadHistory = moPumpDataUploadService.GetDeviceUploads(tcolSelectedPatient.Patient.Id, loUpload => loUpload.DeviceTypeId == (int)eDeviceTypes.Pump);
+            var taUploadHistory = moPumpDataUploadService.GetDeviceUploads(tcolSelectedPatient.Patient.Id, loUpload => loUpload.DeviceTypeId == (int)eDeviceType.Pump);
             if (taUploadHistory == null || !taUploadHistory.Any())
             {
                 SelectedView = PumpSettingsView.None;
@@ -610,7 +610,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             // order of the device list, because a pump name is added when its first (latest)
             // upload is seen. cNoSortingComparer keeps that order.
             var tcolPumpHistoryFromLatest = paUploadHistory
-                .Where(loUpload => loUpload.DeviceTypeId == (int)eDeviceTypes.Pump)
+                .Where(loUpload => loUpload.DeviceTypeId == (int)eDeviceType.Pump)
                 .OrderByDescending(loUpload => loUpload.UploadDateTime)
                 .Select(loUpload => new cPumpDataUploadPresenter(loUpload, Formatting, moDateTimeService, mePreferredBloodGlucoseUnit, mePreferredNutritionUnit, moDeviceService));
 

@@ -11,6 +11,7 @@ using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
 using System.Linq;
+using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
 using Valrolin.mylife.Client.Services.Reports;
 
@@ -330,7 +331,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             int lCount = 0;
             foreach (cEvent evt in poEventList)
             {
-                if (evt.EventTypeId == (int)cEventType.EnburiEvents.Basal || evt.EventTypeId == (int)cEventType.EnburiEvents.Bolus)
+                if (evt.EventTypeId == (int)eEventType.Basal || evt.EventTypeId == (int)eEventType.Bolus)
                 {
                     lCount++;
                 }

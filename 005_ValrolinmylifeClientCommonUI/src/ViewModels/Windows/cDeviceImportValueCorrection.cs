@@ -157,7 +157,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             return new cManageSuggestedEventDateTime(moSelectedEvent, moDateTimeService, moManufacturerEventTypes,
                 new cDatePickerControl2(moDateTimeService),
                 new cTimePickerControl(moLanguageService,
-                    moExecutionContext.GetUserPreferences().PreferredTimeFormat, moFormatting));
+                    moExecutionContext.GetUserPreferences().PreferredTimeFormat, moFormatting, 1));
         }
 
         public string SelectedItemUserComment

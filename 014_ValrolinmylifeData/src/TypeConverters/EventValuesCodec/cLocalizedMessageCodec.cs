@@ -43,7 +43,9 @@ namespace Valrolin.mylife.Data.TypeConverters.EventValuesCodec
             /// </summary>
             NotSpecified,
             POWERUP, CommaSeparatedValuesKey, SETTING_CHANGED, SYSTEM_RESET, ALARM_WITH_CODE,
-            LOW_CARTRIDGE_ALARM, LOW_BATTERY_ALARM, INSULIN_LIMIT_ALARM
+            LOW_CARTRIDGE_ALARM, LOW_BATTERY_ALARM, INSULIN_LIMIT_ALARM,
+            EventStatusInfoBatteryVoltage, EventStatusInfoBatteryThresholds, EventStatusInfoForce,
+            EventStatusInfoLiPoVoltage, EventStatusInfoOpenCircuitVoltage
         }
 
         #endregion

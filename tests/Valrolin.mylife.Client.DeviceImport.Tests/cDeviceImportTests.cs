@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Autofac;
+using Moq;
+using NodaTime;
+using Valrolin.mylife.Client.DeviceImport.Models;
+using Valrolin.mylife.Client.DeviceImport.OtherDevices;
+using Valrolin.mylife.Client.DeviceImport.QuarovoPump;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.Event;
+using Valrolin.mylife.Client.Services;
+using Valrolin.mylife.Client.Services.EntityFactories;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Core.Common.Tools;
+using Valrolin.mylife.Data.DataSource;
+using Valrolin.mylife.Data.Desktop;
+using Valrolin.mylife.Data.Entities;
+using Valrolin.mylife.Data.EventHandler;
+using Valrolin.mylife.Data.ZipFileAccess.Zip.Cache;
+using Xunit;
+
+namespace Valrolin.mylife.Client.DeviceImport.Tests
+{
+    /// <summary>
+    /// Imports as the desktop program does (cDesktopDeviceImportApi): the factory gives the importer,
+    /// the importer reads the stand-in device, the device clock is corrected, the processor makes the
+    /// events and 004's services save them as one device upload in a local patient store.
+    /// </summary>
+    public class cDeviceImportTests : IDisposable
+    {
+        private const int PUMP_SERIAL = 10123456;
+
+        [DllImport("BLED112StandIn")]
+        private static extern void standinSetPump(int piSerial, int piClockOffsetSeconds, int piEventCount);
+
+        /// <summary>The data sources as 018's cDesktopDataSources hands them out, all in one folder.</summary>
+        private class cDataSources : iDataSources
+        {
+            private readonly cDesktopDataSourceFactory moFactory;
+            private readonly string msDir;
+
+            public cDataSources(cDesktopDataSourceFactory poFactory, string psDir) { moFactory = poFactory; msDir = psDir; }
+
+            public cProfileAsyncEvents ProfileAsyncEvents { get; } = new cProfileAsyncEvents();
+            public cEventAsyncEvents EventAsyncEvents { get; } = new cEventAsyncEvents();
+            public IEventDataSource GetEventDataSource() => moFactory.GetEventDataSource(msDir, EventAsyncEvents, ProfileAsyncEvents);
+            public IPatientDataSource GetPatientDataSource() => moFactory.GetPatientDataSource(msDir, ProfileAsyncEvents);
+            public IDeviceDataSource GetDeviceDataSource() => moFactory.GetDeviceDataSource(msDir, ProfileAsyncEvents);
+            public IUserDataSource GetUserDataSource() => moFactory.GetUserDataSource(msDir, ProfileAsyncEvents);
+            public IActivityDataSource GetActivityDataSource() => moFactory.GetActivityDataSource(msDir);
+            public iDistributorDataSource GetDistributorDataSource() => moFactory.GetLocalDistributorDataSource(msDir);
+            public IGlobalDataSource GetGlobalDataSource() => moFactory.GetGlobalDataSource(msDir, ProfileAsyncEvents);
+            public IOnlineDataSource GetOnlineDataSource(cDateTimeService poDateTimeService) =>
+                moFactory.GetOnlineDataSource(msDir, msDir, "test", "http://localhost:1", "Switzerland", ProfileAsyncEvents, ProfileAsyncEvents, EventAsyncEvents, poDateTimeService);
+        }
+
+        private readonly string msDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly Guid moPatientId = Guid.NewGuid();
+        private readonly List<string> moMessages = new List<string>();
+        private readonly Mock<iApplicationService> moApplication = new Mock<iApplicationService>();
+        private readonly Mock<iMessageService> moMessageService = new Mock<iMessageService>();
+        private readonly IContainer moContainer;
+        private readonly string[] msReadings;
+
+        public cDeviceImportTests()
+        {
+            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
+            // The installed program's manuals folder, which cLanguageService lists.
+            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
+            Directory.CreateDirectory(Path.Combine(msDir, "Device", "cfg"));
+            moApplication.Setup(a => a.GetApplicationExecutionPath()).Returns(msDir);
+            moApplication.Setup(a => a.GetCurrentUserApplicationDataPath()).Returns(msDir);
+            moApplication.Setup(a => a.GetCurrentUserIconDirectory()).Returns(msDir);
+            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(msDir, Guid.NewGuid().ToString("N")));
+            moMessageService.Setup(m => m.DisplayMessage(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<TypeOfMessage>(), It.IsAny<bool>()))
+                .Callback<string, string, TypeOfMessage, bool>((t, c, k, b) => moMessages.Add(c)).Returns(true);
+            var loContext = new Mock<IExecutionContext>();
+            loContext.Setup(c => c.GetUserPreferences()).Returns(new cUserPreferences { PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL, DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName });
+            loContext.Setup(c => c.ExecutionContextDateTimeZone).Returns(DateTimeZoneProviders.Bcl.GetSystemDefault());
+            loContext.Setup(c => c.LanguageService).Returns(new cLanguageService());
+
+            var loBuilder = new ContainerBuilder();
+            loBuilder.RegisterModule<Data.cDataModule>();
+            loBuilder.RegisterModule<cDesktopDataModule>();
+            loBuilder.RegisterModule<cClientServicesModule>();
+            loBuilder.Register(c => new cDataSources(c.Resolve<cDesktopDataSourceFactory>(), msDir)).As<iDataSources>().SingleInstance();
+            loBuilder.RegisterInstance(loContext.Object);
+            loBuilder.RegisterInstance(moApplication.Object);
+            loBuilder.RegisterInstance(new Mock<iCurrentPatientChangeNotifier>().Object);
+            loBuilder.RegisterInstance(SystemClock.Instance).As<IClock>();
+            moContainer = loBuilder.Build();
+            moContainer.Resolve<iDataSources>().GetPatientDataSource().AddPatient(new cPatientDTO { Id = moPatientId, FirstName = "Anna", LastName = "Muster", DateOfBirth = new DateTime(1980, 5, 17) });
+
+            // The stand-in driver, listed in the driver list where 009 looks, reads a meter of two readings.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInMeter.exe"), Path.Combine(msDir, "Device", "StandInMeter.exe"));
+            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;", "1=138;Lifescan;OneTouch Ultra" });
+            msReadings = new[] { "30.04.2024 07:15;1;112", "30.04.2024 12:40;1;164" };
+            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "StandInMeter.readings"), new[] { "C3X100" }.Concat(msReadings));
+            standinSetPump(PUMP_SERIAL, 0, 3);
+        }
+
+        public void Dispose()
+        {
+            cCacheProfile.DisposeInstance();
+            cCacheEvent.EventCacheSinglePatient.DisposeInstance();
+            Directory.Delete(msDir, true);
+        }
+
+        /// <summary>The UI's answers: the pump by serial, the meter from the list, the new device to the selected patient.</summary>
+        private void OnUserAction(cDeviceImportUiActionEventArgs poArgs)
+        {
+            switch (poArgs.ActionKind)
+            {
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectQuarovoPump:
+                    poArgs.DeviceSerialNo = PUMP_SERIAL.ToString();
+                    break;
+                case cDeviceImportUiActionEventArgs.eActionKind.SelectOtherDeviceTypeForDataImport:
+                    poArgs.SelectedOtherDeviceType = poArgs.OtherDeviceTypes.Single();
+                    break;
+                case cDeviceImportUiActionEventArgs.eActionKind.AssignOwner:
+                    poArgs.Device.DeviceId = Guid.NewGuid();
+                    moContainer.Resolve<iDeviceService>().AddDevice(poArgs.Device, moPatientId);
+                    poArgs.SelectedPatientId = moPatientId;
+                    poArgs.Synchron = true;
+                    break;
+            }
+            poArgs.UserCanceledAction = false;
+        }
+
+        /// <summary>
+        /// cDesktopDeviceImportApi.ExecuteImportProcedure without its dialogs: returns null when the
+        /// factory finds no device, else whether the clock needed correcting, the upload and its events saved.
+        /// </summary>
+        private async Task<Tuple<bool, cDeviceUpload, cEvent[]>> Import(iDeviceImporterFactory poFactory)
+        {
+            var loDevices = moContainer.Resolve<iDeviceService>();
+            var loEvents = moContainer.Resolve<iEventService>();
+            loEvents.SetPatient(moPatientId);
+            var loUpload = new cDeviceUpload(Guid.Empty) { Id = Guid.NewGuid() };
+            var loData = new cDeviceImportData { DeviceDataSet = loUpload };
+            var loImporter = await poFactory.GetDeviceImporter(moPatientId, loDevices, moContainer.Resolve<cDateTimeService>(),
+                new cGenericTypeCollection<cEventType>(moContainer.Resolve<cManufacturerEventTypes>().GetManufacturerEventTypes()),
+                moContainer.Resolve<cEventFactory>(), moContainer.Resolve<iFormatting>(), OnUserAction, e => moMessages.Add(e.Content),
+                moContainer.Resolve<IPatientService>(), moContainer.Resolve<IAuditLogService>());
+            if (loImporter == null)
+            {
+                return null;
+            }
+            Assert.True(await loImporter.ReadDataFromDeviceAsync(loData, new Mock<iDeviceImportStateNotifier>().Object), string.Join("; ", moMessages));
+            var loProcessor = loImporter.DeviceImportDataProcessor;
+            loData.Device = loImporter.Device;
+            loImporter.Dispose();
+
+            // The program's analysis with one clock segment; the user takes the suggested times.
+            var loCorrector = new cTimeCorrector(loData.PcDateTimeOnReadout, loData.DeviceDateTimeOnReadout);
+            foreach (var loEntry in loData.DeviceReadoutEntries)
+            {
+                loEntry.EventDateTime = loCorrector.GetCorrection(loEntry.EventDateTime);
+            }
+
+            loProcessor.ProcessImportData(loData);
+            loData.Device.LastDeviceImportId = loUpload.Id;
+            loDevices.UpdateDevice(loData.Device);
+            loDevices.AddDeviceUpload(loUpload);
+            loEvents.AddEvents(loUpload.Events, true);
+            loEvents.AddEvents(loUpload.Alarms, true);
+            loProcessor.AfterImport();
+            return Tuple.Create(loCorrector.HasHadMoreThanAllowedTimeDifference, loDevices.GetDeviceUploads(moPatientId).Single(), loEvents.GetEvents(moPatientId));
+        }
+
+        private cQuarovoPumpImporterFactory PumpFactory()
+        {
+            var loSettings = new Mock<iApplicationSettings>();
+            loSettings.SetupProperty(s => s.QuarovoPumpBlueToothConnectionAdapterType, eQuarovoPumpBlueToothAdapterType.BLED112);
+            return new cQuarovoPumpImporterFactory(loSettings.Object, moApplication.Object, moMessageService.Object);
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(3600, true)]
+        public async Task PumpImport_ThroughBLED112_SavesSerialVersionsSettingsAndBolusesAtPcTime(int piClockOffsetSeconds, bool pbCorrected)
+        {
+            standinSetPump(PUMP_SERIAL, piClockOffsetSeconds, 3);
+            var loNow = SystemClock.Instance.GetCurrentInstant();
+
+            var loResult = await Import(PumpFactory());
+
+            Assert.Equal(pbCorrected, loResult.Item1);
+            var loUpload = loResult.Item2;
+            Assert.Equal(PUMP_SERIAL.ToString(), loUpload.DeviceSerialNumber);
+            Assert.Equal(new[] { "V02.01.05", "01.05.00", "01.05.00", "01.05.01" },
+                new[] { loUpload.DeviceVersion, loUpload.PumpBaseServiceVersion, loUpload.HistoryServiceVersion, loUpload.SettingsServiceVersion });
+            Assert.Equal(25m, loUpload.YpsopumpSettings.BolusAmountCap);
+            Assert.Equal(3m, loUpload.YpsopumpSettings.BasalRateCap);
+            // Three boluses of 1.00, 1.01 and 1.02 U, one hour apart before the readout, at PC time.
+            var laBoluses = loResult.Item3.OfType<cEventBolus>().OrderByDescending(e => e.EventDateTime).ToArray();
+            Assert.Equal(new[] { 1.00m, 1.01m, 1.02m }, laBoluses.Select(e => e.AmountOfBolus));
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.InRange((loNow - laBoluses[i].EventDateTime).TotalMinutes, 60 * (i + 1) - 2, 60 * (i + 1) + 2);
+            }
+        }
+
+        [Fact]
+        public async Task PumpImport_WhenTheSelectedPumpIsNotFound_EndsWithTheNotReachableMessageAndSavesNothing()
+        {
+            standinSetPump(PUMP_SERIAL + 1, 0, 3);
+
+            Assert.Null(await Import(PumpFactory()));
+
+            Assert.Equal(new[] { MylifeTranslationDesigner.GetString("Error_PumpNotReachable_ProbablyNotPaired") }, moMessages);
+            Assert.Empty(moContainer.Resolve<iDeviceService>().GetDeviceUploads(moPatientId));
+        }
+
+        [Fact]
+        public async Task MeterImport_ThroughTheStandInDriver_SavesItsReadingsAsBloodGlucoseEvents()
+        {
+            var loFactory = new cOtherDeviceImporterFactory(moApplication.Object, moContainer.Resolve<IExecutionContext>(), moContainer.Resolve<iEventService>(), null);
+
+            var loResult = await Import(loFactory);
+
+            Assert.False(loResult.Item1);
+            Assert.Equal("C3X100", loResult.Item2.DeviceSerialNumber);
+            Assert.Equal("OneTouch Ultra", loResult.Item2.DeviceName);
+            var laBg = loResult.Item3.OfType<cEventBg>().OrderBy(e => e.EventDateTime).ToArray();
+            Assert.Equal(new[] { 112m, 164m }, laBg.Select(e => e.Value.AsMgDl));
+            var loZone = DateTimeZoneProviders.Bcl.GetSystemDefault();
+            Assert.Equal(new[] { new LocalDateTime(2024, 4, 30, 7, 15), new LocalDateTime(2024, 4, 30, 12, 40) },
+                laBg.Select(e => e.EventDateTime.InZone(loZone).LocalDateTime));
+        }
+    }
+}

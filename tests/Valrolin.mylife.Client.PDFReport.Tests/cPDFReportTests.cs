@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Dorbetia.UI.SvgCharts.Common;
+using Newtonsoft.Json.Linq;
+using NodaTime;
+using UglyToad.PdfPig;
+using Valrolin.mylife.Client.Charts.Charts;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.Event;
+using Valrolin.mylife.Client.PDFReport.Model;
+using Valrolin.mylife.Client.Services;
+using Valrolin.mylife.Client.Services.EntityFactories;
+using Valrolin.mylife.Client.Services.Formatting;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Data.TypeConverters;
+using Xunit;
+
+namespace Valrolin.mylife.Client.PDFReport.Tests
+{
+    public class cPDFReportTests
+    {
+        /// <summary>Execution context as the program hands it to the services (UTC).</summary>
+        private class cTestExecutionContext : IExecutionContext
+        {
+            private readonly cUserPreferences moPreferences = cManufacturerDefaults.GetDefaultPreferences();
+            public cTestExecutionContext() { moPreferences.DateFormat = cDateFormatDDMMYYDot.FormatName; }
+            public cLanguageService LanguageService => null;
+            public string UserId => "test";
+            public DateTimeZone ExecutionContextDateTimeZone => DateTimeZone.Utc;
+            public event UserPreferencesChangedDelegate UserPreferencesChanged;
+            public cUserPreferences GetUserPreferences() => moPreferences;
+            public cGlobalPreferences GetGlobalPreferences() => null;
+            public void UpdateGlobalPreferences(cGlobalPreferences poPreferences) { }
+            public void UpdateUserPreferencesTo(cUserPreferences poPreferences, bool pbCalledFromSettings = false) { }
+        }
+
+        /// <summary>What 005's cPDFReport adds to aPDFReport, without the shell: it keeps the files it is asked to open.</summary>
+        private class cTestReport : aPDFReport
+        {
+            public readonly List<string> OpenedFiles = new List<string>();
+            public readonly List<Exception> Exceptions = new List<Exception>();
+            public cTestReport(IPDFReportData poData) : base(poData) { }
+            public override bool OpenFile(string ptPath) { OpenedFiles.Add(ptPath); return true; }
+            public override void DisplayException(Exception poException) { Exceptions.Add(poException); }
+        }
+
+        private class cRecordingBrowser : iBrowserControl
+        {
+            public readonly List<string> Executed = new List<string>();
+            public object GetBrowserControl() => null;
+            public void SetPage(object poPage) { }
+            public void SetHtml(string ptHtmls) { }
+            public void AddScript(string ptScript) { }
+            public void AddScript(string ptScriptName, string ptScript) { }
+            public void AddScriptReferenceByPath(string ptScriptPath) { }
+            public void AddAssemblyScript(string ptAssemblyName, string ptScriptPath) { }
+            public void AddCss(string ptCss) { }
+            public void AddAssemblyCss(string ptAssemblyName, string ptCssPath) { }
+            public void ExecuteScript(string ptScript) { Executed.Add(ptScript); }
+            public void ExecuteScript(string ptScriptName, string ptScript) { Executed.Add(ptScript); }
+            public DotNetBrowser.JSValue ExecuteJavaScriptAndReturnValue(string javaScript) => null;
+            public void Load() { }
+            public bool IsLoaded() => true;
+            public void CleanUp() { }
+            public void Flush() { }
+        }
+
+        private static readonly LocalDate mdtFrom = new LocalDate(2024, 3, 4);
+        private static readonly LocalDate mdtTo = mdtFrom.PlusDays(13);
+        private readonly cTestExecutionContext moContext = new cTestExecutionContext();
+        private readonly cDateTimeService moDateTimeService;
+        private readonly cDefaultFormattingService moFormatting;
+        private readonly cPatient moPatient;
+
+        static cPDFReportTests()
+        {
+            // The build lays the shipped translations beside the program.
+            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
+        }
+
+        public cPDFReportTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            moDateTimeService = new cDateTimeService(moContext, SystemClock.Instance);
+            moFormatting = new cDefaultFormattingService(moContext);
+            // The patient as 004's cPatientService.AddPatient completes it.
+            moPatient = new cPatient { Id = Guid.NewGuid(), FirstName = "Anna", LastName = "Muster", DateOfBirth = new LocalDate(1980, 5, 17) };
+            moPatient.PatientProfile = moContext.GetUserPreferences().DefaultPatientProfile;
+            moPatient.PatientProfile.PatientId = moPatient.Id;
+            moPatient.PatientProfile.ListOfTrackedEventTypeIDs = cManufacturerDefaults.GetDefaultTrackedManufacturerEvents();
+            moPatient.PatientTherapy = cPatientTherapy.EmptyTherapy;
+        }
+
+        /// <summary>
+        /// Two weeks with a glucose reading at 8:00 (manual and meter, ids 2 and 1, on alternate days) and a meal at
+        /// 12:00 each day, made by 004's event factory.
+        /// </summary>
+        private List<cEvent> GetTwoWeeksOfEvents()
+        {
+            var loFactory = new cEventFactory(new cDataTransportTypeConverters(), moDateTimeService);
+            return Enumerable.Range(0, 14).SelectMany(liDay => new[]
+            {
+                loFactory.FromImportDataValues(Guid.NewGuid(), moPatient.Id, moDateTimeService.ConvertToInstant(mdtFrom.PlusDays(liDay).At(new LocalTime(8, 0))),
+                    string.Empty, liDay % 2 == 0 ? cManufacturerEventTypes.BloodGlucoseMeasurementId : 1, sBloodGlucose.FromMgDl(90 + liDay * 5), string.Empty, true),
+                loFactory.FromImportDataValues(Guid.NewGuid(), moPatient.Id, moDateTimeService.ConvertToInstant(mdtFrom.PlusDays(liDay).At(new LocalTime(12, 0))),
+                    string.Empty, cManufacturerEventTypes.FoodId, sNutrition.FromCarb(60), string.Empty, true)
+            }).ToList();
+        }
+
+        /// <summary>What 005's cPDFReportDataColector gathers for the chosen pages.</summary>
+        private cPDFReportData GetReportData(List<cEvent> pcolEvents, params ePDFReportPage[] paPages)
+        {
+            var loPreferences = moContext.GetUserPreferences();
+            var loStatisticsService = new cUIChartAndStatisticsDataService(moFormatting, moDateTimeService);
+            var loStatistics = loStatisticsService.GetStatisticsResultsFor(pcolEvents.ToArray(), mdtFrom, mdtTo, loPreferences.PreferredNutritionUnit,
+                loPreferences.PreferredBloodGlucoseUnit, loPreferences.DefaultFilter, moPatient.PatientProfile, loPreferences.DateFormat,
+                loPreferences.PreferredTimeFormat, loStatisticsService.GetStatisticTypesForOverallView(), false, loPreferences);
+            loStatistics.LogbookViewReportData = loStatisticsService.GetLogbookViewData(mdtFrom, mdtTo, pcolEvents, loPreferences.PreferredBloodGlucoseUnit);
+            var lcolEntries = pcolEvents.Select(loEvent =>
+            {
+                var ldtLocal = moDateTimeService.GetAsLocalDateTime(loEvent.EventDateTime);
+                return new cPDFReportEventPresenter
+                {
+                    EventTypeID = loEvent.EventTypeId,
+                    DayOfWeek = moFormatting.GetDayOfWeek(ldtLocal.Date),
+                    Date = moFormatting.GetShortDate(ldtLocal.Date),
+                    Time = moFormatting.GetFormattedTime(ldtLocal.TimeOfDay),
+                    Label = loEvent.EventTypeId.ToString(),
+                    Value = loEvent is cEventBg loBg ? loBg.Value.AsMgDl.ToString() : "60",
+                    Unit = loEvent is cEventBg ? "mg/dL" : "g",
+                    InformationAsLargeString = string.Empty
+                };
+            }).ToList();
+            // Built-in types as 004's cEventTypeFactory.GetManufacturerEvent makes them.
+            var lcolEventTypes = new[] { (cManufacturerEventTypes.BloodGlucoseMeasurementId, "BloodGlucoseManualEntry"), (cManufacturerEventTypes.FoodId, "Carbohydrates") }
+                .Select(loType => new cEventType { Id = loType.Item1, DescriptionLabel = MylifeTranslationDesigner.GetString(loType.Item2), Description = string.Empty, Unit = string.Empty }).ToList();
+            return new cPDFReportData(loStatistics, loPreferences.DefaultFilter,
+                new cDateRange(mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified(), ePDFDateRangeKind.Last14Days),
+                moPatient, moFormatting, loPreferences, moDateTimeService, pcolEvents, lcolEntries, lcolEventTypes, null, null,
+                new List<eReportType> { eReportType.PDF, eReportType.CSV }, false,
+                paPages.Select(lePage => new cPDFPageData(lePage, null)).ToArray());
+        }
+
+        private static List<string> ReadPageTexts(string ptPath)
+        {
+            using (var loDocument = PdfDocument.Open(ptPath))
+            {
+                return loDocument.GetPages().Select(loPage => string.Join(" ", loPage.GetWords().Select(loWord => loWord.Text))).ToList();
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Report_DrawsTheChosenPagesAndWritesTheLogbookCsv(bool pbWithEvents)
+        {
+            var lcolEvents = pbWithEvents ? GetTwoWeeksOfEvents() : new List<cEvent>();
+            var loReport = new cTestReport(GetReportData(lcolEvents, ePDFReportPage.LogbookPage, ePDFReportPage.DailySummary));
+
+            loReport.Create();
+
+            Assert.Empty(loReport.Exceptions);
+            Assert.Equal(new[] { ".pdf", ".csv" }, loReport.OpenedFiles.Select(Path.GetExtension));
+            var lcolPages = ReadPageTexts(loReport.OpenedFiles[0]);
+            // Skia draws the page titles as outlines, so each view's pages are told by the text it writes: the
+            // chronological logbook's column captions, the daily summary's meal times, or the "no data" page.
+            string ltCaption = MylifeTranslation.ResourceManager.GetString("Information");
+            string ltMeal = MylifeTranslation.ResourceManager.GetString("Breakfast");
+            string ltNoData = MylifeTranslation.ResourceManager.GetString("NoDataToPlot");
+            var lcolKinds = lcolPages.Select(ltText => ltText.Contains(ltNoData) ? ltNoData : ltText.Contains(ltCaption) ? ePDFReportPage.LogbookPage.ToString()
+                : ltText.Contains(ltMeal) ? ePDFReportPage.DailySummary.ToString() : ltText).ToList();
+            if (pbWithEvents)
+            {
+                // The chosen views in report order, and every event a row of the chronological logbook.
+                Assert.Equal(new[] { ePDFReportPage.LogbookPage.ToString(), ePDFReportPage.DailySummary.ToString() }, lcolKinds.Distinct());
+                Assert.Equal(lcolKinds.Count(ltKind => ltKind == ePDFReportPage.LogbookPage.ToString()), lcolKinds.TakeWhile(ltKind => ltKind == ePDFReportPage.LogbookPage.ToString()).Count());
+                Assert.Equal(lcolEvents.Count, lcolPages.Sum(ltText => ltText.Split(' ').Count(ltWord => ltWord == "08:00" || ltWord == "12:00")));
+            }
+            else
+            {
+                // Without events each chosen view is one page saying so.
+                Assert.Equal(new[] { ltNoData, ltNoData }, lcolKinds);
+            }
+
+            // The CSV holds the header and one line per event in the range.
+            string[] laCsv = File.ReadAllLines(loReport.OpenedFiles[1]);
+            Assert.Equal(1 + lcolEvents.Count, laCsv.Length);
+            Assert.StartsWith("\"" + MylifeTranslation.ResourceManager.GetString("Day") + "\";", laCsv[0]);
+            Assert.All(laCsv.Skip(1), ltLine => Assert.Equal(8, ltLine.Split(';').Length));
+            loReport.OpenedFiles.ForEach(File.Delete);
+        }
+
+        [Fact]
+        public void StandardDayChart_TurnsTheGlucoseEventsIntoSeriesPoints()
+        {
+            var lcolEvents = GetTwoWeeksOfEvents();
+            var loBrowser = new cRecordingBrowser();
+            var loChart = new cStandardDayChart
+            {
+                BrowserControl = loBrowser,
+                ChartData = new cMylifeChartData { EventList = lcolEvents, DateTimeService = moDateTimeService, Formatting = moFormatting }
+            };
+
+            loChart.ExportChartData();
+
+            string ltScript = loBrowser.Executed.First(ltLine => ltLine.StartsWith("StandardDay.setBgItems("));
+            var laPoints = JArray.Parse(ltScript.Substring("StandardDay.setBgItems(".Length).TrimEnd(';', ')'));
+            var laGlucose = lcolEvents.OfType<cEventBg>().ToList();
+            Assert.Equal(laGlucose.Select(loE => loE.EventDateTime.ToUnixTimeSeconds()), laPoints.Select(loP => (long)loP["x"]));
+            Assert.Equal(laGlucose.Select(loE => loE.Value.AsMgDl), laPoints.Select(loP => (decimal)loP["y"]));
+            Assert.All(laPoints, loP => Assert.Equal(8 * 3600, (int)loP["time"]));
+        }
+    }
+}
