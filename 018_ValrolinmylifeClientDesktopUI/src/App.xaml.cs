@@ -109,14 +109,14 @@ namespace Valrolin.mylife.Client.DesktopUI
                     // The services are wired by hand here because the container does not exist in
                     // this mode. Initialize probably has to run first so that the logger below has
                     // what it needs.
-                    cApplicationStartupAndCleanup loAppStartupAndCleanup = new cApplicationStartupAndCleanup(new cTempFileDeletionService(),
+                    cApplicationStartupAndCleanup loUninstallStartupAndCleanup = new cApplicationStartupAndCleanup(new cTempFileDeletionService(),
                                                                                                              new cDesktopApplicationService(
                                                                                                                  new cTempFileDeletionService()),
                                                                                                              new cDesktopApplicationSettings(
                                                                                                                  new cDesktopApplicationService(
                                                                                                                      new cTempFileDeletionService())));
 
-                    loAppStartupAndCleanup.Initialize();
+                    loUninstallStartupAndCleanup.Initialize();
 
                     string lsExMessage = ex.Message;
 

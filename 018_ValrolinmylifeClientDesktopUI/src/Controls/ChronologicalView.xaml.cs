@@ -142,14 +142,14 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             loWindow.Show();
         }
         /// <summary>
-        /// Opens the note popup, in add mode when the event has no comment yet and in edit mode
-        /// otherwise.
+        /// Opens the note popup, in editing mode when the event has no comment yet and in reading
+        /// mode otherwise.
         /// </summary>
         private void DisplayShowEditNotePopup(cEventPresenter poEvent, DataGridCell poCell)
         {
-            var leMode = cChronologicalViewPopup.ePopupMode.EditNote;
+            var leMode = cChronologicalViewPopup.ePopupMode.NoteReading;
             if (string.IsNullOrWhiteSpace(poEvent.UserComment))
-                leMode = cChronologicalViewPopup.ePopupMode.AddNote;
+                leMode = cChronologicalViewPopup.ePopupMode.NoteEditing;
             var loViewModel = new cChronologicalViewPopup(MylifeTranslation.Edit, leMode, poEvent);
             var loWindow = new ChronologicalViewPopup();
             loWindow.DataContext = loViewModel;

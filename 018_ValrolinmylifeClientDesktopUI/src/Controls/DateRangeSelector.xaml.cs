@@ -107,12 +107,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             // used below.
             var loRanges = new List<cDateRangeWrapper>
             {
-                new cDateRangeWrapper(eDateRangeKind.LastDay),
+                new cDateRangeWrapper(eDateRangeKind.Today),
                 new cDateRangeWrapper(eDateRangeKind.Last7Days),
                 new cDateRangeWrapper(eDateRangeKind.LastMonth),
-                new cDateRangeWrapper(eDateRangeKind.Month),
-                new cDateRangeWrapper(eDateRangeKind.Year),
-                new cDateRangeWrapper(eDateRangeKind.ChartRange),
                 new cDateRangeWrapper(eDateRangeKind.PersonalDateRange)
             };
             AvailableDateRanges = new cModelSorter<cDateRangeWrapper>(loRanges,new cNoSortingComparer());

@@ -12,6 +12,7 @@ using Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
 using Valrolin.mylife.Core.Logging;
 
@@ -100,9 +101,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
 			}
 
 			foreach (cDevice loDevice in patient.Patient.Devices) {
-				// Offline sensor readers are never listed, so no import button is created for
+				// Xsiboo devices are never listed, so no import button is created for
 				// them.
-				if (loDevice.DeviceTypeId == (int) GlobalDevice.DT.OfflineSensorreader) {
+				if (loDevice.DeviceTypeId == (int) eDeviceType.Xsiboo) {
 					continue;
 				}
 				// A device matches an upload only when both its type id and its serial number
@@ -145,7 +146,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
 			if (loDeviceImport != null) {
 				// A pump readout runs only when the serial number parses as an int; otherwise
 				// nothing happens.
-				if (loDeviceImport.Device.DeviceTypeId == (int) GlobalDevice.DT.QuarovoPump) {
+				if (loDeviceImport.Device.DeviceTypeId == (int) eDeviceType.Pump) {
 					if (int.TryParse( loDeviceImport.Device.SerialNumber, out int liSerialNo)) {
 						try {
 							await DeviceImportService.ReadOutQuarovoPump( new cQuarovoPumpModel( liSerialNo, "noMacAddress"), false);

@@ -17,17 +17,14 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
       var lsImageResource = "CloudNA";
       switch ((eCloudSyncState)poValue)
       {
-        case eCloudSyncState.LoggedOut:
+        case eCloudSyncState.Failed:
           lsImageResource = "CloudFailed";
           break;
-        case eCloudSyncState.LoggedIn:
+        case eCloudSyncState.Successful:
           lsImageResource = "CloudSuccess";
           break;
         case eCloudSyncState.IsSynchronizing:
           lsImageResource = "SyncArrows";
-          break;
-        case eCloudSyncState.ValidationError:
-          lsImageResource = "ValidationError";
           break;
       }
       // FindResource throws if the key is missing. A resource that is not a BitmapImage gives

@@ -19,12 +19,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
 
             if (headerLabel.Column != null)
             {
-                // The column's attached sort kind picks the icon: Number and Time each have their
-                // own, and every other kind falls back to the carbohydrate icon.
+                // The column's attached sort direction picks the icon: Ascending and Descending each
+                // have their own, and an unsorted column falls back to the carbohydrate icon.
                 var direction = DataGridUtil.GetMylifeSortDirection(headerLabel.Column);
 
-                if (direction == eMylifeSortDirection.Number) return Application.Current.FindResource("EyeIcon") as BitmapImage;
-                if (direction == eMylifeSortDirection.Time) return Application.Current.FindResource("BolusPen") as BitmapImage;
+                if (direction == eMylifeSortDirection.Ascending) return Application.Current.FindResource("EyeIcon") as BitmapImage;
+                if (direction == eMylifeSortDirection.Descending) return Application.Current.FindResource("BolusPen") as BitmapImage;
                 return Application.Current.FindResource("Carbohydrate") as BitmapImage;
 
             }

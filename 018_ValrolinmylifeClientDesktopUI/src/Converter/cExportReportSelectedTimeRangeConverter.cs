@@ -53,17 +53,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
             //ConvertBack is called if the bool value is set (e.g. the radio button is checked),
             //i.e. poValue contains the value of the checked option.            
             //  the converter Parameter contains a string representation of the DateRangeKind the checked option represents
-            if (lsParameter == eDateRangeKind.HighRange.ToString())
+            if (lsParameter == eDateRangeKind.Today.ToString())
             {
-                return eDateRangeKind.HighRange;
-            }
-            if (lsParameter == eDateRangeKind.Last24Hours.ToString())
-            {
-                return eDateRangeKind.Last24Hours;
-            }
-            if (lsParameter == eDateRangeKind.Last3Days.ToString())
-            {
-                return eDateRangeKind.Last3Days;
+                return eDateRangeKind.Today;
             }
             if (lsParameter == eDateRangeKind.Last7Days.ToString())
             {

@@ -11,17 +11,17 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Any LogbookView other than Weekly is treated as the month overview, so only two
+            // Any LogbookView other than Logbook is treated as the chronological view, so only two
             // toggle buttons can be driven by this converter.
             var ltParameter = parameter.ToString();
-            if ((LogbookView)value == LogbookView.Weekly)
+            if ((LogbookView)value == LogbookView.Logbook)
             {
-                if (ltParameter.Equals(LogbookView.Weekly.ToString())) 
+                if (ltParameter.Equals(LogbookView.Logbook.ToString())) 
                     return true;
                 return false;
             }
 
-            if (ltParameter.Equals(LogbookView.MonthOverview.ToString())) 
+            if (ltParameter.Equals(LogbookView.Chronological.ToString())) 
                 return true;
             return false;
         }
@@ -36,23 +36,23 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
 
             if (lbActive)
             {
-                if (loView == LogbookView.Weekly)
+                if (loView == LogbookView.Logbook)
                 {
-                    return LogbookView.Weekly;
+                    return LogbookView.Logbook;
                 }
                 else
                 {
-                    return LogbookView.MonthOverview;
+                    return LogbookView.Chronological;
                 }
             }
 
             //if !lbActive
-            if (loView == LogbookView.Weekly)
+            if (loView == LogbookView.Logbook)
             {
-                return LogbookView.MonthOverview;
+                return LogbookView.Chronological;
             }
 
-            return LogbookView.Weekly;
+            return LogbookView.Logbook;
 
         }
     }

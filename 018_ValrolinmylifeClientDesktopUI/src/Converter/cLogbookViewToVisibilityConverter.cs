@@ -11,15 +11,15 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         {
             var parameterValue = parameter.ToString();
             // Hidden rather than Collapsed keeps the inactive view's layout space reserved.
-            if ((LogbookView)value == LogbookView.Weekly)
+            if ((LogbookView)value == LogbookView.Logbook)
             {
-                if (parameterValue.Equals(LogbookView.Weekly.ToString()))
+                if (parameterValue.Equals(LogbookView.Logbook.ToString()))
                     return Visibility.Visible;
                 else
                     return Visibility.Hidden;
             }
 
-            if (parameterValue.Equals(LogbookView.MonthOverview.ToString()))
+            if (parameterValue.Equals(LogbookView.Chronological.ToString()))
                 return Visibility.Visible;
 
             return Visibility.Hidden;

@@ -15,19 +15,10 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
 
             var loPumpSettingsView = (PumpSettingsView)poValue;
 
-            if (loPumpSettingsView == PumpSettingsView.RapidActing)
-            {
-                // The "boluscalc" parameter marks content shared by the RapidActing and Basal
-                // views; it stays hidden in BasalCompare.
-                if (poParameter.ToString().Equals(PumpSettingsView.RapidActing.ToString()) ||
-                    poParameter.ToString().Equals("boluscalc"))
-                    return Visibility.Visible;
-
-                return Visibility.Collapsed;
-            }
-
             if (loPumpSettingsView == PumpSettingsView.Current)
             {
+                // The "boluscalc" parameter marks content shown with the current settings; it
+                // stays hidden in Comparison.
                 if (poParameter.ToString().Equals(PumpSettingsView.Current.ToString()) ||
                     poParameter.ToString().Equals("boluscalc"))
                     return Visibility.Visible;

@@ -384,7 +384,7 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
             var e = new cDeviceImportUiActionEventArgs
             {
                 DeviceImportData = poDeviceImportData,
-                ActionKind = cDeviceImportUiActionEventArgs.eActionKind.UserActionForCorrectingImportedDataNeeded,
+                ActionKind = cDeviceImportUiActionEventArgs.eActionKind.CorrectImportEventData,
                 UserCanceledAction = true
             };
             this.OnUserActionNeededEvent(e);

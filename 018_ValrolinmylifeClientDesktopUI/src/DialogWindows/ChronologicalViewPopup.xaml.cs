@@ -49,14 +49,14 @@ namespace Valrolin.mylife.Client.DesktopUI.DialogWindows
         }
 
         /// <summary>
-        /// Losing focus closes the popup unless it is in Edit mode, so an edit survives switching
+        /// Losing focus closes the popup unless it is in NoteEditing mode, so an edit survives switching
         /// to another window.
         /// </summary>
         protected override void OnDeactivated(EventArgs e)
         {
             base.OnDeactivated(e);
 
-            if (((cChronologicalViewPopup)this.DataContext).CurrentMode == cChronologicalViewPopup.ePopupMode.Edit)
+            if (((cChronologicalViewPopup)this.DataContext).CurrentMode == cChronologicalViewPopup.ePopupMode.NoteEditing)
                 return;
 
             // Exceptions from Close, such as when the window is already closing, are ignored.

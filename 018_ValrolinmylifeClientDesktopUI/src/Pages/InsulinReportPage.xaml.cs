@@ -40,12 +40,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
             {
                 // IsPrepared != true also covers a null control or chart, so the first data change
                 // always builds both charts.
-                if (moSummaryChartControl?.Chart?.IsPrepared != true || ((cInsulinReportPage)DataContext)?.SelectedChart == cInsulinReportPage.InsulinReportCharts.ChartSummary)
+                if (moSummaryChartControl?.Chart?.IsPrepared != true || ((cInsulinReportPage)DataContext)?.SelectedChart == cInsulinReportPage.InsulinReportCharts.Summary)
                 {
                     CreateSummaryChart();
                 }
 
-                if (moDayByDayChartControl?.Chart?.IsPrepared != true || ((cInsulinReportPage)DataContext)?.SelectedChart == cInsulinReportPage.InsulinReportCharts.ChartDays)
+                if (moDayByDayChartControl?.Chart?.IsPrepared != true || ((cInsulinReportPage)DataContext)?.SelectedChart == cInsulinReportPage.InsulinReportCharts.DayByDay)
                 {
                     CreateDayByDayChart();
                 }
