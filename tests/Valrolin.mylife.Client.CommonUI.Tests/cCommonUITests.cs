@@ -13,6 +13,7 @@ using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Report;
 using Valrolin.mylife.Client.Services;
+using Valrolin.mylife.Client.Services.Tests;
 using Valrolin.mylife.Client.Services.EntityFactories;
 using Valrolin.mylife.CommonUIResources;
 using Valrolin.mylife.Core.AppLanguage;
@@ -32,28 +33,6 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
     /// </summary>
     public class cCommonUITests : IDisposable
     {
-        /// <summary>What 018's cDesktopDataSources hands on to the factory, with the folder fixed.</summary>
-        private class cTestDataSources : iDataSources
-        {
-            private readonly cDesktopDataSourceFactory moFactory;
-            private readonly string mtDir;
-
-            public cTestDataSources(cDesktopDataSourceFactory poFactory, string ptDir) { moFactory = poFactory; mtDir = ptDir; }
-
-            public cProfileAsyncEvents ProfileAsyncEvents { get; } = new cProfileAsyncEvents();
-            public cEventAsyncEvents EventAsyncEvents { get; } = new cEventAsyncEvents();
-            public IEventDataSource GetEventDataSource() => moFactory.GetEventDataSource(mtDir, EventAsyncEvents, ProfileAsyncEvents);
-            public IPatientDataSource GetPatientDataSource() => moFactory.GetPatientDataSource(mtDir, ProfileAsyncEvents);
-            public IDeviceDataSource GetDeviceDataSource() => moFactory.GetDeviceDataSource(mtDir, ProfileAsyncEvents);
-            public IUserDataSource GetUserDataSource() => moFactory.GetUserDataSource(mtDir, ProfileAsyncEvents);
-            public IActivityDataSource GetActivityDataSource() => moFactory.GetActivityDataSource(mtDir);
-            public iDistributorDataSource GetDistributorDataSource() => moFactory.GetLocalDistributorDataSource(mtDir);
-            public IGlobalDataSource GetGlobalDataSource() => moFactory.GetGlobalDataSource(mtDir, ProfileAsyncEvents);
-            // No cloud here: nothing under test syncs; device types are none.
-            public IOnlineDataSource GetOnlineDataSource(cDateTimeService poDateTimeService) =>
-                Mock.Of<IOnlineDataSource>(loO => loO.GetDeviceTypes() == new Data.Entities.cDeviceTypeDTO[0]);
-        }
-
         private readonly string mtDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly cUserPreferences moPreferences;
         private readonly Mock<iMessageService> moMessages = new Mock<iMessageService>();
@@ -93,7 +72,9 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             loBuilder.RegisterInstance(Mock.Of<iSVGExport>()).As<iSVGExport>();
             loBuilder.RegisterInstance(Mock.Of<iUISynchService>()).As<iUISynchService>();
             loBuilder.RegisterInstance(Mock.Of<iUIDeviceImportService>()).As<iUIDeviceImportService>();
-            loBuilder.Register(loC => new cTestDataSources(loC.Resolve<cDesktopDataSourceFactory>(), mtDir)).As<iDataSources>().SingleInstance();
+            loBuilder.Register(loC => new cTestDataSources(loC.Resolve<cDesktopDataSourceFactory>(), mtDir,
+                // No cloud here: nothing under test syncs; device types are none.
+                (poSources, poDateTimeService) => Mock.Of<IOnlineDataSource>(loO => loO.GetDeviceTypes() == new Data.Entities.cDeviceTypeDTO[0]))).As<iDataSources>().SingleInstance();
             moContainer = loBuilder.Build();
         }
 

@@ -14,6 +14,7 @@ using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Services.EntityFactories;
+using Valrolin.mylife.Client.Services.Tests;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
@@ -37,27 +38,6 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
 
         [DllImport("BLED112StandIn")]
         private static extern void standinSetPump(int piSerial, int piClockOffsetSeconds, int piEventCount);
-
-        /// <summary>The data sources as 018's cDesktopDataSources hands them out, all in one folder.</summary>
-        private class cDataSources : iDataSources
-        {
-            private readonly cDesktopDataSourceFactory moFactory;
-            private readonly string msDir;
-
-            public cDataSources(cDesktopDataSourceFactory poFactory, string psDir) { moFactory = poFactory; msDir = psDir; }
-
-            public cProfileAsyncEvents ProfileAsyncEvents { get; } = new cProfileAsyncEvents();
-            public cEventAsyncEvents EventAsyncEvents { get; } = new cEventAsyncEvents();
-            public IEventDataSource GetEventDataSource() => moFactory.GetEventDataSource(msDir, EventAsyncEvents, ProfileAsyncEvents);
-            public IPatientDataSource GetPatientDataSource() => moFactory.GetPatientDataSource(msDir, ProfileAsyncEvents);
-            public IDeviceDataSource GetDeviceDataSource() => moFactory.GetDeviceDataSource(msDir, ProfileAsyncEvents);
-            public IUserDataSource GetUserDataSource() => moFactory.GetUserDataSource(msDir, ProfileAsyncEvents);
-            public IActivityDataSource GetActivityDataSource() => moFactory.GetActivityDataSource(msDir);
-            public iDistributorDataSource GetDistributorDataSource() => moFactory.GetLocalDistributorDataSource(msDir);
-            public IGlobalDataSource GetGlobalDataSource() => moFactory.GetGlobalDataSource(msDir, ProfileAsyncEvents);
-            public IOnlineDataSource GetOnlineDataSource(cDateTimeService poDateTimeService) =>
-                moFactory.GetOnlineDataSource(msDir, msDir, "test", "http://localhost:1", "Switzerland", ProfileAsyncEvents, ProfileAsyncEvents, EventAsyncEvents, poDateTimeService);
-        }
 
         private readonly string msDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly Guid moPatientId = Guid.NewGuid();
@@ -88,7 +68,12 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             loBuilder.RegisterModule<Data.cDataModule>();
             loBuilder.RegisterModule<cDesktopDataModule>();
             loBuilder.RegisterModule<cClientServicesModule>();
-            loBuilder.Register(c => new cDataSources(c.Resolve<cDesktopDataSourceFactory>(), msDir)).As<iDataSources>().SingleInstance();
+            loBuilder.Register(c =>
+            {
+                var loFactory = c.Resolve<cDesktopDataSourceFactory>();
+                return new cTestDataSources(loFactory, msDir, (poSources, poDateTimeService) => loFactory.GetOnlineDataSource(msDir, msDir, "test",
+                    "http://localhost:1", "Switzerland", poSources.ProfileAsyncEvents, poSources.ProfileAsyncEvents, poSources.EventAsyncEvents, poDateTimeService));
+            }).As<iDataSources>().SingleInstance();
             loBuilder.RegisterInstance(loContext.Object);
             loBuilder.RegisterInstance(moApplication.Object);
             loBuilder.RegisterInstance(new Mock<iCurrentPatientChangeNotifier>().Object);

@@ -15,6 +15,7 @@ using Valrolin.mylife.Client.PDFReport.Model;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Services.EntityFactories;
 using Valrolin.mylife.Client.Services.Formatting;
+using Valrolin.mylife.Client.Services.Tests;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Data.TypeConverters;
@@ -24,21 +25,6 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
 {
     public class cPDFReportTests
     {
-        /// <summary>Execution context as the program hands it to the services (UTC).</summary>
-        private class cTestExecutionContext : IExecutionContext
-        {
-            private readonly cUserPreferences moPreferences = cManufacturerDefaults.GetDefaultPreferences();
-            public cTestExecutionContext() { moPreferences.DateFormat = cDateFormatDDMMYYDot.FormatName; }
-            public cLanguageService LanguageService => null;
-            public string UserId => "test";
-            public DateTimeZone ExecutionContextDateTimeZone => DateTimeZone.Utc;
-            public event UserPreferencesChangedDelegate UserPreferencesChanged;
-            public cUserPreferences GetUserPreferences() => moPreferences;
-            public cGlobalPreferences GetGlobalPreferences() => null;
-            public void UpdateGlobalPreferences(cGlobalPreferences poPreferences) { }
-            public void UpdateUserPreferencesTo(cUserPreferences poPreferences, bool pbCalledFromSettings = false) { }
-        }
-
         /// <summary>What 005's cPDFReport adds to aPDFReport, without the shell: it keeps the files it is asked to open.</summary>
         private class cTestReport : aPDFReport
         {
@@ -72,7 +58,14 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
 
         private static readonly LocalDate mdtFrom = new LocalDate(2024, 3, 4);
         private static readonly LocalDate mdtTo = mdtFrom.PlusDays(13);
-        private readonly cTestExecutionContext moContext = new cTestExecutionContext();
+        private readonly cTestExecutionContext moContext = new cTestExecutionContext(DefaultPreferences());
+
+        private static cUserPreferences DefaultPreferences()
+        {
+            var loPreferences = cManufacturerDefaults.GetDefaultPreferences();
+            loPreferences.DateFormat = cDateFormatDDMMYYDot.FormatName;
+            return loPreferences;
+        }
         private readonly cDateTimeService moDateTimeService;
         private readonly cDefaultFormattingService moFormatting;
         private readonly cPatient moPatient;

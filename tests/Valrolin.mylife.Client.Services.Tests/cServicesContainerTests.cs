@@ -23,30 +23,6 @@ namespace Valrolin.mylife.Client.Services.Tests
     /// </summary>
     public class cServicesContainerTests : IDisposable
     {
-        /// <summary>What 018's cDesktopDataSources hands on to the factory, with the folders fixed.</summary>
-        private class cTestDataSources : iDataSources
-        {
-            private readonly cDesktopDataSourceFactory moFactory;
-            private readonly string mtDir;
-
-            public cTestDataSources(cDesktopDataSourceFactory poFactory, string ptDir)
-            {
-                moFactory = poFactory;
-                mtDir = ptDir;
-            }
-
-            public cProfileAsyncEvents ProfileAsyncEvents { get; } = new cProfileAsyncEvents();
-            public cEventAsyncEvents EventAsyncEvents { get; } = new cEventAsyncEvents();
-            public IEventDataSource GetEventDataSource() => moFactory.GetEventDataSource(mtDir, EventAsyncEvents, ProfileAsyncEvents);
-            public IPatientDataSource GetPatientDataSource() => moFactory.GetPatientDataSource(mtDir, ProfileAsyncEvents);
-            public IDeviceDataSource GetDeviceDataSource() => moFactory.GetDeviceDataSource(mtDir, ProfileAsyncEvents);
-            public IUserDataSource GetUserDataSource() => moFactory.GetUserDataSource(mtDir, ProfileAsyncEvents);
-            public IActivityDataSource GetActivityDataSource() => moFactory.GetActivityDataSource(mtDir);
-            public iDistributorDataSource GetDistributorDataSource() => moFactory.GetLocalDistributorDataSource(mtDir);
-            public IGlobalDataSource GetGlobalDataSource() => moFactory.GetGlobalDataSource(mtDir, ProfileAsyncEvents);
-            public IOnlineDataSource GetOnlineDataSource(cDateTimeService poDateTimeService) => throw new NotSupportedException();
-        }
-
         /// <summary>Stands in for 005's cCurrentPatientChangeNotifier.</summary>
         private class cTestPatientChangeNotifier : iCurrentPatientChangeNotifier
         {

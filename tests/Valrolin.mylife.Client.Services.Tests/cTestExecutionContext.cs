@@ -7,7 +7,7 @@ namespace Valrolin.mylife.Client.Services.Tests
     /// <summary>
     /// Execution context as the program hands it to the services: the user's preferences and a time zone (UTC here).
     /// </summary>
-    internal class cTestExecutionContext : IExecutionContext
+    public class cTestExecutionContext : IExecutionContext
     {
         private cUserPreferences moUserPreferences;
 
