@@ -22,7 +22,7 @@ namespace Valrolin.mylife.Data.Desktop.Tests
     /// Two desktop clients (each a cDesktopDataSourceFactory from cDesktopDataModule, on its own
     /// folders) sync with the cloud stand-in on a free loopback port.
     /// </summary>
-    public class cCloudSyncTests : IDisposable
+    public partial class cCloudSyncTests : IDisposable
     {
         private const string LOGIN = "user@example.com";
         private const string PASSWORD = "secret";
@@ -79,7 +79,7 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             loListener.Start();
             int liPort = ((IPEndPoint)loListener.LocalEndpoint).Port;
             loListener.Stop();
-            moServer = new cCloudServer(liPort);
+            moServer = new cCloudServer(liPort, DataFolder);
             moServer.AddAccount(LOGIN, PASSWORD);
         }
 
@@ -200,39 +200,6 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             Assert.Equal(Guid.Empty, loA.Online.SynchronizePatientData(Guid.NewGuid(), loAuth, loDialog));
             Assert.True(loDialog.AuthErrorShown);
             Assert.Empty(moServer.PatientIds);
-        }
-
-        /// <summary>
-        /// The distributor list is stored as the server holds it, less the entries it marks deleted;
-        /// the program asks for it with its fixed token.
-        /// </summary>
-        [Fact]
-        public async System.Threading.Tasks.Task DistributorListIsStoredAsTheServerHoldsIt()
-        {
-            var loA = NewClient("a");
-            moServer.Distributors = "[{\"Id\":7,\"Name1\":\"Valrolin CH\",\"LastEditTimeStamp\":\"2021-03-01T00:00:00Z\"},{\"Id\":8,\"Name1\":\"Gone\",\"Deleted\":true}]";
-
-            Assert.True(await loA.Online.SyncDistributors("XYZ"));
-            Assert.Equal(new[] { (7, "Valrolin CH") }, loA.Online.GetValrolinDistributors().Select(d => (d.Id, d.Name1)));
-        }
-
-        /// <summary>
-        /// CGM readings through the factory's REST source at the REST cloud's address (cOnlineDataSource
-        /// asks the country service for it with task-based WCF calls, which Mono's WCF client cannot
-        /// make): the cloud answers encrypted, the readings land decrypted in the CGM cache.
-        /// </summary>
-        [Fact]
-        public async System.Threading.Tasks.Task CgmReadingsComeBackDecryptedIntoTheCache()
-        {
-            var loA = NewClient("a");
-            var loOnlineId = Guid.NewGuid();
-            moServer.CgmReadings = "[{\"Egv\":110,\"EgvSystemTime\":\"2021-03-02T08:00:00Z\"},{\"Egv\":140,\"EgvSystemTime\":\"2021-03-03T09:30:00Z\"}]";
-            var loRest = loA.Factory.GetRestCloudDataSource(null, null, null);
-            loRest.SetUrl(moServer.RestUrl);
-
-            await loRest.GetCGMReadings(loOnlineId, "token", new DateTime(2021, 3, 1), new DateTime(2021, 3, 4));
-
-            Assert.Equal(new uint[] { 110, 140 }, loA.Cgm.GetCgmEntries(new DateTime(2021, 3, 1), new DateTime(2021, 3, 4), loOnlineId).Select(r => r.Egv).OrderBy(e => e));
         }
     }
 }
