@@ -58,9 +58,9 @@ namespace MacUploader
 
 							lsUsername = mList [i].FirstName + " " + mList [i].LastName;
 
-							// The owner's full name is inserted into the translated message, e.g.
-							// "Anna Berg" fills the placeholder.
-							lsUsername = string.Format (MylifeTranslation.Message_SelectOwnerXAndImportDataFromDevice, lsUsername);
+							// The owner's full name and the device's serial are inserted into the
+							// translated message, e.g. "Anna Berg" and "10001234".
+							lsUsername = string.Format (MylifeTranslation.Message_SelectOwnerXAndImportDataFromDevice, lsUsername, loQuarovoPumpImport.getCurrentDeviceNr ());
 							lblUser.StringValue = lsUsername;
 						}
 					} else { 
@@ -81,7 +81,7 @@ namespace MacUploader
 
 							lsUsername = mList [i].FirstName + " " + mList [i].LastName;
 
-							lsUsername = string.Format (MylifeTranslation.Message_SelectOwnerXAndImportDataFromDevice, lsUsername);
+							lsUsername = string.Format (MylifeTranslation.Message_SelectOwnerXAndImportDataFromDevice, lsUsername, loUnioImport.getCurrentDeviceNr ());
 							lblUser.StringValue = lsUsername;
 						}
 
