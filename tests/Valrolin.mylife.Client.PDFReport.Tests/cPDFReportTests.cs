@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Dorbetia.UI.SvgCharts.Common;
+using Dorbetia.UI.SvgCharts.Controller;
 using Newtonsoft.Json.Linq;
 using NodaTime;
 using UglyToad.PdfPig;
@@ -23,7 +24,7 @@ using Xunit;
 
 namespace Valrolin.mylife.Client.PDFReport.Tests
 {
-    public class cPDFReportTests
+    public partial class cPDFReportTests
     {
         /// <summary>What 005's cPDFReport adds to aPDFReport, without the shell: it keeps the files it is asked to open.</summary>
         private class cTestReport : aPDFReport
@@ -35,23 +36,27 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             public override void DisplayException(Exception poException) { Exceptions.Add(poException); }
         }
 
+        /// <summary>018's cWPFChartControl without its WPF view: resources loaded by name, scripts kept until Load hands them to the DotNetBrowser stand-in.</summary>
         private class cRecordingBrowser : iBrowserControl
         {
             public readonly List<string> Executed = new List<string>();
+            private readonly DotNetBrowser.Browser moBrowser = DotNetBrowser.BrowserFactory.Create();
+            private string msHtml;
+            private bool mbIsLoaded;
             public object GetBrowserControl() => null;
             public void SetPage(object poPage) { }
-            public void SetHtml(string ptHtmls) { }
-            public void AddScript(string ptScript) { }
-            public void AddScript(string ptScriptName, string ptScript) { }
+            public void SetHtml(string ptHtmls) { msHtml = ptHtmls; }
+            public void AddScript(string ptScript) { ExecuteScript(ptScript); }
+            public void AddScript(string ptScriptName, string ptScript) { ExecuteScript(ptScript); }
             public void AddScriptReferenceByPath(string ptScriptPath) { }
-            public void AddAssemblyScript(string ptAssemblyName, string ptScriptPath) { }
+            public void AddAssemblyScript(string ptAssemblyName, string ptScriptPath) { ExecuteScript(cResourceController.GetAssemblyEmbededResource(ptAssemblyName, ptScriptPath)); }
             public void AddCss(string ptCss) { }
-            public void AddAssemblyCss(string ptAssemblyName, string ptCssPath) { }
-            public void ExecuteScript(string ptScript) { Executed.Add(ptScript); }
-            public void ExecuteScript(string ptScriptName, string ptScript) { Executed.Add(ptScript); }
-            public DotNetBrowser.JSValue ExecuteJavaScriptAndReturnValue(string javaScript) => null;
-            public void Load() { }
-            public bool IsLoaded() => true;
+            public void AddAssemblyCss(string ptAssemblyName, string ptCssPath) { AddCss(cResourceController.GetAssemblyEmbededResource(ptAssemblyName, ptCssPath)); }
+            public void ExecuteScript(string ptScript) { Executed.Add(ptScript); if (mbIsLoaded) moBrowser.ExecuteJavaScript(ptScript); }
+            public void ExecuteScript(string ptScriptName, string ptScript) { ExecuteScript(ptScript); }
+            public DotNetBrowser.JSValue ExecuteJavaScriptAndReturnValue(string javaScript) => moBrowser.ExecuteJavaScriptAndReturnValue(javaScript);
+            public void Load() { moBrowser.LoadHTML(msHtml); moBrowser.ExecuteJavaScript(string.Join(Environment.NewLine, Executed)); mbIsLoaded = true; }
+            public bool IsLoaded() => mbIsLoaded;
             public void CleanUp() { }
             public void Flush() { }
         }
@@ -136,7 +141,7 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
                 new cDateRange(mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified(), ePDFDateRangeKind.Last14Days),
                 moPatient, moFormatting, loPreferences, moDateTimeService, pcolEvents, lcolEntries, lcolEventTypes, null, null,
                 new List<eReportType> { eReportType.PDF, eReportType.CSV }, false,
-                paPages.Select(lePage => new cPDFPageData(lePage, null)).ToArray());
+                paPages.Select(lePage => new cPDFPageData(lePage, GetChartSvgs(lePage, pcolEvents))).ToArray());
         }
 
         private static List<string> ReadPageTexts(string ptPath)
