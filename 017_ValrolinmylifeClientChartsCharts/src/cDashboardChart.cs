@@ -177,7 +177,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             statsOptions.PreferredNutritionUnit = ChartData.UserPreferences.PreferredNutritionUnit;
             statsOptions.UserPreferenecs = ChartData.UserPreferences;
             statsOptions.SetOption(eStatisticsValue.BgAverageValue);
-            statsOptions.SetOption(eStatisticsValue.BgRanges);
+            statsOptions.SetOption(eStatisticsValue.BgStdDev);
             statsOptions.SetOption(eStatisticsValue.BgRanges);
             statsOptions.SetOption(eStatisticsValue.BGMedianMiddlePerHour);
 

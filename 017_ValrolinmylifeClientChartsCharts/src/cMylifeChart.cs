@@ -110,8 +110,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
         }
 
         /// <summary>
-        /// Fills the options from ChartData and asks for average, median, hypo and high counts,
-        /// days and records. It then runs the calculator over either the first or the second period
+        /// Fills the options from ChartData and asks for average, median, standard deviation, hypo
+        /// and high counts, days and records. It then runs the calculator over either the first or the second period
         /// and returns the calculator's Result.
         /// </summary>
         protected cStatisticsResult GetStatisticsResult(Boolean pbFirstPeriod, cStatisticsCalculator poStatsCalculator, cStatisticsCalculationOptions loOptions)
@@ -128,7 +128,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             loOptions.UserPreferenecs = ChartData.UserPreferences;
             loOptions.SetOption(eStatisticsValue.BgAverageValue);
             loOptions.SetOption(eStatisticsValue.BGMedianMiddlePerHour);
-            loOptions.SetOption(eStatisticsValue.BgRanges);
+            loOptions.SetOption(eStatisticsValue.BgStdDev);
             loOptions.SetOption(eStatisticsValue.BgRanges);
             loOptions.SetOption(eStatisticsValue.NumberOfDays);
             loOptions.SetOption(eStatisticsValue.BgReadingsCount);

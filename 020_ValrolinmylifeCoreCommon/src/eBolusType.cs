@@ -8,6 +8,10 @@ namespace Valrolin.mylife.Core.Common
         Unknown = 0,
         Meal = 1,
         Correction = 2,
-        MealWithCorrection = 3
+        MealWithCorrection = 3,
+        // A pump's standard bolus, given without a stated reason.
+        Normal = 4,
+        // No bolus is stored with this type; statistics leave it out of the typed-bolus counts.
+        Unspecified = 5
     }
 }

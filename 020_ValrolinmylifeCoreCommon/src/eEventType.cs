@@ -31,10 +31,6 @@ namespace Valrolin.mylife.Core.Common
         CGM = 27,
         // Battery status and device information records: no importer in the tree writes these ids.
         BatteryStatus = 30,
-        DeviceInformation = 31,
-        // Pre- and post-meal readings: no importer in the tree writes these ids (10 and 11 are the
-        // pod's activation ids).
-        PreMeal = 32,
-        PostMeal = 33
+        DeviceInformation = 31
     }
 }

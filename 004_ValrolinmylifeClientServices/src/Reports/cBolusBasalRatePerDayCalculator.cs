@@ -139,7 +139,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
       // Cancelled boluses of unspecified type are not counted here, yet their amount is still
       // added to the daily totals below.
-      if (poBolusEvent.Cancelled && poBolusEvent.BolusType != eBolusType.Unknown)
+      if (poBolusEvent.Cancelled && poBolusEvent.BolusType != eBolusType.Unspecified)
       {
         miCancelledBolusAmount++;
       }
@@ -266,7 +266,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
       // Every typed bolus counts toward MealBolusCount and MealBolusInsulinAmount, including
       // correction and combined ones.
-      if (peBolusType != eBolusType.Unknown)
+      if (peBolusType != eBolusType.Unspecified)
       {
         miMealBolusTotalCount++;
         mdMealCorrectionBolusAmountInsulin += pdInsulinAmount;

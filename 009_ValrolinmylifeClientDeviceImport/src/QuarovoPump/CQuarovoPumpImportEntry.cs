@@ -124,7 +124,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                     Value1,
                                     false,
                                     0.0M, lbIsFoodBolus,
-                                    eBolusType.Unknown, 0,
+                                    eBolusType.Normal, 0,
                                     0.0M, 0.0M, 0.0M,
                                     0.0M, 0.0M, 0.0M, 0.0M, 0.0M,
                                     0.0M, 0.0M, eIOBHandlingMode.None));
@@ -145,7 +145,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                     false,
                                     0.0M,
                                     lbIsFoodBolus,
-                                    eBolusType.Unknown,
+                                    eBolusType.Normal,
                                     0,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M,0.0M, 0.0M, 0.0M, 0.0M, eIOBHandlingMode.None));
                     }
 
@@ -172,7 +172,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                                 false, 
                                 0.0M, 
                                 lbIsFoodBolus, 
-                                eBolusType.Unknown, 
+                                eBolusType.Normal, 
                                 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, 0.0M, eIOBHandlingMode.None));
                     }
 

@@ -395,6 +395,11 @@ namespace Valrolin.mylife.Data.TypeConverters
                 return eBolusType.Meal;
             }
 
+            if (GetBolusTypeAsText(eBolusType.Normal) == ltEnumValue)
+            {
+                return eBolusType.Normal;
+            }
+
             if (GetBolusTypeAsText(eBolusType.Unknown) == ltEnumValue)
             {
                 return eBolusType.Unknown;
@@ -426,6 +431,10 @@ namespace Valrolin.mylife.Data.TypeConverters
                 case eBolusType.MealWithCorrection:
                     {
                         return "MealWithCorrection";
+                    }
+                case eBolusType.Normal:
+                    {
+                        return "Normal";
                     }
                 default:
                     {

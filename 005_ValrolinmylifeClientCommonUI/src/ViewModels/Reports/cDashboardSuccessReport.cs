@@ -176,8 +176,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Reports
 			List<cEventBg> pBeforeEvents;
 			List<cEventBg> pAfterEvents;
 	
-			// Only pre-meal and post-meal events are queried.
-			var minMealEvents = new[] { (int) Core.Common.eEventType.PreMeal, (int) Core.Common.eEventType.PostMeal }.ToArray();
+			// Only the glucose readings are queried.
+			var minMealEvents = cManufacturerEventTypes.GetBloodGlucoseEventTypes();
 			var pFilterPredicate = Valrolin.mylife.Client.Services.cDataSourcePredicates.GetEventsWithGivenEventTypeIDsQuery(
 				poPatient.PatientProfile, moFilterSettings, moDateTimeService, minMealEvents);
 	
