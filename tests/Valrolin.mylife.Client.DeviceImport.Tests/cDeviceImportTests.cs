@@ -32,7 +32,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
     /// the importer reads the stand-in device, the device clock is corrected, the processor makes the
     /// events and 004's services save them as one device upload in a local patient store.
     /// </summary>
-    public class cDeviceImportTests : IDisposable
+    public partial class cDeviceImportTests : IDisposable
     {
         private const int PUMP_SERIAL = 10123456;
 
