@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using Autofac;
+using NodaTime;
+using Valrolin.mylife.Client.CommonUI.UIServices;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Controls;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Reports;
+using Valrolin.mylife.Client.Entities;
+using Valrolin.mylife.Client.Entities.Event;
+using Valrolin.mylife.Client.Report.Code;
+using Valrolin.mylife.Client.Services;
+using Valrolin.mylife.Core.AppLanguage;
+using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Core.Common.Tools;
+using Xunit;
+
+namespace Valrolin.mylife.Client.CommonUI.Tests
+{
+    public partial class cCommonUITests
+    {
+        [Fact]
+        public void DashboardIndicatorsOfTheLastTwoWeeksComeFromTheStoredReadings()
+        {
+            var loProfile = moPreferences.DefaultPatientProfile;
+            (loProfile.GlucoseHypo, loProfile.GlucoseTargetLower, loProfile.GlucoseTargetUpper) = (sBloodGlucose.FromMgDl(70), sBloodGlucose.FromMgDl(80), sBloodGlucose.FromMgDl(180));
+            (loProfile.AvBloodGlucoseReadingExcellentSmallerThan, loProfile.AvBloodGlucoseReadingGoodSmallerThan, loProfile.AvBloodGlucoseReadingSatisfactorySmallerThan) = (sBloodGlucose.FromMgDl(130), sBloodGlucose.FromMgDl(150), sBloodGlucose.FromMgDl(170));
+            (loProfile.AvNumberOfHyposExcellentSmallerThan, loProfile.AvNumberOfHyposGoodSmallerThan, loProfile.AvNumberOfHyposSatisfactorySmallerThan) = (1, 3, 5);
+            (loProfile.StandardDeviationExcellentSmallerThan, loProfile.StandardDeviationGoodSmallerThan, loProfile.StandardDeviationSatisfactorySmallerThan) = (sBloodGlucose.FromMgDl(30), sBloodGlucose.FromMgDl(40), sBloodGlucose.FromMgDl(50));
+            moPreferences.DefaultPatientProfile = loProfile;
+            cPatient loPatient = moContainer.Resolve<IPatientService>().AddPatient(new cPatient { Id = Guid.NewGuid(), FirstName = "Anna", LastName = "Muster" });
+            var loEvents = moContainer.Resolve<iEventService>();
+            loEvents.SetPatient(loPatient.Id);
+            // The last reading is on 14 March: the two weeks from 1 March are compared with 17 to 29 February (13 days).
+            var laReadings = new[] { (2, 17, 50), (2, 20, 65), (2, 25, 200), (2, 29, 245), (3, 1, 60), (3, 5, 100), (3, 10, 150), (3, 14, 190) };
+            loEvents.AddEvents(laReadings.Select(loR => new cEventBg
+            {
+                EventId = Guid.NewGuid(), PatientId = loPatient.Id, EventTypeId = cManufacturerEventTypes.BloodGlucoseMeasurementId,
+                Value = sBloodGlucose.FromMgDl(loR.Item3), EventDateTime = Instant.FromUtc(2024, loR.Item1, loR.Item2, 8, 0)
+            }).ToArray<cEvent>(), true);
+            // What 005's module would give (it scans 005, which loads WPF types).
+            var loLanguage = moContainer.Resolve<cLanguageService>();
+            var loReport = new cDashboardSuccessReport(moContainer.Resolve<cSuccessReportService>(), moContainer.Resolve<iCurrentPatientChangeNotifier>(), loLanguage,
+                moContainer.Resolve<iFormatting>(), new cDashboardDateRangeControl(loLanguage, moContainer.Resolve<IExecutionContext>(), moContainer.Resolve<iFormatting>()),
+                loEvents, moContainer.Resolve<cDateTimeService>(), moContainer.Resolve<IExecutionContext>());
+
+            moContainer.Resolve<iUIPatientService>().SelectPatientByID(loPatient.Id);
+
+            // By hand, now against before: time in range 2 of 4 = 50 % against 0 %; hypos 1 and 2 in 13 days, 2.3 (Good) and
+            // 4.6 (Satisfactory) a month; one reading a day in both; deviation 49.2 (Satisfactory) against 84.2 (Poor);
+            // average 125 (Excellent) against 140 (Good).
+            Assert.All(loReport.DiabetesIndicators, loI => Assert.True(loI.FlagAssessmentSuccessful, loI.Name));
+            Assert.Equal(new[] { eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.NoChange, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved },
+                loReport.DiabetesIndicators.Select(loI => loI.IndicatorChange).ToArray());
+        }
+    }
+}
