@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace MobileCloudStandIn
@@ -193,12 +194,52 @@ namespace MobileCloudStandIn
             }
         }
 
-        /// <summary>
-        /// No settings are kept from earlier read-outs, so every read-out is a full one.
-        /// </summary>
-        public string GetLastYpsopumpSetting11(Guid patientId, string serialNumber, string authToken) { AccountOf(authToken); return null; }
+        public string GetLastYpsopumpSetting11(Guid patientId, string serialNumber, string authToken)
+        {
+            AccountOf(authToken);
+            return LastSettings(patientId, serialNumber, 6, new[] { "SendYpsopumpData11" },
+                "Alerts", "LastAlertCounterNumber", "Events", "LastEventCounterNumber");
+        }
 
-        public string GetLastYpsopumpSetting15(Guid patientId, string serialNumber, string authToken) { AccountOf(authToken); return null; }
+        public string GetLastYpsopumpSetting15(Guid patientId, string serialNumber, string authToken)
+        {
+            AccountOf(authToken);
+            return LastSettings(patientId, serialNumber, 11, new[] { "SendYpsopumpData15", "SendYPImportData15WithService" },
+                "Alerts", "LastAlertSequenceNumber", "Events", "LastEventSequenceNumber", "SystemEntries", "LastSystemSequenceNumber");
+        }
+
+        /// <summary>
+        /// The last settings of a pump, from its uploads for the patient: for each history (pairs of
+        /// history element and settings key) the counter of the newest entry uploaded, read as two
+        /// bytes at piCounterOffset (histories come newest first); null when the pump uploaded
+        /// nothing, so the next read-out is a full one.
+        /// </summary>
+        private string LastSettings(Guid poPatientId, string ptSerialNumber, int piCounterOffset, string[] paOperations, params string[] paHistoryAndKey)
+        {
+            List<XElement> loUploads;
+            lock (moLock)
+            {
+                loUploads = Uploads.Where(u => u.PatientId == poPatientId && paOperations.Contains(u.Operation))
+                    .Select(u => XElement.Parse("<Upload>" + u.Data + "</Upload>"))
+                    .Where(x => BitConverter.ToInt32(Convert.FromBase64String(Member(x, "SerialNumber").Value), 0).ToString() == ptSerialNumber)
+                    .Reverse().ToList();
+            }
+            if (loUploads.Count == 0)
+                return null;
+
+            var loSettings = new JObject();
+            for (int i = 0; i + 1 < paHistoryAndKey.Length; i += 2)
+            {
+                var loNewest = loUploads.Select(x => Member(x, paHistoryAndKey[i])?.Elements().FirstOrDefault()).FirstOrDefault(e => e != null);
+                loSettings[paHistoryAndKey[i + 1]] = loNewest == null ? 0 : BitConverter.ToUInt16(Convert.FromBase64String(loNewest.Value), piCounterOffset);
+            }
+            return loSettings.ToString();
+        }
+
+        private static XElement Member(XElement poUpload, string ptName)
+        {
+            return poUpload.Elements().FirstOrDefault(e => e.Name.LocalName == ptName);
+        }
 
         public void SendYpsopumpData11(Guid patientId, XmlNode[] importData, string authToken)
         {
