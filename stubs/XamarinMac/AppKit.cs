@@ -1,11 +1,14 @@
 // Stand-in for Xamarin.Mac's host UI framework (AppKit): the members MacUploader calls, no more.
 // Views are plain objects holding their state; nothing is drawn. A sheet is "presented" by
 // loading its controller's view (ViewDidLoad), listing its window in NSApplication.Windows (as
-// AppKit lists sheets) and calling ViewWillAppear; an alert is written to the console.
+// AppKit lists sheets) and calling ViewWillAppear; an alert is written to the console, and so are
+// the windows the start opens (NSApplication.Main).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Foundation;
 
@@ -39,18 +42,63 @@ namespace AppKit
 
         /// <summary>
         /// Opens the main storyboard named in Info.plist (NSMainStoryboardFile), shows its initial
-        /// window and tells the registered application delegate that launching has finished.
+        /// window and tells the registered application delegate that launching has finished. The
+        /// calling thread is the main thread: it runs what the start hands back to it (the rest of
+        /// an async ViewDidLoad after its awaits) until every async void method begun there has
+        /// ended; an exception left in one ends Main, as it ends the program on the Mac. Then the
+        /// windows the start opened are written to the console and Main returns: the stand-in takes
+        /// no clicks.
         /// </summary>
         public static void Main(string[] args)
         {
-            var loStoryboard = new NSStoryboard(NSBundle.MainBundle.InfoDictionary["NSMainStoryboardFile"]?.ToString() ?? "Main");
-            var loContent = loStoryboard.InstantiateInitialContentController();
-            var loWindow = new NSWindow { ContentViewController = loContent };
-            SharedApplication.Show(loWindow, null);
+            var loBefore = SynchronizationContext.Current;
+            var loMainLoop = new cMainLoop();
+            var laWindowsBefore = SharedApplication.Windows;
+            SynchronizationContext.SetSynchronizationContext(loMainLoop);
+            try
+            {
+                var loStoryboard = new NSStoryboard(NSBundle.MainBundle.InfoDictionary["NSMainStoryboardFile"]?.ToString() ?? "Main");
+                var loContent = loStoryboard.InstantiateInitialContentController();
+                var loWindow = new NSWindow { ContentViewController = loContent };
+                SharedApplication.Show(loWindow, null);
 
-            var loDelegateType = NSStoryboard.FindRegisteredType("AppDelegate");
-            var loDelegate = loDelegateType == null ? null : (NSApplicationDelegate)Activator.CreateInstance(loDelegateType);
-            loDelegate?.DidFinishLaunching(new NSNotification());
+                var loDelegateType = NSStoryboard.FindRegisteredType("AppDelegate");
+                var loDelegate = loDelegateType == null ? null : (NSApplicationDelegate)Activator.CreateInstance(loDelegateType);
+                loDelegate?.DidFinishLaunching(new NSNotification());
+                loMainLoop.Run();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(loBefore);
+            }
+            foreach (var loWindow in SharedApplication.Windows.Except(laWindowsBefore))
+            {
+                Console.WriteLine(loWindow.Describe());
+            }
+        }
+
+        /// <summary>
+        /// The main thread's loop while Main runs: work posted to it runs there, one piece at a time.
+        /// </summary>
+        private class cMainLoop : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> moWork = new BlockingCollection<Action>();
+            private int miOperations;
+
+            public override void Post(SendOrPostCallback poCallback, object poState) { moWork.Add(() => poCallback(poState)); }
+
+            public override void OperationStarted() { Interlocked.Increment(ref miOperations); }
+
+            // Wakes Run, which then sees whether anything is still running.
+            public override void OperationCompleted() { Interlocked.Decrement(ref miOperations); Post(s => { }, null); }
+
+            internal void Run()
+            {
+                while (Volatile.Read(ref miOperations) > 0 || moWork.Count > 0)
+                {
+                    moWork.Take()();
+                }
+            }
         }
     }
 
@@ -78,6 +126,21 @@ namespace AppKit
         public void MakeKeyAndOrderFront(NSObject sender)
         {
             ContentViewController?.ViewWillAppear();
+        }
+
+        /// <summary>
+        /// What the stand-in shows of a window: its title, then each outlet of its controller that
+        /// holds text and is not hidden, one a line ("outlet: text").
+        /// </summary>
+        internal string Describe()
+        {
+            var loController = ContentViewController;
+            var loLines = loController.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(p => p.GetCustomAttribute<OutletAttribute>() != null)
+                .Select(p => new { p.Name, View = p.GetValue(loController) as NSObject })
+                .Where(o => !string.IsNullOrEmpty(o.View?.Text) && !((o.View as NSView)?.Hidden ?? false))
+                .Select(o => "  " + o.Name + ": " + o.View.Text);
+            return string.Join(Environment.NewLine, new[] { "[NSWindow] " + Title + " (" + loController.GetType().Name + ")" }.Concat(loLines));
         }
     }
 
@@ -210,6 +273,8 @@ namespace AppKit
     public class NSTabViewItem : NSObject
     {
         public string Label { get; set; }
+
+        internal override string Text { get { return Label; } }
     }
 
     public class NSTextView : NSView
@@ -228,6 +293,8 @@ namespace AppKit
 
         public string StringValue { get; set; } = "";
 
+        internal override string Text { get { return StringValue; } }
+
         public NSAttributedString AttributedStringValue
         {
             get { return moAttributedStringValue; }
@@ -237,6 +304,7 @@ namespace AppKit
 
     public class NSSecureTextField : NSTextField
     {
+        internal override string Text { get { return new string('*', StringValue.Length); } }
     }
 
     public class NSCell : NSObject
@@ -246,6 +314,8 @@ namespace AppKit
     public class NSTextFieldCell : NSCell
     {
         public string StringValue { get; set; } = "";
+
+        internal override string Text { get { return StringValue; } }
     }
 
     public class NSButtonCell : NSCell
@@ -257,6 +327,8 @@ namespace AppKit
         public string Title { get; private set; } = "";
 
         public bool Transparent { get; set; }
+
+        internal override string Text { get { return Title; } }
 
         public void SetTitleWithMnemonic(string ptTitle)
         {
@@ -278,6 +350,11 @@ namespace AppKit
         public nint IndexOfSelectedItem { get; private set; } = -1;
 
         public NSMenuItem SelectedItem { get { return IndexOfSelectedItem < 0 ? null : moItems[(int)IndexOfSelectedItem]; } }
+
+        /// <summary>
+        /// The items, the selected one in brackets.
+        /// </summary>
+        internal override string Text { get { return string.Join(", ", moItems.Select((o, i) => i == IndexOfSelectedItem ? "[" + o.Title + "]" : o.Title)); } }
 
         public void AddItem(string ptTitle)
         {

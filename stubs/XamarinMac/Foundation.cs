@@ -55,6 +55,11 @@ namespace Foundation
         {
             return (NSObject)MemberwiseClone();
         }
+
+        /// <summary>
+        /// The text a view shows, for NSWindow.Describe; none for other objects.
+        /// </summary>
+        internal virtual string Text { get { return null; } }
     }
 
     public class NSString : NSObject
@@ -109,6 +114,23 @@ namespace Foundation
 
         internal NSDictionary(Dictionary<string, NSObject> poValues) { moValues = poValues; }
 
+        /// <summary>
+        /// A property list's &lt;dict&gt; of &lt;key&gt;/&lt;string&gt; pairs; none when the file is missing.
+        /// </summary>
+        internal static Dictionary<string, NSObject> ReadPropertyList(string ptPath)
+        {
+            var loValues = new Dictionary<string, NSObject>();
+            if (File.Exists(ptPath))
+            {
+                var loElements = XDocument.Load(ptPath).Root.Element("dict").Elements().ToList();
+                for (int i = 0; i + 1 < loElements.Count; i += 2)
+                {
+                    loValues[loElements[i].Value] = new NSString(loElements[i + 1].Value);
+                }
+            }
+            return loValues;
+        }
+
         public NSObject this[string ptKey]
         {
             get { return moValues.TryGetValue(ptKey, out var loValue) ? loValue : null; }
@@ -116,11 +138,16 @@ namespace Foundation
     }
 
     /// <summary>
-    /// The user defaults of this process, kept in memory.
+    /// The user defaults, kept as on the Mac in a property list in the user's folder,
+    /// $HOME/Library/Preferences/&lt;CFBundleName&gt;.plist (a &lt;dict&gt; of &lt;key&gt;/&lt;string&gt; pairs):
+    /// read at first use and written at every change, so a later run finds them.
     /// </summary>
     public class NSUserDefaults : NSObject
     {
-        private readonly Dictionary<string, NSObject> moValues = new Dictionary<string, NSObject>();
+        private readonly string mtPath = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Library", "Preferences", NSBundle.MainBundle.InfoDictionary["CFBundleName"] + ".plist");
+        private readonly Dictionary<string, NSObject> moValues;
+
+        private NSUserDefaults() { moValues = NSDictionary.ReadPropertyList(mtPath); }
 
         public static NSUserDefaults StandardUserDefaults { get; } = new NSUserDefaults();
 
@@ -136,7 +163,13 @@ namespace Foundation
 
         public override void SetValueForKey(NSObject poValue, NSString ptKey)
         {
-            lock (moValues) { moValues[ptKey.ToString()] = poValue; }
+            lock (moValues)
+            {
+                moValues[ptKey.ToString()] = poValue;
+                Directory.CreateDirectory(Path.GetDirectoryName(mtPath));
+                new XDocument(new XElement("plist", new XAttribute("version", "1.0"), new XElement("dict",
+                    moValues.Select(p => new[] { new XElement("key", p.Key), new XElement("string", p.Value.ToString()) })))).Save(mtPath);
+            }
         }
     }
 
@@ -169,18 +202,7 @@ namespace Foundation
             {
                 if (moInfoDictionary == null)
                 {
-                    // Info.plist: <dict> of <key>/<string> pairs.
-                    var loValues = new Dictionary<string, NSObject>();
-                    var ltPath = PathForResource("Info", "plist");
-                    if (ltPath != null)
-                    {
-                        var loElements = XDocument.Load(ltPath).Root.Element("dict").Elements().ToList();
-                        for (int i = 0; i + 1 < loElements.Count; i += 2)
-                        {
-                            loValues[loElements[i].Value] = new NSString(loElements[i + 1].Value);
-                        }
-                    }
-                    moInfoDictionary = new NSDictionary(loValues);
+                    moInfoDictionary = new NSDictionary(NSDictionary.ReadPropertyList(Path.Combine(ResourcePath, "Info.plist")));
                 }
                 return moInfoDictionary;
             }

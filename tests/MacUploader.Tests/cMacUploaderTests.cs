@@ -41,6 +41,8 @@ namespace MacUploader.Tests
             // The texts and the manuals folder come from the test output, not the user's own folder.
             Valrolin.mylife.Core.AppLanguage.cLanguageService.LOCAL_APPLICATION_DATA_PATH = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
             System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Valrolin.mylife.Core.AppLanguage.cLanguageService.LOCAL_APPLICATION_DATA_PATH, "Docs"));
+            // The user defaults file goes to a home folder of the tests' own.
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
         }
 
         public cMacUploaderTests()

@@ -123,7 +123,7 @@ namespace Valrolin.mylife.Core.AppLanguage
         private static void GetAvailableManualLanguages()
         {
             // Throws if the Docs folder does not exist.
-            var sourceFiles = Directory.GetFiles(LOCAL_APPLICATION_DATA_PATH + "\\" + MANUALS_FOLDER, "*manual*");
+            var sourceFiles = Directory.GetFiles(Path.Combine(LOCAL_APPLICATION_DATA_PATH, MANUALS_FOLDER), "*manual*");
             // Takes the first lowercase-uppercase pair in the full path, e.g. "he-IL" from
             // "manual_he-IL.pdf". The same language in several files is added more than once.
             var pattern = @"(([a-z]{2})\-([A-Z]{2}))";
