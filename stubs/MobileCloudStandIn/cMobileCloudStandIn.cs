@@ -1,7 +1,7 @@
 // Stand-in for the cloud's mobile services that the Mac uploader (019) calls over SOAP
 // (BasicHttpBinding): MylifeMobileAuthService, MylifeMobileCloudService, MobileUserLocationService
 // and MylifeMobileSyncService. It serves them from one ServiceHost on loopback, keeps the accounts
-// and patients it is given and stores what is sent to it.
+// and patients it is given and stores what is sent to it, from which it answers a pump's last settings.
 using System;
 using System.Collections.Generic;
 using System.Linq;
