@@ -92,6 +92,15 @@ namespace Valrolin.mylife.Client.Services
             cLanguageService poLanguageService, iDistributorDataSource poDistributorDataSource, IExecutionContext poContext);
 
         void NoBlueToothConnectionDialog();
+
+        /// <summary>
+        /// Show the device-import windows of 005's view models cDeviceImportValueCorrection and
+        /// cDeviceMappedToAnotherPatient (passed as object, as this layer does not know them); true
+        /// when the user goes on with the import, false when the window is cancelled or closed.
+        /// </summary>
+        bool ShowDeviceImportValueCorrection(object poViewModel);
+
+        bool ShowDeviceMappedToAnotherPatient(object poViewModel);
     }
 
     public interface iProgressIndicator

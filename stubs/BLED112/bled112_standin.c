@@ -4,7 +4,10 @@
  * simulated pump. Every call answers at once through the callbacks it is handed, with the
  * values and byte layouts 009 decodes (versions as zero-terminated ASCII, counts as GLB_SAFE_VAR,
  * settings as 4 bytes little-endian, history entries as 19-byte records with CRC).
- * standinSetPump is not part of the real library: a test sets the simulated pump with it.
+ * The pump is not paired at first: encryptConnection asks for its passkey (PUMP_PASSKEY) through
+ * the callback, and a wrong one ends in an authentication-failure disconnect; once paired it
+ * encrypts without asking until deleteBonding.
+ * standinSetPump is not part of the real library: a test sets the simulated pump (unpaired) with it.
  * Also exports SetFocus, which 009 calls in user32.dll when it starts a meter driver.
  */
 #include <stdint.h>
@@ -15,18 +18,23 @@ typedef void (*int_cb)(int);
 typedef void (*void_cb)(void);
 typedef void (*data_cb)(int, const unsigned char *);
 
+#define PUMP_PASSKEY 123456
+#define DISCONNECT_AUTHENTICATION_FAILURE 0x0205
+
 static int s_serial = 10123456;
 static long s_clock_offset = 0;   /* pump clock minus PC clock, in seconds */
 static int s_event_count = 3;
 static int s_setting_id = 0;
 static int s_event_index = 0, s_alarm_index = 0, s_system_index = 0;
 static int_cb s_status_cb = 0, s_disconnect_cb = 0;
+static int s_paired = 0;
 
 void standinSetPump(int serial, int clockOffsetSeconds, int eventCount)
 {
     s_serial = serial;
     s_clock_offset = clockOffsetSeconds;
     s_event_count = eventCount;
+    s_paired = 0;
 }
 
 static void put_le(unsigned char *b, uint32_t v, int n) { for (int i = 0; i < n; i++) b[i] = (unsigned char)(v >> (8 * i)); }
@@ -100,7 +108,7 @@ static void write_answer(int_cb evt, int_cb rsp) { rsp(0); evt(0); }
 static int safe_index(const unsigned char *b) { return b[0] | (b[1] << 8); }
 
 void systemReset(void) { }
-int deleteBonding(int_cb rsp) { rsp(0); return 0; }
+int deleteBonding(int_cb rsp) { s_paired = 0; rsp(0); return 0; }
 int deleteOtherBonding(int_cb rsp) { rsp(0); return 0; }
 void startDiscovery(int_cb rsp, int_cb evt) { rsp(0); evt(s_serial); }
 void stopDiscovery(void) { }
@@ -119,8 +127,20 @@ void connectDevice(int serial, int_cb rsp, int_cb status, int_cb disconnect)
     status(5);                        /* unencrypted connection up */
 }
 
-void encryptConnection(int_cb start, void_cb passkey) { (void)passkey; start(0); if (s_status_cb) s_status_cb(3); }
-void passkeyEntry(int passkey) { (void)passkey; if (s_status_cb) s_status_cb(3); }
+void encryptConnection(int_cb start, void_cb passkey)
+{
+    start(0);
+    if (!s_paired) passkey();
+    else if (s_status_cb) s_status_cb(3);
+}
+
+void passkeyEntry(int passkey)
+{
+    s_paired = passkey == PUMP_PASSKEY;
+    if (s_paired) { if (s_status_cb) s_status_cb(3); }
+    else if (s_disconnect_cb) s_disconnect_cb(DISCONNECT_AUTHENTICATION_FAILURE);
+}
+
 void prepareServicesAndCharacteristics(int_cb cb) { cb(0); }
 void disconnectDevice(int_cb rsp) { rsp(0); if (s_disconnect_cb) s_disconnect_cb(534); }
 

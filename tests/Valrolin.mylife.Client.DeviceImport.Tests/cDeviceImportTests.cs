@@ -59,6 +59,10 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(msDir, Guid.NewGuid().ToString("N")));
             moMessageService.Setup(m => m.DisplayMessage(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<TypeOfMessage>(), It.IsAny<bool>()))
                 .Callback<string, string, TypeOfMessage, bool>((t, c, k, b) => moMessages.Add(c)).Returns(true);
+            // The stand-in pump, not yet paired, asks for its passkey.
+            string ltPasskey = "123456";
+            bool lbNo = false;
+            moMessageService.Setup(m => m.ShowBluetoothPasskeyDialog(out ltPasskey, out lbNo, out lbNo, It.IsAny<Data.Handles.cCallbackWaitHandle<int>>()));
             var loContext = new Mock<IExecutionContext>();
             loContext.Setup(c => c.GetUserPreferences()).Returns(new cUserPreferences { PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL, DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName });
             loContext.Setup(c => c.ExecutionContextDateTimeZone).Returns(DateTimeZoneProviders.Bcl.GetSystemDefault());

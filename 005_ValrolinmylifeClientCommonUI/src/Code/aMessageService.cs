@@ -299,6 +299,34 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 			DisplayMessageDispatched(ltTitle, ltMessage, TypeOfMessage.Error);
 		}
+
+		/// <summary>
+		/// The window closes on the view model's import or cancel action; only import returns true.
+		/// </summary>
+		public bool ShowDeviceImportValueCorrection(object poViewModel)
+		{
+			var loViewModel = (cDeviceImportValueCorrection)poViewModel;
+			var loDialog = new DeviceImportValueCorrection { DataContext = loViewModel };
+			var lbImport = false;
+			loViewModel.ImportRequestedAction = () => { lbImport = true; loDialog.Close(); };
+			loViewModel.CancelAction = loDialog.Close;
+			loDialog.ShowDialog();
+			return lbImport;
+		}
+
+		/// <summary>
+		/// Switching to the owner or moving the device to the active patient goes on with the import.
+		/// </summary>
+		public bool ShowDeviceMappedToAnotherPatient(object poViewModel)
+		{
+			var loViewModel = (cDeviceMappedToAnotherPatient)poViewModel;
+			var loDialog = new DeviceMappedToAnotherPatient { DataContext = loViewModel };
+			var lbGoOn = false;
+			loViewModel.AfterCurrentPatientChangedToOwnerAction = loViewModel.AfterDeviceHasNewOwnerAction = () => { lbGoOn = true; loDialog.Close(); };
+			loViewModel.CancelAction = loDialog.Close;
+			loDialog.ShowDialog();
+			return lbGoOn;
+		}
 		#endregion
 		#endregion
 	}

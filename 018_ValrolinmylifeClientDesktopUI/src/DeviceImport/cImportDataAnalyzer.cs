@@ -91,12 +91,12 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
 
         /// <summary>
         /// The names are swapped: the first argument is the current entry's time and the second is
-        /// the previous one. On the first entry the previous time is null, so the lifted comparison
-        /// is false.
+        /// the previous one; a reset is the current entry lying before the previous one. On the
+        /// first entry the previous time is null, so the lifted comparison is false.
         /// </summary>
         private bool DeviceResetHasOccurred(NodaTime.Instant pdtEarlierEventDateTime, NodaTime.Instant? ldtLaterEventDataTime, int piEventTypeId)
         {
-            return pdtEarlierEventDateTime > ldtLaterEventDataTime &&
+            return pdtEarlierEventDateTime < ldtLaterEventDataTime &&
                 piEventTypeId != (int)eManufacturerEventTypes.DeviceDateSet &&
                 piEventTypeId != (int)eManufacturerEventTypes.DeviceTimeSet;
         }

@@ -40,7 +40,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("NotSpecified")]
+        [global::System.Configuration.DefaultSettingValueAttribute("DoNotUse")]
         public global::Valrolin.mylife.Client.Services.eQuarovoPumpBlueToothAdapterType QuarovoPumpBlueToothAdapterType {
             get {
                 return ((global::Valrolin.mylife.Client.Services.eQuarovoPumpBlueToothAdapterType)(this["QuarovoPumpBlueToothAdapterType"]));

@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight;
 using NodaTime;
 using System;
+using Valrolin.mylife.Client.CommonUI.ViewModels.Windows;
 using Valrolin.mylife.Client.DeviceImport.Models;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Core.AppLanguage;
@@ -101,11 +102,12 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
             // Exactly ten minutes or less is accepted silently.
             if (lodTimeDifference > TimeSpan.FromMinutes(10))
             {
-                var lsDeviceDateAndTime = moFormatting.GetShortDateAndTime(moDateTimeService.GetAsLocalDateTime(lodDeviceDateTimeOnReadout));
-                var lsLocalDateAndTime = moFormatting.GetShortDateAndTime(moDateTimeService.GetAsLocalDateTime(lodPcDateTimeOnReadout));
-                var lbOK = moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("ImportTimeDoesNotMatch") +  Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnDevice") + ":" + "\t" + lsDeviceDateAndTime + Environment.NewLine + MylifeTranslationDesigner.GetString("TimeOnPC") + ":" + "\t" + lsLocalDateAndTime + Environment.NewLine, TypeOfMessage.Question, MylifeTranslationDesigner.GetString("Import"), MylifeTranslationDesigner.GetString("Cancel"), true);
-                // Closing the question without confirming counts as a cancel.
-                poEventArgs.UserCanceledAction = lbOK == false;
+                // The window lists the entries with their suggested times; what the user keeps
+                // ticked there is applied when the import goes on.
+                var loExecutionContext = CommonServiceLocator.ServiceLocator.Current.GetInstance<IExecutionContext>();
+                var loViewModel = new cDeviceImportValueCorrection(poEventArgs.DeviceImportData, moFormatting, moDateTimeService, loExecutionContext, moMessageService, CommonServiceLocator.ServiceLocator.Current.GetInstance<cManufacturerEventTypes>(), loExecutionContext.LanguageService);
+                // Closing the window without importing counts as a cancel.
+                poEventArgs.UserCanceledAction = !moMessageService.ShowDeviceImportValueCorrection(loViewModel);
             }
             else
             {
@@ -146,38 +148,13 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices.DeviceImportService
 
         /// <summary>
         /// The device belongs to someone other than the active patient. The user may switch to the
-        /// owner; declining does not cancel, and the import keeps the current selection.
+        /// owner or move the device to the active patient; closing the window cancels the import.
         /// </summary>
         private void OnActionRequiredWhenDeviceMappedToOtherPatient(cDeviceImportUiActionEventArgs poEventArgs)
-        {            
-            var lsPatientFullContactName = moUIPatientService.GetActivePatient().PatientNameWithBirthDate; 
-            var lsSerialNumber = poEventArgs.DeviceSerialNo;
-            var liDeviceType = poEventArgs.DeviceType.DeviceTypeId;
-
-            var loTypes = moDeviceService.GetDeviceTypes();
-
-            // GetPatientByID is assumed to return a patient for the owner id; no null check is
-            // made.
-            var lsPatientName = moUIPatientService.GetPatientByID(poEventArgs.DeviceOwnerId).PatientNameWithBirthDate; 
-
-            // The device-type collection is indexed by type id here.
-            var lsDeviceNameAndSerialNumber = loTypes[liDeviceType].Name + " " + lsSerialNumber;
-
-            var lbYesChange =  moMessageService.DisplayMessage(MylifeTranslationDesigner.GetString("DeviceAssignedToAnotherPatient"), MylifeTranslationDesigner.GetString("ConnectedDevice") + ": " + lsDeviceNameAndSerialNumber + " " + Environment.NewLine + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeSelectedPatient") + Environment.NewLine + MylifeTranslationDesigner.GetString("SelectedPatient") + ": " + lsPatientFullContactName + Environment.NewLine + MylifeTranslationDesigner.GetString("ChangeTo") + ": " + lsPatientName + Environment.NewLine + Environment.NewLine, TypeOfMessage.Question, MylifeTranslationDesigner.GetString("Change"), MylifeTranslationDesigner.GetString("Cancel"), true);
-            if (lbYesChange)
-            {
-                var loPatientToSwitchTo = moUIPatientService.GetPatientByID(poEventArgs.DeviceOwnerId);
-                moUIPatientService.ChangePatientFromImportService(loPatientToSwitchTo);
-
-                poEventArgs.SelectedPatientId = poEventArgs.DeviceOwnerId;
-
-                // Marks the patient switch as made by the import, so the patient-changed handling
-                // does not start again.
-                poEventArgs.Synchron = true; //do not start on selectedpatientFromplugin changed
-            }
-
-            // Cancel is never set on this path, whichever button was pressed.
-            poEventArgs.UserCanceledAction = false;
+        {
+            var loViewModel = new cDeviceMappedToAnotherPatient(poEventArgs.DeviceSerialNo, moDeviceService, moUIPatientService, moFormatting, moMessageService, poEventArgs.DeviceType.DeviceTypeId);
+            poEventArgs.UserCanceledAction = !moMessageService.ShowDeviceMappedToAnotherPatient(loViewModel);
+            poEventArgs.SelectedPatientId = loViewModel.SelectedPatientId;
         }
 
         /// <summary>

@@ -87,6 +87,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             TimeOnDeviceLabel = MylifeTranslationDesigner.GetString("TimeOnDevice");
             TimeOnPcLabel = MylifeTranslationDesigner.GetString("TimeOnPC");
             moEventsCollection = new ObservableCollection<cDeviceImportEntry>();
+            moEventsCollection.CollectionChanged += EventsCollectionOnCollectionChanged;
+            foreach (var loEntry in poDeviceImportData.DeviceReadoutEntries)
+            {
+                // Each row starts with its suggested time in use; the user unticks what to keep.
+                loEntry.UseSuggestedDateTimeValue = true;
+                moEventsCollection.Add(loEntry);
+            }
 
             CancelCommand = new RelayCommand(OnCancelAction, () => true);
             ImportDataCommand = new RelayCommand(OnImportDataAction, () => true);
@@ -97,8 +104,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             // through the date-time and formatting services.
             UpdateClockLabels();
 
-            // Starts the header checkbox from the current collection. For the empty collection
-            // created above, All returns true, so the box starts checked.
+            // Starts the header checkbox from the rows loaded above: checked, as every row uses its
+            // suggested time (All is true for no rows too).
             UpdateSuggestedTimeHeaderCheckBox();
         }
 
@@ -130,7 +137,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
             set => Set(() => EventsCollection, ref moEventsCollection, value);
         }
 
-        public Func<Window> GetViewWindow { get; set; }
+        // The window as object: a field typed with a WPF class would keep the view model from
+        // loading where WPF is missing.
+        public Func<object> GetViewWindow { get; set; }
 
         public RelayCommand ImportDataCommand { get; private set; }
 
