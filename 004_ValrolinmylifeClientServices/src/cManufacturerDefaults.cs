@@ -1,11 +1,15 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
 using NodaTime;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.AppLanguage.Language;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Time;
+using Valrolin.mylife.Client.Services.Formatting;
+using Valrolin.mylife.Data.Entities;
 
 namespace Valrolin.mylife.Client.Services
 {
@@ -19,14 +23,14 @@ namespace Valrolin.mylife.Client.Services
 
         public static cUserPreferences GetDefaultPreferences()
         {
-            return new cUserPreferences()
+            var loPreferences = new cUserPreferences()
             {
                 PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL,
                 PreferredNutritionUnit = eNutritionUnit.Carbohydrate,
                 PreferredWeightUnit = eWeightUnit.METRIC,
                 PreferredHeightUnit = eHeightUnit.METRIC,
                 PreferredTimeFormat = eTimeFormat.Format24,
-                DateFormat = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern,
+                DateFormat = cDateFormatDDMMYYDot.FormatName,
                 UiLanguage = getWindowsLanguage(),
                 ManualLanguage = getWindowsLanguage(),
                 ChartScaling = eChartScaling.Automatic,
@@ -34,14 +38,40 @@ namespace Valrolin.mylife.Client.Services
                 IgnoredVersions = new List<string>(),
                 DefaultPatientProfile = GetDefaultPatientProfile()
             };
+            loPreferences.SetTableSettings(new cTableSettingsDTO());
+            return loPreferences;
         }
 
         public static cGlobalPreferences GetDefaultGlobalPreferences()
         {
             return new cGlobalPreferences()
             {
-                SupportedLanguages = new List<cLocale>(cLanguageService.Instance.SupportedLanguages)
+                SupportedLanguages = CollectSupportedLanguageList()
             };
+        }
+
+        /// <summary>
+        /// The languages whose text lies in the local Languages folder.
+        /// </summary>
+        public static List<cLocale> CollectSupportedLanguageList()
+        {
+            var languages = new List<cLocale>();
+            var files = Directory.GetFiles(Path.Combine(cCommonContants.LOCAL_APPLICATION_DATA_PATH, cCommonContants.LANGUAGES_FOLDER));
+
+            // Captures the culture code from names such as MylifeTranslation.de-DE.resources;
+            // files without a two-letter-dash-two-letter code are skipped.
+            var regex = new Regex(cLanguageService.LANG_RESOURCE_CULTURE_MATCH_PATTERN + @"\.resources");
+            foreach (var file in files)
+            {
+                var match = regex.Match(file);
+                if (match.Success && match.Groups.Count > 1)
+                {
+                    var countryLanguage = match.Groups[1].Value;
+                    languages.Add(new cLocale(countryLanguage));
+                }
+            }
+
+            return languages;
         }
 
         public static List<int> GetDefaultTrackedManufacturerEvents()

@@ -8,9 +8,9 @@ namespace Valrolin.mylife.Core.Common
     /// </summary>
     public static class cManufacturerConstants
     {
-        public const string APPLICATION_NAME = "mylife Software";
+        public const string APPLICATION_NAME = "mylife";
 
-        /// <summary>Local application data of the program: ...\Valrolin\mylife Software.</summary>
+        /// <summary>Local application data of the program: ...\Valrolin\mylife.</summary>
         public static readonly string SOFTWARE_APPLICATION_SETTINGS_PATH =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Valrolin", APPLICATION_NAME);
 

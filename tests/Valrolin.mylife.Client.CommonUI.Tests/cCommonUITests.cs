@@ -31,7 +31,7 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
     /// 005's types as singletons) over a local store in a temporary folder; what 018 brings (dialogs, chart
     /// export, application folders) is mocked.
     /// </summary>
-    public class cCommonUITests : IDisposable
+    public partial class cCommonUITests : IDisposable
     {
         private readonly string mtDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly cUserPreferences moPreferences;

@@ -9,7 +9,7 @@ namespace Valrolin.mylife.Data.Entities
     public class cTableSettingsDTO : cDataTransferObjectBase
     {
         [DataMember(Name = nameof(ColumnSettings))]
-        public List<sColumnSetting> ColumnSettings { get; set; }
+        public List<sColumnSetting> ColumnSettings { get; set; } = new List<sColumnSetting>();
 
         /// <summary>
         /// Merges new column settings by the key (TableName, ColumnID). An existing entry with the

@@ -263,7 +263,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
                     {
                         var globalPreferences = GetGlobalPreferences();
                         globalPreferences.LastLanguageUpdate = DateTime.UtcNow;
-                        globalPreferences.SupportedLanguages = CollectSupportedLanguageList();
+                        globalPreferences.SupportedLanguages = cManufacturerDefaults.CollectSupportedLanguageList();
                         UpdateGlobalPreferences(globalPreferences);
                     }
                 }
@@ -329,27 +329,6 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
 
             var lsFullPath = Path.GetFullPath(Path.Combine(lsFolder, ptEntryName));
             return lsFullPath.StartsWith(lsFolder, StringComparison.OrdinalIgnoreCase) ? lsFullPath : null;
-        }
-
-        private List<cLocale> CollectSupportedLanguageList()
-        {
-            var languages = new List<cLocale>();
-            var files = Directory.GetFiles(Path.Combine(cCommonContants.LOCAL_APPLICATION_DATA_PATH, cCommonContants.LANGUAGES_FOLDER));
-
-            // Captures the culture code from names such as MylifeTranslation.de-DE.resources;
-            // files without a two-letter-dash-two-letter code are skipped.
-            var regex = new Regex(@"MylifeTranslation\.([a-zA-Z]{2}\-[a-zA-Z]{2})" + ".resources".Replace(".", @"\."));
-            foreach (var file in files)
-            {
-                var match = regex.Match(file);
-                if (match.Success && match.Groups.Count > 1)
-                {
-                    var countryLanguage = match.Groups[1].Value;
-                    languages.Add(new cLocale(countryLanguage));
-                }
-            }
-
-            return languages;
         }
 
         private void SetBGAccordingInstalledLangauge(cUserPreferences poUserPreferences)

@@ -359,9 +359,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 // otherwise it covers only the current patient's events.
                 if (moCurrentPatient == null || moCurrentPatient.Patient.Id == Guid.Empty)
                 {
-                    // When patient change is available and no patient is selected, the method
-                    // returns with an empty result list rather than searching patients.
-                    if (moPatientService.IsPatientChangeAvailable())
+                    // While a sync or import blocks changing the patient, the method returns with an
+                    // empty result list rather than searching patients.
+                    if (!moPatientService.IsPatientChangeAvailable())
                     {
                         return;
                     }
