@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Text.RegularExpressions;
 using NodaTime;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Core.AppLanguage;
@@ -46,32 +44,8 @@ namespace Valrolin.mylife.Client.Services
         {
             return new cGlobalPreferences()
             {
-                SupportedLanguages = CollectSupportedLanguageList()
+                SupportedLanguages = cLanguageService.CollectSupportedLanguageList()
             };
-        }
-
-        /// <summary>
-        /// The languages whose text lies in the local Languages folder.
-        /// </summary>
-        public static List<cLocale> CollectSupportedLanguageList()
-        {
-            var languages = new List<cLocale>();
-            var files = Directory.GetFiles(Path.Combine(cCommonContants.LOCAL_APPLICATION_DATA_PATH, cCommonContants.LANGUAGES_FOLDER));
-
-            // Captures the culture code from names such as MylifeTranslation.de-DE.resources;
-            // files without a two-letter-dash-two-letter code are skipped.
-            var regex = new Regex(cLanguageService.LANG_RESOURCE_CULTURE_MATCH_PATTERN + @"\.resources");
-            foreach (var file in files)
-            {
-                var match = regex.Match(file);
-                if (match.Success && match.Groups.Count > 1)
-                {
-                    var countryLanguage = match.Groups[1].Value;
-                    languages.Add(new cLocale(countryLanguage));
-                }
-            }
-
-            return languages;
         }
 
         public static List<int> GetDefaultTrackedManufacturerEvents()

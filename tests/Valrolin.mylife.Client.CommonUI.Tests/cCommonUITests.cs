@@ -41,6 +41,8 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
         public cCommonUITests()
         {
             cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
+            // The manuals folder the language service lists is laid beside the program (018) only.
+            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
             Directory.CreateDirectory(mtDir);
             moPreferences = cManufacturerDefaults.GetDefaultPreferences();
             moPreferences.DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName;

@@ -43,8 +43,6 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
         [Fact]
         public async Task SearchForALastNameWithNoPatientSelectedFindsThePatient()
         {
-            // The manuals folder the language service lists is laid beside the program (018) only.
-            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
             cPatient loPatient = AddPatientWithEvents();
             var loPage = new cSearchResultsPage(moContainer.Resolve<cLanguageService>(), moContainer.Resolve<iFormatting>(), moContainer.Resolve<iEventService>(),
                 moContainer.Resolve<cDateTimeService>(), null, null, moContainer.Resolve<IExecutionContext>(), moContainer.Resolve<iDeviceService>(),

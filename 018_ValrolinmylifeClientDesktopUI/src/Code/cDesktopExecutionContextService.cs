@@ -263,7 +263,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
                     {
                         var globalPreferences = GetGlobalPreferences();
                         globalPreferences.LastLanguageUpdate = DateTime.UtcNow;
-                        globalPreferences.SupportedLanguages = cManufacturerDefaults.CollectSupportedLanguageList();
+                        globalPreferences.SupportedLanguages = cLanguageService.CollectSupportedLanguageList();
                         UpdateGlobalPreferences(globalPreferences);
                     }
                 }

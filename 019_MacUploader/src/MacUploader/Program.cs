@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
 using Foundation;
 using AppKit;
 using Valrolin.mylife.Core.AppLanguage;
-using Valrolin.mylife.Core.AppLanguage.Language;
 
 namespace MacUploader
 {
@@ -55,10 +52,7 @@ namespace MacUploader
             }
             Directory.CreateDirectory(Path.Combine(ltUserPath, cLanguageService.MANUALS_FOLDER));
 
-            var loRegex = new Regex(cLanguageService.LANG_RESOURCE_CULTURE_MATCH_PATTERN + @"\.resources$");
-            cLanguageService.Instance.SupportedLanguages = Directory.GetFiles(Path.Combine(ltUserPath, cLanguageService.LANGUAGES_FOLDER))
-                .Select(ltFile => loRegex.Match(ltFile)).Where(loMatch => loMatch.Success)
-                .Select(loMatch => new cLocale(loMatch.Groups[1].Value)).ToList();
+            cLanguageService.Instance.SupportedLanguages = cLanguageService.CollectSupportedLanguageList();
         }
     }
 }

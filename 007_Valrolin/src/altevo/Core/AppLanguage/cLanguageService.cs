@@ -120,6 +120,30 @@ namespace Valrolin.mylife.Core.AppLanguage
             return moSupportedLanguages.FindIndex(loLocale => loLocale.Name == ptCulture);
         }
 
+        /// <summary>
+        /// The languages whose text lies in the local Languages folder.
+        /// </summary>
+        public static List<cLocale> CollectSupportedLanguageList()
+        {
+            var languages = new List<cLocale>();
+            var files = Directory.GetFiles(Path.Combine(LOCAL_APPLICATION_DATA_PATH, LANGUAGES_FOLDER));
+
+            // Captures the culture code from names such as MylifeTranslation.de-DE.resources;
+            // files without a two-letter-dash-two-letter code are skipped.
+            var regex = new Regex(LANG_RESOURCE_CULTURE_MATCH_PATTERN + @"\.resources");
+            foreach (var file in files)
+            {
+                var match = regex.Match(file);
+                if (match.Success && match.Groups.Count > 1)
+                {
+                    var countryLanguage = match.Groups[1].Value;
+                    languages.Add(new cLocale(countryLanguage));
+                }
+            }
+
+            return languages;
+        }
+
         private static void GetAvailableManualLanguages()
         {
             // Throws if the Docs folder does not exist.
