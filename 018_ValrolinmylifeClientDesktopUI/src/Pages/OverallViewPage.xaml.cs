@@ -36,6 +36,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
 
             this.ChartSelector.ChartDataChanged += this.ChartSelector_ChartDataChanged;
             this.ChartSelector.SelectedDateChanged += this.ChartSelector_SelectedDateChanged;
+            // The first chart is the selector's own default view, chosen before any toggle is
+            // clicked, so the first data change has a chart to build.
+            this.ChartSelector_SelectedChartChanged(this.ChartSelector, this.ChartSelector.SelectedChart);
             DataContextChanged += OverallViewPage_DataContextChanged;
         }
 
