@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Autofac;
 using Autofac.Extras.CommonServiceLocator;
@@ -35,11 +34,6 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
     /// </summary>
     public class cDesktopDeviceImportTests : IDisposable
     {
-        private const int PUMP_SERIAL = 10123456;
-
-        [DllImport("BLED112StandIn")]
-        private static extern void standinSetPump(int piSerial, int piClockOffsetSeconds, int piEventCount);
-
         private readonly string mtDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly Guid moPatientId = Guid.NewGuid();
         private readonly Mock<iMessageService> moMessageService = new Mock<iMessageService>();
@@ -111,9 +105,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         [Fact]
         public async Task MeterImport_OnAFreshInstall_CreatesTheImportServiceAndStoresTheReadings()
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInMeter.exe"), Path.Combine(mtDir, "Device", "StandInMeter.exe"));
-            File.WriteAllLines(Path.Combine(mtDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;", "1=138;Lifescan;OneTouch Ultra" });
-            File.WriteAllLines(Path.Combine(mtDir, "Device", "cfg", "StandInMeter.readings"), new[] { "C3X100", "30.04.2024 07:15;1;112", "30.04.2024 12:40;1;164" });
+            cDeviceImportTests.LayStandInMeter(mtDir);
             var loImport = moContainer.Resolve<iUIDeviceImportService>();
 
             await loImport.ReadOutBGMeter((await loImport.GetAllBGMeter()).Single());
@@ -124,7 +116,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         [Fact]
         public async Task PumpImport_TwoHoursAhead_PairsWithThePasskeyAndStoresTheTimesAcceptedInTheCorrectionWindow()
         {
-            standinSetPump(PUMP_SERIAL, 7200, 3);
+            cDeviceImportTests.standinSetPump(cDeviceImportTests.PUMP_SERIAL, 7200, 3);
             AnswerPasskey("123456");
             // The user presses Import in the correction window.
             moMessageService.Setup(m => m.ShowDeviceImportValueCorrection(It.IsAny<object>())).Returns<object>(poViewModel =>
@@ -137,7 +129,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             });
             var loNow = SystemClock.Instance.GetCurrentInstant();
 
-            await moContainer.Resolve<iUIDeviceImportService>().ReadOutQuarovoPump(new cQuarovoPumpModel(PUMP_SERIAL), false);
+            await moContainer.Resolve<iUIDeviceImportService>().ReadOutQuarovoPump(new cQuarovoPumpModel(cDeviceImportTests.PUMP_SERIAL), false);
 
             // Asked once: the second connection of the import finds the pump paired.
             moMessageService.Verify(m => m.ShowBluetoothPasskeyDialog(out It.Ref<string>.IsAny, out It.Ref<bool>.IsAny, out It.Ref<bool>.IsAny, It.IsAny<cCallbackWaitHandle<int>>()), Times.Once);
@@ -149,10 +141,10 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         [Fact]
         public async Task PumpImport_WithAWrongPasskey_EndsInThePasskeyErrorAndStoresNothing()
         {
-            standinSetPump(PUMP_SERIAL, 0, 3);
+            cDeviceImportTests.standinSetPump(cDeviceImportTests.PUMP_SERIAL, 0, 3);
             AnswerPasskey("111111");
 
-            await moContainer.Resolve<iUIDeviceImportService>().ReadOutQuarovoPump(new cQuarovoPumpModel(PUMP_SERIAL), false);
+            await moContainer.Resolve<iUIDeviceImportService>().ReadOutQuarovoPump(new cQuarovoPumpModel(cDeviceImportTests.PUMP_SERIAL), false);
 
             moDialogService.Verify(d => d.ShowDialog(It.IsAny<string>(), MylifeTranslation.Error_BluetoothPasskeyInvalid, true, TypeOfMessage.Error, null), Times.Once);
             Assert.Empty(StoredEvents());

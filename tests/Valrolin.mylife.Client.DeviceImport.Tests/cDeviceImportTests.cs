@@ -34,10 +34,10 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
     /// </summary>
     public partial class cDeviceImportTests : IDisposable
     {
-        private const int PUMP_SERIAL = 10123456;
+        internal const int PUMP_SERIAL = 10123456;
 
         [DllImport("BLED112StandIn")]
-        private static extern void standinSetPump(int piSerial, int piClockOffsetSeconds, int piEventCount);
+        internal static extern void standinSetPump(int piSerial, int piClockOffsetSeconds, int piEventCount);
 
         private readonly string msDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly Guid moPatientId = Guid.NewGuid();
@@ -85,12 +85,21 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             moContainer = loBuilder.Build();
             moContainer.Resolve<iDataSources>().GetPatientDataSource().AddPatient(new cPatientDTO { Id = moPatientId, FirstName = "Anna", LastName = "Muster", DateOfBirth = new DateTime(1980, 5, 17) });
 
-            // The stand-in driver, listed in the driver list where 009 looks, reads a meter of two readings.
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInMeter.exe"), Path.Combine(msDir, "Device", "StandInMeter.exe"));
-            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;", "1=138;Lifescan;OneTouch Ultra" });
-            msReadings = new[] { "30.04.2024 07:15;1;112", "30.04.2024 12:40;1;164" };
-            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "StandInMeter.readings"), new[] { "C3X100" }.Concat(msReadings));
+            msReadings = LayStandInMeter(msDir);
             standinSetPump(PUMP_SERIAL, 0, 3);
+        }
+
+        /// <summary>
+        /// The stand-in driver, listed in the driver list where 009 looks under <paramref name="ptDir"/>, reads a
+        /// meter of two readings (returned).
+        /// </summary>
+        internal static string[] LayStandInMeter(string ptDir)
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInMeter.exe"), Path.Combine(ptDir, "Device", "StandInMeter.exe"));
+            File.WriteAllLines(Path.Combine(ptDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;", "1=138;Lifescan;OneTouch Ultra" });
+            var laReadings = new[] { "30.04.2024 07:15;1;112", "30.04.2024 12:40;1;164" };
+            File.WriteAllLines(Path.Combine(ptDir, "Device", "cfg", "StandInMeter.readings"), new[] { "C3X100" }.Concat(laReadings));
+            return laReadings;
         }
 
         public void Dispose()
