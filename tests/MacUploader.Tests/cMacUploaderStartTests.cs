@@ -14,6 +14,7 @@ namespace MacUploader.Tests
     /// The uploader started as the README starts it, in a process of its own: a new user (an empty
     /// home folder) whose user defaults name the stand-in cloud as ServerURL.
     /// </summary>
+    [Collection("MacUploader")]
     public class cMacUploaderStartTests
     {
         [Fact]
