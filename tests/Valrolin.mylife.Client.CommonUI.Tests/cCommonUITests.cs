@@ -11,11 +11,9 @@ using Valrolin.mylife.Client.DeviceImport.Models;
 using Valrolin.mylife.Client.CommonUI.ViewModels.Reports;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
-using Valrolin.mylife.Client.Report;
 using Valrolin.mylife.Client.Services;
 using Valrolin.mylife.Client.Services.Tests;
 using Valrolin.mylife.Client.Services.EntityFactories;
-using Valrolin.mylife.CommonUIResources;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Data.DataSource;
@@ -55,15 +53,7 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             loApplication.Setup(loA => loA.GetPlatform()).Returns(ePlatform.Desktop);
             loApplication.Setup(loA => loA.GetCurrentUserIconDirectory()).Returns(Path.Combine(mtDir, "icons"));
 
-            var loBuilder = new ContainerBuilder();
-            loBuilder.RegisterModule(new cDesktopDataModule());
-            loBuilder.RegisterModule(new cCoreCommonModule());
-            loBuilder.RegisterModule(new cUICoreResourcesModule());
-            loBuilder.RegisterModule(new cCoreApplanguageModule());
-            loBuilder.RegisterModule(new cReportsModule());
-            loBuilder.RegisterModule(new cClientEntitiesModule());
-            loBuilder.RegisterModule(new Valrolin.mylife.Data.cDataModule());
-            loBuilder.RegisterModule(new cClientServicesModule());
+            var loBuilder = cServicesContainerTests.NewBuilderWithProgramModules();
             // cClientCommonUiModule scans 005's whole assembly, which loads WPF types: the classes under test are
             // registered as it registers them, singletons with their interfaces.
             loBuilder.RegisterTypes(typeof(cExportAnonymousCSV), typeof(Models.cCurrentPatientChangeNotifier), typeof(cPDFReportDataColector),

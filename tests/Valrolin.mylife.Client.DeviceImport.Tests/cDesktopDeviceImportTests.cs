@@ -14,12 +14,10 @@ using Valrolin.mylife.Client.DesktopUI;
 using Valrolin.mylife.Client.Entities;
 using Valrolin.mylife.Client.Entities.Event;
 using Valrolin.mylife.Client.Services;
-using Valrolin.mylife.Client.Services.Tests;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Tools;
 using Valrolin.mylife.Data.DataSource;
-using Valrolin.mylife.Data.Desktop;
 using Valrolin.mylife.Data.Entities;
 using Valrolin.mylife.Data.Handles;
 using Valrolin.mylife.Data.ZipFileAccess.Zip.Cache;
@@ -42,14 +40,9 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
 
         public cDesktopDeviceImportTests()
         {
-            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
-            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
-            Directory.CreateDirectory(Path.Combine(mtDir, "Device", "cfg"));
             var loApplication = new Mock<iApplicationService>();
-            loApplication.Setup(a => a.GetApplicationExecutionPath()).Returns(mtDir);
-            loApplication.Setup(a => a.GetCurrentUserApplicationDataPath()).Returns(mtDir);
-            loApplication.Setup(a => a.GetCurrentUserIconDirectory()).Returns(mtDir);
-            loApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(mtDir, Guid.NewGuid().ToString("N")));
+            // 005's own module scans WPF types: its services come through cDesktopModule.
+            var loBuilder = cDeviceImportTests.NewContainerBuilder(mtDir, loApplication, new cDesktopModule());
             loApplication.Setup(a => a.GetDialogService()).Returns(moDialogService.Object);
             // The new device is given to the patient, as DeviceNotMapped's assign button does.
             moDialogService.Setup(d => d.ShowDeviceNotMapped(It.IsAny<cDevice>(), It.IsAny<iFormatting>(), It.IsAny<iDeviceService>(), It.IsAny<iMessageService>(),
@@ -58,29 +51,9 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
                     s.AddDevice(d, moPatientId);
                     return new sDeviceNotMappedResult(moPatientId, moPatientId);
                 });
-            var loContext = new Mock<IExecutionContext>();
-            loContext.Setup(c => c.GetUserPreferences()).Returns(new cUserPreferences { PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL, DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName });
-            loContext.Setup(c => c.ExecutionContextDateTimeZone).Returns(DateTimeZoneProviders.Bcl.GetSystemDefault());
-            loContext.Setup(c => c.LanguageService).Returns(new cLanguageService());
-
-            // The program's modules (005's own module scans WPF types: its services come through cDesktopModule).
-            var loBuilder = new ContainerBuilder();
-            loBuilder.RegisterModule(new cDesktopDataModule());
-            loBuilder.RegisterModule(new Data.cDataModule());
-            loBuilder.RegisterModule(new cClientServicesModule());
-            loBuilder.RegisterModule(new cDesktopModule());
             loBuilder.RegisterType<cCurrentPatientChangeNotifier>().AsSelf().AsImplementedInterfaces().SingleInstance();
-            loBuilder.Register(c =>
-            {
-                var loFactory = c.Resolve<cDesktopDataSourceFactory>();
-                return new cTestDataSources(loFactory, mtDir, (poSources, poDateTimeService) => loFactory.GetOnlineDataSource(mtDir, mtDir, "test",
-                    "http://localhost:1", "Switzerland", poSources.ProfileAsyncEvents, poSources.ProfileAsyncEvents, poSources.EventAsyncEvents, poDateTimeService));
-            }).As<iDataSources>().SingleInstance();
-            loBuilder.RegisterInstance(loContext.Object);
-            loBuilder.RegisterInstance(loApplication.Object);
             loBuilder.RegisterInstance(moMessageService.Object);
             loBuilder.RegisterInstance(Mock.Of<iUISynchService>());
-            loBuilder.RegisterInstance(SystemClock.Instance).As<IClock>();
             moContainer = loBuilder.Build();
             ServiceLocator.SetLocatorProvider(() => new AutofacServiceLocator(moContainer));
             moContainer.Resolve<iDataSources>().GetPatientDataSource().AddPatient(new cPatientDTO { Id = moPatientId, FirstName = "Anna", LastName = "Muster", DateOfBirth = new DateTime(1980, 5, 17) });

@@ -49,20 +49,37 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
 
         public cDeviceImportTests()
         {
-            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
-            // The installed program's manuals folder, which cLanguageService lists.
-            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
-            Directory.CreateDirectory(Path.Combine(msDir, "Device", "cfg"));
-            moApplication.Setup(a => a.GetApplicationExecutionPath()).Returns(msDir);
-            moApplication.Setup(a => a.GetCurrentUserApplicationDataPath()).Returns(msDir);
-            moApplication.Setup(a => a.GetCurrentUserIconDirectory()).Returns(msDir);
-            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(msDir, Guid.NewGuid().ToString("N")));
+            var loBuilder = NewContainerBuilder(msDir, moApplication);
             moMessageService.Setup(m => m.DisplayMessage(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<TypeOfMessage>(), It.IsAny<bool>()))
                 .Callback<string, string, TypeOfMessage, bool>((t, c, k, b) => moMessages.Add(c)).Returns(true);
             // The stand-in pump, not yet paired, asks for its passkey.
             string ltPasskey = "123456";
             bool lbNo = false;
             moMessageService.Setup(m => m.ShowBluetoothPasskeyDialog(out ltPasskey, out lbNo, out lbNo, It.IsAny<Data.Handles.cCallbackWaitHandle<int>>()));
+            loBuilder.RegisterInstance(new Mock<iCurrentPatientChangeNotifier>().Object);
+            moContainer = loBuilder.Build();
+            moContainer.Resolve<iDataSources>().GetPatientDataSource().AddPatient(new cPatientDTO { Id = moPatientId, FirstName = "Anna", LastName = "Muster", DateOfBirth = new DateTime(1980, 5, 17) });
+
+            msReadings = LayStandInMeter(msDir);
+            standinSetPump(PUMP_SERIAL, 0, 3);
+        }
+
+        /// <summary>
+        /// What both import test classes start from: 009's folders under <paramref name="ptDir"/>, named by
+        /// <paramref name="poApplication"/>; the data, desktop data and services modules over a local store whose
+        /// cloud can't be reached; a mg/dL user; the system clock. These are registered after <paramref name="paModules"/>,
+        /// in place of what those register.
+        /// </summary>
+        internal static ContainerBuilder NewContainerBuilder(string ptDir, Mock<iApplicationService> poApplication, params Autofac.Module[] paModules)
+        {
+            cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
+            // The installed program's manuals folder, which cLanguageService lists.
+            Directory.CreateDirectory(Path.Combine(cLanguageService.LOCAL_APPLICATION_DATA_PATH, cLanguageService.MANUALS_FOLDER));
+            Directory.CreateDirectory(Path.Combine(ptDir, "Device", "cfg"));
+            poApplication.Setup(a => a.GetApplicationExecutionPath()).Returns(ptDir);
+            poApplication.Setup(a => a.GetCurrentUserApplicationDataPath()).Returns(ptDir);
+            poApplication.Setup(a => a.GetCurrentUserIconDirectory()).Returns(ptDir);
+            poApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(ptDir, Guid.NewGuid().ToString("N")));
             var loContext = new Mock<IExecutionContext>();
             loContext.Setup(c => c.GetUserPreferences()).Returns(new cUserPreferences { PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL, DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName });
             loContext.Setup(c => c.ExecutionContextDateTimeZone).Returns(DateTimeZoneProviders.Bcl.GetSystemDefault());
@@ -72,21 +89,18 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             loBuilder.RegisterModule<Data.cDataModule>();
             loBuilder.RegisterModule<cDesktopDataModule>();
             loBuilder.RegisterModule<cClientServicesModule>();
+            foreach (var loModule in paModules)
+                loBuilder.RegisterModule(loModule);
             loBuilder.Register(c =>
             {
                 var loFactory = c.Resolve<cDesktopDataSourceFactory>();
-                return new cTestDataSources(loFactory, msDir, (poSources, poDateTimeService) => loFactory.GetOnlineDataSource(msDir, msDir, "test",
+                return new cTestDataSources(loFactory, ptDir, (poSources, poDateTimeService) => loFactory.GetOnlineDataSource(ptDir, ptDir, "test",
                     "http://localhost:1", "Switzerland", poSources.ProfileAsyncEvents, poSources.ProfileAsyncEvents, poSources.EventAsyncEvents, poDateTimeService));
             }).As<iDataSources>().SingleInstance();
             loBuilder.RegisterInstance(loContext.Object);
-            loBuilder.RegisterInstance(moApplication.Object);
-            loBuilder.RegisterInstance(new Mock<iCurrentPatientChangeNotifier>().Object);
+            loBuilder.RegisterInstance(poApplication.Object);
             loBuilder.RegisterInstance(SystemClock.Instance).As<IClock>();
-            moContainer = loBuilder.Build();
-            moContainer.Resolve<iDataSources>().GetPatientDataSource().AddPatient(new cPatientDTO { Id = moPatientId, FirstName = "Anna", LastName = "Muster", DateOfBirth = new DateTime(1980, 5, 17) });
-
-            msReadings = LayStandInMeter(msDir);
-            standinSetPump(PUMP_SERIAL, 0, 3);
+            return loBuilder;
         }
 
         /// <summary>

@@ -57,6 +57,18 @@ namespace Valrolin.mylife.Client.Services.Tests
         {
             cLanguageService.LOCAL_APPLICATION_DATA_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mylife Software");
             Directory.CreateDirectory(mtDir);
+            var loBuilder = NewBuilderWithProgramModules();
+            // What 005 and 018 register for the services.
+            loBuilder.RegisterInstance(new cTestExecutionContext(cManufacturerDefaults.GetDefaultPreferences())).As<IExecutionContext>();
+            loBuilder.Register(loContext => new cTestDataSources(loContext.Resolve<cDesktopDataSourceFactory>(), mtDir)).As<iDataSources>().SingleInstance();
+            loBuilder.RegisterInstance(new cTestApplicationService(mtDir)).As<iApplicationService>();
+            loBuilder.RegisterType<cTestPatientChangeNotifier>().As<iCurrentPatientChangeNotifier>().SingleInstance();
+            moContainer = loBuilder.Build();
+        }
+
+        /// <summary>The modules cBootStrapper registers, less the WPF ones.</summary>
+        public static ContainerBuilder NewBuilderWithProgramModules()
+        {
             var loBuilder = new ContainerBuilder();
             loBuilder.RegisterModule(new cDesktopDataModule());
             loBuilder.RegisterModule(new cCoreCommonModule());
@@ -66,12 +78,7 @@ namespace Valrolin.mylife.Client.Services.Tests
             loBuilder.RegisterModule(new cClientEntitiesModule());
             loBuilder.RegisterModule(new Valrolin.mylife.Data.cDataModule());
             loBuilder.RegisterModule(new cClientServicesModule());
-            // What 005 and 018 register for the services.
-            loBuilder.RegisterInstance(new cTestExecutionContext(cManufacturerDefaults.GetDefaultPreferences())).As<IExecutionContext>();
-            loBuilder.Register(loContext => new cTestDataSources(loContext.Resolve<cDesktopDataSourceFactory>(), mtDir)).As<iDataSources>().SingleInstance();
-            loBuilder.RegisterInstance(new cTestApplicationService(mtDir)).As<iApplicationService>();
-            loBuilder.RegisterType<cTestPatientChangeNotifier>().As<iCurrentPatientChangeNotifier>().SingleInstance();
-            moContainer = loBuilder.Build();
+            return loBuilder;
         }
 
         public void Dispose()
