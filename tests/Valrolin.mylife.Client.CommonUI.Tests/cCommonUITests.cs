@@ -34,6 +34,7 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
         private readonly string mtDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly cUserPreferences moPreferences;
         private readonly Mock<iMessageService> moMessages = new Mock<iMessageService>();
+        private readonly Mock<IOnlineService> moOnline = new Mock<IOnlineService>();
         private readonly IContainer moContainer;
 
         public cCommonUITests()
@@ -45,6 +46,12 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             moPreferences = cManufacturerDefaults.GetDefaultPreferences();
             moPreferences.DateFormat = Services.Formatting.cDateFormatDDMMYYDot.FormatName;
             moPreferences.PatientPreferencesPath = mtDir;
+            moContainer = NewContainer();
+        }
+
+        /// <summary>The container over the test's store; a second one reads back what the first saved.</summary>
+        private IContainer NewContainer()
+        {
             var loContext = new Mock<IExecutionContext>();
             loContext.Setup(loC => loC.GetUserPreferences()).Returns(() => moPreferences);
             loContext.Setup(loC => loC.ExecutionContextDateTimeZone).Returns(DateTimeZone.Utc);
@@ -57,17 +64,19 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             // cClientCommonUiModule scans 005's whole assembly, which loads WPF types: the classes under test are
             // registered as it registers them, singletons with their interfaces.
             loBuilder.RegisterTypes(typeof(cExportAnonymousCSV), typeof(Models.cCurrentPatientChangeNotifier), typeof(cPDFReportDataColector),
-                typeof(cUIPatientService), typeof(cUIFilterSelectorService), typeof(cUIDateSelectionService), typeof(cUIChartAndStatisticsDataService)).AsSelf().AsImplementedInterfaces().SingleInstance();
+                typeof(cUIPatientService), typeof(cUIFilterSelectorService), typeof(cUIDateSelectionService), typeof(cUIChartAndStatisticsDataService),
+                typeof(ViewModels.Pages.cPatientPage), typeof(cOnlineServiceWrapper)).AsSelf().AsImplementedInterfaces().SingleInstance();
             loBuilder.RegisterInstance(loContext.Object).As<IExecutionContext>();
             loBuilder.RegisterInstance(loApplication.Object).As<iApplicationService>();
             loBuilder.RegisterInstance(moMessages.Object).As<iMessageService>();
             loBuilder.RegisterInstance(Mock.Of<iSVGExport>()).As<iSVGExport>();
             loBuilder.RegisterInstance(Mock.Of<iUISynchService>()).As<iUISynchService>();
             loBuilder.RegisterInstance(Mock.Of<iUIDeviceImportService>()).As<iUIDeviceImportService>();
+            loBuilder.RegisterInstance(moOnline.Object).As<IOnlineService>();
             loBuilder.Register(loC => new cTestDataSources(loC.Resolve<cDesktopDataSourceFactory>(), mtDir,
                 // No cloud here: nothing under test syncs; device types are none.
                 (poSources, poDateTimeService) => Mock.Of<IOnlineDataSource>(loO => loO.GetDeviceTypes() == new Data.Entities.cDeviceTypeDTO[0]))).As<iDataSources>().SingleInstance();
-            moContainer = loBuilder.Build();
+            return loBuilder.Build();
         }
 
         public void Dispose()

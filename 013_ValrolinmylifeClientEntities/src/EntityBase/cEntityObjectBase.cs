@@ -136,7 +136,7 @@ namespace Valrolin.mylife.Client.Entities.EntityBase
 					{
 						foreach (var oProperty in o.GetBrowsableProperties())
 						{
-							if (loExemptions.Contains(oProperty.Name) == false)
+							if (loExemptions.Contains(oProperty.Name) == false && oProperty.IsDefined(typeof (NotNavigableAttribute), true) == false)
 							{
 								if (oProperty.PropertyType.IsSubclassOf(typeof (cEntityObjectBase)))
 								{

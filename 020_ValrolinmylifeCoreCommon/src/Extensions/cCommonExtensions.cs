@@ -36,11 +36,11 @@ namespace Valrolin.mylife.Core.Common
         }
 
         /// <summary>
-        /// The public properties of the object that are not marked [Browsable(false)], indexers left out.
+        /// The public instance properties of the object that are not marked [Browsable(false)], indexers left out.
         /// </summary>
         public static IEnumerable<PropertyInfo> GetBrowsableProperties(this object poObject)
         {
-            return poObject.GetType().GetProperties()
+            return poObject.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
                            .Where(loProperty => loProperty.GetIndexParameters().Length == 0
                                                 && loProperty.GetCustomAttribute<BrowsableAttribute>()?.Browsable != false);
         }

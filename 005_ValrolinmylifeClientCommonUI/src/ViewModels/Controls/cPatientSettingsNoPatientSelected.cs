@@ -46,6 +46,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         private IAuditLogService moAuditLogService;
 
+        private cOnlineServiceWrapper moOnlineServiceWrapper;
+
         private System.Action<ePatientSettingsViews, cPatientPresenter> moNavigationToPatientPageRequested;
         private IExecutionContext moExecutioncontext;
 
@@ -63,9 +65,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         public cPatientSettingsNoPatientSelected(cLanguageService poLanguageService, IExecutionContext poExecutionContext, 
             iUIPatientService poPatientService, iFormatting poFormatting, iDeviceService poDeviceService, cTableSetup poTableSetup,
-            iMessageService poMessageService, IAuditLogService poAuditlogService, System.Action<ePatientSettingsViews, cPatientPresenter> navigationToPatientPageRequested) : base(poLanguageService)
+            iMessageService poMessageService, IAuditLogService poAuditlogService, System.Action<ePatientSettingsViews, cPatientPresenter> navigationToPatientPageRequested, cOnlineServiceWrapper poOnlineServiceWrapper) : base(poLanguageService)
         {
             this.moAuditLogService = poAuditlogService;
+            this.moOnlineServiceWrapper = poOnlineServiceWrapper;
             this.moNavigationToPatientPageRequested = navigationToPatientPageRequested;
             this.moExecutioncontext = poExecutionContext;
             this.moUIPatientService = poPatientService;
@@ -181,6 +184,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         private void InvitePatient(cPatientPresenter poPatientToInvite)
         {
+            this.moOnlineServiceWrapper.InvitePatientToOnlineAccount(poPatientToInvite.Patient);
         }
         /// <summary>
         /// Called by the header control when columns change. The view applies the setup first and

@@ -40,6 +40,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         private ePatientSettingsViews meSelectedView;
         private iUIDeviceImportService moUIDeviceImportService;
         private cPatientSettingsNoPatientSelected moNoPatientSSelectedViewmodel;
+        private cOnlineServiceWrapper moOnlineServiceWrapper;
 
         public cPatientPage(
             IExecutionContext poExecutionContext,
@@ -51,7 +52,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             IAuditLogService poAuditlogService,
             iMessageService poMessageService,
             iUIPatientService poUIPatientService,
-            iUIFilterSelectorService poFilterSelectorService, iUIDeviceImportService poUIDeviceImportService)
+            iUIFilterSelectorService poFilterSelectorService, iUIDeviceImportService poUIDeviceImportService, cOnlineServiceWrapper poOnlineServiceWrapper)
             : base(poLanguageService, poFormatting, poUIPatientService, poFilterSelectorService)
         {
             gk = poLanguageService;
@@ -59,6 +60,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             moPatientService = poPatientService;
             moMessageService = poMessageService;
             moUIDeviceImportService = poUIDeviceImportService;
+            moOnlineServiceWrapper = poOnlineServiceWrapper;
 
             // The page name depends on the administration setting as it is at construction time.
             ChangePageName(moExecutionContext.GetUserPreferences().AdministrationEnabled);
@@ -206,7 +208,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 if (moExecutionContext.GetUserPreferences().AdministrationEnabled)
                 {
                     cTableSetup loTableSetup = moExecutionContext.GetUserPreferences().GetTableSetupFor(eTable.ePatienTable);
-                    moNoPatientSSelectedViewmodel = new cPatientSettingsNoPatientSelected(gk, moExecutionContext, moUiPatientService, gj, moDeviceService, loTableSetup, moMessageService, moAuditlogService, NavigationToPatientPageRequested);
+                    moNoPatientSSelectedViewmodel = new cPatientSettingsNoPatientSelected(gk, moExecutionContext, moUiPatientService, gj, moDeviceService, loTableSetup, moMessageService, moAuditlogService, NavigationToPatientPageRequested, moOnlineServiceWrapper);
                     moNoPatientSSelectedViewmodel.RefreshLocalData();
                     CurrentView = moNoPatientSSelectedViewmodel;
                 }

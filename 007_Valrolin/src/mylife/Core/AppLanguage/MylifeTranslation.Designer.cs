@@ -3845,6 +3845,12 @@ namespace Valrolin.mylife.Core.AppLanguage {
             }
         }
         
+        public static string InvitePatient {
+            get {
+                return ResourceManager.GetString("InvitePatient", resourceCulture);
+            }
+        }
+        
         public static string InvitePatientOK {
             get {
                 return ResourceManager.GetString("InvitePatientOK", resourceCulture);
