@@ -3,15 +3,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Valrolin.mylife.Core.Common;
+using Valrolin.mylife.Data.Desktop.DataSource;
+using Valrolin.mylife.Data.Models;
 using Xunit;
 
 namespace Valrolin.mylife.Data.Desktop.Tests
 {
     /// <summary>
-    /// What the cloud stand-in serves from its data folder: distributors, language packs and the
-    /// account's CGM readings.
+    /// What the cloud stand-in serves from its data folder: distributors, countries, language packs
+    /// and the account's CGM readings.
     /// </summary>
     public partial class cCloudSyncTests
     {
@@ -39,6 +42,24 @@ namespace Valrolin.mylife.Data.Desktop.Tests
 
             Assert.True(await loA.Online.SyncDistributors("XYZ"));
             Assert.Equal(new[] { (7, "Valrolin CH"), (9, "Valrolin AT") }, loA.Online.GetValrolinDistributors().Select(d => (d.Id, d.Name1)).OrderBy(d => d.Id));
+        }
+
+        /// <summary>
+        /// With the shipped data, each country the setup wizard offers (and stores by that name) is
+        /// found through the program's country service client, as the support upload asks for it, and
+        /// the shipped account's country gives its server.
+        /// </summary>
+        [Fact]
+        public void CountriesTheSetupWizardStoresAreFoundInTheShippedData()
+        {
+            foreach (string ltFile in new[] { "countries.json", Path.Combine("accounts", LOGIN + ".json") })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CloudData", ltFile), DataPath(ltFile));
+            var loCountries = new cDistributorDataSource(Directory.CreateDirectory(Path.Combine(msRoot, "app")).FullName).GetDistributorCountries();
+            var loLocation = new cWebserviceProxy(moServer.RootUrl).GetUserLocationService(moServer.RootUrl);
+
+            Assert.NotEmpty(loCountries);
+            Assert.All(loCountries, c => Assert.Equal(2, JsonConvert.DeserializeObject<cCsCountry>(loLocation.GetCountry(c)).IsoAlpha2.Length));
+            Assert.Equal(moServer.RootUrl, loLocation.GetUserServer(LOGIN));
         }
 
         /// <summary>
