@@ -42,7 +42,8 @@ namespace Valrolin.mylife.Data.Desktop.Tests
         }
 
         /// <summary>
-        /// The culture's pack is listed and fetched from its address, as the program downloads it.
+        /// The culture's pack is listed for the program's version and fetched from its address, as the
+        /// program downloads it.
         /// </summary>
         [Fact]
         public void LanguagePackIsListedAndFetched()
@@ -51,7 +52,7 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             var laPack = new byte[] { 80, 75, 5, 6, 1, 2 };
             File.WriteAllBytes(DataPath("languages", "de-DE.zip"), laPack);
 
-            var loPack = Assert.Single(loA.Online.CheckForLanguageUpdates(ePlatform.Desktop, "1.0.0.0", DateTime.MinValue));
+            var loPack = Assert.Single(loA.Online.CheckForLanguageUpdates(ePlatform.Desktop, Client.Services.cOnlineService.GetAppVersionLong(), DateTime.MinValue));
 
             Assert.Equal("de-DE", loPack.Language);
             Assert.Equal(laPack, new WebClient().DownloadData(loPack.ResourceUrl));
