@@ -21,8 +21,8 @@ namespace Valrolin.mylife.Client.Services
          cDateTimeService poDateTimeService, int[] paRequestedEventTypes)
       {
          // Copied into a HashSet so each event check is a constant-time lookup; later changes to
-         // the array have no effect.
-         var loEventIdHashSet = new HashSet<int>(paRequestedEventTypes);
+         // the array have no effect. A report's event type is replaced by the stored ids it stands for.
+         var loEventIdHashSet = new HashSet<int>(paRequestedEventTypes.SelectMany(cManufacturerEventTypes.GetStoredEventTypes));
 
          return loEvent => loEvent.MatchesFilterAndEventIDs(poPatientProfile, poFilterSettings, loEventIdHashSet, poDateTimeService);
       }

@@ -79,6 +79,30 @@ namespace Valrolin.mylife.Client.Services
             return moBloodGlucoseEventTypes.ToArray();
         }
 
+        /// <summary>
+        /// The stored ids a report's event type of cEventType stands for: glucose, insulin (bolus
+        /// and basal, as the reports read them together), food or exercise; any other id stands
+        /// for itself.
+        /// </summary>
+        public static int[] GetStoredEventTypes(int piEventTypeId)
+        {
+            switch (piEventTypeId)
+            {
+                case cEventType.BloodGlucose:
+                    return GetBloodGlucoseEventTypes();
+                case cEventType.InsulinBolus:
+                case cEventType.InsulinManualBolus:
+                case cEventType.BolusAndBasalRate:
+                case cEventType.BolusAndBasalRatePump:
+                    return new[] { MealBolusId, BolusExtended, BolusCombined, mcTypeIdBasalRate, BasalInsulinId, mcTypeIdBasalProfileTemp };
+                case cEventType.NutritionCarbohydrates:
+                    return new[] { FoodId };
+                case cEventType.Exercise_old:
+                    return new[] { ExerciseId };
+            }
+            return new[] { piEventTypeId };
+        }
+
         public static bool IsBgValueEventType(int piEventTypeId)
         {
             return moBloodGlucoseEventTypes.Contains(piEventTypeId);

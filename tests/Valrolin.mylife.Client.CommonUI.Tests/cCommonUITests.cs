@@ -57,7 +57,7 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             // cClientCommonUiModule scans 005's whole assembly, which loads WPF types: the classes under test are
             // registered as it registers them, singletons with their interfaces.
             loBuilder.RegisterTypes(typeof(cExportAnonymousCSV), typeof(Models.cCurrentPatientChangeNotifier), typeof(cPDFReportDataColector),
-                typeof(cUIPatientService), typeof(cUIFilterSelectorService), typeof(cUIDateSelectionService), typeof(cUIChartAndStatisticsDataService)).AsSelf().AsImplementedInterfaces().SingleInstance();
+                typeof(cUIPatientService), typeof(cUIFilterSelectorService), typeof(cUIDateSelectionService), typeof(cUIChartAndStatisticsDataService), typeof(ViewModels.Pages.cTrendReportPage)).AsSelf().AsImplementedInterfaces().SingleInstance();
             loBuilder.RegisterInstance(loContext.Object).As<IExecutionContext>();
             loBuilder.RegisterInstance(loApplication.Object).As<iApplicationService>();
             loBuilder.RegisterInstance(moMessages.Object).As<iMessageService>();

@@ -21,17 +21,11 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
         [Fact]
         public void DashboardIndicatorsOfTheLastTwoWeeksComeFromTheStoredReadings()
         {
-            var loProfile = moPreferences.DefaultPatientProfile;
-            (loProfile.GlucoseHypo, loProfile.GlucoseTargetLower, loProfile.GlucoseTargetUpper) = (sBloodGlucose.FromMgDl(70), sBloodGlucose.FromMgDl(80), sBloodGlucose.FromMgDl(180));
-            (loProfile.AvBloodGlucoseReadingExcellentSmallerThan, loProfile.AvBloodGlucoseReadingGoodSmallerThan, loProfile.AvBloodGlucoseReadingSatisfactorySmallerThan) = (sBloodGlucose.FromMgDl(130), sBloodGlucose.FromMgDl(150), sBloodGlucose.FromMgDl(170));
-            (loProfile.AvNumberOfHyposExcellentSmallerThan, loProfile.AvNumberOfHyposGoodSmallerThan, loProfile.AvNumberOfHyposSatisfactorySmallerThan) = (1, 3, 5);
-            (loProfile.StandardDeviationExcellentSmallerThan, loProfile.StandardDeviationGoodSmallerThan, loProfile.StandardDeviationSatisfactorySmallerThan) = (sBloodGlucose.FromMgDl(30), sBloodGlucose.FromMgDl(40), sBloodGlucose.FromMgDl(50));
-            moPreferences.DefaultPatientProfile = loProfile;
             cPatient loPatient = moContainer.Resolve<IPatientService>().AddPatient(new cPatient { Id = Guid.NewGuid(), FirstName = "Anna", LastName = "Muster" });
             var loEvents = moContainer.Resolve<iEventService>();
             loEvents.SetPatient(loPatient.Id);
-            // The last reading is on 14 March: the two weeks from 1 March are compared with 17 to 29 February (13 days).
-            var laReadings = new[] { (2, 17, 50), (2, 20, 65), (2, 25, 200), (2, 29, 245), (3, 1, 60), (3, 5, 100), (3, 10, 150), (3, 14, 190) };
+            // The last reading is on 14 March: the two weeks from 1 March are compared with the two weeks from 16 February.
+            var laReadings = new[] { (2, 16, 50), (2, 20, 65), (2, 25, 200), (2, 29, 245), (3, 1, 60), (3, 5, 100), (3, 10, 150), (3, 14, 190) };
             loEvents.AddEvents(laReadings.Select(loR => new cEventBg
             {
                 EventId = Guid.NewGuid(), PatientId = loPatient.Id, EventTypeId = cManufacturerEventTypes.BloodGlucoseMeasurementId,
@@ -45,12 +39,13 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
 
             moContainer.Resolve<iUIPatientService>().SelectPatientByID(loPatient.Id);
 
-            // By hand, now against before: time in range 2 of 4 = 50 % against 0 %; hypos 1 and 2 in 13 days, 2.3 (Good) and
-            // 4.6 (Satisfactory) a month; one reading a day in both; deviation 49.2 (Satisfactory) against 84.2 (Poor);
-            // average 125 (Excellent) against 140 (Good).
+            // By hand against a new patient's bands, now against before: time in range (70-180) 2 of 4 = 50 % against 0 %;
+            // hypos 1 and 2 in 14 days, 2.1 (Excellent) and 4.3 (Good) a month; one reading a day in both (Poor);
+            // deviation 49.2 (Satisfactory) against 84.2 (Poor); average 125 (Excellent) against 140 (Good).
             Assert.All(loReport.DiabetesIndicators, loI => Assert.True(loI.FlagAssessmentSuccessful, loI.Name));
             Assert.Equal(new[] { eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.NoChange, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved },
                 loReport.DiabetesIndicators.Select(loI => loI.IndicatorChange).ToArray());
+            Assert.Equal(string.Format(MylifeTranslationDesigner.GetString("AvgNumberHyposTrendImproved"), 4.3m, 2.1m), loReport.DiabetesIndicators[1].ChangeSummary);
         }
     }
 }

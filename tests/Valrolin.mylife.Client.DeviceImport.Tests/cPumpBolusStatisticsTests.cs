@@ -20,8 +20,11 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             var laEvents = (await Import(PumpFactory())).Item3;
             var ldtToday = SystemClock.Instance.GetCurrentInstant().InZone(DateTimeZoneProviders.Bcl.GetSystemDefault()).Date;
             var loStatistics = new cUIChartAndStatisticsDataService(moContainer.Resolve<iFormatting>(), moContainer.Resolve<cDateTimeService>());
+            // Read back as the insulin report page asks for them.
+            var laPageEvents = moContainer.Resolve<iEventService>().GetEventsMatching(moPatientId, ldtToday.PlusDays(-1), ldtToday, cDataSourcePredicates.GetEventsWithGivenEventTypeIDsQuery(
+                null, new Entities.cFilterSettings { AllDay = true }, moContainer.Resolve<cDateTimeService>(), loStatistics.GetEventTypesForInsulinReportPage().ToArray()));
 
-            var loResult = loStatistics.GetStatisticsResultsFor(laEvents, ldtToday.PlusDays(-1), ldtToday, eNutritionUnit.Carbohydrate, eBloodGlucoseUnit.MG_DL,
+            var loResult = loStatistics.GetStatisticsResultsFor(laPageEvents, ldtToday.PlusDays(-1), ldtToday, eNutritionUnit.Carbohydrate, eBloodGlucoseUnit.MG_DL,
                 null, null, "dd.MM.yyyy", eTimeFormat.Format24, loStatistics.GetStatisticTypesForInsulinReport(), false, null);
 
             // The stand-in pump's three standard boluses of 1.00, 1.01 and 1.02 U, read back as the pump's standard type.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -79,6 +80,26 @@ namespace Valrolin.mylife.Client.Services.Tests
             Assert.Equal(2, loResult.WithinTargetBGAmount);
             Assert.Equal(50.0m, loResult.WithinTargetRangeBgPercentage);
             Assert.Equal(25.0m, loResult.HypoBgPercentage);
+        }
+
+        [Theory]
+        // Stored glucose 1, 2, 27; total daily insulin 3; insulin: temporary basal 4, bolus 5, 6, 7, basal rate 17, basal 22;
+        // food 8; exercise 9.
+        [InlineData("Overall", "1 2 27 4 5 6 7 8 9 17 22")]
+        [InlineData("Insulin", "1 2 27 4 5 6 7 8 9 17 22")]
+        [InlineData("Trend", "1 2 27 4 5 6 7 8 9 17 22")]
+        [InlineData("StandardDay", "1 2 27 4 5 6 7 8 17 22")]
+        [InlineData("Dashboard", "4 5 6 7 17 22")]
+        public void ReportPages_AskForTheStoredEventsOfTheirKinds(string ptPage, string ptStoredIds)
+        {
+            var loService = new cUIChartAndStatisticsDataService(null, null);
+            List<int> lcolTypes = ptPage == "Overall" ? loService.GetEventTypesForOverallView(new DateTime(2024, 3, 1), new DateTime(2024, 4, 30))
+                : ptPage == "Insulin" ? loService.GetEventTypesForInsulinReportPage() : ptPage == "Trend" ? loService.GetEventTypesForTrendReport()
+                : ptPage == "StandardDay" ? loService.GetEventTypesForStandardDayView() : loService.GetEventTypesForDashboardPage();
+
+            var lfQuery = cDataSourcePredicates.GetEventsWithGivenEventTypeIDsQuery(null, new cUserPreferences().DefaultFilter, null, lcolTypes.ToArray());
+
+            Assert.Equal(ptStoredIds, string.Join(" ", new[] { 1, 2, 27, 3, 4, 5, 6, 7, 8, 9, 17, 22 }.Where(liId => lfQuery(new Data.Entities.cEventDTO { EventTypeId = liId }))));
         }
 
         [Fact]

@@ -112,6 +112,8 @@ namespace Valrolin.mylife.Client.Services.Tests
             cPatient loRead = Assert.Single(loPatients.GetPatients());
             Assert.Equal(("Anna", "Muster", new LocalDate(1980, 5, 17)), (loRead.FirstName, loRead.LastName, loRead.DateOfBirth.Value));
             Assert.Equal(loAdded.PatientProfile.ListOfTrackedEventTypeIDs, loRead.PatientProfile.ListOfTrackedEventTypeIDs);
+            // A new patient's profile can be saved unchanged.
+            Assert.Empty(new Entities.Validators.cPatientProfileValidator().Validate(loRead.PatientProfile).Errors);
             Assert.Equal(new[] { 120m, 95m }, loEventService.GetEvents(loId).OfType<cEventBg>().OrderBy(loE => loE.EventDateTime).Select(loE => loE.Value.AsMgDl));
             var loMarch = loEventService.GetEventsMatching(loId, new LocalDate(2024, 3, 1), new LocalDate(2024, 3, 31), loE => true);
             Assert.Equal(laEvents[0].EventId, Assert.Single(loMarch).EventId);

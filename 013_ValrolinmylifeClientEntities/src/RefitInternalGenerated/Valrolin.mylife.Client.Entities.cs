@@ -332,8 +332,8 @@ namespace Valrolin.mylife.Client.Entities
     }
     public class cEventType : global::Valrolin.mylife.Client.Entities.EntityBase.cEntityViewModelBase, global::Valrolin.mylife.Client.Entities.IGenericTypeDefinition
     {
-        // Ids of the event types of the earlier type list that the reports still ask for; none of
-        // them is one of the manufacturer's ids (cManufacturerEventTypes).
+        // Ids of the event types of the earlier type list that the reports still ask for; none is
+        // stored: each stands for the stored ids of its kind (cManufacturerEventTypes.GetStoredEventTypes).
         public const int BloodGlucose = 101;
         public const int InsulinBolus = 102;
         public const int InsulinManualBolus = 103;

@@ -137,8 +137,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Reports
 				mtSuccessDateControl.PeriodStartDate.Month, mtSuccessDateControl.PeriodStartDate.Day);
 			DateTime oDateEndDate = 
 				new DateTime(mtSuccessDateControl.PeriodEndDate.Year, mtSuccessDateControl.PeriodEndDate.Month, mtSuccessDateControl.PeriodEndDate.Day);
-			// Whole days only; for example 1 to 14 March gives 13 days.
-			TimeSpan oDateDifference = oDateEndDate - oDateStartDate;
+			// Both ends count; for example 1 to 14 March gives 14 days.
+			TimeSpan oDateDifference = oDateEndDate.AddDays(1) - oDateStartDate;
 
 			var oPatientEvents = GetEvents(oPatient);
 			// A new collection is created each time, so the view must be told by the property
@@ -187,9 +187,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Reports
 				mtSuccessDateControl.PeriodStartDate,
 				mtSuccessDateControl.PeriodEndDate, pFilterPredicate);
 			// The comparison period ends the day before the selected start and starts the selected
-			// length earlier; for 10 to 20 March it runs from 28 February to 9 March.
+			// length earlier; for 20 to 30 April (11 days) it runs from 9 to 19 April.
 			var eventsAfterList = moEventService.GetEventsMatching(poPatient.Id,
-				mtSuccessDateControl.PeriodStartDate.Minus(NodaTime.Period.Between(mtSuccessDateControl.PeriodStartDate, mtSuccessDateControl.PeriodEndDate)),
+				mtSuccessDateControl.PeriodStartDate.Minus(NodaTime.Period.Between(mtSuccessDateControl.PeriodStartDate, mtSuccessDateControl.PeriodEndDate) + NodaTime.Period.FromDays(1)),
 				mtSuccessDateControl.PeriodStartDate.Minus(NodaTime.Period.FromDays(1)), pFilterPredicate);
 
 			cEvent[] oFilteredPatientEvents = eventsBeforeList;
