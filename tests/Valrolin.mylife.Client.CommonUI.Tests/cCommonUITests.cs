@@ -65,7 +65,7 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             // registered as it registers them, singletons with their interfaces.
             loBuilder.RegisterTypes(typeof(cExportAnonymousCSV), typeof(Models.cCurrentPatientChangeNotifier), typeof(cPDFReportDataColector),
                 typeof(cUIPatientService), typeof(cUIFilterSelectorService), typeof(cUIDateSelectionService), typeof(cUIChartAndStatisticsDataService),
-                typeof(ViewModels.Pages.cPatientPage), typeof(cOnlineServiceWrapper)).AsSelf().AsImplementedInterfaces().SingleInstance();
+                typeof(ViewModels.Pages.cPatientPage), typeof(cOnlineServiceWrapper), typeof(ViewModels.Pages.cTrendReportPage)).AsSelf().AsImplementedInterfaces().SingleInstance();
             loBuilder.RegisterInstance(loContext.Object).As<IExecutionContext>();
             loBuilder.RegisterInstance(loApplication.Object).As<iApplicationService>();
             loBuilder.RegisterInstance(moMessages.Object).As<iMessageService>();
