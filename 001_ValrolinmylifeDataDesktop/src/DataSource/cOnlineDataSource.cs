@@ -284,7 +284,7 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
 				moAsyncExceptionHandler,
 				true);
 
-			return loPatientDataSync.GetPatient(poPatientId, poPatientId, ptAuthToken);
+			return loPatientDataSync.GetPatient(poOnlinePatientId, poPatientId, ptAuthToken);
 		}
 
 		/// <summary>
@@ -464,6 +464,11 @@ namespace Valrolin.mylife.Data.Desktop.DataSource
 		{
 			using (var loAuth = new cAuthLoginLogout(moWebServiceProxy.GetAuthService(), poAuthData))
 			{
+				if (!loAuth.LoginSuccess)
+				{
+					return 0;
+				}
+
 				// New Guid array with a null first argument asks for rights without local
 				// pairings. Only new entries where the user is being monitored are counted.
 				return moWebServiceProxy.GetSyncService().SyncPatientList(null, new Guid[] { }, loAuth.AuthToken)
