@@ -300,13 +300,15 @@ namespace Valrolin.mylife.WebService.Data.Controller
             {
                 try
                 {
-                    // Any exception here is swallowed without logging, so the caller cannot tell
+                    // Any exception here is logged and rethrown, so the caller can tell
                     // whether the mapping was deactivated.
                     patientUserMapAdapter.DeactivatePatient(poUserId.ToString(), poPatientId.ToString());
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Unable to deactivate.
+                    aLogger.LogException(typeof(cPatientController), ex, "");
+                    throw;
                 }
             }
         }
