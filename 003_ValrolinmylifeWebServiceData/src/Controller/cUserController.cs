@@ -174,20 +174,21 @@ namespace Valrolin.mylife.WebService.Data.Controller
             {
                 foreach (var loUser in loTabAdapter.GetDataById(poId.ToString()))
                 {
-                    return new cMylifeUser
+                    var loMylifeUser = new cMylifeUser
                     {
                         Id = new Guid(loUser.ID),
                         Email = loUser.EMAIL,
                         Username = loUser.LOGIN,
                         Password = loUser.PASSWORD,
-                        BirthDate = loUser.BIRTH_DATE,
                         Firstname = loUser.FIRST_NAME,
                         Lastname = loUser.LAST_NAME,
-                        Country = loUser.COUNTRY,
                         Status = (eUserStatus)loUser.STATUS,
                         Role = (eUserRole)loUser.ROLE_ID,
                         AcceptedPrivacy2018 = loUser.ACCEPTED_PRIVACY_2018
                     };
+                    if (!loUser.IsBIRTH_DATENull()) { loMylifeUser.BirthDate = loUser.BIRTH_DATE; }
+                    if (!loUser.IsCOUNTRYNull()) { loMylifeUser.Country = loUser.COUNTRY; }
+                    return loMylifeUser;
                 }
             }
             return null;
@@ -208,16 +209,14 @@ namespace Valrolin.mylife.WebService.Data.Controller
             {
                 foreach (DataSetMylife.T_USERRow loUser in loTabAdapter.GetDataByLogin(ptEmail))
                 {
-                    return new cMylifeUser
+                    var loMylifeUser = new cMylifeUser
                     {
                         Id = new Guid(loUser.ID),
                         Email = loUser.EMAIL,
                         Username = loUser.LOGIN,
                         Password = loUser.PASSWORD,
-                        BirthDate = loUser.BIRTH_DATE,
                         Firstname = loUser.FIRST_NAME,
                         Lastname = loUser.LAST_NAME,
-                        Country = loUser.COUNTRY,
                         Status = (eUserStatus)loUser.STATUS,
                         Role = (eUserRole)loUser.ROLE_ID,
                         AcceptedPrivacy2018 = loUser.ACCEPTED_PRIVACY_2018,
@@ -225,6 +224,9 @@ namespace Valrolin.mylife.WebService.Data.Controller
                         Rounds = loUser.ROUNDS,
                         Method = loUser.METHOD
                     };
+                    if (!loUser.IsBIRTH_DATENull()) { loMylifeUser.BirthDate = loUser.BIRTH_DATE; }
+                    if (!loUser.IsCOUNTRYNull()) { loMylifeUser.Country = loUser.COUNTRY; }
+                    return loMylifeUser;
                 }
             }
             return null;
@@ -249,7 +251,7 @@ namespace Valrolin.mylife.WebService.Data.Controller
             if (!ValidateStringLength(poUser.Firstname, MAX_FIRSTNAME_LENGTH)) { throw new cFieldValidationException("Err_FieldValueNotAllowed", new FaultCode("Err_FieldValueNotAllowed"), FIELD_NAME_FIRSTNAME); }
             if (!ValidateStringLength(poUser.Lastname, MAX_LASTNAME_LENGTH)) { throw new cFieldValidationException("Err_FieldValueNotAllowed", new FaultCode("Err_FieldValueNotAllowed"), FIELD_NAME_LASTNAME); }
 
-            if (moDeniedCountries.Contains(poUser.Country.Trim().ToLower())) { throw new cCountryNotAcceptedException("Err_CountryNotAccepted", new FaultCode("Err_CountryNotAccepted")); }
+            if (!String.IsNullOrEmpty(poUser.Country) && moDeniedCountries.Contains(poUser.Country.Trim().ToLower())) { throw new cCountryNotAcceptedException("Err_CountryNotAccepted", new FaultCode("Err_CountryNotAccepted")); }
             if (UserNameExists(poUser.Username)) { throw new cUsernameAlreadyExistsException("Err_LoginAlreadyExisting", new FaultCode("Err_LoginAlreadyExisting")); }
             if (GlobalUserNameExists(poUser.Username)) { throw new cUsernameAlreadyExistsException("Err_LoginAlreadyExisting", new FaultCode("Err_LoginAlreadyExisting")); }
         }
