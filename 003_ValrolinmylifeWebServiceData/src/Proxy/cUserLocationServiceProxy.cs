@@ -72,11 +72,27 @@ namespace Valrolin.mylife.WebService.Data.Proxy
         }
 
         /// <summary>
-        /// A fresh client per call; it is never closed or disposed here.
+        /// A fresh client per call; CallService closes it, or aborts it on failure.
         /// </summary>
         private UserLocationServiceClient GetServiceClient()
         {
             return new UserLocationServiceClient(moWSBindingMTOM, moServiceAddress);
+        }
+
+        private T CallService<T>(Func<UserLocationServiceClient, T> pfCall)
+        {
+            UserLocationServiceClient loClient = GetServiceClient();
+            try
+            {
+                T loResult = pfCall(loClient);
+                loClient.Close();
+                return loResult;
+            }
+            catch
+            {
+                loClient.Abort();
+                throw;
+            }
         }
 
         #endregion
@@ -86,41 +102,45 @@ namespace Valrolin.mylife.WebService.Data.Proxy
         public bool AddUser(cMylifeUser poUser)
         {
             // Registers the user's login with its country at the selector.
-            return GetServiceClient().AddUser(poUser.Username, poUser.Country);
+            return CallService(c => c.AddUser(poUser.Username, poUser.Country));
         }
 
         public bool CountrySelectorUserExists(string ptUser)
         {
-            return GetServiceClient().UserExists(ptUser);
+            return CallService(c => c.UserExists(ptUser));
         }
 
         public string GetUser(string ptUsername)
         {
-            return GetServiceClient().GetUser(ptUsername);
+            return CallService(c => c.GetUser(ptUsername));
         }
 
         public string GeCountryByName(string ptCountry)
         {
-            return GetServiceClient().GetCountry(ptCountry);
+            return CallService(c => c.GetCountry(ptCountry));
         }
 
         public cServiceUrl GetUserServerUrls(string ptUser)
         {
-            return GetServiceClient().GetUserServerUrls(ptUser);
+            return CallService(c => c.GetUserServerUrls(ptUser));
         }
 
         public void DeleteUserAccountByUsername(string ptUsername)
         {
             // GetUser returns the account as JSON. The selector deletes by Guid id rather than by
             // login, so the account is looked up first, which takes two round trips.
-            cCsUser loUser = JsonConvert.DeserializeObject<cCsUser>(GetServiceClient().GetUser(ptUsername));
-            // A null or unparsable reply leaves loUser null and throws before anything is deleted.
-            GetServiceClient().DeleteUser(loUser.Id.ToString());
+            CallService(c =>
+            {
+                cCsUser loUser = JsonConvert.DeserializeObject<cCsUser>(c.GetUser(ptUsername));
+                // A null or unparsable reply leaves loUser null and throws before anything is deleted.
+                c.DeleteUser(loUser.Id.ToString());
+                return true;
+            });
         }
 
         public void UpdateLoginByUsername(string ptOldUsername, string ptNewUsername)
         {
-            GetServiceClient().UpdateLoginByUsername(ptOldUsername, ptNewUsername);
+            CallService(c => { c.UpdateLoginByUsername(ptOldUsername, ptNewUsername); return true; });
         }
 
         #endregion
