@@ -18,6 +18,7 @@ namespace Valrolin.mylife.WebService.Data
                 Guid loPatientId = poSuggestedOnlineId;
                 while (true)
                 {
+                    bool lbInserted = false;
                     try
                     {
                         // The pending invitation is resolved only when the insert reports at least
@@ -25,14 +26,15 @@ namespace Valrolin.mylife.WebService.Data
                         if (loAdapter.Insert(loPatientId.ToString(), ptFirstName, ptLastName, pdtBirthDate,
                             poOwnerId.ToString()) > 0)
                         {
+                            lbInserted = true;
                             cAccessUserController.ResolvePendingInvitation(loPatientId, ptEmail);
                         }
 
                         return loPatientId;
                     }
-                    catch
+                    catch when (!lbInserted)
                     {
-                        // Any exception counts as a failed attempt; after the tenth failure the
+                        // Any exception from the insert counts as a failed attempt; after the tenth failure the
                         // last exception is rethrown instead of retrying.
                         if (++liCounter >= 10)
                         {
