@@ -123,6 +123,7 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
         private string SaveEventIconToFile(Guid poPatientId, int piEventTypeId, byte[] paIcon)
         {
             var lsIconFilePath = GetIconFilePathFor(poPatientId, piEventTypeId);
+            Directory.CreateDirectory(Path.GetDirectoryName(lsIconFilePath));
             File.WriteAllBytes(lsIconFilePath, paIcon);
             return lsIconFilePath;
         }
