@@ -209,14 +209,14 @@ namespace Valrolin.mylife.Client.Services.EntityFactories
                 _PatientPreferencesPath = cFileOperations.GetNewPatientPreferencesPath(poPlatformInformation);
 
 
-            // Unlike the single-argument overload, this one never sets ManualLanguage, so it stays
-            // at the transport type's default.
+            // Like the single-argument overload, this one sets ManualLanguage from the entity.
             var _UserPreferencesDTO = new cUserPreferencesDTO
             {
                 UserId = poValue.UserId,
                 AdministrationEnabled = poValue.AdministrationEnabled,
                 DefaultFilterId = poValue.DefaultFilterId,
                 UiLanguage = _LocaleConverter.ToString(poValue.UiLanguage),
+                ManualLanguage = _LocaleConverter.ToString(poValue.ManualLanguage),
                 InstallationCountryName = poValue.InstallationCountryName,
                 TableSettings = poValue.GetTableSettings(),
                 DateFormat = poValue.DateFormat,
