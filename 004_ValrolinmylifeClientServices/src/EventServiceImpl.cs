@@ -65,6 +65,7 @@ namespace Valrolin.mylife.Client.Services
         public void SetPatient(Guid poPatient)
         {
             moEventDataSource.SetPatient(poPatient);
+            moPatientSelector.SelectPatient(poPatient);
         }
 
         public LocalDate? GetLatestEventsRangeDay(Guid poPatientId, int piDaysRange = -1)
