@@ -233,10 +233,9 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 				return "0";
 			}
 			if (piMinutes != null) {
-				// Builds "h:m" text and reparses it, so 135 minutes becomes "2:15" and prints
-				// "02:15". Hours of 24 or more are read as days by TimeSpan.Parse, and "hh" shows
-				// only the hour part within the day.
-				return TimeSpan.Parse(string.Format("{0}:{1}", this.GetHours(piMinutes), this.GetRemainderMinutes(piMinutes))).ToString("hh\\:mm");
+				// Pads hours and minutes to two digits, so 135 minutes prints "02:15". Hours of 24
+				// or more are shown as total hours.
+				return string.Format("{0:D2}:{1:D2}", this.GetHours(piMinutes), this.GetRemainderMinutes(piMinutes));
 			}
 			return "0"; 
 		}
@@ -255,7 +254,7 @@ namespace Valrolin.mylife.Client.Services.Formatting {
 			// Label for the end of day on a time axis, depending on the time format preference.
 			if (moUserPreferences.PreferredTimeFormat == eTimeFormat.AmPm)
 			{
-				return "12:00 PM";
+				return "12:00 AM";
 			}
 			else
 			{
