@@ -23,6 +23,7 @@ namespace Valrolin.mylife.Client.Services.Reports
         private int miAfterDinnerCount;
         private sBloodGlucose mdMaxValue;
         private sBloodGlucose mdMinValue;
+        private bool mbHasMinValue;
 
         public cDistributionCalculator(cDateTimeService poDateTimeService, cPatientProfile poPatientProfile, eBloodGlucoseUnit pePreferredBloodGlucoseUnit)
         {
@@ -41,9 +42,10 @@ namespace Valrolin.mylife.Client.Services.Reports
                 mdMaxValue = poBgEvent.Value;
             }
 
-            if (mdMinValue > poBgEvent.Value)
+            if (!mbHasMinValue || mdMinValue > poBgEvent.Value)
             {
                 mdMinValue = poBgEvent.Value;
+                mbHasMinValue = true;
             }
 
             // Every reading counts in AllDay, plus at most one period bucket chosen below.
