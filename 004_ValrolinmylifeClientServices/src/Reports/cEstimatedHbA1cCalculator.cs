@@ -32,7 +32,10 @@ namespace Valrolin.mylife.Client.Services.Reports
         }
         public void FillResult(cStatisticsResult poResult)
         {
-            poResult.HbA1c = GetValue();
+            if (moBGEvents.Count > 0)
+            {
+                poResult.HbA1c = GetValue();
+            }
         }
 
         private decimal GetValue()
