@@ -103,9 +103,9 @@ namespace Valrolin.mylife.Client.Services.Reports
 
 			var lbIsEven = false;
 			int lpos;
-			// When that position is even, the result is the mean of two neighbours: for 8 values
+			// When that position is whole, the result is the mean of two neighbours: for 8 values
 			// at 0.5, indexes 3 and 4.
-			if (pdQuartile % 2 == 0)
+			if (pdQuartile % 1 == 0)
 			{
 				lbIsEven = true;
 				lpos = (int) pdQuartile;
