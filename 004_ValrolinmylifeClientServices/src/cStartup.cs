@@ -172,14 +172,15 @@ namespace Valrolin.mylife.Client.Services
 
             ptLine += poTask.TaskId.ToString() + "#";
             ptLine += poTask.TaskName + "#";
-            ptLine += poTask.UserDataPath + "#";
+            ptLine += poTask.UserDataPath?.Replace('#', '|') + "#";
             ptLine += poTask.TaskConfigurationFilePath + "#";
             ptLine += poTask.UserName + "#";
             ptLine += poTask.UserNameNew + "#";
-            ptLine += poTask.UserDataPathNew + "#";
+            ptLine += poTask.UserDataPathNew?.Replace('#', '|') + "#";
             ptLine += poTask.TaskConfigurationFilePath + "#";
             ptLine += poTask.ApplicationName + "#";
-            // Example: "id#Name#C:\a#cfg#bob##C:\b#cfg#app#False". Any '#' inside a field shifts
+            // Example: "id#Name#C:\a#cfg#bob##C:\b#cfg#app#False". A '#' in a user data path is
+            // stored as '|', which paths cannot hold; any '#' inside another field shifts
             // every later field on reading.
             ptLine += poTask.IsFinished;
 
@@ -196,11 +197,11 @@ namespace Valrolin.mylife.Client.Services
             cTask moCTask = new cTask();
             moCTask.TaskId = lines[0];
             moCTask.TaskName = lines[1];
-            moCTask.UserDataPath = lines[2];
+            moCTask.UserDataPath = lines[2].Replace('|', '#');
             moCTask.TaskConfigurationFilePath = lines[3];
             moCTask.UserName = lines[4];
             moCTask.UserNameNew = lines[5];
-            moCTask.UserDataPathNew = lines[6];
+            moCTask.UserDataPathNew = lines[6].Replace('|', '#');
             moCTask.TaskConfigurationFilePath = lines[7];
             moCTask.ApplicationName = lines[8];
             moCTask.IsFinished = lines[9];
