@@ -43,7 +43,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 																				if (liStatus == 517)
 																				{
 																					lbConnectionLost = true;
-																					Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => loBluetoothDialog.Close()));
+																					loBluetoothDialog.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => loBluetoothDialog.Close()));
 																				}
 																			};
 			// The handler is attached before ShowDialog blocks, so a status that arrives while the
@@ -122,14 +122,14 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 		{
 			Boolean? lbUserAnswer = null;
 
-			DispatcherOperation loDispatcherOperation = Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
+			DispatcherOperation<Task> loDispatcherOperation = Application.Current.Dispatcher.InvokeAsync(new Func<Task>(async () =>
 				{
 					var messageBox = new MessageDialog(ptTitle, ptContent, pbCancelIsVisible, peTypeOfMessage, null);
 					lbUserAnswer = await messageBox.ShowWhenMainWIndowInForeGroundAsync();
 				}));
 			if (pbWait)
 			{
-				loDispatcherOperation.Wait();
+				await loDispatcherOperation.Task.Unwrap();
 			}
 
 			return lbUserAnswer.HasValue && lbUserAnswer.Value;
