@@ -24,7 +24,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
                 // The first specific culture whose region NativeName exactly matches wins. The
                 // comparison is case- and spelling-sensitive.
                 RegionInfo oCountry = (from oCulture in CultureInfo.GetCultures(CultureTypes.SpecificCultures)
-                                       select new RegionInfo(oCulture.LCID))
+                                       select new RegionInfo(oCulture.Name))
                                       .FirstOrDefault(oRegion => oRegion.NativeName == ptCurrentCountryName);
 
                 if (oCountry == null)
