@@ -117,14 +117,14 @@ namespace Valrolin.mylife.Client.CommonUI.Code
         }
 
         /// <summary>
-        /// Every logbook field is quoted, and inner quotes are backslash-escaped rather than
-        /// doubled. A null input throws here, so fields must come from the pivot model, which never
+        /// Every logbook field is quoted, and inner quotes are doubled.
+        /// A null input throws here, so fields must come from the pivot model, which never
         /// holds null.
         /// </summary>
         private static string GetEscapedString(string ptString)
         {
-            // Example: ab"c becomes "ab\"c" once it is wrapped.
-            var ptEsacpedString = ptString.Replace("\"", "\\\"");
+            // Example: ab"c becomes "ab""c" once it is wrapped.
+            var ptEsacpedString = ptString.Replace("\"", "\"\"");
             //wrapp the text with quotation marks
             var ptFormattedString = "\"" + ptEsacpedString + "\"";
             //remove all newlines, they are even within the doubleqoutes disrupting the csv
