@@ -184,7 +184,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 		/// <summary>
 		/// Every entry is re-added to a list sorted by the new comparer. This creates new position
-		/// models that point at the new list, and no CollectionChanged is raised.
+		/// models that point at the new list, and a Reset CollectionChanged is raised.
 		/// </summary>
 		public void SetSortComparer(IComparer<T_Model> poSortComparer)
 		{
@@ -195,6 +195,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 				AddInternal(loPositionModel.Model, loSortList);
 			}
 			moSortedListList = loSortList;
+			CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 		}
 
 
