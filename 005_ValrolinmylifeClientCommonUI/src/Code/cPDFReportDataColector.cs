@@ -460,7 +460,11 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 
 			DateTime dtTimerangeStart = pdtFullStart.AddDays(daystillEndofweek);
 
-			int TMRnr = 1;
+			DateTime dtFirstEnd = pdtFullStart.AddDays(daystillEndofweek - 1);
+			if (DateTime.Compare(dtFirstEnd, pdtFullend) > 0) dtFirstEnd = pdtFullend;
+			Result.Add(1, new DateTime[2] { pdtFullStart, dtFirstEnd });
+
+			int TMRnr = 2;
 			while (DateTime.Compare(dtTimerangeStart, pdtFullend) <= 0)
 			{
 				DateTime[] TMRweek;
