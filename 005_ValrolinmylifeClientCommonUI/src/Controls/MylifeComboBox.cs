@@ -207,6 +207,12 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
             BackgroundGray = Application.Current.FindResource("LightGrayBrush100") as SolidColorBrush;
             HighightingDarkGray = Application.Current.FindResource("DarkGrayBrush100") as SolidColorBrush;
 
+            SetCurrentValue(OpenComboboxBackgroundProperty, HighightingDarkGray);
+            SetCurrentValue(TitleForegroundProperty, HighightingDarkGray);
+            SetCurrentValue(ItemTextcolorProperty, HighightingDarkGray);
+            SetCurrentValue(DropdownBackgroundProperty, TextForegroundSelected);
+            SetCurrentValue(DropdownHighlightedBackgroundProperty, BackgroundGray);
+
             TitleBackgroundHoverBrush = Application.Current.FindResource("DarkGrayBrush90") as SolidColorBrush;
 
             // The text shown while nothing is selected is fetched from translations when the
