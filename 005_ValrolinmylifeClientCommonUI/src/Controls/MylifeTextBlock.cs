@@ -34,7 +34,7 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
             if ((string.IsNullOrWhiteSpace(oMyLifeTextBlock.Text) == true) &&
                 (string.IsNullOrWhiteSpace(oMyLifeTextBlock.SearchResult) == false))
             {
-                SetSearchResult(oMyLifeTextBlock, oMyLifeTextBlock.Text, poSearchTerm.NewValue as string);
+                SetSearchResult(oMyLifeTextBlock, oMyLifeTextBlock.SearchResult, poSearchTerm.NewValue as string);
             }
         }
 
@@ -77,7 +77,7 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
 
                 // nIndex only moves forward, by a match length or a gap length, so the loop ends
                 // once it passes the end of the string.
-                while (nIndex < ptBoundTextString.Length)
+                while (ptBoundTextString != null && nIndex < ptBoundTextString.Length)
                 {
                     nPos = ptBoundTextString.ToLower().IndexOf(ptSearchTerm.ToLower(), nIndex);
 
