@@ -48,7 +48,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                     String format;
 
                     // In xaml Datatrigger the parameter is $p2 (not bound as of now) and therefore the poParameter is a String.Empty
-                    if (poParameter != null && poParameter is String)
+                    if (poParameter is String && ((String)poParameter).Length > 0)
                     {
                         format = (String)poParameter;
                     }
@@ -77,9 +77,12 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
             decimal lBloodGlucose;
-            // The parse result is ignored, so text that does not parse becomes 0 in the current
-            // thread culture, not in the binding culture.
-            decimal.TryParse((value as String), out lBloodGlucose);
+            // Text is parsed in the current thread culture, as Convert formats it; text that
+            // does not parse is not written back.
+            if (!decimal.TryParse((value as String), out lBloodGlucose))
+            {
+                return new object[] { Binding.DoNothing };
+            }
 
             // Unit None, or a ConvertBack before any Convert, throws.
             switch (meBloodGlucoseUnit)
