@@ -65,8 +65,9 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             }
             else
             {
-                // Unparseable text leaves the result at 0.
-                decimal.TryParse(value as string, out ldecresult);
+                // Unparseable text is reported as a format error rather than written back.
+                if (!decimal.TryParse(value as string, out ldecresult))
+                    throw new FormatException();
             }
            
             switch (meBloodGlucoseUnit)
