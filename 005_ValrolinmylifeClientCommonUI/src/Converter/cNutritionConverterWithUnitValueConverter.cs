@@ -62,10 +62,22 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
         public object[] ConvertBack(object poValue, Type[] paTargetTypes, object paParameter, CultureInfo poCulture)
         {
             decimal lBloodGlucose;
+            string lsText = poValue as string;
+
+            // Convert appends the unit text, so it is removed before parsing.
+            if (lsText != null && meNutritionUnit != eNutritionUnit.None)
+            {
+                string lsUnitText = meNutritionUnit.GetTranslation();
+                lsText = lsText.Trim();
+                if (!string.IsNullOrEmpty(lsUnitText) && lsText.EndsWith(lsUnitText, StringComparison.CurrentCultureIgnoreCase))
+                {
+                    lsText = lsText.Substring(0, lsText.Length - lsUnitText.Length);
+                }
+            }
 
             // The text is parsed with the binding culture, so the decimal separator follows the UI
             // language.
-            if (!decimal.TryParse((poValue as string), NumberStyles.Float, poCulture, out lBloodGlucose))
+            if (!decimal.TryParse(lsText, NumberStyles.Float, poCulture, out lBloodGlucose))
             {
                 throw new ArgumentException("poValue is not decimal: " + poValue, "poValue");
             }
