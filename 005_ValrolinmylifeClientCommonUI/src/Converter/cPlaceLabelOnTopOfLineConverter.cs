@@ -44,10 +44,9 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
         /// </remarks>
         public object Convert(object[] poValues, Type poTargetType, object poParameter, CultureInfo poCulture)
         {
-            // Only X1, X2 and Y are checked for UnsetValue. The label width at index 3 is cast
-            // directly.
+            // X1, X2, Y and the label width at index 3 are checked for UnsetValue.
             if (poValues[0] == DependencyProperty.UnsetValue || poValues[1] == DependencyProperty.UnsetValue
-                || poValues[2] == DependencyProperty.UnsetValue)
+                || poValues[2] == DependencyProperty.UnsetValue || poValues[3] == DependencyProperty.UnsetValue)
             {
                 return DependencyProperty.UnsetValue;
             }
