@@ -710,8 +710,8 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 						 && loHasToHavePumpStopStartEvents[liIndex + 1].EventDateTime > liPumpStartEventTime
 						 && loHasToHavePumpStopStartEvents[liIndex + 1].EventTypeId == 12)
 					{
-						loEvents.Add(CreatePumpDeliveryEvent(poPatientId, liPumpStopEventTime, 12));
-						loEvents.Add(CreatePumpDeliveryEvent(poPatientId, liPumpStartEventTime, 13));
+						loEvents.Add(CreatePumpDeliveryEvent(poPatientId, liPumpStopEventTime, 13));
+						loEvents.Add(CreatePumpDeliveryEvent(poPatientId, liPumpStartEventTime, 12));
 
 						// Remove all existing basalprofile events during the stop period
 						foreach (var loEventToRemove in poExistingEvents.FindAll(e => e.EventDateTime > liPumpStopEventTime
