@@ -169,9 +169,8 @@ namespace Valrolin.mylife.Client.CommonUI.Dialogs
         private void QuarovoPumpChecked(object sender, RoutedEventArgs e)
         {
             PumpSelectionDividor.Child = PathArrowLeft();
-            // Copies the window's own Visibility onto the list, making the list visible while the
-            // window is visible.
-            YpsopumpSelection.Visibility = Visibility;
+            // Makes the pump list visible whenever this option is checked.
+            YpsopumpSelection.Visibility = Visibility.Visible;
         }
 
         private async void btnImport_Clicked(object sender, RoutedEventArgs e)
