@@ -198,7 +198,7 @@ namespace Valrolin.mylife.Client.CommonUI.Dialogs
 		private void DeviceImportValueCorrectionWindow_KeyDown( object        sender
 		                                                      , KeyEventArgs e )
 		{
-			if( moCorrectionVM != null && moCorrectionVM.ImportDataCommand.CanExecute( null ) )
+			if( e.Key == Key.Enter && moCorrectionVM != null && moCorrectionVM.ImportDataCommand.CanExecute( null ) )
 			{
 				moCorrectionVM.ImportDataCommand.Execute( null );
 			}
