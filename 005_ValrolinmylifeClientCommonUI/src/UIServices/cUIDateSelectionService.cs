@@ -107,7 +107,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             }
             // If the user does set the date the whole time, he may never exceed the first date range.
             if (pbSetSecond &&
-                    ((DateTime) currentRange.DateTo).AddDays(currentRange.TimeSpanBetween.Days).Date >=
+                    ((DateTime) currentRange.DateTo).AddDays(currentRange.TimeSpanBetween.Days + 1).Date >=
                     ((DateTime) moRange1.DateFrom).Date)
             {
                 return false;
@@ -115,7 +115,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
 
             // If the following day exceeds today, today is subtracted again, so that the range is not into the future.
             if (((DateTime) currentRange.DateTo).Date
-                .AddDays(currentRange.TimeSpanBetween.Days) > DateTime.Today)
+                .AddDays(currentRange.TimeSpanBetween.Days + 1) > DateTime.Today)
             {
                 if (!pbSetSecond)
                 {
@@ -206,15 +206,11 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
                     // If the new date range is not personal, update the other range and set it accordingly.
                     if (loNewDateRangeKind != eDateRangeKind.PersonalDateRange)
                     {
-                        // For a preset kind this recalculates both ranges and raises all three
-                        // events, and then moRange1 is replaced by the caller's model.
-                        UpdateDateRangeKind(loNewDateRangeKind);
+                        // moRange1 is replaced by the caller's model; for a preset kind both ranges
+                        // are then recalculated and all three events are raised.
                         moRange1 = poSelectedDate;
-
-                        // This event fires before the kind is written back, so handlers may see
-                        // the caller's old kind on the model.
-                        DateSelectionChanged?.Invoke(this, moRange1);
                         moRange1.SelectedKindOfDateRange = loNewDateRangeKind;
+                        UpdateDateRangeKind(loNewDateRangeKind);
                         return;
                     }
 
@@ -291,11 +287,9 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
 
             // The comparison range ends at the time of poEndDate on the day before the main range
             // starts.
-            moRange2.DateTo = (((DateTime) moRange1.DateFrom).AddDays(-1));
-            // The comparison range starts 7 days before the main range, then is moved to
-            // 23:59:59.059 on that day, which is the last moment of the day 7 days before.
-            moRange2.DateFrom = ((DateTime) moRange1.DateFrom).AddDays(-7).AddHours(23).AddMinutes(59).AddSeconds(59)
-                .AddMilliseconds(59);
+            moRange2.DateTo = (((DateTime) moRange1.DateFrom).AddDays(-1).Add(poEndDate.TimeOfDay));
+            // The comparison range starts at midnight 7 days before the main range starts.
+            moRange2.DateFrom = ((DateTime) moRange1.DateFrom).AddDays(-7);
 
             // Only the date picker is told; the DateSelectionChanged and BothRangesChanged events
             // are not raised.
