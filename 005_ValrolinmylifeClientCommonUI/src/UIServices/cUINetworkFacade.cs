@@ -60,8 +60,11 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
 
         public void Dispose()
         {
-            // Assumes monitoring was started; otherwise the connection point is null.
-            moConnectionPoint.Unadvise(miCookie);
+            // The connection point is null when monitoring was not started.
+            if (moConnectionPoint != null)
+            {
+                moConnectionPoint.Unadvise(miCookie);
+            }
         }
     }
 }
