@@ -258,7 +258,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
         {
             // Only the active patient is refreshed; other changed patients keep their cached
             // presenter.
-            if (moActivePatient.PatientId == poPatientId)
+            if (moActivePatient != null && moActivePatient.PatientId == poPatientId)
             {
                 cPatientPresenter loPatientToReplace = new cPatientPresenter(moPatientService.GetPatientById(poPatientId), moFormattingService, moDevices.GetDeviceTypes());
                 mdicPatientPresenterCache[poPatientId] = loPatientToReplace;
@@ -286,6 +286,11 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             {
                 mdicPatientPresenterCache.Remove(poPatientId);
             }
+
+            if (this.moActivePatient != null && this.moActivePatient.PatientId == poPatientId)
+            {
+                this.ChangePatient(this.NullPatient);
+            }
         }
 
         public List<cPatientPresenter> GetAllPatients()
@@ -298,7 +303,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             mdicPatientPresenterCache[poPatient.Id] = new cPatientPresenter(poPatient, moFormattingService, moDevices.GetDeviceTypes());
             // The cache is updated first, then the active presenter is swapped, so listeners see
             // the new data before storage is written.
-            if (this.moActivePatient.Patient.Id == poPatient.Id)
+            if (this.moActivePatient != null && this.moActivePatient.Patient.Id == poPatient.Id)
             {
                 this.moActivePatient = mdicPatientPresenterCache[poPatient.Id];
                 if (PatientDataChanged != null)
