@@ -102,13 +102,21 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
 
                     // Fire-and-forget: exceptions inside this task are not caught by the
                     // surrounding catch, so Successful is raised only if the fetch finishes
-                    // without throwing, and no Failed event follows a failed fetch.
+                    // without throwing, and Failed is raised by the task itself otherwise.
                     _ = Task.Run(async () =>
                     {
-                        // The fetch spans from the start of the second range to the end of the
-                        // first range.
-                        await moOnlineService.GetCGMReadingsAsync(llOnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
-                        PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
+                        try
+                        {
+                            // The fetch spans from the start of the second range to the end of the
+                            // first range.
+                            await moOnlineService.GetCGMReadingsAsync(llOnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
+                            PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
+                        }
+                        catch (Exception loTaskEx)
+                        {
+                            aLogger.LogException(this, loTaskEx);
+                            PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
+                        }
                     });
                 }
                 else
@@ -149,9 +157,17 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
                         // to the UI thread themselves.
                         PatientSyncCompleted?.Invoke(eCloudSyncState.IsSynchronizing);
 
-                        await moOnlineService.GetCGMReadingsAsync(poPatientToSynch.Patient.OnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
+                        try
+                        {
+                            await moOnlineService.GetCGMReadingsAsync(poPatientToSynch.Patient.OnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
 
-                        PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
+                            PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
+                        }
+                        catch (Exception loTaskEx)
+                        {
+                            aLogger.LogException(this, loTaskEx);
+                            PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
+                        }
                     });
                 }
                 else
