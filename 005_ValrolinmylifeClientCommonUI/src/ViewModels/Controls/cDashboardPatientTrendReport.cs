@@ -86,9 +86,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
             DiabetesIndicators = new ObservableCollection<sDiabetesIndicator>();
 
-            // A missing date falls back to now, and one day is subtracted from the difference; for
-            // example 1 to 8 March gives 7 days minus 1, which is 6 days.
-            TimeSpan loTimeDiff = (poSelectedDateRange.DateTo ?? DateTime.Now) - (poSelectedDateRange.DateFrom ?? DateTime.Now).AddDays(1);
+            // A missing date falls back to now; only the days count, both ends included, for
+            // example 1 to 8 March gives 7 days plus 1, which is 8 days, also when the range ends
+            // at 23:59:59.
+            TimeSpan loTimeDiff = (poSelectedDateRange.DateTo ?? DateTime.Now).Date.AddDays(1) - (poSelectedDateRange.DateFrom ?? DateTime.Now).Date;
             // pcolEvents must hold at least two lists: index 0 is the current range and index 1 is
             // the previous range.
             List<cEventBg> laEvents = pcolEvents[0];
