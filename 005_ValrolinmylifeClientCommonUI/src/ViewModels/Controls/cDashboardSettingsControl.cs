@@ -226,9 +226,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 			mtOnlineAccountUserpassword = moOldSettings.OnlineAccountPassword;
 			mtWebserviceBaseUrl = moOldSettings.WebserviceBaseUrl;
 
-			// Called with no name, which raises a change for the caller's own name rather than for
-			// each bound property.
-			RaisePropertyChanged();
+			// Called with an empty name, which raises a change for every bound property.
+			RaisePropertyChanged(string.Empty);
 		}
 
 		private void ActionOnCancel()
