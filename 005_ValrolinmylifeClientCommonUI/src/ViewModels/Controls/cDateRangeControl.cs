@@ -262,6 +262,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 CalculatePeriod();
 
                 EnsureEndDateNotGreaterThanNow();
+                if (mdtEnsureSmallerThan != null)
+                {
+                    EnsureEndDateSmallerThanPeriodOne((LocalDate)mdtEnsureSmallerThan);
+                }
 
                 NotifyDateRangeChange(eDatePickerProperty.Period);
             }
@@ -338,9 +342,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             if (mdtEnsureSmallerThan != null)
             {
                 EnsureEndDateSmallerThanPeriodOne((LocalDate)mdtEnsureSmallerThan);
+                NotifyDateRangeChange(eDatePickerProperty.Range);
                 return;
             }
             EnsureEndDateNotGreaterThanNow();
+            NotifyDateRangeChange(eDatePickerProperty.Range);
         }
 
         public void EnsureEndDateSmallerThanPeriodOne(LocalDate pdtDate)
@@ -361,6 +367,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         {
             // Stepping back needs no limit check, though the setter still caps the end at today.
             PeriodStartDate = mdtPeriodStartDate.Minus(GetSelectedPeriod());
+            NotifyDateRangeChange(eDatePickerProperty.Range);
         }
 
         private void ChangeEndDateToCurrentDateAction()
