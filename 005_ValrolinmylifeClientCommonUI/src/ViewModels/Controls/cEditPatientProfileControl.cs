@@ -880,32 +880,36 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             }
 
             // Only the first broken window in this chain is flagged. A failure here marks the
-            // pickers but does not decide the result; the method's return value comes from the
-            // neighbour checks that follow.
+            // pickers and the method returns false immediately.
             if (!TimeRangeIsAfterAnOther(AfterBreakfastTimeRangeFrom.Time, AfterBreakfastTimeRangeTo.Time))
             {
                 AfterBreakfastTimeRangeFrom.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterBreakfast));
                 AfterBreakfastTimeRangeTo.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterBreakfast));
+                return false;
             }
             else if (!TimeRangeIsAfterAnOther(BeforeLunchTimeRangeFrom.Time, BeforeLunchTimeRangeTo.Time))
             {
                 BeforeLunchTimeRangeFrom.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.BeforeLunch));
                 BeforeLunchTimeRangeTo.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.BeforeLunch));
+                return false;
             }
             else if (!TimeRangeIsAfterAnOther(AfterLunchTimeRangeFrom.Time, AfterLunchTimeRangeTo.Time))
             {
                 AfterLunchTimeRangeFrom.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterLunch));
                 AfterLunchTimeRangeTo.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterLunch));
+                return false;
             }
             else if (!TimeRangeIsAfterAnOther(BeforeDinnerTimeRangeFrom.Time, BeforeDinnerTimeRangeTo.Time))
             {
                 BeforeDinnerTimeRangeFrom.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.BeforeDinner));
                 BeforeDinnerTimeRangeTo.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.BeforeDinner));
+                return false;
             }
             else if (!TimeRangeIsAfterAnOther(AfterDinnerTimeRangeFrom.Time, AfterDinnerTimeRangeTo.Time))
             {
                 AfterDinnerTimeRangeFrom.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterDinner));
                 AfterDinnerTimeRangeTo.SetValidationResult(false, String.Format(MylifeTranslation.CheckEntryValidation, MylifeTranslation.AfterDinner));
+                return false;
             }
 
             // The windows must follow one another through the day. Each window must end no later
