@@ -317,9 +317,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
     private cPatientDeviceListChanges GetDeviceListChanges()
     {
       List<cDevice> loCurrentDeviceList = this.DeviceList.Select<cDevicePresenter, cDevice>((Func<cDevicePresenter, cDevice>)(item => item.Device)).ToList<cDevice>();
-      // Deleted devices are the backup devices whose DeviceId appears in no current entry.
+      // Deleted devices are the listable backup devices (DeviceTypeId not 2) whose DeviceId appears
+      // in no current entry.
       // Example: backup ids {A, B, C} and current {A, C} gives {B}.
-      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>((Func<cDevice, bool>)(device => loCurrentDeviceList.All<cDevice>((Func<cDevice, bool>)(device2 => device.DeviceId != device2.DeviceId)))).ToList<cDevice>();
+      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>((Func<cDevice, bool>)(device => device.DeviceTypeId != 2 && loCurrentDeviceList.All<cDevice>((Func<cDevice, bool>)(device2 => device.DeviceId != device2.DeviceId)))).ToList<cDevice>();
       List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>((Func<cDevicePresenter, cDevice>)(item => item.Device)).ToList<cDevice>();
       List<cDevice> list2 = list1;
       // The added-device list passed on is always empty.
