@@ -513,9 +513,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             mcolManualLocales = new cModelSorter<cLocale>(manualLocaleList, new cNoSortingComparer());
             // Languages are matched by display name, ignoring case and surrounding whitespace. If
             // no entry matches, the selection stays null.
-            moSelectedUserManualLanguage = mcolManualLocales.Where(x => x.Model.DisplayName.ToLower().Trim() == moOldSettings.ManualLanguage.DisplayName.ToLower().Trim()).FirstOrDefault();
+            moSelectedUserManualLanguage = mcolManualLocales.Where(x => x.Model.DisplayName.ToLower().Trim() == moOldSettings.ManualLanguage?.DisplayName.ToLower().Trim()).FirstOrDefault();
             RaisePropertyChanged(nameof(SelectedUserManualLanguage));
-            moSelectedUserLanguage = mcolLocales.Where(x => x.Model.DisplayName.ToLower().Trim() == moOldSettings.UiLanguage.DisplayName.ToLower().Trim()).FirstOrDefault();
+            moSelectedUserLanguage = mcolLocales.Where(x => x.Model.DisplayName.ToLower().Trim() == moOldSettings.UiLanguage?.DisplayName.ToLower().Trim()).FirstOrDefault();
             RaisePropertyChanged(nameof(SelectedUserLanguage));
         }
         #endregion
@@ -585,7 +585,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
             // This compares instances, not display names. The event type list is refilled whenever
             // the saved UI language object differs from the previously stored one.
-            if (!ReferenceEquals(SelectedUserLanguage.Model, moOldSettings.UiLanguage))
+            if (!ReferenceEquals(SelectedUserLanguage?.Model, moOldSettings.UiLanguage))
             {
                 moManufacturerEventTypes.FillManufacturerEventList();
             }
