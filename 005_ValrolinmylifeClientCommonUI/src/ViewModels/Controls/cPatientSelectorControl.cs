@@ -247,8 +247,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         private void UpadatePatientData(cPatientPresenter poPatientPresenter = null)
         {
-            // With zero patients the control is hidden. A later non-zero count does not make it
-            // visible again here.
+            // With zero patients the control is hidden. Otherwise its visibility follows clinic
+            // mode.
             var lnNumberOfPatients = this.moUIPatientService.GetAllPatients().Count;
             //Erase temporaly saved guid, so that it gets not overwritten
             this.mtFoundPatientIdFromSearchControl = Guid.Empty;
@@ -271,6 +271,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             if (lnNumberOfPatients == 0)
             {
                 this.IsControlVisible = false;
+            }
+            else
+            {
+                this.IsControlVisible = this.IsClinicMode;
             }
         }
         private void DeselectPatientAction()
@@ -295,11 +299,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             if (newPatient != null && DisplayedSelectedPatient != newPatient)
             {
                 this.DisplayedSelectedPatient = newPatient;
-                // When the service refuses the change, the display is refreshed with the requested
-                // patient rather than the service's active one.
+                // When the service refuses the change, the display is refreshed with the service's
+                // active patient.
                 if (!this.moUIPatientService.ChangePatient(newPatient))
                 {
-                    this.UpadatePatientData(newPatient);
+                    this.UpadatePatientData();
                 }
             }
         }
