@@ -484,6 +484,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         {
             var loPatientList = this.moUIPatientService.GetAllPatients();
             this.PatientsCollection = new cModelSorter<cPatientPresenter>(loPatientList, new cNoSortingComparer());
+            this.RaisePropertyChanged("PatientsCollection");
 
             // This is always true right after the assignment above.
             if (this.PatientsCollection != null)
