@@ -164,7 +164,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             get { return moSelectedUpload; }
             set
             {
-                Set(() => SelectedUpload, ref moSelectedUpload, value);
+                if (Set(() => SelectedUpload, ref moSelectedUpload, value))
+                {
+                    OnSelectionChanged();
+                }
 
                 
             }
@@ -226,6 +229,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
             if (paUploadHistory is null)
             {
+                moSelectedDevice = null;
+                RaisePropertyChanged(nameof(SelectedDevice));
+                SelectedUpload = null;
                 return;
             }
 
@@ -268,6 +274,12 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 RaisePropertyChanged(nameof(SelectedDevice));
                 SelectedUpload = mcolDeviceToUploadsList.First().Value.First();
             }
+            else
+            {
+                moSelectedDevice = null;
+                RaisePropertyChanged(nameof(SelectedDevice));
+                SelectedUpload = null;
+            }
         }
 
         #region event handlers
@@ -290,6 +302,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         private void SelectNextAction()
         {
+            if (moSelectedDevice == null)
+            {
+                return;
+            }
+
             //0 is the newest upload 
 
             var iIndee = mcolDeviceToUploadsList[moSelectedDevice.Model].IndexOf(SelectedUpload);
@@ -304,6 +321,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         private void SelectPreviousAction()
         {
+            if (moSelectedDevice == null)
+            {
+                return;
+            }
+
             var iUploadIndex = mcolDeviceToUploadsList[moSelectedDevice.Model].ToList().IndexOf(SelectedUpload);
             // Stops at the last index. For example, with 5 uploads the largest index that may
             // still advance is 3, giving index 4. An index of -1 passes this check and moves to
