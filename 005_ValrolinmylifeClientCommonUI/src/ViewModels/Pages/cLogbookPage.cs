@@ -637,15 +637,22 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                         // The original handler is detached and a one-off lambda handles the next
                         // date change, so the chronological view model built by that reload can be
                         // told which event to scroll to before normal handling resumes.
+                        bool lbPresetHandled = false;
                         this.moDateSelectionService.DateSelectionChanged += (sender, args) =>
                         {
+                            if (lbPresetHandled)
+                            {
+                                return;
+                            }
+
+                            lbPresetHandled = true;
                             this.MoDateSelectionService_DateSelectionChanged(sender, args);
                             // Relies on the reload above having left the view on the chronological
                             // view model; if it has not been built, this line throws.
                             this.moChronologicalViewModle.EventToScrollTo = loEvent;
                             // Re-attaches the normal handler after the first date change; the
-                            // lambda itself stays subscribed, so later date changes run it again
-                            // and add the normal handler once more each time.
+                            // lambda itself stays subscribed, but later date changes find the
+                            // flag set and return at once.
                             this.moDateSelectionService.DateSelectionChanged += this.MoDateSelectionService_DateSelectionChanged;
                         };
                         // Narrows the range to the single day of the preset event; the change
@@ -990,6 +997,9 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 this.moUIPatientService.UpdateProfile(moCurrentPatientProfile);
             }
 
+            // A copy is kept: the filter control hands over and keeps editing its own instance.
+            this.CurrentFilterSettings = this.moUIFilterSelectorService.GetCurrentFilterSettings();
+
             // Passing true allows the loading dialog for ranges longer than 29 days.
             this.ReloadEventData(true);
         }
@@ -1012,12 +1022,15 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             bool pbNewValue,
             List<int> pcolEventTypeList)
         {
-            // Adds only when tracking is switched on and the ID is absent; every other case
-            // removes, so switching on an ID already present removes it. The list passed in is
+            // Adds when tracking is switched on and the ID is absent, keeps an ID already
+            // present, and removes when tracking is switched off. The list passed in is
             // changed in place and returned.
-            if (pbNewValue && !pcolEventTypeList.Contains(piEventTypeID))
+            if (pbNewValue)
             {
-                pcolEventTypeList.Add(piEventTypeID);
+                if (!pcolEventTypeList.Contains(piEventTypeID))
+                {
+                    pcolEventTypeList.Add(piEventTypeID);
+                }
             }
             else
             {
