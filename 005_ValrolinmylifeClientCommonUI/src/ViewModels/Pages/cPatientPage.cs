@@ -40,6 +40,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         private ePatientSettingsViews meSelectedView;
         private iUIDeviceImportService moUIDeviceImportService;
         private cPatientSettingsNoPatientSelected moNoPatientSSelectedViewmodel;
+        private bool mbIsPageDisplayed;
         private cOnlineServiceWrapper moOnlineServiceWrapper;
 
         public cPatientPage(
@@ -80,8 +81,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         private void ChangePatientNeeded(cNotifyPatientPageToChangePatientTo poMessage)
         {
             // Detached while switching patients so that this page's own change does not trigger
-            // the dashboard navigation in the handler. It is attached again even when the message
-            // carries neither a presenter nor a patient.
+            // the dashboard navigation in the handler. While the page is displayed it is attached
+            // again even when the message carries neither a presenter nor a patient.
             moUiPatientService.ActivePatientChanged -= MoUiPatientService_ActivePatientChanged;
 
             //Two options: Change patient by changing patient presenter: e.g. to null patient, or change by using patient object form DTO format
@@ -96,7 +97,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 moUiPatientService.ChangePatient(new cPatientPresenter(poMessage.Patient, gj, moDeviceService.GetDeviceTypes()));
             }
 
-            moUiPatientService.ActivePatientChanged += MoUiPatientService_ActivePatientChanged;
+            if (mbIsPageDisplayed)
+            {
+                moUiPatientService.ActivePatientChanged += MoUiPatientService_ActivePatientChanged;
+            }
         }
 
         protected override bool GetFilterHeaderSectionAvailable()
@@ -141,6 +145,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         public override void BeforePageIsDisplayed()
         {
             base.BeforePageIsDisplayed();
+            mbIsPageDisplayed = true;
             moUiPatientService.ActivePatientChanged += MoUiPatientService_ActivePatientChanged;
             moUiPatientService.PatientDataChanged += MoUiPatientService_PatientDataChanged;
 
@@ -286,6 +291,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
 
         public override void BeforePageIsClosed()
         {
+            mbIsPageDisplayed = false;
             moUiPatientService.ActivePatientChanged -= MoUiPatientService_ActivePatientChanged;
             moUiPatientService.PatientDataChanged -= MoUiPatientService_PatientDataChanged;
 
