@@ -32,6 +32,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         private ListSortDirection? moLastSortDirection;
         private List<cSearchResultPresenter> moMatchingObjects;
         private CancellationTokenSource moSearchCancellationTokenSource;
+        private Task moRunningSearch;
         private cPositionModel<cSearchResultPresenter> moSelectedObject;
         private string mtLastSortColumn;
         private string mtSearchTerm;
@@ -350,6 +351,20 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
             // A new source is created for each search so the next StartSearchForSearchTerm call
             // can cancel this one; its token is not passed to the search tasks here.
             moSearchCancellationTokenSource = new CancellationTokenSource();
+            var loCancellationToken = moSearchCancellationTokenSource.Token;
+            // A previous search that is still running is awaited first, so only one search fills
+            // the result list at a time.
+            if (moRunningSearch != null)
+            {
+                try
+                {
+                    await moRunningSearch;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            loCancellationToken.ThrowIfCancellationRequested();
             Task allTasks = null;
             moMatchingObjects = new List<cSearchResultPresenter>();
 
@@ -375,6 +390,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                     allTasks = Task.WhenAll(t2);
                 }
 
+                moRunningSearch = allTasks;
                 await allTasks;
             }
             catch (Exception exception)
@@ -390,6 +406,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
                 // partial ones.
                 moMatchingObjects = new List<cSearchResultPresenter>();
             }
+            loCancellationToken.ThrowIfCancellationRequested();
         }
 
         /// <summary>
