@@ -186,15 +186,14 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Pages
         {
             base.BeforePageIsDisplayed();
             MessengerInstance.Register<cAdministrationEnabledInfo>(this, AdminEnabledChanged);
-            // Only no preselection or a Dashboard preselection builds a view here. Any other
-            // preselection leaves CurrentView as it was, which is null after a close.
+            // No preselection builds the General view; otherwise the preselected view is built.
             if (this.PreSelectedView == null)
             { 
                 SetView(eSettingsViews.General);
             }
-            else if (this.PreSelectedView == eSettingsViews.Dashboard)
+            else
             {
-                SetView(eSettingsViews.Dashboard);
+                SetView(this.PreSelectedView.Value);
             }
 
             // The preselection is used once, so the next display without one opens General.
