@@ -990,7 +990,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                         }
                         if ((SelectedEventType.Model.ValueType == eEventValueType.Integer ||
                              SelectedEventType.Model.ValueType == eEventValueType.Double) &
-                            !Decimal.TryParse(SelectedEventType.Model.MaxValue, out max))
+                            !Decimal.TryParse(moEvent.Value, out decimal _))
                         {
                             lbEventIsInvalid = true;
                             ltEventError = MylifeTranslationDesigner.GetString("ValueMustBeANumberValidation");
