@@ -177,10 +177,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                 {
                     for (var i = 0; i < loPatientEventTypes.TypeDefinitions.Count; i++)
                     {
-                        // Ids are added without a duplicate check, so ids that were already
-                        // tracked end up in the list twice.
-                        this.moPatientProfile.ListOfTrackedEventTypeIDs.Add(loPatientEventTypes.TypeDefinitions
-                            .ElementAt(i).Id);
+                        // Ids that are already tracked are skipped, so each id is in the list
+                        // once.
+                        var liId = loPatientEventTypes.TypeDefinitions.ElementAt(i).Id;
+                        if (!this.moPatientProfile.ListOfTrackedEventTypeIDs.Contains(liId))
+                        {
+                            this.moPatientProfile.ListOfTrackedEventTypeIDs.Add(liId);
+                        }
                     }
 
                     this.moPatientService.UpdateProfile(this.moPatientProfile);
