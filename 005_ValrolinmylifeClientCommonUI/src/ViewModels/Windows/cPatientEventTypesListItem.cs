@@ -47,12 +47,12 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
 
         /// <summary>
         /// Sets the state without calling the tracking callback, so nothing is stored; the view is
-        /// told under this method's name, not under EventIsTracked.
+        /// told under EventIsTracked.
         /// </summary>
         public void SetEventIsTrackedWithoutNotify(bool pbStatus)
         {
             mbEventIsTracked = pbStatus;
-            RaisePropertyChanged("SetEventIsTrackedWithoutNotify");
+            RaisePropertyChanged(() => EventIsTracked);
         }
 
         /// <summary>
