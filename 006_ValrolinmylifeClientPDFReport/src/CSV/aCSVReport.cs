@@ -32,9 +32,9 @@ namespace Valrolin.mylife.Client.PDFReport.CSV
 
         /// <summary>
         /// Null, empty or whitespace-only input gives an empty field with no quotes. Otherwise the
-        /// value is wrapped in double quotes, each inner quote becomes backslash-quote, and
+        /// value is wrapped in double quotes, each inner quote is doubled, and
         /// Environment.NewLine sequences are removed so a record stays on one line. Example: say
-        /// "hi" becomes "say \"hi\"".
+        /// "hi" becomes "say ""hi""".
         /// </summary>
         public string GetEscapedString(string ptString)
         {
@@ -42,7 +42,7 @@ namespace Valrolin.mylife.Client.PDFReport.CSV
             if (!string.IsNullOrWhiteSpace(ptString))
             {
 
-                tsString = "\"" + ptString.Replace("\"", "\\\"") + "\"";
+                tsString = "\"" + ptString.Replace("\"", "\"\"") + "\"";
                 //Remove new line seperator
                 tsString = tsString.Replace(Environment.NewLine,"");
             }
