@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 
@@ -31,13 +32,13 @@ namespace Valrolin.mylife.Client.PDFReport.Helper.InsulinReport
         public static XmlElement BuildXmlElementForSvg(this XmlDocument document, float pfWidth, float pfHeight)
         {
             // The viewBox starts at the origin and matches the width and height one to one, so
-            // user units equal the element size. The numbers use ToString with the current
-            // culture, so a comma decimal separator would end up in the attribute.
-            var viewBox = string.Format("{0} {1} {2} {3}", 0, 0, pfWidth, pfHeight);
+            // user units equal the element size. The numbers use the invariant culture, so the
+            // decimal separator in the attribute is always a point.
+            var viewBox = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", 0, 0, pfWidth, pfHeight);
             var svgNode = document.CreateElement("svg");
             svgNode.SetAttribute("id", "chartSvg");
-            svgNode.SetAttribute("width", pfWidth.ToString());
-            svgNode.SetAttribute("height", pfHeight.ToString());
+            svgNode.SetAttribute("width", pfWidth.ToString(CultureInfo.InvariantCulture));
+            svgNode.SetAttribute("height", pfHeight.ToString(CultureInfo.InvariantCulture));
             svgNode.SetAttribute("preserveAspectRation", "xMinYMin meet");
             svgNode.SetAttribute("viewBox", viewBox);
 
