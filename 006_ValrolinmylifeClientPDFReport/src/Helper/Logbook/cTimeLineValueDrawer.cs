@@ -13,13 +13,13 @@ namespace Valrolin.mylife.Client.PDFReport.Helper.Logbook
         internal static void DrawValue<U>(SKCanvas poPageCanvas, SKPath poTextPath, float lfOverlapOffset, SKRect poReferenceRect, int piNotesIndex, cPrintableValue<U> poValue, Func<U, string> poValuePrinter, SKPaint poPaint, SKPaint poIndexPaint, SKPaint poAveragePaint)
         {
             // Measure text width
-            float lfValueWidth = poPaint.MeasureText(poValue.Value.ToString());                                                        
+            float lfValueWidth = poPaint.MeasureText(poValuePrinter(poValue.Value));                                                        
 
             // Calculate current offset
             float lfCurrentOffsetX = CalculateHorizontalOffset(poReferenceRect, piNotesIndex, poValue.Timestamp.Minute, lfValueWidth);            
 
             // Draw text value on path
-            poPageCanvas.DrawTextOnPath(poValue.Value.ToString(), poTextPath, lfCurrentOffsetX, lfOverlapOffset, poPaint);            
+            poPageCanvas.DrawTextOnPath(poValuePrinter(poValue.Value), poTextPath, lfCurrentOffsetX, lfOverlapOffset, poPaint);            
 
             // If average 
             if (poValue.IsAverage)
@@ -168,17 +168,12 @@ namespace Valrolin.mylife.Client.PDFReport.Helper.Logbook
         }
 
         /// <summary>
-        /// Values are kept in mg/dL and divided by 18.0182 for mmol/L; e.g. 180 prints as 10.0 in
-        /// mmol/L and 180 in mg/dL.
+        /// Values come already in the given unit (every caller passes InUnits), so they are only
+        /// formatted; e.g. 180 prints as 180 in mg/dL and 10 as 10.0 in mmol/L.
         /// </summary>
         internal static Func<decimal, string> PrintBg(CultureInfo poCulture, Core.Common.eBloodGlucoseUnit peBloodGlucoseUnit)
         {
-            decimal factor = 1.0m;
-            if (peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.MmolL)
-            {
-                factor = 18.0182m;
-            }
-            return value => GetFormattedValue(value / factor, poCulture, peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.MG_DL ? "N0" : "N1");
+            return value => GetFormattedValue(value, poCulture, peBloodGlucoseUnit == Core.Common.eBloodGlucoseUnit.MG_DL ? "N0" : "N1");
         }
       
         internal static Func<decimal, string> PrintCarbSum(CultureInfo poCulture)
