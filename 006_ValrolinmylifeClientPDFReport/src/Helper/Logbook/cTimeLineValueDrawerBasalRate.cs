@@ -58,7 +58,7 @@ namespace Valrolin.mylife.Client.PDFReport.Helper.Logbook
             var liValueCount = lcolBasalRateValues.Count() - 1;
             foreach (var loItem in lcolBasalRateValues)
             {
-                var liNoteIndex = !String.IsNullOrEmpty(lcolBasalRateValues.ElementAt(liValueCount).Note) ? piNotesCursor++ : -1;
+                var liNoteIndex = !String.IsNullOrEmpty(loItem.Note) ? piNotesCursor++ : -1;
                 var liMarkerIndex = liNoteIndex;
                 if (loItem.Value != null)
                 {
