@@ -107,9 +107,13 @@ internal class cAGPView : aPDFPage
         var curChartImage = mlstSvgParts[piPageNr];
         // The size is taken from the report chart before it may be swapped for the no-data picture
         // below, so both are drawn into the same space.
-        var svgContentBounds = GetSvgDimensions(curChartImage);
+        // A missing chart, or one without a viewBox, is drawn as the no-data picture in the content space.
+        var lhasViewBox = curChartImage?.Contains("viewBox=\"") == true;
+        var svgContentBounds = lhasViewBox ? GetSvgDimensions(curChartImage!) : ((float)chartContentWidth, (float)chartContentHeight);
         var svgContentWidth = svgContentBounds.Item1;
         var svgContentHeight = svgContentBounds.Item2;
+        if (!lhasViewBox)
+            curChartImage = mtNoDataToPlot.Replace("No data to plot", MylifeTranslation.NoDataToPlot);
         // The no-data check depends on the mode. In sensor mode the picture appears when the
         // active percentage is zero or below. In meter mode it appears only when there are no
         // readings at all.
