@@ -48,6 +48,8 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
             catch (Exception loException)
             {
                 aLogger.LogException(this, loException);
+                computedDailySections.Clear();
+                miNumberOfPages = 0;
             }
         }
 
@@ -183,6 +185,12 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
                 // that fall through. With three charts per section, the translations are 0, 45 and
                 // 90, and the fourth chart is also translated by 90.
                 liFilledViewBoxYOffset += 45;
+            }
+
+            if (parrPreparedDailyCharts.Count > 0)
+            {
+                GenerateSection(lrDefsTagContent, liCurrentSectionWidth, liCurrentSectionHeight,
+                    parrPreparedDailyCharts, liViewBoxYAxisOffsetAligner);
             }
 
             // The page count always equals the number of sections, replacing the initial value of
