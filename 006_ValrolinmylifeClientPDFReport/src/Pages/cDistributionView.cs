@@ -471,7 +471,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 							{
 								// On page two, any chart group holding a rect with another id is
 								// dropped, so only the distribution chart remains.
-								if (loAttribId.Value != "distribution_chart")
+								if (loAttribId.Value != "distribution_chart" && !lRemoveChildElement.Contains(loChild))
 								{
 									lRemoveChildElement.Add(loChild);
 								}
