@@ -271,12 +271,10 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 						var newCX = CX - 27;
 						var CY = int.Parse(values[5]);
 						var newCY = CY - 26;
-						var oldMatrixValue = "matrix(5,0,0,5," + CX + "," + CY + ")";
+						var oldMatrixValue = ptSvgOverview.Substring(liCarbIconsStartPos, liCarbIconsEndPos - liCarbIconsStartPos + 1);
 						var newMatrixValue = "matrix(5,0,0,5," + newCX + "," + newCY + ")";
 						// Replace rewrites every occurrence of this exact matrix. Icons that share
-						// the same truncated position are all moved on the first match. Text that
-						// still had decimals is not matched by the rebuilt old value and stays
-						// unchanged.
+						// the same position text are all moved on the first match.
 						ptSvgOverview = ptSvgOverview.Replace(oldMatrixValue, newMatrixValue);
 					}
 					catch (FormatException e)
