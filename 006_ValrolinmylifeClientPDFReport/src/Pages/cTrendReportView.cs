@@ -668,9 +668,8 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             }
             catch
             {
-                // On failure this sets miStartHeight2ndSvg, not miStartHeight2ndSvgCgm, which
-                // keeps its previous value.
-                this.miStartHeight2ndSvg = 440;
+                // On failure the first-page cut height in CGM mode falls back to 440.
+                this.miStartHeight2ndSvgCgm = 440;
             }
         }
 
