@@ -619,10 +619,11 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
                     // Skipping iFittingChars + 1 characters drops the single separator at the
                     // break. Example: "ab cd" with a break at 2 emits "ab", then continues with
-                    // "cd".
-                    if (iFittingChars + 1 < sInputLine.Length)
+                    // "cd". A hard cut without a separator skips only the emitted characters.
+                    int iSkipChars = ((iFittingChars < sInputLine.Length && sInputLine[iFittingChars] == ' ') || iFittingChars == 0) ? iFittingChars + 1 : iFittingChars;
+                    if (iSkipChars < sInputLine.Length)
                     {
-                        sInputLine = sInputLine.Substring(iFittingChars + 1);
+                        sInputLine = sInputLine.Substring(iSkipChars);
                     }
                     else
                     {
