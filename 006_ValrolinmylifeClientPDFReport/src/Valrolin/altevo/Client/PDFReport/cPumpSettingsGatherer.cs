@@ -74,10 +74,10 @@ namespace Valrolin.mylife.Client.PDFReport
                 loResult.BasalRateCAP = poLastImport.YpsopumpSettings.BasalRateCap;
             }
 
-            // Both lookups below assume programs A and B are present in the list; if either one is
-            // missing, the FirstOrDefault result is null and the loop throws.
+            // A program that is missing from the list leaves its entry list empty.
             if (poLastImport?.BasalPrograms != null)
             {
+                if (loBasalProgramA != null)
                 foreach (var loEntry in lccolLppBasalPrograms.FirstOrDefault(poProg => poProg.BasalProgramName == cQuarovoPumpImportEntry.BASAL_PROGRAM_A).BasalProgramEntries)
                 {
                     loResult.BasalProgramsA.Add
@@ -90,6 +90,7 @@ namespace Valrolin.mylife.Client.PDFReport
                     );
                 }
 
+                if (loBasalProgramB != null)
                 foreach (var loEntry in lccolLppBasalPrograms.FirstOrDefault(poProg => poProg.BasalProgramName == cQuarovoPumpImportEntry.BASAL_PROGRAM_B).BasalProgramEntries)
                 {
                     loResult.BasalProgramsB.Add
