@@ -22,14 +22,18 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
     {
       // The list is copied first because continuations remove tasks while we wait; canceled tasks
       // are skipped, since WaitAll would throw for them.
-      Task.WaitAll(new List<Task>(poTasks).Where(loTask => loTask != null && !loTask.IsCanceled).ToArray());
+      Task[] laTasks;
+      lock (poTasks)
+        laTasks = new List<Task>(poTasks).Where(loTask => loTask != null && !loTask.IsCanceled).ToArray();
+      Task.WaitAll(laTasks);
     }
 
     private void AddTask(List<Task> poTasks, Task poTask)
     {
-      poTasks.Add(poTask);
-      // A finished task removes itself from its list; this List is not synchronised.
-      poTask.ContinueWith(t => poTasks.Remove(poTask));
+      lock (poTasks)
+        poTasks.Add(poTask);
+      // A finished task removes itself from its list; access is locked on the list.
+      poTask.ContinueWith(t => { lock (poTasks) poTasks.Remove(poTask); });
     }
 
     protected void AddReadTask(Task poTask)
