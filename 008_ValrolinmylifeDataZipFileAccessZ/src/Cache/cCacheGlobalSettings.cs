@@ -204,9 +204,12 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
 					{
 						if (DirtyValueContainer.IsState(eCachedZipEntry.GlobalSettings, cDirtyValueContainer<eCachedZipEntry>.eDirtyState.INIT))
 						{
-							// The result of TryGetList is not checked, so GlobalPreferences can
-							// end up null while the entry is marked CLEAN.
-							loArchiveGlobalPreferences.ZipEntryGlobalPreferences.TryGetList(out List<cGlobalPreferencesDTO> loList);
+							// When the archive has no entry yet, an empty list is used so that
+							// GlobalPreferences is never null once the entry is marked CLEAN.
+							if (!loArchiveGlobalPreferences.ZipEntryGlobalPreferences.TryGetList(out List<cGlobalPreferencesDTO> loList) || (loList == null))
+							{
+								loList = new List<cGlobalPreferencesDTO>();
+							}
 							GlobalPreferences = loList;
 							DirtyValueContainer.SetClean(eCachedZipEntry.GlobalSettings);
 						}
@@ -240,9 +243,9 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
 			lock (soCurrentInstanceLock)
 			{
 				cCacheGlobalSettings loInstance = soCurrentInstance;
-				// A call with a different directory replaces the current instance; the handlers of
-				// a matching instance stay as they are.
-				if ((loInstance == null) || (loInstance.mtDirectory != ptDirectory))
+				// A call with a different directory, or after the current instance was disposed,
+				// replaces it; the handlers of a matching live instance stay as they are.
+				if ((loInstance == null) || (loInstance.mtDirectory != ptDirectory) || loInstance.mbDisposed)
 				{
 					// even if previous cache was disposed: dispose it again
 					if (loInstance != null)
