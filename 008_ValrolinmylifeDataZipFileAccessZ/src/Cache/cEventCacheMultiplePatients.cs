@@ -31,7 +31,13 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
         void iEventCacheInstanceManager.DisposeInstance()
         {
             cPatientToEventCache loCurrentCache;
-            if (TryGetCurrentInstance(out loCurrentCache))
+            lock (soSingletonLock)
+            {
+                loCurrentCache = soInstance;
+                soInstance = null;
+                GetInstance = GetInstanceInit;
+            }
+            if (loCurrentCache != null)
             {
                 loCurrentCache.Dispose();
             }
@@ -93,7 +99,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
 
         private static cPatientToEventCache GetInstanceAfterInit(string ptDirectory, cEventAsyncEvents poEventHandlers)
         {
-            return soInstance;
+            // DisposeInstance may have cleared the instance after the delegate was read.
+            return soInstance ?? GetInstanceInit(ptDirectory, poEventHandlers);
         }
     }
 }
