@@ -85,9 +85,9 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
                         return loCache;
                     }
                 }
-                // An existing lock with no live entry means an eviction may still be running; wait
+                // An existing lock with no entry means an eviction may still be running; wait
                 // for RemovedCallback to pulse, up to 60 seconds.
-                if (!lbNew)
+                if (!lbNew && !this.moCache.Contains(lcPatientId))
                 {
                     if (!Monitor.Wait(lcLock, 60000))
                     {
@@ -101,9 +101,11 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
                     if (!mbDisposed)
                     {
                         var loNewCache = new cCacheEvent(mtDirectory, poPatientId, moEventHandlers);
-                        // The new cache is returned to the caller with its monitor already held.
-                        Monitor.Enter(loNewCache);
-                        moCache.Set(lcPatientId, loNewCache, CreatePolicy());
+                        // The new cache's monitor is held while it is stored.
+                        lock (loNewCache)
+                        {
+                            moCache.Set(lcPatientId, loNewCache, CreatePolicy());
+                        }
                         return loNewCache;
                     }
                 }
@@ -154,11 +156,23 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Cache
         {
             var loCacheEvent = poArguments.CacheItem.Value as cCacheEvent;
             var loPatientId = loCacheEvent.PatientId;
-            var loLock = moPatientLocks[loPatientId];
+            object loLock;
+            lock (moPatientLocksLock)
+            {
+                // The lock is gone when an earlier entry of this patient was replaced by Set.
+                if (!moPatientLocks.TryGetValue(loPatientId, out loLock))
+                {
+                    loCacheEvent.Dispose();
+                    return;
+                }
+            }
             lock (loLock)
             {
                 loCacheEvent.Dispose();
-                moPatientLocks.Remove(loPatientId);
+                lock (moPatientLocksLock)
+                {
+                    moPatientLocks.Remove(loPatientId);
+                }
                 Monitor.Pulse(loLock);
             }
         }
