@@ -75,7 +75,22 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 			{
 				using (cZipArchiveUserPreferences loArchive = new cZipArchiveUserPreferences(this.mtDirectory))
 				{
-					return loArchive.ZipEntryUserPreferences.TryGetObject(out poPreferences);
+					List<cUserPreferencesDTO> loList;
+					if (loArchive.ZipEntryUserPreferences.TryGetList(out loList) && loList != null)
+					{
+						List<cUserPreferencesDTO> loMatches = loList.Where((loSetting) => { return loSetting.UserId == this.mtUserId; }).ToList();
+						if (loMatches.Count > 1)
+						{
+							throw new InvalidOperationException(String.Format(MylifeTranslationDesigner.GetString("Error_NoUniqueUserPreferences"), this.mtUserId));
+						}
+						if (loMatches.Count == 1)
+						{
+							poPreferences = loMatches[0];
+							return true;
+						}
+					}
+					poPreferences = null;
+					return false;
 				}
 			}
 		}
