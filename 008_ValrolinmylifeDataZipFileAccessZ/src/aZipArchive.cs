@@ -406,7 +406,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip
       {
         try
         {
-          Archive.Dispose();
+          Archive?.Dispose();
           if (pbDisposing && mbZipEntryDataChanged)
           {
             Save();
@@ -414,7 +414,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip
         }
         finally
         {
-          moZipStream.Dispose();
+          moZipStream?.Dispose();
         }
       }
       catch (System.Exception loEx)
