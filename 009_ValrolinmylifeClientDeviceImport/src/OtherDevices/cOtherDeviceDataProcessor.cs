@@ -457,12 +457,12 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
 					else // rate of actual day
 					{
 						// An entry that starts after the running temporary rate has already ended
-						// first gets an extra basal entry at its own start time, carrying the
-						// temporary rate value.
+						// first gets an extra basal entry at the end of the temporary rate,
+						// carrying the temporary rate value.
 						if (ldNextEvent < loEvent.DateTime)
 						{
 							cEvent loPreviousEvent = moEventFactory.FromImportDataValues(Guid.NewGuid(),
-								poPatientId, moDateTimeService.ConvertToInstant(loEvent.DateTime), cEventValuesEncoder.EncodeBasalRateEventValues(lrTempRate, false),
+								poPatientId, moDateTimeService.ConvertToInstant(ldNextEvent), cEventValuesEncoder.EncodeBasalRateEventValues(lrTempRate, false),
 								EVENT_TYPE_BASAL_PROFILE,
 								null, null, false, 0, false, true);
 							poResult.Add(loPreviousEvent);
