@@ -180,6 +180,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                 case cCommonContants.eQuarovoPumpEventType.InsertSetFilled:
                 case cCommonContants.eQuarovoPumpEventType.CartridgeChange:
                     var lpPrimeEventType = 20;
+                    ldValue = Value1;
+                    decimal ldPrimeValue2 = Value2;
 
                     if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.InsertSetFilled)
                     {
@@ -188,14 +190,14 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
                     else if (QuarovoPumpVersion != eQuarovoPumpVersion.QuarovoPump && QuarovoPumpEventType == cCommonContants.eQuarovoPumpEventType.CartridgeChange)
                     {
                         lpPrimeEventType = 24;
-                        Value1 /= 100M;
-                        Value2 /= 100M;
+                        ldValue /= 100M;
+                        ldPrimeValue2 /= 100M;
                     }
 
                     return    sDeviceImportDataValue.FromEncodedInformation
                               (
                               lpPrimeEventType, 
-                                cPrimingEventCodec.Encode(Value1, (int)Value2)
+                                cPrimingEventCodec.Encode(ldValue, (int)ldPrimeValue2)
                               );
 
                 // System Events
