@@ -59,9 +59,9 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
 			foreach ( cBasalProgramEntry loEntry in lAdjustEntry)
 			{
-				// Value3 is the "new" rate, already divided by 100 by the entry factory, so 150
+				// Value2 is the "old" rate, already divided by 100 by the entry factory, so 150
 				// from the pump gives 1.5 here.
-				loEntry.UnitsPerHour = poEntry.Value3;
+				loEntry.UnitsPerHour = poEntry.Value2;
 			}
 		}
 
