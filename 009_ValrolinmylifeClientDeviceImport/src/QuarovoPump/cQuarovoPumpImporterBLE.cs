@@ -342,6 +342,8 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             {
                 // If the current patient does not own the device, the readout is stopped and no
                 // history data is read.
+                loCancelKeepAliveTokenSource.Cancel();
+                await loTask;
                 StopDeviceReadout();
                 return false;
             }
