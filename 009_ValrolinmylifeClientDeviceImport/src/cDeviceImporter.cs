@@ -550,7 +550,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 			aLogger.LogDebug( GetType() , " void StopDeviceReadout()");
 			// Only requests cancellation; the readout sees it when ImportDeviceData returns and
 			// the token is checked.
-			moCancellationToken.Cancel();
+			moCancellationToken?.Cancel();
 		}
 
 		/// <summary>
