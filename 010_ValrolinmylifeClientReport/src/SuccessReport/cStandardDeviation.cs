@@ -15,7 +15,7 @@ namespace Valrolin.mylife.Client.Report.SuccessReport
 	{
 		#region Constants
 
-		private int MINIMUM_BG_READINGS_REQUIRED = 1;
+		private int MINIMUM_BG_READINGS_REQUIRED = 2;
 
 		#endregion
 
@@ -216,7 +216,7 @@ namespace Valrolin.mylife.Client.Report.SuccessReport
 		{
 			var lbHasCultInfoAndLanguageRes = poCultInfo != null && poLanguageManager != null;
 
-			// With a minimum of 1, a single reading passes this check. GetValue then returns 0 for
+			// With a minimum of 2, a single reading fails this check. GetValue would return 0 for
 			// that period.
 			if (this.moOptions.CurrentBG.Count >= this.MINIMUM_BG_READINGS_REQUIRED
 				&& this.moOptions.PreviousBG.Count >= this.MINIMUM_BG_READINGS_REQUIRED)
