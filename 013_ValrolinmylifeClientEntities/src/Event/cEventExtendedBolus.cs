@@ -255,8 +255,13 @@ namespace Valrolin.mylife.Client.Entities.Event
                         lcFormattedInformation += System.Environment.NewLine + MylifeTranslationDesigner.GetString("BolusCalcInsulinDuration")
                                                             + ": " + this.CalcDurationInsulinActivity.ToString() + " " + MylifeTranslationDesigner.GetString("ExerciseDurationMin");
                     }
-                    // Advised mode returns here, so the extended amount line and the cancelled
-                    // note below are never added in that mode.
+                    // Advised mode adds the extended amount line and the cancelled note here
+                    // and returns.
+                    lcFormattedInformation += System.Environment.NewLine + string.Format(MylifeTranslationDesigner.GetString("Msg_Bolus_ExtendedValue"), this.AmountOfBolus.ToString() + " " + MylifeTranslationDesigner.GetString("UnitsInsulin"));
+                    if (Cancelled)
+                    {
+                        lcFormattedInformation += System.Environment.NewLine + System.Environment.NewLine + MylifeTranslationDesigner.GetString("BolusCancelledSing").Substring(0, MylifeTranslationDesigner.GetString("BolusCancelledSing").IndexOf(":"));
+                    }
                     return lcFormattedInformation;
                 }
                 // Outside advised mode, the extended amount is printed before the calculation
