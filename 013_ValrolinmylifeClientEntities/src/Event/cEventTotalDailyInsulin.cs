@@ -102,9 +102,9 @@ namespace Valrolin.mylife.Client.Entities.Event
             // basal part.
             mdBolus += pdSummand;
             mdTotal += pdSummand;
-            // The payload is rebuilt from bolus and basal only, so the total kept in it has to
-            // follow from those two values.
-            InformationFromDevice = cTotalDailyInsulinEventCodec.Encode(mdBolus, mdBasal);
+            // The payload is rebuilt from all four values, so a total known only from a legacy
+            // value is kept, and a total-only event stays total-only.
+            InformationFromDevice = cTotalDailyInsulinEventCodec.Encode(mdBolus, mdBasal, mdTotal, mbIsTotalOnly);
         }
 
         /// <summary>
