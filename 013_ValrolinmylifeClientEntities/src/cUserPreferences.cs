@@ -419,6 +419,7 @@ namespace Valrolin.mylife.Client.Entities
             this.mbMenuState = poSettings.MenuState;
             this.msAGPLowerTarget = poSettings.AGPLowerTarget;
             this.msAGPUpperTarget = poSettings.AGPUpperTarget;
+            this.meChartScaling = poSettings.ChartScaling;
             
         }
     }
