@@ -156,6 +156,7 @@ namespace Valrolin.mylife.Data.Entities
             (poActivity1.DateOfBirth == poActivity2.DateOfBirth))) && 
             (poActivity1.DiabetesType == poActivity2.DiabetesType) && 
             (poActivity1.EmailAddress == poActivity2.EmailAddress) && 
+            (poActivity1.PhoneNumber == poActivity2.PhoneNumber) && 
             (poActivity1.NameOfPhysician == poActivity2.NameOfPhysician) && 
             (poActivity1.DiabetesTherapyType == poActivity2.DiabetesTherapyType) &&
             (poActivity1.DeviceAndSerialNumber == poActivity2.DeviceAndSerialNumber) &&
