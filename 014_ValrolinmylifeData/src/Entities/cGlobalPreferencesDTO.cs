@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 using Valrolin.mylife.Core.AppLanguage.Language;
 
@@ -33,7 +34,8 @@ namespace Valrolin.mylife.Data.Entities
 
             // SupportedLanguages is read without a null check, so a null list on the first object
             // throws here.
-            return poPref1.SupportedLanguages.Equals(poPref2.SupportedLanguages) &&
+            return (poPref1.SupportedLanguages.Equals(poPref2.SupportedLanguages) ||
+                (poPref2.SupportedLanguages != null && poPref1.SupportedLanguages.SequenceEqual(poPref2.SupportedLanguages))) &&
                 poPref1.LastLanguageUpdate.Equals(poPref2.LastLanguageUpdate);
         }
     }
