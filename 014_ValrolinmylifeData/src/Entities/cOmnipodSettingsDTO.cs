@@ -195,6 +195,8 @@ namespace Valrolin.mylife.Data.Entities
             return cRatioDependingOnTimeDTO.ObjectsAreEqual(poSettings1.CorrectionFactorEntries, poSettings2.CorrectionFactorEntries) &&
                    cTargetAndCorrectionAboveEntryDTO.ObjectsAreEqual(poSettings1.TargetAndCorrectionAboveEntries, poSettings2.TargetAndCorrectionAboveEntries) &&
                    cICRatioEntryDTO.ObjectsAreEqual(poSettings1.ICRatioEntries, poSettings2.ICRatioEntries) &&
+                   ObjectsAreEqual(poSettings1.MaximumBasalRate, poSettings2.MaximumBasalRate) &&
+                   ObjectsAreEqual(poSettings1.TempBasalType, poSettings2.TempBasalType) &&
                    ObjectsAreEqual(poSettings1.BolusIncStep, poSettings2.BolusIncStep) &&
                    ObjectsAreEqual(poSettings1.MaximumBolus, poSettings2.MaximumBolus) &&
                    ObjectsAreEqual(poSettings1.ExtendedBolusType, poSettings2.ExtendedBolusType) &&
