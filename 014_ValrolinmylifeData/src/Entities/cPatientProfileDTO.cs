@@ -257,6 +257,7 @@ namespace Valrolin.mylife.Data.Entities
                 poProfile1.GlucoseHyper == poProfile2.GlucoseHyper &&
                 poProfile1.GlucoseTargetLower == poProfile2.GlucoseTargetLower &&
                 poProfile1.GlucoseTargetUpper == poProfile2.GlucoseTargetUpper &&
+                poProfile1.GlucoseHYPO == poProfile2.GlucoseHYPO &&
                 poProfile1.AvNumberOfHyposExcellentSmallerThan == poProfile2.AvNumberOfHyposExcellentSmallerThan &&
                 poProfile1.AvNumberOfHyposGoodSmallerThan == poProfile2.AvNumberOfHyposGoodSmallerThan &&
                 poProfile1.AvNumberOfHyposSatisfactorySmallerThan == poProfile2.AvNumberOfHyposSatisfactorySmallerThan &&
