@@ -8,6 +8,7 @@ namespace Valrolin.mylife.Data.Entities
     /// <summary>
     /// User preferences, stored locally and compared with the online copy through ObjectsAreEqual.
     /// </summary>
+    [DataContract]
     public class cUserPreferencesDTO : cDataTransferObjectBase
     {
         #region Public Properties
