@@ -79,7 +79,7 @@ namespace Dorbetia.UI.SvgCharts.Web
         /// </summary>
         public void ExportDataToChart()
         {
-            this.GetChart().Prepare();
+            this.GetChart().ExportDataToChart();
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Dorbetia.UI.SvgCharts.Web
         /// </summary>
         public void Export()
         {
-            this.GetChart().Prepare();
+            this.GetChart().Export();
         }
         #endregion
     }
