@@ -58,9 +58,9 @@ namespace Dorbetia.UI.SvgCharts.Web
         }
         public void ExecuteScript(String ptScript)
         {
-            // Every call through this overload shares the empty key, so only the first such script
-            // per page type is registered.
-            ExecuteScript(String.Empty, ptScript);
+            // The script text serves as its own key, so each distinct script is registered once
+            // per page type.
+            ExecuteScript(ptScript, ptScript);
         }
         public void ExecuteScript(String ptScriptName, String ptScript)
         {
