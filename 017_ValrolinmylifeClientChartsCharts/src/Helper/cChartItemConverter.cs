@@ -132,10 +132,10 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
                     var eventtime = DateTimeService.InstantToDateTime(ExtededBolusEvent.EventDateTime);
                     var endTimeInSeconds = (ExtededBolusEvent.DurationInMin * 60) + cMylifeChartDataHelper.GetTimeInSeconds(eventtime);
                     // Only events on the last day can run past 23:59:59. Example: 23:00 plus 120
-                    // min ends 3600 s past the bound, which gives DurationInMin = 60.
+                    // min is cut to the 3599 s left in the day, which gives DurationInMin = 59.
                     if (endTimeInSeconds > maxTimeInSeconds && eventtime.Date == poToDate.Date)
                     {
-                        ExtededBolusEvent.DurationInMin = (endTimeInSeconds - maxTimeInSeconds) / 60;
+                        ExtededBolusEvent.DurationInMin = (maxTimeInSeconds - cMylifeChartDataHelper.GetTimeInSeconds(eventtime)) / 60;
                     }
 
                     moSeriesList.ItemList.Add(ToSeriesItem(ExtededBolusEvent));
@@ -185,7 +185,7 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
                     var endTimeInSeconds = (CombinedBolusEvent.DurationInMin * 60) + cMylifeChartDataHelper.GetTimeInSeconds(eventtime);
                     if (endTimeInSeconds > maxTimeInSeconds && eventtime.Date == poToDate.Date)
                     {
-                        CombinedBolusEvent.DurationInMin = (endTimeInSeconds - maxTimeInSeconds) / 60;
+                        CombinedBolusEvent.DurationInMin = (maxTimeInSeconds - cMylifeChartDataHelper.GetTimeInSeconds(eventtime)) / 60;
                     }
                     moSeriesList.ItemList.Add(ToSeriesItem(CombinedBolusEvent));
                 }
