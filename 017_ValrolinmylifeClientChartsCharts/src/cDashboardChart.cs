@@ -246,7 +246,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
         private cSeriesItemList GetHyposAmountList(SortedSet<cSeriesItem> poItemList, DateTime from, DateTime to)
         {
             // One counter per calendar day, both ends inclusive; a reading whose local date falls
-            // outside the period would index past the array.
+            // outside the period is not counted.
             Int32[] amountArr = new Int32[(to.Date - from.Date).Days + 1];
             var hypo = ChartData.PatientProfile.GlucoseHypo;
             // The low limit is taken in the preferred unit so that it compares directly with the y
@@ -264,7 +264,10 @@ namespace Valrolin.mylife.Client.Charts.Charts
                     dt = dt.AddSeconds((int)item.x);
                     dt = dt.ToLocalTime();
                     int daysToAdd = (dt.Date - from.Date).Days;
-                    amountArr[daysToAdd] += 1;
+                    if (daysToAdd >= 0 && daysToAdd < amountArr.Length)
+                    {
+                        amountArr[daysToAdd] += 1;
+                    }
                 }
             }
 
