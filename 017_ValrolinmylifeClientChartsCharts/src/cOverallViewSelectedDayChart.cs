@@ -248,7 +248,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
                 loBasalFlowItem.x = (int)lFromUnix;
                 loFlowWithTempBasalItems.ItemList.Add(loBasalFlowItem);
             }
-            if (lIEndItemIndex < loAllFlowWithTempBasalItems.ItemList.Count - 1) // add one later than end for correct renderer
+            if (loFlowWithTempBasalItems.ItemList.Count > 0 && lIEndItemIndex < loAllFlowWithTempBasalItems.ItemList.Count - 1) // add one later than end for correct renderer
             {
                 var loBasalFlowItem = ((cMylifeSeriesItem)loAllFlowWithTempBasalItems.ItemList.ElementAt(lIEndItemIndex + 1));
                 // The item after the range takes the last in-range rate and is moved to the range
