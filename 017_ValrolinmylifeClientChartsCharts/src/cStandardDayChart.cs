@@ -92,6 +92,11 @@ namespace Valrolin.mylife.Client.Charts.Charts
             if (this.IsPrepared && moChartData != null)
             {
                 this.ExportChartData();
+                if (this.ChartData.ShowModalDay)
+                {
+                    var settingsProvider = new PatientSettingsProvider(this.ChartData.PatientProfile, this.ChartData.UserPreferences, 50, 3);
+                    this.ExportDayByDayChartData(settingsProvider.mBgUnit, settingsProvider.mBgRange);
+                }
                 this.RedrawChart(true);
             }
         }
