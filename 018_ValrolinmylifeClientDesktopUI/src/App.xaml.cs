@@ -336,14 +336,14 @@ namespace Valrolin.mylife.Client.DesktopUI
                 if (Directory.Exists(ptUserPath))
                 { return; }
 
-                Directory.CreateDirectory(ptUserPath);
-
-                // This depends on the current working directory, not on the executable's location.
-                // If the source folder is missing, the empty user folder is kept.
-                string ptResourcesPath = Directory.GetCurrentDirectory() + lsProductFolder;
+                // This depends on the executable's location, not on the current working directory.
+                // If the source folder is missing, no user folder is created.
+                string ptResourcesPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + lsProductFolder;
 
                 if (!Directory.Exists(ptResourcesPath))
                 { return; }
+
+                Directory.CreateDirectory(ptUserPath);
 
                 CopyResourceFiles(ptResourcesPath, ptUserPath);
             }
