@@ -31,9 +31,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
         {
             lock (moLockOnReadAndWrite)
             {
-                // ASCII encoding turns non-ASCII characters in a path into '?', so such a file is
-                // never found again.
-                File.AppendAllLines(TempFileDeletionListFileName, new[] { ptFileName }, Encoding.ASCII);
+                // UTF-8 encoding keeps non-ASCII characters in a path, so such a file is
+                // found again.
+                File.AppendAllLines(TempFileDeletionListFileName, new[] { ptFileName }, new UTF8Encoding(false));
             }
         }
 
@@ -50,7 +50,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
                     return;
                 }
 
-                var loAllLines = File.ReadAllLines(TempFileDeletionListFileName, Encoding.ASCII);
+                var loAllLines = File.ReadAllLines(TempFileDeletionListFileName, new UTF8Encoding(false));
 
                 var loNewLine = new StringBuilder();
                 foreach (var loLine in loAllLines)
@@ -73,7 +73,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
 
                 // The list is rewritten with only the entries that failed again, so an empty file
                 // remains when all deletions succeed.
-                File.WriteAllText(TempFileDeletionListFileName, loNewLine.ToString(), Encoding.ASCII);
+                File.WriteAllText(TempFileDeletionListFileName, loNewLine.ToString(), new UTF8Encoding(false));
             }
         }
 
