@@ -54,8 +54,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         {
             InitializeComponent();
 
-            // The change callbacks use this static field rather than the sender, so with several
-            // instances the most recently constructed one is refilled.
+            // This static field holds the most recently constructed instance.
             moInstance = this;
         }
 
@@ -94,12 +93,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
         static void OnFirstPumpSettingsChanged(DependencyObject poDependencyObject, DependencyPropertyChangedEventArgs poEventArgs)
         {
-            moInstance.FillEntries();
+            ((BasalProgramCompare)poDependencyObject).FillEntries();
         }
 
         static void OnSecondPumpSettingsChanged(DependencyObject poDependencyObject, DependencyPropertyChangedEventArgs poEventArgs)
         {
-            moInstance.FillEntries();
+            ((BasalProgramCompare)poDependencyObject).FillEntries();
         }
 
     }
