@@ -49,14 +49,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         }
 
         /// <summary>
-        /// After Unloaded, the Loaded handler is gone too. If the same instance is loaded again,
-        /// none of the setup in Loaded runs.
+        /// Detaches the key and link handlers. If the same instance is loaded again, the setup in
+        /// Loaded runs again and attaches them.
         /// </summary>
         private void DashboardSettings_Unloaded(object sender, RoutedEventArgs e)
         {
             ApplicationView.ValrolinWSKeyKombinationPressed -= ApplicationView_ValrolinWSKeyKombinationPressed;
-            this.Loaded -= DashboardSettings_Loaded;
-            this.Unloaded -= DashboardSettings_Unloaded;
             hlRegister.RequestNavigate -= Hyperlink_RequestNavigate;
         }
 
@@ -83,6 +81,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
         private void DashboardSettings_Loaded(object sender, RoutedEventArgs e)
         {
+            hlRegister.RequestNavigate -= Hyperlink_RequestNavigate;
+            hlRegister.RequestNavigate += Hyperlink_RequestNavigate;
+
             // With no DataContext yet, nothing is wired, including the key-combination handler.
             if (DataContext == null) return;
 
