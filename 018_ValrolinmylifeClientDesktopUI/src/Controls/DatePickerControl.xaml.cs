@@ -7,6 +7,7 @@ using Valrolin.mylife.Core.Common.Tools;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Linq;
 
 namespace Valrolin.mylife.Client.DesktopUI.Controls
 {
@@ -152,7 +153,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
         /// <summary>
         /// A null MinDate clears every blackout range, including one set by MaxDate. A new value
-        /// adds a range without removing the one from the previous MinDate.
+        /// replaces the range from the previous MinDate.
         /// </summary>
         private static void OnMinDateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -171,6 +172,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             {
                 oDatePicker.SelectedDate = newDateTime.Value;
             }
+            var oOldMinRange = oDatePicker.CalendarControl.BlackoutDates.FirstOrDefault(r => r.Start == DateTime.MinValue);
+            if (oOldMinRange != null)
+            {
+                oDatePicker.CalendarControl.BlackoutDates.Remove(oOldMinRange);
+            }
             oDatePicker.CalendarControl.BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, newDateTime.Value.AddDays(-1)));
         }
 
@@ -182,8 +188,8 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         public static readonly DependencyProperty MaxDateProperty = DependencyProperty.Register(
             "MaxDate", typeof(DateTime?), typeof(DatePickerControl), new PropertyMetadata(null, OnMaxDateChanged));
         /// <summary>
-        /// Mirrors OnMinDateChanged: a null MaxDate also clears the MinDate blackout, and earlier
-        /// ranges stay in place.
+        /// Mirrors OnMinDateChanged: a null MaxDate also clears the MinDate blackout, and a new
+        /// value replaces the range from the previous MaxDate.
         /// </summary>
         private static void OnMaxDateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -201,6 +207,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             }
             // Blacks out from the day after MaxDate onwards; for MaxDate 2020-03-10 that starts at
             // 2020-03-11.
+            var oOldMaxRange = oDatePicker.CalendarControl.BlackoutDates.FirstOrDefault(r => r.End == DateTime.MaxValue);
+            if (oOldMaxRange != null)
+            {
+                oDatePicker.CalendarControl.BlackoutDates.Remove(oOldMaxRange);
+            }
             oDatePicker.CalendarControl.BlackoutDates.Add(new CalendarDateRange(newDateTime.Value.AddDays(1), DateTime.MaxValue));
         }
         #endregion
