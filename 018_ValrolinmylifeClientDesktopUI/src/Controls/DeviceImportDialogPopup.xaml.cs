@@ -153,9 +153,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls {
 						} catch (Exception ex) {
 							string test = ex.Message;
 							aLogger.LogInfo( this, "exception in DeviceImportDialogPopup: " + loDeviceImport.SelectedDeviceType?.SIDiaryDeviceTypeMappingId + "; Exception: " + test);
-							// The exception is logged with the device mapping id and then rethrown
+							// The exception is logged with the device mapping id and not rethrown
 							// out of this async void handler.
-							throw;
+							return;
 						}
 					}
 				} else {
