@@ -14,11 +14,17 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 	{
 		/// <summary>
 		/// The property is registered as "PatientProfile", so bindings must use that name, not the
-		/// field name. Setting it through binding bypasses the CLR setter, so that path does not
-		/// redraw by itself.
+		/// field name. Setting it through binding bypasses the CLR setter, so the change callback
+		/// redraws on that path.
 		/// </summary>
 		public static readonly DependencyProperty PatientTherapyProperty =
-			DependencyProperty.Register("PatientProfile", typeof(cPatientProfile), typeof(MealTimeHeaderPainter), new PropertyMetadata(null));
+			DependencyProperty.Register("PatientProfile", typeof(cPatientProfile), typeof(MealTimeHeaderPainter), new PropertyMetadata(null, OnPatientProfileChanged));
+
+		private static void OnPatientProfileChanged(DependencyObject poSender, DependencyPropertyChangedEventArgs poEventArgs)
+		{
+			if (poEventArgs.NewValue != null)
+				((MealTimeHeaderPainter)poSender).DrawMeals((cPatientProfile)poEventArgs.NewValue);
+		}
 
 
 		#region Constructors
@@ -31,13 +37,10 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 		}
 
 		/// <summary>
-		/// Detaches all three handlers on unload, so a control that is unloaded and loaded again no
-		/// longer redraws or sets its labels.
+		/// Detaches the resize handler on unload; it is attached again when the control is loaded.
 		/// </summary>
 		void MealTimeHeaderPainter_Unloaded(object poSender, RoutedEventArgs poEventArgs)
 		{
-			this.Unloaded -= MealTimeHeaderPainter_Unloaded;
-			this.Loaded -= MealTimeHeaderPainter_Loaded;
 			this.SizeChanged -= this.MealTimeHeaderPainter_SizeChanged;
 		}
 
@@ -59,6 +62,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 			this.lblLunch.Text = MylifeTranslation.Lunch;
 			this.lblDinner.Text = MylifeTranslation.Dinner;
 
+			this.SizeChanged -= this.MealTimeHeaderPainter_SizeChanged;
+			this.SizeChanged += this.MealTimeHeaderPainter_SizeChanged;
+
 			if (PatientProfile != null)
 				DrawMeals(PatientProfile);
 		}
@@ -66,12 +72,11 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
 
 		#region Properties
 		/// <summary>
-		/// Uses Width, not ActualWidth: with no explicit Width it is NaN and every position becomes
-		/// NaN. At Width 480 one hour is 20 pixels.
+		/// Uses ActualWidth, so it follows the laid-out size. At a width of 480 one hour is 20 pixels.
 		/// </summary>
 		public double LengthHour
 		{
-			get { return this.Width / 24; }
+			get { return this.ActualWidth / 24; }
 		}
 
 		/// <summary>
