@@ -41,6 +41,7 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
         private eImportState meCurrentImportState;
         private cDeviceUpload moCurrentDeviceDataSet;
         private cDeviceImporter moDeviceImporter;
+        private bool mbDeviceImporterDisposed;
         private IPatientService moPatientService;
         private IAuditLogService moAuditLogService;
         private iMessageService moMessageService;
@@ -167,6 +168,7 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
                 mbIsImporting = true;
                 this.CurrentImportState = eImportState.Importing;
                 moDeviceImporter = null;
+                mbDeviceImporterDisposed = false;
             }
 
             try
@@ -242,6 +244,7 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
                         if (this.moDeviceImporter != null)
                         {
                             this.moDeviceImporter.Dispose();
+                            this.mbDeviceImporterDisposed = true;
                         }
                     }
                 }
@@ -345,7 +348,10 @@ namespace Valrolin.mylife.Client.DesktopUI.DeviceImport
         {
             lock (moImportLock)
             {
-                this.moDeviceImporter.StopImportProcedure();
+                if (this.moDeviceImporter != null && !this.mbDeviceImporterDisposed)
+                {
+                    this.moDeviceImporter.StopImportProcedure();
+                }
             }
         }
 
