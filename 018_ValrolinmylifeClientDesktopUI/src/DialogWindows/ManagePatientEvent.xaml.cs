@@ -101,12 +101,15 @@ public partial class ManagePatientEvent
     }
 
     /// <summary>
-    /// The date picker must already hold a value here, since SelectedDate.Value throws when it is
-    /// empty.
+    /// When the date picker holds no value, the out-of-range warning is hidden.
     /// </summary>
     private void CheckPickedDate()
     {
-        var picked = DatePickerControl.SelectedDate.Value;
+        if (DatePickerControl.SelectedDate is not DateTime picked)
+        {
+            OutOfRangeTextBlock.Visibility = Visibility.Hidden;
+            return;
+        }
         // Both bounds are inclusive and compared with time of day. A pick equal to TimeRangeTo is
         // still in range.
         if (picked < TimeRangeFrom || picked > TimeRangeTo)
