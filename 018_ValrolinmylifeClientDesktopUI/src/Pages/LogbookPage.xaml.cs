@@ -204,11 +204,14 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
         {
             var loChronological = (ChronologicalView)sender;
 
+            loChronological.EventManipulatedEvent -= LoChronological_EventManipulatedEvent;
             loChronological.EventManipulatedEvent += LoChronological_EventManipulatedEvent;
+            loChronological.EditEventEvent -= LoChronological_EditEventEvent;
             loChronological.EditEventEvent += LoChronological_EditEventEvent;
 
             // Closing the host window is where the messenger registration made in the constructor
             // is released.
+            Window.GetWindow(this).Closing -= Close_LogbookPage;
             Window.GetWindow(this).Closing += Close_LogbookPage;
         }
 
