@@ -133,13 +133,13 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
                     // patient; the NullPatient placeholder does not count.
                     if (poViewPage.PatientService?.GetActivePatient() is { } patient && patient != poViewPage.PatientService.NullPatient && !this.mbWasChartCreated)
                     { 
-                        this.CreateChart(this.moChart);
+                        this.CreateChart(this.moChart ?? this.moChartControl?.Chart as cMylifeChart);
                         this.moChart = null;
                     }
 
                     // Without an active patient before the first data change, moChartControl is
-                    // still null and this line throws.
-                    if (this.moChartControl.Chart is cMylifeChart chart)
+                    // still null and the data is not applied.
+                    if (this.moChartControl?.Chart is cMylifeChart chart)
                     {
                         chart.ChartData = poArgs.New;
                         ((cMylifeChart) this.moChartControl.Chart).ChartData = poArgs.New;
