@@ -199,10 +199,10 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
                                         }
                                         else
                                         {
-                                            // Also rebuilds when the current chart is already an
-                                            // AGP chart, so the AGP view is recreated for fresh
-                                            // data.
-                                            if (loChart is cStandardDayChart || loChart is cAgpReportChart)
+                                            // Swaps a standard-day or modal-day chart back to the
+                                            // AGP view; an existing AGP chart is only refreshed
+                                            // with the new data.
+                                            if (loChart is cStandardDayChart || loChart is cModalViewChart)
                                             {
                                                 loChart = new cAgpReportChart();
                                                 lbChartChanged = true;
