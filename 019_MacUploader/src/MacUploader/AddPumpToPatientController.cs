@@ -39,6 +39,9 @@ namespace MacUploader
         [Outlet]
         NSTextField lblNotificationText { get; set; }
 
+        // Set when the registration itself threw and its failure dialog was already shown.
+        private bool mbDeviceRegistrationFailed;
+
         public AddPumpToPatientController(IntPtr handle) : base(handle)
         {
         }
@@ -115,6 +118,7 @@ namespace MacUploader
         public async Task<bool> addNewDeviceToWs()
         {
             Util.WriteToFile("addNewDeviceToWs");
+            mbDeviceRegistrationFailed = false;
 
             try
             {
@@ -126,6 +130,7 @@ namespace MacUploader
             catch (Exception ex)
             {
                 Util.WriteToFile("addNewDeviceToWs  " + ex.StackTrace);
+                mbDeviceRegistrationFailed = true;
 
                 InvokeOnMainThread(() =>
                 {
@@ -163,20 +168,16 @@ namespace MacUploader
         [Action("cmdAddDeviceToPatientAction:")]
         void cmdAddDeviceToPatientAction(NSObject sender)
         {
-            // Not awaited; the registration below starts at once and may run before the progress
-            // sheet is shown.
-            var loWork = Task.Run(async () =>
+            // The progress sheet is shown before the registration below starts.
+            InvokeOnMainThread(() =>
             {
-                InvokeOnMainThread(() =>
-                {
 
-                    PresentViewControllerAsSheet(Storyboard.InstantiateControllerWithIdentifier("ProgressDialog") as ProgressDialogController);
+                PresentViewControllerAsSheet(Storyboard.InstantiateControllerWithIdentifier("ProgressDialog") as ProgressDialogController);
 
 
-                    ProgressDialogController.Instance.setDiaText(MylifeTranslation.AssignDeviceToPatien + " ...");
+                ProgressDialogController.Instance.setDiaText(MylifeTranslation.AssignDeviceToPatien + " ...");
 
 
-                });
             });
 
             var loAddDeviceToWs = Task.Run(async () => { 
@@ -338,8 +339,11 @@ namespace MacUploader
 
                     Dismiss();
                   
-                    ProgressDialogController.Instance.Dismiss();
-                    cDialog.ShowDialog(MylifeTranslation.DeviceNotMappedMac);
+                    if (!mbDeviceRegistrationFailed)
+                    {
+                        ProgressDialogController.Instance.Dismiss();
+                        cDialog.ShowDialog(MylifeTranslation.DeviceNotMappedMac);
+                    }
 
                 });
             });
