@@ -363,7 +363,19 @@ namespace MacUploader
                 }
                 catch (Exception loEx)
 
-                { Console.WriteLine(loEx.Message); }
+                {
+                    Util.WriteToFile("PatientChooserController" + loEx.StackTrace + "Message = " + loEx.Message);
+                    Console.WriteLine(loEx.Message);
+
+                    InvokeOnMainThread(() =>
+                    {
+
+                        ProgressDialogController.Instance.Dismiss();
+                        SetEnabledImportButton(true);
+                        cDialog.ShowDialog(MylifeTranslation.SyncFailedMac + Environment.NewLine + "(" + loEx.Message + ")");
+
+                    });
+                }
 
             });
 
