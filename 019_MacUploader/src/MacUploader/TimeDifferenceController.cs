@@ -58,9 +58,9 @@ namespace MacUploader
 		partial void cmdImportAction(NSObject sender)
 		{
 			// The progress sheet is presented from one task and the patient list is loaded in
-			// another, so the two run independently; Dismiss below assumes
-			// ProgressDialogController.Instance is already set.
-			System.Threading.Tasks.Task.Run(async () =>
+			// another, which waits for the first so that
+			// ProgressDialogController.Instance is already set when Dismiss below runs.
+			var loProgressTask = System.Threading.Tasks.Task.Run(async () =>
 			{
 				InvokeOnMainThread(() =>
 				{
@@ -72,6 +72,7 @@ namespace MacUploader
 
 			System.Threading.Tasks.Task.Run(async () =>
 			{
+				await loProgressTask;
 				if (await cUIPatientService.Instance.UpdatePatientList())
 				{
 					InvokeOnMainThread(() =>
