@@ -210,10 +210,13 @@ namespace MacUploader
 				}
 				finally
 				{
-					// This runs off the main thread after the handlers above have queued their own
+					// This runs on the main thread after the handlers above have run their own
 					// restore on the main thread.
-					btnImportQuarovoPumpOnly.Enabled = true;
-					cmdQuarovoPumpImport.Transparent = true;
+					InvokeOnMainThread(() =>
+					{
+						btnImportQuarovoPumpOnly.Enabled = true;
+						cmdQuarovoPumpImport.Transparent = true;
+					});
 				}
 			});
 		}
@@ -420,9 +423,19 @@ namespace MacUploader
 						cDialog.ShowDialog(MylifeTranslation.SyncFailedMac + " " + ex.Message);
 						cmdUnioImport.Transparent = true;
 					});
-					// Exceptions other than cUnioException and cServerException are not caught, so
-					// the progress sheet stays open and the button stays dimmed.
+					// Exceptions other than cUnioException and cServerException are handled by the
+					// general catch below.
 					Console.WriteLine("Unio Exception = " + ex.Message);
+				}
+				catch (Exception ex)
+				{
+					Util.WriteToFile("ViewController cmdUnioImportAction " + ex.StackTrace + "Message = " + ex.Message);
+					InvokeOnMainThread(() =>
+					{
+						ProgressDialogController.Instance.Dismiss();
+						Console.WriteLine("Unio Exception = " + ex.Message);
+						cmdUnioImport.Transparent = true;
+					});
 				}
 				finally
 				{
