@@ -67,13 +67,14 @@ namespace MacUploader
             using (var lpObj2Enum = poObj2.GetEnumerator())
             {
                 // Advances both enumerators in step; the first mismatch ends the compare.
-                while (lpObj1Enum.MoveNext() && lpObj2Enum.MoveNext())
+                bool lbHas1, lbHas2;
+                while ((lbHas1 = lpObj1Enum.MoveNext()) & (lbHas2 = lpObj2Enum.MoveNext()))
                 {
                     if (!poComparer(lpObj1Enum.Current, lpObj2Enum.Current))
                         return false;
                 }
                 // Return false if collections are not of the same length.
-                if (lpObj1Enum.MoveNext() || lpObj2Enum.MoveNext())
+                if (lbHas1 || lbHas2)
                     return false;
             }
 
