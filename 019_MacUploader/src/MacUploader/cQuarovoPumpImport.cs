@@ -399,9 +399,9 @@ namespace MacUploader
 
             int index = Array.IndexOf(buffer, (byte)0);
 
-            // This assigns versNr, the same field the master version handler fills. After both
-            // reads, versNr holds whichever reply arrived last.
-            versNr = Encoding.ASCII.GetString(buffer, 0, index);
+            // The supervisor version text is kept apart from versNr, which holds the master
+            // version.
+            string versNrSupervisor = Encoding.ASCII.GetString(buffer, 0, index);
             Console.WriteLine("ReadSupervisorSoftwareVersionCallback: " + Encoding.Default.GetString(buffer) + "\n");
             readSupervisorSoftwareVersionCallbackValue = value;
         }
@@ -732,7 +732,7 @@ namespace MacUploader
                 if (getKeyRequired() == true)
                     return false;
 
-                return true;
+                return isEncrypted;
 
             }
             catch (Exception ex)
@@ -1020,8 +1020,12 @@ namespace MacUploader
             getSystemTimeCallbackValue = -1;
             getSystemTime(getSystemTimeCallback, readValueRspCallback);
 
-            // This blocks until the time callback fires, with no timeout of its own.
-            moManualReset.Wait();
+            // This blocks until the time callback fires, or until about 3 seconds pass.
+            if (!moManualReset.Wait(3000))
+            {
+                disconnectAndClose(true);
+                throw new cPumpException(cPumpException.ErrorSubject.GET_SYSTEM_TIME);
+            }
 
             moSystemTime = DateTime.Now;
 
