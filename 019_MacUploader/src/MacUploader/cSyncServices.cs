@@ -221,10 +221,21 @@ namespace MacUploader
             var ltWebServive = new UserLocationServiceClient(GetDefaultBinding(), ltEndpoint);
             ltWebServive.UserExistsCompleted += delegate(object poSender, UserExistsCompletedEventArgs poArgumentes)
             {
-                // Result is read without checking Error or Cancelled. A failed call makes the
-                // Result property throw inside the handler, so the task is never completed.
-                // Callers then rely on the exception being caught in InitializeServerURL.
-                ltTaskSource.SetResult(poArgumentes.Result);
+                // A failed or cancelled call completes the task accordingly, so the exception is
+                // caught in InitializeServerURL.
+                if (poArgumentes.Error != null)
+                {
+                    ltTaskSource.SetException(poArgumentes.Error);
+                    Util.WriteToFile(" UserExistsAsync " + poArgumentes.Error);
+                }
+                else if (poArgumentes.Cancelled)
+                {
+                    ltTaskSource.SetCanceled();
+                }
+                else
+                {
+                    ltTaskSource.SetResult(poArgumentes.Result);
+                }
             };
             ltWebServive.UserExistsAsync(ptUserLogin);
 
