@@ -157,6 +157,21 @@ namespace Valrolin.mylife.Data.Desktop.Tests
             return loId;
         }
 
+        /// <summary>
+        /// The data uploader asks for a patient by its online id and gets the cloud's copy under the
+        /// local id.
+        /// </summary>
+        [Fact]
+        public void DataUploaderGetsTheCloudPatientByItsOnlineId()
+        {
+            var loA = NewClient("a");
+            var loId = UploadPatient(loA, out var loOnlineId);
+
+            var loPatient = loA.Online.GetPatientForDataUploader(loId, new cAuthData(), loOnlineId);
+
+            Assert.Equal(("Anna", loId, loOnlineId), (loPatient.FirstName, loPatient.Id, loPatient.OnlineId));
+        }
+
         private static Dictionary<string, string> FilesOf(string ptDir)
         {
             return Directory.GetFiles(ptDir).ToDictionary(Path.GetFileName, f => Convert.ToBase64String(File.ReadAllBytes(f)));
