@@ -324,13 +324,14 @@ namespace Valrolin.mylife.WebService.Data.Controller
             {
                 try
                 {
-                    // Errors are logged and not rethrown; the caller gets no signal that the
+                    // Errors are logged and rethrown, so the caller can tell whether the
                     // delete failed.
                     patientUserMapAdapter.DeleteByPatientAndUser(poPatientId.ToString(), poUserId.ToString());
                 }
                 catch (Exception ex)
                 {
                     aLogger.LogException(typeof(cPatientController), ex, "");
+                    throw;
                 }
             }
         }
