@@ -42,6 +42,7 @@ namespace Valrolin.mylife.Data.Entities
                 poDeviceUpload1.DeviceTypeId == poDeviceUpload2.DeviceTypeId &&
                 cOmnipodSettingsDTO.ObjectsAreEqual(poDeviceUpload1.OmnipodSettings, poDeviceUpload2.OmnipodSettings) &&
                 cYpsopumpSettingsDTO.ObjectsAreEqual(poDeviceUpload1.YpsopumpSettings11, poDeviceUpload2.YpsopumpSettings11) &&
+                cYpsopumpSettingsDTO.ObjectsAreEqual(poDeviceUpload1.YpsopumpSettings15, poDeviceUpload2.YpsopumpSettings15) &&
                 cYpsopumpSettingsDTO151.ObjectsAreEqual(poDeviceUpload1.YpsopumpSettings151, poDeviceUpload2.YpsopumpSettings151) &&
                 poDeviceUpload1.TimeDeltaInSeconds == poDeviceUpload2.TimeDeltaInSeconds &&
                 poDeviceUpload1.Version == poDeviceUpload2.Version &&
