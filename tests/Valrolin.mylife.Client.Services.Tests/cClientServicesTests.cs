@@ -82,6 +82,60 @@ namespace Valrolin.mylife.Client.Services.Tests
             Assert.Equal(25.0m, loResult.HypoBgPercentage);
         }
 
+        private static cStatisticsResult Calculate(decimal[] paMgDl, int piDays, eStatisticsValue peOption)
+        {
+            var loDateTimeService = new cDateTimeService(new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24)), SystemClock.Instance);
+            var ldtFrom = new LocalDate(2024, 3, 4);
+            // One reading a day at 08:00, the first on the first day.
+            var laEvents = paMgDl.Select((ldValue, liDay) => new cEventBg
+            {
+                EventTypeId = 1,
+                Value = sBloodGlucose.FromMgDl(ldValue),
+                EventDateTime = loDateTimeService.AtStartOfTheDay(ldtFrom.PlusDays(liDay)).Plus(Duration.FromHours(8))
+            }).ToArray<cEvent>();
+            var loOptions = new cStatisticsCalculationOptions
+            {
+                InclusiveLower = ldtFrom,
+                InclusiveUpper = ldtFrom.PlusDays(piDays - 1),
+                PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL,
+                DateTimeService = loDateTimeService,
+                Formatting = new cDefaultFormattingService(new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24))),
+                PatientProfile = new cPatientProfile()
+            };
+            loOptions.SetOption(peOption);
+
+            var loCalculator = new cStatisticsCalculator();
+            loCalculator.Process(laEvents, loOptions, loDateTimeService, loOptions.InclusiveLower, loOptions.InclusiveUpper, false);
+            return loCalculator.Result;
+        }
+
+        [Fact]
+        public void StatisticsCalculator_DistributionGivesTheLowestAndHighestReading()
+        {
+            var loResult = Calculate(new[] { 120m, 65m, 210m }, 7, eStatisticsValue.BgDistribution);
+
+            Assert.Equal(65m, loResult.BgDistribution.LowestReading.AsMgDl);
+            Assert.Equal(210m, loResult.BgDistribution.HighestReading.AsMgDl);
+        }
+
+        [Fact]
+        public void StatisticsCalculator_QuartileAtAWholePositionIsTheMeanOfTheTwoNeighbours()
+        {
+            // 28 readings 1..28 at 08:00: the lower quartile sits at position 7, the upper one at 21.
+            var loResult = Calculate(Enumerable.Range(1, 28).Select(i => (decimal)i).ToArray(), 28, eStatisticsValue.Quartile);
+
+            Assert.Equal(7.5m, loResult.Quartile025PerHour.Single(x => x.Hour == 8).Value);
+            Assert.Equal(14.5m, loResult.Quartile05PerHour.Single(x => x.Hour == 8).Value);
+            Assert.Equal(21.5m, loResult.Quartile075PerHour.Single(x => x.Hour == 8).Value);
+        }
+
+        [Fact]
+        public void StatisticsCalculator_EstimatesNoHbA1cWithoutReadings()
+        {
+            Assert.Equal(0m, Calculate(new decimal[0], 7, eStatisticsValue.HbA1c).HbA1c);
+            Assert.Equal(7.0m, Calculate(new[] { 154m }, 7, eStatisticsValue.HbA1c).HbA1c);
+        }
+
         [Theory]
         // Stored glucose 1, 2, 27; total daily insulin 3; insulin: temporary basal 4, bolus 5, 6, 7, basal rate 17, basal 22;
         // food 8; exercise 9.
@@ -118,6 +172,31 @@ namespace Valrolin.mylife.Client.Services.Tests
 
             Assert.Equal(9.99m, Math.Round(loFormatting.GetBloodGlucoseInPreferredUnits(sBloodGlucose.FromMgDl(180)), 2));
             Assert.StartsWith("1:05", loFormatting.GetFormattedTime(new LocalTime(13, 5)));
+        }
+
+        [Fact]
+        public void FormattingService_ShowsADayOrMoreAsHoursAndTheEndOfDayAsMidnight()
+        {
+            var loContext = new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24));
+            var loFormatting = new cDefaultFormattingService(loContext);
+
+            Assert.Equal("02:15", loFormatting.GetMinutesInHoursAndMinutes(135));
+            Assert.Equal("25:30", loFormatting.GetMinutesInHoursAndMinutes(1530));
+            Assert.Equal("24:00", loFormatting.Get24H());
+
+            loContext.UpdateUserPreferencesTo(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.AmPm));
+
+            Assert.Equal("12:00 AM", loFormatting.Get24H());
+        }
+
+        [Fact]
+        public void Startup_TaskLineKeepsAHashInTheUserDataPaths()
+        {
+            var loTask = new cTask { TaskId = "id", TaskName = "ChangeTheUserDataPath", UserDataPath = @"C:\Data\C#", UserDataPathNew = @"C:\Data\F#\new", IsFinished = "False" };
+
+            cTask loRead = cTaskManager.ConvertTextToTask(cTaskManager.ConvertTasktoText(loTask));
+
+            Assert.Equal((loTask.TaskName, loTask.UserDataPath, loTask.UserDataPathNew, "False"), (loRead.TaskName, loRead.UserDataPath, loRead.UserDataPathNew, loRead.IsFinished));
         }
 
         [Fact]
