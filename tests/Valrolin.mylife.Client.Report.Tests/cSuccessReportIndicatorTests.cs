@@ -100,6 +100,15 @@ namespace Valrolin.mylife.Client.Report.Tests
         }
 
         [Fact]
+        public void StandardDeviation_WithOneReadingIsNotAssessed()
+        {
+            var loResult = new cStandardDeviation().CalculateIndicator(Options(new List<cEventBg> { Bg(100) }, new List<cEventBg> { Bg(100), Bg(200) }), CultureInfo.InvariantCulture, moTexts);
+
+            Assert.False(loResult.FlagAssessmentSuccessful);
+            Assert.Equal(eDiabetesIndicatorChange.Unknown, loResult.IndicatorChange);
+        }
+
+        [Fact]
         public void AvgHypos_CountsReadingsBelowTheHypoLimitPerThirtyDays()
         {
             // 6 readings below 70 over 90 days give 2.0 a month (Good); 70 itself is no hypo.
