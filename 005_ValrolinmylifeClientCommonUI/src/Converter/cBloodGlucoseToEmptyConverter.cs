@@ -33,7 +33,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 if (lBloodGlucoseUnit != eBloodGlucoseUnit.Undefined)
                 {
                     string lsFormatString;
-                    if (poParameter != null && poParameter is String)
+                    if (poParameter is String && ((String)poParameter).Length > 0)
                     {
                         lsFormatString = (string)poParameter;
                     }
