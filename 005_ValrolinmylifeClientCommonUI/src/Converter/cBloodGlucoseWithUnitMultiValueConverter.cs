@@ -31,7 +31,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                     string lsFormatString;
 
                     // A string parameter replaces the default format and must use placeholder {0}.
-                    if (poParameter != null && poParameter is String)
+                    if (poParameter is String && ((String)poParameter).Length > 0)
                     {
                         lsFormatString = (string)poParameter;
                     }
