@@ -356,7 +356,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             // The cache gets the passed therapy while the active patient gets the one returned by
             // storage, so the two may differ.
             this.mdicPatientPresenterCache[poPatientTherapy.PatientId].Patient.PatientTherapy = poPatientTherapy;
-            if (moActivePatient.Patient.Id == poPatientTherapy.PatientId)
+            if (moActivePatient != null && moActivePatient.Patient.Id == poPatientTherapy.PatientId)
             {
                 moActivePatient.Patient.PatientTherapy = loUpdatedTher;
                 if (PatientDataChanged != null)
@@ -376,7 +376,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             mdicPatientPresenterCache[poProfile.PatientId].Patient.PatientProfile = poProfile;
             // Matching uses the id from the returned profile, while the cache is keyed by the id
             // of the passed one.
-            if (loUpdatedProfile.PatientId == moActivePatient.Patient.Id)
+            if (moActivePatient != null && loUpdatedProfile.PatientId == moActivePatient.Patient.Id)
             {
                 moActivePatient.Patient.PatientProfile = poProfile;
                 if (PatientDataChanged != null)
