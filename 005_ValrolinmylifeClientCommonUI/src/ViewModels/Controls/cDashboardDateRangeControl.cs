@@ -224,11 +224,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             // clamp.
             this.PeriodStartDate = this.PeriodStartDate.Plus(this.GetSelectedPeriod());
             this.EnsureEndDateNotGreaterThanNow();
+            this.NotifyDateRangeChange(eDatePickerProperty.Range);
         }
 
         private void SubtractPeriodAction()
         {
             this.PeriodStartDate = this.mdtPeriodStartDate.Minus(this.GetSelectedPeriod());
+            this.NotifyDateRangeChange(eDatePickerProperty.Range);
         }
 
         private void ChangeEndDateToCurrentDateAction()
