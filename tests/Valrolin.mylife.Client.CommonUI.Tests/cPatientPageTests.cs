@@ -55,6 +55,24 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
         }
 
         [Fact]
+        public void SavingTheTherapyKeepsTheDeviceItsListDoesNotShow()
+        {
+            cPatient loPatient = AddPatientWithEvents();
+            var loDevices = moContainer.Resolve<iDeviceService>();
+            // Devices of type 2 are left out of the therapy view's device list.
+            cDevice loUnlisted = loDevices.AddDevice(new cDevice { DeviceId = Guid.NewGuid(), DeviceTypeId = 2, SerialNumber = "1234" }, loPatient.Id);
+            loPatient.Devices = loDevices.GetPatientDevices(loPatient.Id).ToList();
+            moContainer.Resolve<iUIPatientService>().SelectPatientByID(loPatient.Id);
+            var loTherapy = new cEditPatientTherapyControl(moContainer.Resolve<cLanguageService>(), loPatient, moContainer.Resolve<cDateTimeService>(), loDevices.GetDeviceTypes(),
+                moContainer.Resolve<IAuditLogService>(), moMessages.Object, moContainer.Resolve<iUIPatientService>(), loDevices, moContainer.Resolve<iFormatting>(), null, null, null);
+
+            loTherapy.DiagnosisDate = new DateTime(2020, 3, 5);
+            loTherapy.SaveCommand.Execute(null);
+
+            Assert.Equal(loUnlisted.DeviceId, Assert.Single(loDevices.GetPatientDevices(loPatient.Id)).DeviceId);
+        }
+
+        [Fact]
         public void InviteOnThePatientListInvitesTheChosenPatient()
         {
             moPreferences.AdministrationEnabled = true;
