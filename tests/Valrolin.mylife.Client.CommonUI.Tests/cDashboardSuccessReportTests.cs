@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Autofac;
 using NodaTime;
@@ -46,6 +47,25 @@ namespace Valrolin.mylife.Client.CommonUI.Tests
             Assert.Equal(new[] { eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.NoChange, eDiabetesIndicatorChange.Improved, eDiabetesIndicatorChange.Improved },
                 loReport.DiabetesIndicators.Select(loI => loI.IndicatorChange).ToArray());
             Assert.Equal(string.Format(MylifeTranslationDesigner.GetString("AvgNumberHyposTrendImproved"), 4.3m, 2.1m), loReport.DiabetesIndicators[1].ChangeSummary);
+        }
+
+        [Theory]
+        [InlineData(0, 0, 0)]
+        [InlineData(23, 59, 59)]
+        public void TrendReportCountsHyposPerMonthOverTheWholeRange(int piHour, int piMinute, int piSecond)
+        {
+            cPatient loPatient = moContainer.Resolve<IPatientService>().AddPatient(new cPatient { Id = Guid.NewGuid(), FirstName = "Anna", LastName = "Muster" });
+            moContainer.Resolve<iUIPatientService>().SelectPatientByID(loPatient.Id);
+            var loReport = new cDashboardPatientTrendReport(moContainer.Resolve<cLanguageService>(), moContainer.Resolve<iUIPatientService>(), moContainer.Resolve<iEventService>(),
+                moContainer.Resolve<iUIDateSelectionService>(), moContainer.Resolve<cDateTimeService>(), null, moContainer.Resolve<IExecutionContext>());
+            Func<int[], List<cEventBg>> loReadings = paMgDl => paMgDl.Select(liMgDl => new cEventBg { Value = sBloodGlucose.FromMgDl(liMgDl) }).ToList();
+
+            // 1 to 14 March, both days included (the date service ends a range at 23:59:59): one hypo now, two before.
+            loReport.UpdateTrendData(new SelectedDateServiceModel { DateFrom = new DateTime(2024, 3, 1), DateTo = new DateTime(2024, 3, 14, piHour, piMinute, piSecond) },
+                new List<List<cEventBg>> { loReadings(new[] { 60, 100, 150, 190 }), loReadings(new[] { 50, 65, 200, 245 }) });
+
+            // 2 and 1 in 14 days give 4.3 and 2.1 a month.
+            Assert.Contains(string.Format(MylifeTranslationDesigner.GetString("AvgNumberHyposTrendImproved"), 4.3m, 2.1m), loReport.DiabetesIndicators.Select(loI => loI.ChangeSummary));
         }
     }
 }
