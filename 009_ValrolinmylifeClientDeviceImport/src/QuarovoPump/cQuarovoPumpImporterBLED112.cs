@@ -63,8 +63,10 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
             var loTask = KeepAliveAsync(loKeepAliveCanceller.Token);
             if (!EnsureCurrentPatientOwnsConnectedDevice(DeviceSerialNumber, GetDeviceType().DeviceTypeId, null))
             {
-                // When ownership is refused, the keep-alive is not cancelled or awaited here
-                // before returning false.
+                // When ownership is refused, the keep-alive is cancelled and awaited before the
+                // readout stops, so it makes no native calls after the connection is closed.
+                loKeepAliveCanceller.Cancel();
+                await loTask;
                 StopDeviceReadout();
                 return false;
             }
