@@ -345,7 +345,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
 		private bool ChangeBasalProgramEntry(cQuarovoPumpImportEntry poEntry, string ptProgramName)
 		{
-			// Value1 is the program hour and Value2 the new units per hour.
+			// Value1 is the program hour and Value3 the new units per hour (Value2 is the old one).
 			var liHourProgram = (int) poEntry.Value1;
 
 			foreach (var loBasalProgramEntry in moQuarovoPumpBasalRateState
@@ -355,7 +355,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 				.Where(x => x.loEntry.Time.Hour == liHourProgram)
 				.Select(x => x.loEntry))
 			{
-				loBasalProgramEntry.UnitsPerHour = poEntry.Value2;
+				loBasalProgramEntry.UnitsPerHour = poEntry.Value3;
 			}
 
 			var loTimestamp = poEntry.EventDateTime;
