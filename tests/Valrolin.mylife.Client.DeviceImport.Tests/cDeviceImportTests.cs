@@ -245,5 +245,31 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             Assert.Equal(new[] { new LocalDateTime(2024, 4, 30, 7, 15), new LocalDateTime(2024, 4, 30, 12, 40) },
                 laBg.Select(e => e.EventDateTime.InZone(loZone).LocalDateTime));
         }
+
+        [Fact]
+        public async Task MeterImport_StoppedBeforeTheReadoutStarts_EndsWithoutError()
+        {
+            var loImporter = await new cOtherDeviceImporterFactory(moApplication.Object, moContainer.Resolve<IExecutionContext>(), moContainer.Resolve<iEventService>(), null)
+                .GetDeviceImporter(moPatientId, moContainer.Resolve<iDeviceService>(), moContainer.Resolve<cDateTimeService>(),
+                new cGenericTypeCollection<cEventType>(moContainer.Resolve<cManufacturerEventTypes>().GetManufacturerEventTypes()),
+                moContainer.Resolve<cEventFactory>(), moContainer.Resolve<iFormatting>(), OnUserAction, e => moMessages.Add(e.Content),
+                moContainer.Resolve<IPatientService>(), moContainer.Resolve<IAuditLogService>());
+
+            // The waiting screen's cancel, pressed before the readout has begun.
+            loImporter.StopImportProcedure();
+            loImporter.Dispose();
+        }
+
+        [Fact]
+        public void PumpImport_CartridgeChangeOfAQuarovoPump15_GivesTheSamePrimingAmountOnEveryRead()
+        {
+            var loEntry = new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.CartridgeChange,
+                SystemClock.Instance.GetCurrentInstant(), 250m, 100m, 0m, 1, moContainer.Resolve<cDateTimeService>(), moContainer.Resolve<iFormatting>(),
+                new cGenericTypeCollection<cEventType>(moContainer.Resolve<cManufacturerEventTypes>().GetManufacturerEventTypes()));
+
+            // The entry's value and the processor's manual check each read it.
+            Assert.Equal(Data.TypeConverters.EventValuesCodec.cPrimingEventCodec.Encode(2.5m, 1), loEntry.GetEntryDataValue().InformationFromDevice);
+            Assert.Equal(Data.TypeConverters.EventValuesCodec.cPrimingEventCodec.Encode(2.5m, 1), loEntry.GetEntryDataValue().InformationFromDevice);
+        }
     }
 }
