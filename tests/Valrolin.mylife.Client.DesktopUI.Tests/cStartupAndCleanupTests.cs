@@ -79,5 +79,18 @@ namespace Valrolin.mylife.Client.DesktopUI.Tests
             Assert.True(File.Exists(ltOther));
             Assert.Equal("", File.ReadAllText(Path.Combine(mtDataPath, "PendingTempFilesForDeletion.txt")));
         }
+
+        [Fact]
+        public void TempFileDeletion_DeletesRegisteredFileWithNonAsciiName()
+        {
+            string ltRegistered = Path.Combine(mtDataPath, "Bericht_J\u00fcrgen_Gr\u00f6\u00dfe.tmp");
+            File.WriteAllText(ltRegistered, "");
+            var loDeletion = new cTempFileDeletion(new cTestApplication { DataPath = mtDataPath });
+            loDeletion.AddFileNameToBeDeleted(ltRegistered);
+
+            loDeletion.DeleteTemporaryFiles();
+
+            Assert.False(File.Exists(ltRegistered));
+        }
     }
 }
