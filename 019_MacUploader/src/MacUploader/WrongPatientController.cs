@@ -167,8 +167,8 @@ namespace MacUploader
 		{
 
 			// The first progress sheet is presented on a separate task so the click handler
-			// returns at once; it is not awaited before the import task starts.
-			Task.Run (async () => {
+			// returns at once; the import task waits for it before it dismisses the sheet.
+			var loProgressTask = Task.Run (async () => {
 				InvokeOnMainThread (delegate {
 					PresentViewControllerAsSheet (Storyboard.InstantiateControllerWithIdentifier ("ProgressDialog") as ProgressDialogController);
 					ProgressDialogController.Instance.setDiaText (MylifeTranslation.ReadingDataFromDevice + " ...");
@@ -177,6 +177,7 @@ namespace MacUploader
 
 
 			Task.Run (async () => {
+				await loProgressTask;
 								
 
 				cQuarovoPumpImport loQuarovoPumpImport = new cQuarovoPumpImport ();
