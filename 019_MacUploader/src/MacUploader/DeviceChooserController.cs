@@ -197,9 +197,9 @@ namespace MacUploader
         {
             SetEnabledImportButton(false);
 
-            // Shows the progress sheet on its own task; it may appear after the connect work below
-            // has started.
-            Task.Run(async () =>
+            // Shows the progress sheet on its own task; the connect work below waits for it, so
+            // the sheet is shown before anything dismisses it.
+            var loProgressTask = Task.Run(async () =>
             {
                 InvokeOnMainThread(delegate
                 {
@@ -213,6 +213,7 @@ namespace MacUploader
 
             Task.Run(async () =>
             {
+                await loProgressTask;
                 cQuarovoPumpImport poQuarovoPumpImport = null;
                 try
                 {
