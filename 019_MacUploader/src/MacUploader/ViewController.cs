@@ -143,7 +143,7 @@ namespace MacUploader
 			// every path below restores them.
 			cmdQuarovoPumpImport.Transparent = false;
 			btnImportQuarovoPumpOnly.Enabled = false;
-			System.Threading.Tasks.Task.Run(() =>
+			var loProgressTask = System.Threading.Tasks.Task.Run(() =>
 			{
 				InvokeOnMainThread(() =>
 				{
@@ -155,6 +155,7 @@ namespace MacUploader
 
 			System.Threading.Tasks.Task.Run(() =>
 			{
+				loProgressTask.Wait();
 				try
 				{
 					var loQuarovoPump = new cQuarovoPumpImport();
@@ -343,7 +344,7 @@ namespace MacUploader
 		partial void cmdUnioImportAction(NSObject sender)
 		{
 			cmdUnioImport.Transparent = false;
-			System.Threading.Tasks.Task.Run(() =>
+			var loProgressTask = System.Threading.Tasks.Task.Run(() =>
 			{
 				InvokeOnMainThread(() =>
 				{
@@ -355,6 +356,7 @@ namespace MacUploader
 
 			System.Threading.Tasks.Task.Run(async () =>
 			{
+				await loProgressTask;
 				cUnioImport loUnioImport = null;
 				try
 				{
