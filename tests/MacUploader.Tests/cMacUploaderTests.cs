@@ -197,6 +197,20 @@ namespace MacUploader.Tests
         }
 
         [Fact]
+        public async Task UserServerLookup_WithTheLocationServiceDown_EndsWithAnError()
+        {
+            var loListener = new TcpListener(IPAddress.Loopback, 0);
+            loListener.Start();
+            string ltDownUrl = "http://localhost:" + ((IPEndPoint)loListener.LocalEndpoint).Port;
+            loListener.Stop();
+
+            var loLookup = cSyncServices.Instance.TryGetUserServerAsync(ltDownUrl, LOGIN, moCloud.RootUrl);
+
+            Assert.Same(loLookup, await Task.WhenAny(loLookup, Task.Delay(60000)));
+            await Assert.ThrowsAnyAsync<Exception>(() => loLookup);
+        }
+
+        [Fact]
         public async Task WrongPassword_ShowsUserNotAuthenticated()
         {
             await Login("wrong");
