@@ -11,6 +11,7 @@ using Valrolin.mylife.Core.Common.Tools;
 using Pages;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using SkiaSharp;
 using global::Svg.Skia;
@@ -153,13 +154,13 @@ internal class cAGPView : aPDFPage
     {
         // The added 9 is the length of viewBox=" so the slice starts at the first value. The chart
         // must carry a viewBox of four space-separated numbers, and the third and fourth are
-        // returned as width and height. For example, "0 0 1200 600" gives (1200, 600). float.Parse
-        // uses the current culture.
+        // returned as width and height. For example, "0 0 1200 600" gives (1200, 600). The numbers
+        // are read with a point as the decimal separator, as SVG writes them.
         var lviewBoxStart = poSvgString.IndexOf("viewBox=\"") + 9;
         var lviewBoxEnd = poSvgString.IndexOf("\"", lviewBoxStart);
         var lsplitArray = poSvgString.Substring(lviewBoxStart, lviewBoxEnd - lviewBoxStart).Split(' ');
-        var lsvgwidth = float.Parse(lsplitArray[2]);
-        var lsvgheight = float.Parse(lsplitArray[3]);
+        var lsvgwidth = float.Parse(lsplitArray[2], CultureInfo.InvariantCulture);
+        var lsvgheight = float.Parse(lsplitArray[3], CultureInfo.InvariantCulture);
         return (lsvgwidth, lsvgheight);
     }
 
