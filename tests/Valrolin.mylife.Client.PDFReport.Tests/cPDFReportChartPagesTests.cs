@@ -114,5 +114,28 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             }
             loReport.OpenedFiles.ForEach(File.Delete);
         }
+
+        [Theory]
+        // The export timed out (null): the AGP page shows the no-data picture.
+        [InlineData(ePDFReportPage.AGPView, null, null, 1)]
+        // A chart group holding two pies: page two drops it once.
+        [InlineData(ePDFReportPage.DistributionView, "y=\"420\"/></g>", "y=\"420\"/></g><g class=\"chart\"><rect id=\"bolus_types_pie1\"/><rect id=\"bolus_types_pie2\"/></g>", 2)]
+        // Days too high to share a page: each one gets its own, the last one too.
+        [InlineData(ePDFReportPage.InsulinDayByDayReport, "height=\"700\"", "height=\"1200\"", 14)]
+        // A day box that cannot be read leaves out the view's pages, not the report.
+        [InlineData(ePDFReportPage.InsulinDayByDayReport, "height=\"700\"", "height=\"700.5\"", 0)]
+        public void ChartPage_WithAnUncommonExport_DrawsItsPages(ePDFReportPage pePage, string ptFind, string ptReplace, int piPages)
+        {
+            // The pump settings page (one page without a pump) keeps the document from being empty.
+            var loData = GetReportData(GetTwoWeeksOfEvents(), pePage, ePDFReportPage.PumpSettings);
+            loData.Pages[0] = new cPDFPageData(pePage, new[] { ptFind == null ? null : loData.Pages[0].ChartImagesAsSvg[0].Replace(ptFind, ptReplace) });
+            var loReport = new cTestReport(loData);
+
+            loReport.Create();
+
+            Assert.Empty(loReport.Exceptions);
+            Assert.Equal(piPages + 1, ReadPageTexts(loReport.OpenedFiles[0]).Count);
+            loReport.OpenedFiles.ForEach(File.Delete);
+        }
     }
 }
