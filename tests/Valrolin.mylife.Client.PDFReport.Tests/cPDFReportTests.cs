@@ -194,6 +194,27 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
         }
 
         [Fact]
+        public void Logbook_CutsAWordTooLongForItsColumnWithoutLosingCharacters()
+        {
+            var loData = GetReportData(GetTwoWeeksOfEvents(), ePDFReportPage.LogbookPage);
+            string ltWord = string.Concat(Enumerable.Repeat("0123456789", 12));
+            loData.AllChronologicalLogbookEvents[0].InformationAsLargeString = ltWord;
+            var loReport = new cTestReport(loData);
+
+            loReport.Create();
+
+            // The word's lines, among the page's other words: the only ones of more than four digits.
+            Assert.Equal(ltWord, string.Concat(ReadPageTexts(loReport.OpenedFiles[0])[0].Split(' ').Where(ltPart => ltPart.Length > 4 && ltPart.All(char.IsDigit))));
+            loReport.OpenedFiles.ForEach(File.Delete);
+        }
+
+        [Fact]
+        public void CsvField_WithQuotes_DoublesThem()
+        {
+            Assert.Equal("\"say \"\"hi\"\"\"", new CSV.aCSVReport(null).GetEscapedString("say \"hi\""));
+        }
+
+        [Fact]
         public void StandardDayChart_TurnsTheGlucoseEventsIntoSeriesPoints()
         {
             var lcolEvents = GetTwoWeeksOfEvents();
