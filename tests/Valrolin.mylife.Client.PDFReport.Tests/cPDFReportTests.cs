@@ -215,6 +215,20 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
         }
 
         [Fact]
+        public void ChartItems_CutAnExtendedBolusRunningPastTheLastDayAtItsEnd()
+        {
+            var loBolus = new cEventExtendedBolus { EventDateTime = moDateTimeService.ConvertToInstant(mdtTo.At(new LocalTime(23, 0))), DurationInMin = 120 };
+
+            var loItems = new Charts.Charts.Helper.cChartItemConverter(moDateTimeService, moFormatting)
+                .GetExtededBolusItems(new List<cEvent> { loBolus }, mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified());
+
+            // The bar ends at 23:59, the label keeps the two hours.
+            var loItem = (Charts.Charts.Models.cBolusSeriesItem)loItems.ItemList.Single();
+            Assert.Equal(59 * 60, loItem.width);
+            Assert.Equal(120 * 60, loItem.durationShownInLabel);
+        }
+
+        [Fact]
         public void StandardDayChart_TurnsTheGlucoseEventsIntoSeriesPoints()
         {
             var lcolEvents = GetTwoWeeksOfEvents();
