@@ -117,7 +117,7 @@ namespace Valrolin.mylife.WebService.Data
             }
 
             // When the token is unknown, the outputs are 0, null and Guid.Empty.
-            piPlatform = (int)default;
+            piPlatform = default;
             ptVersion = default;
             poUserId = Guid.Empty;
             return false;

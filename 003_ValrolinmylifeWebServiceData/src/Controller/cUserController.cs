@@ -511,7 +511,7 @@ namespace Valrolin.mylife.WebService.Data.Controller
         {
             using (T_USERTableAdapter loTabAdapter = new T_USERTableAdapter())
             {
-                loTabAdapter.UpdateUserRole((decimal)piNewUserRole, poUserId.ToString());
+                loTabAdapter.UpdateUserRole(piNewUserRole, poUserId.ToString());
             }
         }
 
@@ -676,7 +676,7 @@ namespace Valrolin.mylife.WebService.Data.Controller
                     return new cUserConfirmation
                     {
                         Action = loConfirm.ACTION,
-                        Id = (decimal)loConfirm.ID,
+                        Id = loConfirm.ID,
                         Token = loConfirm.TOKEN,
                         UserId = Guid.Parse(loConfirm.USER_ID)
                     };
