@@ -8,7 +8,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 {
     /// <summary>
     /// Class for the options provided for calculating statistics.
-    /// See #18799, the statistics module should be options for each 
+    /// The statistics module should be options for each 
     /// member calculation and not calculate all of them at once.
     /// </summary>
     public class cStatisticsCalculationOptions
