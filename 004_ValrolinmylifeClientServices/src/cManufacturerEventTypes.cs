@@ -48,11 +48,11 @@ namespace Valrolin.mylife.Client.Services
 
         public static bool IsBasalRateEventType(int piEventTypeId)
         {
-            return piEventTypeId == 17;
+            return piEventTypeId == mcTypeIdBasalRate;
         }
         public static bool IsBasalEventType(int piEventTypeId)
         {
-            return piEventTypeId == 22;
+            return piEventTypeId == BasalInsulinId;
         }
 
         /// <summary>

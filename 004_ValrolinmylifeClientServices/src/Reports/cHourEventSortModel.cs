@@ -124,12 +124,12 @@ namespace Valrolin.mylife.Client.Services.Reports
                 BasalRateEvents.Add(poEvent);
                 return;
             }
-            else if (poEvent.EventTypeId == 9)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.ExerciseId)
             {
                 ExerciseEvents.Add(poEvent);
                 return;
             }
-            else if (poEvent.EventTypeId == 8)
+            else if (poEvent.EventTypeId == cManufacturerEventTypes.FoodId)
             {
                 CarbohydrateEvents.Add(poEvent);
                 return;

@@ -397,8 +397,8 @@ namespace Valrolin.mylife.Client.Services.Reports
             foreach (cEvent poEvent in paEvents)
             {
                 //Bolus
-                if (poEvent is cEventBolus || poEvent is cEventCombinedBolus || poEvent is cEventExtendedBolus || poEvent.EventTypeId == 17
-                    || poEvent.EventTypeId == 22)
+                if (poEvent is cEventBolus || poEvent is cEventCombinedBolus || poEvent is cEventExtendedBolus || poEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdBasalRate
+                    || poEvent.EventTypeId == cManufacturerEventTypes.BasalInsulinId)
                 {
                     ProcessBolusBasalEvent(poEvent);
                 }
