@@ -40,23 +40,23 @@ namespace Valrolin.mylife.Client.Services.Reports
 
         private decimal GetValue()
         {
-            decimal prResult;
-            prResult = 0;
+            decimal ldResult;
+            ldResult = 0;
             if (moBGEvents != null)
             {
                 // Worked example: an average of 154 gives (154 + 46.7) / 28.7 = 6.99, which rounds
                 // to 7.0. With no readings the average is 0, so the result is 46.7 / 28.7, rounded
                 // to 1.6.
-                prResult = (CalculateAverageGlucose(moBGEvents) + (decimal)46.7) / (decimal)28.7;
+                ldResult = (CalculateAverageGlucose(moBGEvents) + (decimal)46.7) / (decimal)28.7;
             }
-            return decimal.Round(prResult, 1);
+            return decimal.Round(ldResult, 1);
         }
 
         public decimal CalculateAverageGlucose(Dictionary<int, decimal> poEventList)
         {
-            decimal popBGValue = 0;
-            decimal pprAverageGlucose = 0;
-            int plCount = poEventList.Count;
+            decimal ldBGSum = 0;
+            decimal ldAverageGlucose = 0;
+            int liCount = poEventList.Count;
 
             if (poEventList != null)
             {
@@ -64,17 +64,17 @@ namespace Valrolin.mylife.Client.Services.Reports
                 // Computes the sum of all BG Measurements
                 foreach (KeyValuePair<int, decimal> poEvent in poEventList)
                 {
-                    popBGValue += poEvent.Value;
+                    ldBGSum += poEvent.Value;
                 }
 
                 // Computes the average glucose
-                if (plCount != 0)
+                if (liCount != 0)
                 {
-                    pprAverageGlucose = popBGValue / plCount;
+                    ldAverageGlucose = ldBGSum / liCount;
                 }
 
             }
-            return pprAverageGlucose;
+            return ldAverageGlucose;
 
         }
 

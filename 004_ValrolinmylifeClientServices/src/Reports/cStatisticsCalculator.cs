@@ -202,7 +202,7 @@ namespace Valrolin.mylife.Client.Services.Reports
         /// Add missing item to the end of the current day eg an item at midnight of the next day
         /// </summary>
         public cEvent InterpolateToEndOfCurrentDay(DateTime poTo, Dictionary<long, List<cEvent>> pdicEventMap, Boolean pbIsLastDay, DateTime poNext, ref List<cEvent> poAllEventItemsOfNextDay,
-            bool pbPenBsal, List<cEvent> poBasalItemInterpolationList, ref List<cEvent> poBasalEventsNext)
+            bool pbPenBasal, List<cEvent> poBasalItemInterpolationList, ref List<cEvent> poBasalEventsNext)
         {
             cEvent newEvent = null;
             if (!pbIsLastDay)
@@ -212,27 +212,27 @@ namespace Valrolin.mylife.Client.Services.Reports
                 {
                     if (moDateTimeService.InstantToDateTime(maxItem.EventDateTime).Ticks != poNext.Ticks)
                     {
-                        cEvent pdtNext = poBasalEventsNext.FirstOrDefault();
+                        cEvent loNextBasalEvent = poBasalEventsNext.FirstOrDefault();
                         // The loop condition is checked before each step, so the first day
                         // examined is poNext. After that it moves forward one day at a time while
                         // nothing has been found and the day is before poTo. The ref arguments
                         // give the caller the lists of the last day examined.
                         for (DateTime ldtNext = new DateTime(poNext.Year, poNext.Month, poNext.Day);
-                            pdtNext == null && ldtNext.Ticks < poTo.Ticks;
-                            pdtNext = poBasalEventsNext.FirstOrDefault())
+                            loNextBasalEvent == null && ldtNext.Ticks < poTo.Ticks;
+                            loNextBasalEvent = poBasalEventsNext.FirstOrDefault())
                             {
                             ldtNext = ldtNext.AddDays(1);
                             poAllEventItemsOfNextDay = pdicEventMap.ContainsKey(ldtNext.Ticks)
                                 ? pdicEventMap[ldtNext.Ticks]
                                 : new List<cEvent>();
-                            poBasalEventsNext = GetBasalRateEvents(poAllEventItemsOfNextDay, pbPenBsal);
+                            poBasalEventsNext = GetBasalRateEvents(poAllEventItemsOfNextDay, pbPenBasal);
                         }
-                        if (pdtNext != null)
+                        if (loNextBasalEvent != null)
                         {
                             Instant pdtMidnight = moDateTimeService.DateTimeToInstant(poNext);
                             // The copy takes the value of the later entry but is stamped with
                             // poNext's midnight, not the original event's time.
-                            cEvent lEvent = CreateNewMidnightEvent(pdtNext, pdtMidnight);
+                            cEvent lEvent = CreateNewMidnightEvent(loNextBasalEvent, pdtMidnight);
                             poBasalItemInterpolationList.Add(lEvent);
                             newEvent = lEvent;
                         }
