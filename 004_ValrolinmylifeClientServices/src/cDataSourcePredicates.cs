@@ -64,9 +64,7 @@ namespace Valrolin.mylife.Client.Services
 
       public static Predicate<cPatientDTO> FilterPatientsIdsQuery(List<Guid> poPatientIdList)
       {
-         // Each patient is cast to the 1.0 DTO type; any other cPatientDTO subtype throws
-         // InvalidCastException.
-         return loPatient => poPatientIdList.Contains(((Valrolin.mylife.Data.Entities._1_0.cPatientDTO)loPatient).Id);
+         return loPatient => poPatientIdList.Contains(loPatient.Id);
       }
    }
 }

@@ -32,27 +32,27 @@ namespace Valrolin.mylife.Client.Services
       {
          // The event type test comes first, so events outside the requested set skip the glucose
          // and time checks.
-         return poRequestedEventTypes.Contains(((Valrolin.mylife.Data.Entities._1_0.cEventDTO)poEventDto).EventTypeId) &&
+         return poRequestedEventTypes.Contains(poEventDto.EventTypeId) &&
            poEventDto.MatchesFilterExceptDayTime(poFilterSettings, poDateTimeService);
       }
 
       public static bool MatchesFilterAndEventIDs(this cEventDTO poEventDto, cPatientProfile poPatientProfile,
          cFilterSettings poFilterSettings, HashSet<int> poRequestedEventTypes, cDateTimeService poDateTimeService)
       {
-         return poRequestedEventTypes.Contains(((Valrolin.mylife.Data.Entities._1_0.cEventDTO)poEventDto).EventTypeId) &&
+         return poRequestedEventTypes.Contains(poEventDto.EventTypeId) &&
            poEventDto.MatchesFilter(poPatientProfile, poFilterSettings, poDateTimeService);
       }
 
       private static bool MatchesDeviceBloodGlucoseFilter(this cEventDTO poEventDto, cFilterSettings poFilterSettings)
       {
          // Type 1 entries pass only when ShowDeviceGlucoseEntries is set; all other types pass.
-         return ((Valrolin.mylife.Data.Entities._1_0.cEventDTO)poEventDto).EventTypeId != 1 || poFilterSettings.ShowDeviceGlucoseEntries;
+         return poEventDto.EventTypeId != 1 || poFilterSettings.ShowDeviceGlucoseEntries;
       }
 
       private static bool MatchesManualBloodGlucoseFilter(this cEventDTO poEventDto, cFilterSettings poFilterSettings)
       {
          // Type 2 entries pass only when ShowManualGlucoseEntries is set; all other types pass.
-         return ((Valrolin.mylife.Data.Entities._1_0.cEventDTO)poEventDto).EventTypeId != 2 || poFilterSettings.ShowManualGlucoseEntries;
+         return poEventDto.EventTypeId != 2 || poFilterSettings.ShowManualGlucoseEntries;
       }
 
       private static bool MatchesDayTimeFilter(this cEventDTO poEventDto, cPatientProfile poPatientProfile, cFilterSettings poFilterSettings,
@@ -61,7 +61,7 @@ namespace Valrolin.mylife.Client.Services
          // AllDay short-circuits, so the profile's day-time window is consulted only when it is
          // off.
          return poFilterSettings.AllDay || poFilterSettings.TickOfDayFitsProfileSettings(poDateTimeService
-            .TickOfDayInCurrentTimeZoneFor(((Valrolin.mylife.Data.Entities._1_0.cEventDTO)poEventDto).EventDateTime), poPatientProfile);
+            .TickOfDayInCurrentTimeZoneFor(poEventDto.EventDateTime), poPatientProfile);
       }
    }
 }

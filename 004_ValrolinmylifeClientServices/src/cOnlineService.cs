@@ -50,7 +50,7 @@ namespace Valrolin.mylife.Client.Services
             // LocalDateTime. A Utc kind shifts by the machine offset, and an Unspecified kind is
             // treated as UTC. A null stored value yields null, meaning no synchronization is
             // recorded.
-            return loLastLocalSynchronizationDateTime != null ? NodaTime.LocalDateTime.FromDateTime(((DateTime)loLastLocalSynchronizationDateTime).ToLocalTime()) : (NodaTime.LocalDateTime?)null;
+            return loLastLocalSynchronizationDateTime != null ? NodaTime.LocalDateTime.FromDateTime(((DateTime)loLastLocalSynchronizationDateTime).ToLocalTime()) : null;
         }
 
         public cValrolinDistributorDTO[] GetValrolinDistributors(string pCountryName)

@@ -34,25 +34,24 @@ public class cBoluscalcSettingsFactory
         List<cBoluscalcSettingsTargetBG> loTargetBGList = new List<cBoluscalcSettingsTargetBG>();
         List<cBoluscalcSettingsCorrectionFactor> loCorrectionFactorList = new List<cBoluscalcSettingsCorrectionFactor>();
 
-        // The casts to cBoluscalcSettingsDTO have no effect because poData already has that type.
         // A null poData itself is not handled and throws.
-        if (((cBoluscalcSettingsDTO)poData).ICRatio != null)
+        if (poData.ICRatio != null)
         {
-            foreach (cBoluscalcSettingsICRatioDTO loICRatioData in ((cBoluscalcSettingsDTO)poData).ICRatio)
+            foreach (cBoluscalcSettingsICRatioDTO loICRatioData in poData.ICRatio)
             {
                 loICRatioList.Add(moICRatioFactory.FromDataTransport(loICRatioData));
             }
         }
-        if (((cBoluscalcSettingsDTO)poData).TargetBG != null)
+        if (poData.TargetBG != null)
         {
-            foreach (cBoluscalcSettingsTargetBGDTO loTargetBGData in ((cBoluscalcSettingsDTO)poData).TargetBG)
+            foreach (cBoluscalcSettingsTargetBGDTO loTargetBGData in poData.TargetBG)
             {
                 loTargetBGList.Add(moTargetBGFactory.FromDataTransport(loTargetBGData));
             }
         }
-        if (((cBoluscalcSettingsDTO)poData).CorrectionFactor != null)
+        if (poData.CorrectionFactor != null)
         {
-            foreach (cBoluscalcSettingsCorrectionFactorDTO loCorrectionFactorData in ((cBoluscalcSettingsDTO)poData).CorrectionFactor)
+            foreach (cBoluscalcSettingsCorrectionFactorDTO loCorrectionFactorData in poData.CorrectionFactor)
             {
                 loCorrectionFactorList.Add(moCorrectionFactorFactory.FromDataTransport(loCorrectionFactorData));
             }
@@ -61,12 +60,12 @@ public class cBoluscalcSettingsFactory
 
         cBoluscalcSettings loResult = new()
         {
-            Id = ((cBoluscalcSettingsDTO)poData).Id,
-            PatientId = ((cBoluscalcSettingsDTO)poData).PatientId,
-            UseSuggestedBolus = ((cBoluscalcSettingsDTO)poData).UseSuggestedBolus,
-            MinimumBGForCalculationInMgPerDL = ((cBoluscalcSettingsDTO)poData).MinimumBGForCalculationInMgPerDL,
-            MaxBolusInU = ((cBoluscalcSettingsDTO)poData).MaxBolusInU,
-            DurationOfInsulinActivityInMinutes = ((cBoluscalcSettingsDTO)poData).DurationOfInsulinActivityInMinutes,
+            Id = poData.Id,
+            PatientId = poData.PatientId,
+            UseSuggestedBolus = poData.UseSuggestedBolus,
+            MinimumBGForCalculationInMgPerDL = poData.MinimumBGForCalculationInMgPerDL,
+            MaxBolusInU = poData.MaxBolusInU,
+            DurationOfInsulinActivityInMinutes = poData.DurationOfInsulinActivityInMinutes,
             ICRatio = loICRatioList,
             TargetBG = loTargetBGList,
             CorrectionFactor = loCorrectionFactorList,

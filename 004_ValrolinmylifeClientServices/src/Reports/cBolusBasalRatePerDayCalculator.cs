@@ -89,7 +89,7 @@ namespace Valrolin.mylife.Client.Services.Reports
           {
             // A plain basal entry is turned into a manual basal rate. GetBasalDailyDose adds
             // manual rates as a flat amount instead of weighting them by time.
-            var loBasal = (cEventBasal)poEvent as cEventBasal;
+            var loBasal = (cEventBasal)poEvent;
 
             var loBasalRate = new cEventBasalRate(loBasal.Basal, true)
             {
@@ -102,7 +102,7 @@ namespace Valrolin.mylife.Client.Services.Reports
             break;
           }
         case (int)eEventType.BasalRate:
-          var loBasalRate1 = (cEventBasalRate)poEvent as cEventBasalRate;
+          var loBasalRate1 = (cEventBasalRate)poEvent;
           // Temporary rates are counted here and still take part in the daily dose like any other
           // rate.
           if (loBasalRate1.IsTemporary)

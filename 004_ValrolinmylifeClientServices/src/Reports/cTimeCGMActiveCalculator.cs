@@ -40,7 +40,7 @@ namespace Valrolin.mylife.Client.Services.Reports
 
 			// Readings are compared with the number expected at one every 5 minutes over the span,
 			// e.g. 13 readings across 60 minutes give 13 / (60 / 5 + 1) = 100%.
-			var llPercentCgm = (decimal) miCount / ((Convert.ToDecimal((moLastMeasurement - moFirstMeasurement).ToTimeSpan().TotalMinutes) / 5.0m) + 1.0m) * 100.0m;
+			var llPercentCgm = miCount / ((Convert.ToDecimal((moLastMeasurement - moFirstMeasurement).ToTimeSpan().TotalMinutes) / 5.0m) + 1.0m) * 100.0m;
 			// Truncated, not rounded, to two decimals: 87.659 becomes 87.65.
 			poResult.PercentageCGMActive = Decimal.Truncate(llPercentCgm * 100) / 100;
 		}
