@@ -95,7 +95,7 @@ namespace Valrolin.mylife.Core.Common.Tables
         private sColumnSetting? FindSetting(string ptColumnID)
         {
             int liIndex = ColumnSettings.FindIndex(loItem => loItem.ColumnID == ptColumnID);
-            return liIndex < 0 ? (sColumnSetting?)null : ColumnSettings[liIndex];
+            return liIndex < 0 ? null : ColumnSettings[liIndex];
         }
 
         private delegate void dChange(ref sColumnSetting poSetting);
