@@ -73,14 +73,14 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
         private static void OnInitAutoCompleteBoxWithPatientChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Only this control registers the property, so the cast is expected to succeed.
-            AutoCompleteTextBox lpAutportCompleteTextBox = d as AutoCompleteTextBox;
+            AutoCompleteTextBox loAutoCompleteTextBox = d as AutoCompleteTextBox;
 
             if (e.NewValue != null)
             {
-                cPatientPresenter loPPRster = e.NewValue as cPatientPresenter;
+                cPatientPresenter loPatientPresenter = e.NewValue as cPatientPresenter;
                 // The full name serves as both search term and result, so the box shows the preset
                 // patient as if chosen from the list.
-                lpAutportCompleteTextBox.SelectedItem = new cSearchResult<cPatientPresenter>(loPPRster, loPPRster.PatientFullName, loPPRster.PatientFullName);
+                loAutoCompleteTextBox.SelectedItem = new cSearchResult<cPatientPresenter>(loPatientPresenter, loPatientPresenter.PatientFullName, loPatientPresenter.PatientFullName);
             }
         }
 

@@ -55,17 +55,17 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 return null;
             }
 
-            var bi3 = new BitmapImage();
-            bi3.BeginInit();
-            bi3.UriSource = new Uri(ltImagePath);
+            var loBitmapImage = new BitmapImage();
+            loBitmapImage.BeginInit();
+            loBitmapImage.UriSource = new Uri(ltImagePath);
             // OnLoad reads the file fully during EndInit, so the file is not held open after
             // loading.
-            bi3.CacheOption = BitmapCacheOption.OnLoad;
+            loBitmapImage.CacheOption = BitmapCacheOption.OnLoad;
             // IgnoreImageCache reloads from the path each time, so a replaced file at the same
             // path shows its new content.
-            bi3.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-            bi3.EndInit();
-            return bi3;
+            loBitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+            loBitmapImage.EndInit();
+            return loBitmapImage;
         }
 
         /// <summary>

@@ -52,15 +52,15 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 // A null or empty uri yields no image unless the pen was already returned above.
                 if (!string.IsNullOrEmpty(imgUri))
                 {
-                    var bi3 = new BitmapImage();
-                    bi3.BeginInit();
-                    bi3.UriSource = new Uri(imgUri);
+                    var loBitmapImage = new BitmapImage();
+                    loBitmapImage.BeginInit();
+                    loBitmapImage.UriSource = new Uri(imgUri);
                     // OnLoad plus IgnoreImageCache: the file is read completely now and always
                     // fresh from disk.
-                    bi3.CacheOption = BitmapCacheOption.OnLoad;
-                    bi3.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                    bi3.EndInit();
-                    return bi3;
+                    loBitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                    loBitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                    loBitmapImage.EndInit();
+                    return loBitmapImage;
                 }
             }
 

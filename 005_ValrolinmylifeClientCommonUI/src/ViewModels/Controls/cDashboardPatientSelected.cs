@@ -378,10 +378,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         {
             // Here the parameter must already be an eDashboardPatientPage, not a string as in
             // Convert. False maps to the other page.
-            var boo = (bool)value;
+            var lbIsChecked = (bool)value;
             var sParameter = (eDashboardPatientPage)parameter;
 
-            if (boo)
+            if (lbIsChecked)
             {
                 if (sParameter == eDashboardPatientPage.PatientCharts)
                 {

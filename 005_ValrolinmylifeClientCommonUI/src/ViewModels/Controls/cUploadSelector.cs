@@ -309,13 +309,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
             //0 is the newest upload 
 
-            var iIndee = mcolDeviceToUploadsList[moSelectedDevice.Model].IndexOf(SelectedUpload);
-            if (iIndee <= 0)
+            var liIndex = mcolDeviceToUploadsList[moSelectedDevice.Model].IndexOf(SelectedUpload);
+            if (liIndex <= 0)
             {
                 return;
             }
 
-            SelectedUpload = mcolDeviceToUploadsList[moSelectedDevice.Model][--iIndee];
+            SelectedUpload = mcolDeviceToUploadsList[moSelectedDevice.Model][--liIndex];
             
         }
 
