@@ -120,9 +120,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
         public void UpdateSelectionIndexTo(int piIdx)
         {
-            var tsted = this.ListOfDateIntervals[piIdx];
-
-            this.SelectedDateInterval = tsted;
+            this.SelectedDateInterval = this.ListOfDateIntervals[piIdx];
         }
 
         public string CurrentPeriodAsText
