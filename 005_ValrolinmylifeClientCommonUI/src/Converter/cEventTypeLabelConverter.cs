@@ -23,7 +23,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             // get their own label.
             if (cManufacturerEventTypes.IsBgValueEventType(loEvent.EventTypeId))
                 return MylifeTranslation.BloodGlucose;
-            else if (loEvent.EventTypeId == 17)
+            else if (loEvent.EventTypeId == cManufacturerEventTypes.mcTypeIdBasalRate)
             {
                 // The type pattern with var always matches, so a non-basal-rate event with id 17
                 // throws here instead of reaching BasalRate.

@@ -108,7 +108,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       this.moDeviceTypes = poDeviceTypes;
       // Only devices whose DeviceTypeId is not 2 are listed. The backup list keeps every device of
       // the patient.
-      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != 2)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
+      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
       this.TypesOfDiabetesValues = new cModelSorter<string>((IEnumerable<string>)new List<string>()
       {
         MylifeTranslationDesigner.GetString("Choose"),
@@ -172,7 +172,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
     {
       // The collection is replaced rather than refilled, and DeviceList has no setter, so the
       // change is raised by hand for the binding.
-      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatientPresenter.Patient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != 2)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
+      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatientPresenter.Patient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
       this.RaisePropertyChanged("DeviceList");
     }
 
@@ -320,7 +320,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       // Deleted devices are the listable backup devices (DeviceTypeId not 2) whose DeviceId appears
       // in no current entry.
       // Example: backup ids {A, B, C} and current {A, C} gives {B}.
-      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>((Func<cDevice, bool>)(device => device.DeviceTypeId != 2 && loCurrentDeviceList.All<cDevice>((Func<cDevice, bool>)(device2 => device.DeviceId != device2.DeviceId)))).ToList<cDevice>();
+      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>((Func<cDevice, bool>)(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>((Func<cDevice, bool>)(device2 => device.DeviceId != device2.DeviceId)))).ToList<cDevice>();
       List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>((Func<cDevicePresenter, cDevice>)(item => item.Device)).ToList<cDevice>();
       List<cDevice> list2 = list1;
       // The added-device list passed on is always empty.

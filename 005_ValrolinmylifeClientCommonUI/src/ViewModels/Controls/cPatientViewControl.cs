@@ -256,7 +256,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             {
                 // Devices of type 2 are left out of the list, and the running number counts only
                 // the devices that are listed, so numbering has no gaps.
-                if (loDevice.DeviceTypeId != 2)
+                if (loDevice.DeviceTypeId != (int)eDeviceType.OmniPod)
                 {
                     // Indexing the type collection by DeviceTypeId assumes every listed device's
                     // type is in the collection; an unknown id fails here and stops the rest of

@@ -334,28 +334,28 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
           {
             return mePreferredBgUnit.GetTranslation();
           }
-          else if (Event.EventTypeId == 9)
+          else if (Event.EventTypeId == cManufacturerEventTypes.ExerciseId)
           {
             return MylifeTranslationDesigner.GetString("ExerciseDurationMin");
           }
-          else if (Event.EventTypeId == 8)
+          else if (Event.EventTypeId == cManufacturerEventTypes.FoodId)
           {
             return mePreferredNutritionUnit.GetTranslation();
           }
-          else if (cManufacturerEventTypes.IsBolusEvent(Event.EventTypeId) || Event.EventTypeId == 3 || Event.EventTypeId == 20
-            || Event.EventTypeId == 23 || Event.EventTypeId == 24)
+          else if (cManufacturerEventTypes.IsBolusEvent(Event.EventTypeId) || Event.EventTypeId == cManufacturerEventTypes.TotalDailyInsulinId || Event.EventTypeId == cManufacturerEventTypes.PrimingFinishedId
+            || Event.EventTypeId == cManufacturerEventTypes.mcTypeIdMotionDetected || Event.EventTypeId == cManufacturerEventTypes.mcTypeIdPauseDetected)
           {
             return MylifeTranslationDesigner.GetString("UnitsInsulin");
           }
-          else if (Event.EventTypeId == 17)
+          else if (Event.EventTypeId == cManufacturerEventTypes.mcTypeIdBasalRate)
           {
             return MylifeTranslationDesigner.GetString("UnitsPerHour");
           }
-          else if (Event.EventTypeId == 22)
+          else if (Event.EventTypeId == cManufacturerEventTypes.BasalInsulinId)
           {
             return MylifeTranslationDesigner.GetString("UnitsInsulin");
           }
-          else if (Event.EventTypeId == 4)
+          else if (Event.EventTypeId == cManufacturerEventTypes.mcTypeIdBasalProfileTemp)
           {
             // If the event is not really a temporary basal profile, the cast gives null and the
             // type definition's unit is used instead.
@@ -397,7 +397,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
         {
           // Ids 5, 3 and 17 are formatted with two decimals, e.g. 1.5 becomes "1.50" (group
           // separators follow the current culture).
-          if (Event.EventTypeId == 5 || Event.EventTypeId == 3 || Event.EventTypeId == 17)
+          if (Event.EventTypeId == cManufacturerEventTypes.MealBolusId || Event.EventTypeId == cManufacturerEventTypes.TotalDailyInsulinId || Event.EventTypeId == cManufacturerEventTypes.mcTypeIdBasalRate)
           {
 
             //2 decimals needed for Bolus, Calculator Bolus and Basal Rate

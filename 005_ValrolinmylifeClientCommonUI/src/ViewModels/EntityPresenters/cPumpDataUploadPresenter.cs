@@ -55,7 +55,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
             this.mtDateAndTimeCaption = poFormatting.GetShortDateAndTime(ldtUploadDateTime, "    ");
 
             //this is needed for ypsopump only! We got the info about the basal program B from omnipod
-            if (this.moPumpSettings.DeviceTypeId == 1 && this.moPumpSettings.BasalPrograms.Count == 2)
+            if (this.moPumpSettings.DeviceTypeId == (int)eDeviceType.Pump && this.moPumpSettings.BasalPrograms.Count == 2)
             {
                 var basalProgramASettings = new cBasalProgramPresenter(this.moPumpSettings.BasalPrograms[0]);
                 var basalProgramBSettings = new cBasalProgramPresenter(this.moPumpSettings.BasalPrograms[1]);
@@ -204,7 +204,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
         {
             get
             {
-                return this.PumpSettings.DeviceTypeId == 2;
+                return this.PumpSettings.DeviceTypeId == (int)eDeviceType.OmniPod;
             }
         }
 
@@ -212,7 +212,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
         {
             get
             {
-                return this.PumpSettings.DeviceTypeId == 1;
+                return this.PumpSettings.DeviceTypeId == (int)eDeviceType.Pump;
             }
         }
 
