@@ -509,7 +509,7 @@ namespace Valrolin.mylife.Client.CommonUI.Code
 				SecondaryEventList = plstEventsSecond,
 				DisplayValues = pbDisplayChartValues,
 				IsCGMMode = pbIsCgmModeActive ?? poPatient.IsCGMModeActive(),
-				IsPenMode = ((eDiabetesTherapyType)poPatient.PatientTherapy.DiabetesTherapyType) == eDiabetesTherapyType.MDI
+				IsPenMode = poPatient.PatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.MDI
 			};
 
 		private List<cEvent> GetInsulinReportEvents(cPatient poCurrentPatient, SelectedDateServiceModel poSelectedDate)

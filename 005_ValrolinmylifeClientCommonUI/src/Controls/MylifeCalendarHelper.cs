@@ -36,7 +36,7 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
         public static DateTime? GetStartDate(DependencyObject obj)
         {
             DateTime? date = (DateTime?)obj.GetValue(StartDateProperty);
-            return date == null ? (DateTime?)null : date.Value.Date;
+            return date == null ? null : date.Value.Date;
         }
 
         public static void SetStartDate(DependencyObject obj, DateTime value)
@@ -50,7 +50,7 @@ namespace Valrolin.mylife.Client.CommonUI.Controls
         public static DateTime? GetEndDate(DependencyObject obj)
         {
             DateTime? date = (DateTime?)obj.GetValue(EndDateProperty);
-            return date == null ? (DateTime?)null : date.Value.Date;
+            return date == null ? null : date.Value.Date;
         }
 
         public static void SetEndDate(DependencyObject obj, DateTime value)

@@ -491,16 +491,16 @@ namespace Valrolin.mylife.Client.CommonUI.DesignTimeData
 			{
 				// The encoder arguments are positional. The many repeated Next(2, 6) values each
 				// give a random whole number from 2 to 5.
-				return cEventValuesEncoder.EncodeBolusExtendedEventValues(pdBolusValue, moRandom.Next(5, 181), false, (decimal)moRandom.Next(5, 11), false, piBolusType, (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6),
+				return cEventValuesEncoder.EncodeBolusExtendedEventValues(pdBolusValue, moRandom.Next(5, 181), false, moRandom.Next(5, 11), false, piBolusType, moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6),
 																		 (eIOBHandlingMode)iob_handling);
 			}
 			else if (piBolusKind == 7)
 			{
-				return cEventValuesEncoder.EncodeBolusCombinedEventValues(pdBolusValue, (decimal)moRandom.Next(2, 4), (int)moRandom.Next(5, 181), true, (decimal)moRandom.Next(5, 11), false, piBolusType, (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), 
+				return cEventValuesEncoder.EncodeBolusCombinedEventValues(pdBolusValue, moRandom.Next(2, 4), moRandom.Next(5, 181), true, moRandom.Next(5, 11), false, piBolusType, moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), 
 																		 (eIOBHandlingMode)iob_handling);
 			}
 
-			return cEventValuesEncoder.EncodeBolusEventValues(pdBolusValue, true, (decimal)moRandom.Next(5, 11), false, piBolusType, (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6), (decimal)moRandom.Next(2, 6),
+			return cEventValuesEncoder.EncodeBolusEventValues(pdBolusValue, true, moRandom.Next(5, 11), false, piBolusType, moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6), moRandom.Next(2, 6),
 															(eIOBHandlingMode)iob_handling);
 		}
 

@@ -257,7 +257,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels
 
             // A null property name tells bindings that every property may have changed, so one
             // notification refreshes all 23 columns at once.
-            RaisePropertyChanged((string)null);
+            RaisePropertyChanged(null);
         }
         
         /// <summary>

@@ -822,10 +822,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
             // sees.
             if (PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL)
             {
-                if (moPatientProfile.GlucoseTargetLower.AsMgDl < sBloodGlucose.FromMgDl((decimal)60).AsMgDl)
+                if (moPatientProfile.GlucoseTargetLower.AsMgDl < sBloodGlucose.FromMgDl(60).AsMgDl)
                 {
                     UpdateValidationErrors(nameof(GlucoseTargetLower), false,
-                                           String.Format(MylifeTranslation.BloodGlucoseMinimalTargetRangeValidation, sBloodGlucose.FromMgDl((decimal)60).AsTextWithUnit(PreferredBloodGlucoseUnit, moFormatting)));
+                                           String.Format(MylifeTranslation.BloodGlucoseMinimalTargetRangeValidation, sBloodGlucose.FromMgDl(60).AsTextWithUnit(PreferredBloodGlucoseUnit, moFormatting)));
                     lbResult = false;
                 }
             }

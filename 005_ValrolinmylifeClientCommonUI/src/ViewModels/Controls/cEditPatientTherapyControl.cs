@@ -101,22 +101,22 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       this.moMessageService = poMessageService;
       this.moCancelAction = poCancelAction;
       this.moDeviceService = poDeviceService;
-      this.SaveCommand = new RelayCommand(new Action(this.SaveChangesAction), (Func<bool>)(() => true));
-      this.CancelCommand = new RelayCommand(new Action(this.CancelChangesAction), (Func<bool>)(() => true));
-      this.AddDeviceCommand = new RelayCommand(new Action(this.AddDeviceAction), (Func<bool>)(() => true));
+      this.SaveCommand = new RelayCommand(new Action(this.SaveChangesAction), () => true);
+      this.CancelCommand = new RelayCommand(new Action(this.CancelChangesAction), () => true);
+      this.AddDeviceCommand = new RelayCommand(new Action(this.AddDeviceAction), () => true);
       this.DeleteDeviceCommand = new RelayCommand<cDevicePresenter>(new Action<cDevicePresenter>(this.RemoveDeviceAction));
       this.moDeviceTypes = poDeviceTypes;
       // Only devices whose DeviceTypeId is not 2 are listed. The backup list keeps every device of
       // the patient.
-      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
-      this.TypesOfDiabetesValues = new cModelSorter<string>((IEnumerable<string>)new List<string>()
+      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(poPatient.Devices.Where<cDevice>(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod).ToArray<cDevice>(), item => new cDevicePresenter(item, this.moDeviceTypes)));
+      this.TypesOfDiabetesValues = new cModelSorter<string>(new List<string>()
       {
         MylifeTranslationDesigner.GetString("Choose"),
         eDiabetesType.Type2Diabetes.GetTranslation(),
         eDiabetesType.Diabetes1.GetTranslation(),
         eDiabetesType.GestationalDiabetes.GetTranslation(),
         eDiabetesType.Other.GetTranslation()
-      }, (IComparer<string>)new cNoSortingComparer());
+      }, new cNoSortingComparer());
       // Indexes follow the order of the options list above: 0 Choose, 1 Type 2, 2 Type 1, 3
       // gestational, 4 other. Reordering that list requires changing these indexes too.
       if (this.moPatientTherapy.DiabetesType == eDiabetesType.NoInput)
@@ -129,13 +129,13 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(3);
       else
         this.mtSelectedDiabetesType = this.TypesOfDiabetesValues.ElementAt<cPositionModel<string>>(4);
-      this.TypesOfTherapyValues = new cModelSorter<string>((IEnumerable<string>)new List<string>()
+      this.TypesOfTherapyValues = new cModelSorter<string>(new List<string>()
       {
         MylifeTranslationDesigner.GetString("Choose"),
         eDiabetesTherapyType.CSII.GetTranslation(),
         eDiabetesTherapyType.MDI.GetTranslation(),
         eDiabetesTherapyType.Other.GetTranslation()
-      }, (IComparer<string>)new cNoSortingComparer());
+      }, new cNoSortingComparer());
       // Indexes follow the therapy options list: 0 Choose, 1 CSII, 2 MDI, 3 Other.
       if (this.moPatientTherapy.DiabetesTherapyType == eDiabetesTherapyType.NoInput)
         this.mtDiabetesTherapyType = this.TypesOfTherapyValues.ElementAt<cPositionModel<string>>(0);
@@ -172,7 +172,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
     {
       // The collection is replaced rather than refilled, and DeviceList has no setter, so the
       // change is raised by hand for the binding.
-      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(((IEnumerable<cDevice>)poPatientPresenter.Patient.Devices).Where<cDevice>((Func<cDevice, bool>)(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod)).ToArray<cDevice>(), (Converter<cDevice, cDevicePresenter>)(item => new cDevicePresenter(item, this.moDeviceTypes))));
+      this.moPatientsDeviceList = new ObservableCollection<cDevicePresenter>(Array.ConvertAll<cDevice, cDevicePresenter>(poPatientPresenter.Patient.Devices.Where<cDevice>(loDevice => loDevice.DeviceTypeId != (int)eDeviceType.OmniPod).ToArray<cDevice>(), item => new cDevicePresenter(item, this.moDeviceTypes)));
       this.RaisePropertyChanged("DeviceList");
     }
 
@@ -222,7 +222,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       {
         // The change flag is read before Set, because Set overwrites the field.
         bool flag = this.mbOnlyOneInsulinEntryFieldVisible != value;
-        this.Set<bool>((Expression<Func<bool>>)(() => this.OnlyOneInsulinEntryFieldVisible), ref this.mbOnlyOneInsulinEntryFieldVisible, value);
+        this.Set<bool>(() => this.OnlyOneInsulinEntryFieldVisible, ref this.mbOnlyOneInsulinEntryFieldVisible, value);
         // Insulin values are cleared only when visibility really flips. Reselecting a type with
         // the same layout keeps what was entered.
         if (!flag)
@@ -249,7 +249,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       }
       set
       {
-        this.Set<cPositionModel<string>>((Expression<Func<cPositionModel<string>>>)(() => this.SelectedDiabetesTherapyType), ref this.mtDiabetesTherapyType, value);
+        this.Set<cPositionModel<string>>(() => this.SelectedDiabetesTherapyType, ref this.mtDiabetesTherapyType, value);
         eDiabetesTherapyType diabetesTherapyType = eDiabetesTherapyType.NoInput;
         string str = value.Model;
         // The selection is matched by its translated display text, so these keys must translate to
@@ -276,7 +276,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       }
       set
       {
-        this.Set<cPositionModel<string>>((Expression<Func<cPositionModel<string>>>)(() => this.SelectedDiabetesType), ref this.mtSelectedDiabetesType, value);
+        this.Set<cPositionModel<string>>(() => this.SelectedDiabetesType, ref this.mtSelectedDiabetesType, value);
         this.moPatientTherapy.DiabetesType = cDiabetesTypeExtensions.ConvertBack(this.mtSelectedDiabetesType.Model);
       }
     }
@@ -316,12 +316,12 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
 
     private cPatientDeviceListChanges GetDeviceListChanges()
     {
-      List<cDevice> loCurrentDeviceList = this.DeviceList.Select<cDevicePresenter, cDevice>((Func<cDevicePresenter, cDevice>)(item => item.Device)).ToList<cDevice>();
+      List<cDevice> loCurrentDeviceList = this.DeviceList.Select<cDevicePresenter, cDevice>(item => item.Device).ToList<cDevice>();
       // Deleted devices are the listable backup devices (DeviceTypeId not 2) whose DeviceId appears
       // in no current entry.
       // Example: backup ids {A, B, C} and current {A, C} gives {B}.
-      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>((Func<cDevice, bool>)(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>((Func<cDevice, bool>)(device2 => device.DeviceId != device2.DeviceId)))).ToList<cDevice>();
-      List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>((Func<cDevicePresenter, cDevice>)(item => item.Device)).ToList<cDevice>();
+      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>(device2 => device.DeviceId != device2.DeviceId)).ToList<cDevice>();
+      List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>(item => item.Device).ToList<cDevice>();
       List<cDevice> list2 = list1;
       // The added-device list passed on is always empty.
       return new cPatientDeviceListChanges(this.moPatientId, new List<cDevice>(), updatedDevices, list2);
@@ -385,7 +385,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
           this.moDeviceService.AddDevice(addedDevice, poDeviceUpdates.DeviceListChanges.PatientId);
         // After any device change, the patient's devices are reloaded from the service instead of
         // being taken from the working list.
-        poUpdatedPatient.Devices = new List<cDevice>((IEnumerable<cDevice>)this.moDeviceService.GetPatientDevices(poDeviceUpdates.DeviceListChanges.PatientId));
+        poUpdatedPatient.Devices = new List<cDevice>(this.moDeviceService.GetPatientDevices(poDeviceUpdates.DeviceListChanges.PatientId));
       }
       // The patient itself is always updated when given, even if neither therapy nor devices
       // changed.
@@ -408,7 +408,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
     public IEnumerable GetErrors(string ptProperty)
     {
       // Returns null, meaning no errors, for an empty name or a property with no entry.
-      return string.IsNullOrEmpty(ptProperty) || !this.mdicValidationErrors.ContainsKey(ptProperty) ? (IEnumerable)null : (IEnumerable)this.mdicValidationErrors[ptProperty];
+      return string.IsNullOrEmpty(ptProperty) || !this.mdicValidationErrors.ContainsKey(ptProperty) ? null : this.mdicValidationErrors[ptProperty];
     }
 
     public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
@@ -418,7 +418,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       EventHandler<DataErrorsChangedEventArgs> errorsChanged = this.ErrorsChanged;
       if (errorsChanged == null)
         return;
-      errorsChanged((object)this, new DataErrorsChangedEventArgs(ptPropertyName));
+      errorsChanged(this, new DataErrorsChangedEventArgs(ptPropertyName));
     }
 
     /// <summary>
@@ -427,10 +427,10 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
     /// </summary>
     private void UpdateValidationErrors(string ptPropertyName, bool pbValid, string ptErrorMessage = "")
     {
-      ICollection<string> strings = (ICollection<string>)null;
+      ICollection<string> strings = null;
       if (!pbValid)
       {
-        strings = (ICollection<string>)new List<string>();
+        strings = new List<string>();
         strings.Add(ptErrorMessage);
         this.mdicValidationErrors[ptPropertyName] = strings;
         this.RaiseErrorsChanged(ptPropertyName);

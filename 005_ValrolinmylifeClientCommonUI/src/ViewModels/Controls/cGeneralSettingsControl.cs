@@ -407,7 +407,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 moNewSettings.PatientPreferencesPath = value;
                 // Passing null notifies all bindings, so every displayed value refreshes after a
                 // folder change.
-                RaisePropertyChanged((string)null);
+                RaisePropertyChanged(null);
             }
         }
 

@@ -164,7 +164,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
                 return null;
             }
             
-            return (IEnumerable)mdicValidationErrors[ptProperty];
+            return mdicValidationErrors[ptProperty];
         }
 
         public bool HasErrors

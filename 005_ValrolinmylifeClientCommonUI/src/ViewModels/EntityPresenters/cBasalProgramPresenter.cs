@@ -28,7 +28,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.EntityPresenters
             // the labels or Visible.
             this.moDailyBasal = this.GetDailyBasal();
             this.moDailyBasalB = this.GetDailyBasalB();
-            var toBasalProgrameEntriesList = ((IEnumerable<cBasalProgramEntry>)poBasalProgram.BasalProgramEntries);
+            var toBasalProgrameEntriesList = poBasalProgram.BasalProgramEntries;
             // The entries are passed to the sorter with a no-sorting comparer, so the sorter is
             // given no ordering to impose on them.
             this.mcolBasalProgramEntry = new cModelSorter<cBasalProgramEntry>(toBasalProgrameEntriesList, new cNoSortingComparer());

@@ -182,7 +182,7 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Windows
                 UpdateFieldVisibilityProperties(SelectedEventType.Model);
                 UpdateEventUnit(SelectedEventType.Model);
 
-                ((cEntityObjectBase)moEvent).CleanAll();
+                moEvent.CleanAll();
 
                 // A selection-list value is matched back to its list item by exact text. If no
                 // item matches, nothing is selected.
