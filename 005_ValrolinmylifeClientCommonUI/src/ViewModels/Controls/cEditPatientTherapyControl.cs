@@ -320,11 +320,11 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       // Deleted devices are the listable backup devices (DeviceTypeId not 2) whose DeviceId appears
       // in no current entry.
       // Example: backup ids {A, B, C} and current {A, C} gives {B}.
-      List<cDevice> list1 = this.moDeviceBackupList.Where<cDevice>(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>(device2 => device.DeviceId != device2.DeviceId)).ToList<cDevice>();
+      List<cDevice> loDeletedDevices = this.moDeviceBackupList.Where<cDevice>(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>(device2 => device.DeviceId != device2.DeviceId)).ToList<cDevice>();
       List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>(item => item.Device).ToList<cDevice>();
-      List<cDevice> list2 = list1;
+      List<cDevice> loDeletedDeviceList = loDeletedDevices;
       // The added-device list passed on is always empty.
-      return new cPatientDeviceListChanges(this.moPatientId, new List<cDevice>(), updatedDevices, list2);
+      return new cPatientDeviceListChanges(this.moPatientId, new List<cDevice>(), updatedDevices, loDeletedDeviceList);
     }
 
     private void SaveChangesAction()
