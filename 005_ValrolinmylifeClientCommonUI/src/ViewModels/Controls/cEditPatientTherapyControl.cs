@@ -322,9 +322,8 @@ namespace Valrolin.mylife.Client.CommonUI.ViewModels.Controls
       // Example: backup ids {A, B, C} and current {A, C} gives {B}.
       List<cDevice> loDeletedDevices = this.moDeviceBackupList.Where<cDevice>(device => device.DeviceTypeId != (int)eDeviceType.OmniPod && loCurrentDeviceList.All<cDevice>(device2 => device.DeviceId != device2.DeviceId)).ToList<cDevice>();
       List<cDevice> updatedDevices = this.moUpdatedDevices.Select<cDevicePresenter, cDevice>(item => item.Device).ToList<cDevice>();
-      List<cDevice> loDeletedDeviceList = loDeletedDevices;
       // The added-device list passed on is always empty.
-      return new cPatientDeviceListChanges(this.moPatientId, new List<cDevice>(), updatedDevices, loDeletedDeviceList);
+      return new cPatientDeviceListChanges(this.moPatientId, new List<cDevice>(), updatedDevices, loDeletedDevices);
     }
 
     private void SaveChangesAction()
