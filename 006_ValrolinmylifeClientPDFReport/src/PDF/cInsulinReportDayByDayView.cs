@@ -414,9 +414,9 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
             string lvDaylightChart = lvRegex.Replace(lvViewBoxedChart, "opacity: 1", 1);
 
             // Every occurrence of this colour string is replaced with "none".
-            string lvSetCabbage = lvDaylightChart.Replace("#ff7788", "none");
+            string lvChartToDraw = lvDaylightChart.Replace("#ff7788", "none");
 
-            poSvgDrawer.DrawSvg(poPDFPage, piAvailableWidth, piAvailableHeight, pageSection.Width, pageSection.Height, lvSetCabbage);
+            poSvgDrawer.DrawSvg(poPDFPage, piAvailableWidth, piAvailableHeight, pageSection.Width, pageSection.Height, lvChartToDraw);
             poPDFPage.Restore();
         }
 

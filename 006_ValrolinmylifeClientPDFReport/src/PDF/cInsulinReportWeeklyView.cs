@@ -618,9 +618,9 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
             if (ptNoDataToPlot.Length > piLength)
             {
                 string[] words = ptNoDataToPlot.Split(' ');
-                int iTwoLoHlaften = words.Length / 2;
-                var s1 = String.Join(" ", words, 0, iTwoLoHlaften);
-                var s2 = String.Join(" ", words, iTwoLoHlaften, words.Length - iTwoLoHlaften);
+                int liHalfWordCount = words.Length / 2;
+                var s1 = String.Join(" ", words, 0, liHalfWordCount);
+                var s2 = String.Join(" ", words, liHalfWordCount, words.Length - liHalfWordCount);
                 return new[] { s1, s2 };
             }
 

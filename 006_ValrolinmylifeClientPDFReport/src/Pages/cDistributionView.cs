@@ -122,17 +122,17 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 					float totalChartWidth = Width - MarginLeft - MarginRight;
 					int svgWidth = Width - MarginLeft - MarginRight;
 					int svgHeight = Height - MarginBottom;
-					float dys = 1200;
-					float dwidth = 1500;
+					float lfSvgWidth = 1200;
+					float lfSvgHeight = 1500;
 					if (piPageNr == 0)
 					{
-						dys = 1050;
-						dwidth = 750;
+						lfSvgWidth = 1050;
+						lfSvgHeight = 750;
 					}
 					else
 					{
-						dys = 1300;
-						dwidth = 750;
+						lfSvgWidth = 1300;
+						lfSvgHeight = 750;
 					}
 
 					cStatisticsAndSVGHelper lcStatisticsStatisticsAndSVGHelper;
@@ -142,7 +142,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
 					lcStatisticsStatisticsAndSVGHelper.DrawFilterStatisticsChart(poPageCanvas, moPdfReportData, headingPaint, valuePaint,
 					widthKpi, widthOtherColumns, lstValuesToPlot, moPdfReportData.CurrentCulture, totalChartWidth, svgWidth, svgHeight,
-					dys, dwidth, new cSvgFromStringSvgDrawer(true), lsTempSvgString, clientSpecificRelativeFontSizeTables, piPageNr == 0);
+					lfSvgWidth, lfSvgHeight, new cSvgFromStringSvgDrawer(true), lsTempSvgString, clientSpecificRelativeFontSizeTables, piPageNr == 0);
 				}
 			}
 
@@ -664,15 +664,15 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
 		/// <summary>
 		/// Moves the title and subtitle apart until the subtitle is 32 units below the title.
-		/// Example: title y 100 and subtitle y 120 give dif 12, so the title moves to 112 and the
+		/// Example: title y 100 and subtitle y 120 give a gap shortfall of 12, so the title moves to 112 and the
 		/// subtitle to 144.
 		/// </summary>
 		private static void AdjustTextSizeMargin(XmlNode poChartNode)
 		{
 			List<XmlNode> lstNodes = new List<XmlNode>();
 			int splitMargin = 32;
-			double foy = -1;
-			double foy2 = -1;
+			double ldTitleY = -1;
+			double ldSubtitleY = -1;
 
 			for (int i = 0; i < poChartNode.ChildNodes.Count; i++)
 			{
@@ -687,7 +687,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
 					if (lXmlNodeTextTitle?.Name == "text")
 					{
-						foy = double.Parse(
+						ldTitleY = double.Parse(
 							lXmlNodeTextTitle.Attributes["y"].Value,
 							CultureInfo.InvariantCulture);
 					}
@@ -698,17 +698,17 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
 					if (lXmlNodeTextSubtitle?.Name == "text")
 					{
-						foy2 = double.Parse(
+						ldSubtitleY = double.Parse(
 							lXmlNodeTextSubtitle.Attributes["y"].Value,
 							CultureInfo.InvariantCulture);
 					}
 
 					// Both values must have been read; -1 means not found.
-					if ((foy2 - foy < splitMargin) && foy != -1 && foy2 != -1)
+					if ((ldSubtitleY - ldTitleY < splitMargin) && ldTitleY != -1 && ldSubtitleY != -1)
 					{
-						double dif = splitMargin - (foy2 - foy);
-						lXmlNodeTextTitle.Attributes["y"].Value = (foy + dif).ToString(CultureInfo.InvariantCulture);
-						lXmlNodeTextSubtitle.Attributes["y"].Value = (foy2 + dif * 2).ToString(CultureInfo.InvariantCulture);
+						double ldGapShortfall = splitMargin - (ldSubtitleY - ldTitleY);
+						lXmlNodeTextTitle.Attributes["y"].Value = (ldTitleY + ldGapShortfall).ToString(CultureInfo.InvariantCulture);
+						lXmlNodeTextSubtitle.Attributes["y"].Value = (ldSubtitleY + ldGapShortfall * 2).ToString(CultureInfo.InvariantCulture);
 					}
 				}
 				catch (Exception e)

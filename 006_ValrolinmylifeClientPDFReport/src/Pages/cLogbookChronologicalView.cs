@@ -548,11 +548,11 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             //Scaling:
             lfScaleFactor = miImageWidth / loPicture.CullRect.Width;
             var liFinalHeight = loPicture.CullRect.Height * lfScaleFactor;
-            var luySpaceToMargin = (pfHeight - (liFinalHeight)) / 2;
-            luySpaceToMargin += pfYPosition;
+            var lfYOffset = (pfHeight - (liFinalHeight)) / 2;
+            lfYOffset += pfYPosition;
             // Translate changes the canvas matrix for the following draw. ResetMatrix below clears
             // it again, so later drawing is not shifted.
-            poCanvas.Translate(pfXPosition, luySpaceToMargin);  //Positioning
+            poCanvas.Translate(pfXPosition, lfYOffset);  //Positioning
             var scaling = SKMatrix.MakeScale(lfScaleFactor, lfScaleFactor); //Scaling
             poCanvas.DrawPicture(poMarker.SvgImage.Picture, ref scaling, null);
             // ResetMatrix sets the identity matrix, not a saved state, so this assumes no other

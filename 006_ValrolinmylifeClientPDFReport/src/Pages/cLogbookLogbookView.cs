@@ -1203,20 +1203,20 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             return liMarkerLinesCount;
         }
 
-        internal void AddLabelToRectangle(SKCanvas poPageCanvas, SKRect poasicRect, string ptLabelPart1, string ptLabelPart2)
+        internal void AddLabelToRectangle(SKCanvas poPageCanvas, SKRect poRect, string ptLabelPart1, string ptLabelPart2)
         {
             SKPaint loLabelBoldPaint = eFont.TimeLineDataLabelBoldFont.GetFont();
             SKPaint loLabelRegularPaint = eFont.TimeLineDataLabelNormalFont.GetFont();
 
             SKPath loTextPath = new SKPath();
-            loTextPath.MoveTo(poasicRect.Left + 2, GetRectangleMiddleForText(poasicRect, loLabelBoldPaint));
-            loTextPath.LineTo(poasicRect.Left + FirstNumberOffset, GetRectangleMiddleForText(poasicRect, loLabelBoldPaint));
+            loTextPath.MoveTo(poRect.Left + 2, GetRectangleMiddleForText(poRect, loLabelBoldPaint));
+            loTextPath.LineTo(poRect.Left + FirstNumberOffset, GetRectangleMiddleForText(poRect, loLabelBoldPaint));
 
             poPageCanvas.DrawTextOnPath(ptLabelPart1, loTextPath, 0, 0, loLabelBoldPaint);
 
             loTextPath = new SKPath();
-            loTextPath.MoveTo(poasicRect.Left + loLabelBoldPaint.MeasureText(ptLabelPart1) + 4, GetRectangleMiddleForText(poasicRect, loLabelRegularPaint));
-            loTextPath.LineTo(poasicRect.Left + FirstNumberOffset, GetRectangleMiddleForText(poasicRect, loLabelRegularPaint));
+            loTextPath.MoveTo(poRect.Left + loLabelBoldPaint.MeasureText(ptLabelPart1) + 4, GetRectangleMiddleForText(poRect, loLabelRegularPaint));
+            loTextPath.LineTo(poRect.Left + FirstNumberOffset, GetRectangleMiddleForText(poRect, loLabelRegularPaint));
 
             poPageCanvas.DrawTextOnPath(ptLabelPart2, loTextPath, 0, 0, loLabelRegularPaint);
         }
@@ -1445,7 +1445,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             }
         }
 
-        private void DrawTargetRangeStripeIteratingRectangles(SKCanvas poPageCanvas, float pfXMin, float pfXMax, float pfyYMin, float pfYMax)
+        private void DrawTargetRangeStripeIteratingRectangles(SKCanvas poPageCanvas, float pfXMin, float pfXMax, float pfYMin, float pfYMax)
         {
             var loPaint1 = new SKPaint { Color = new SKColor(218, 231, 154), Style = SKPaintStyle.Fill };
             var loPaint2 = new SKPaint { Color = new SKColor(213, 226, 151), Style = SKPaintStyle.Fill };
@@ -1457,7 +1457,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                 bool lbUseLightColor = k % 2 == 0;
                 i = pfXMin + k * (pfXMax - pfXMin) / 24;
                 j = pfXMin + (k + 1) * (pfXMax - pfXMin) / 24;
-                var loRect = new SKRect(i, pfyYMin, j, pfYMax);
+                var loRect = new SKRect(i, pfYMin, j, pfYMax);
                 poPageCanvas.DrawRect(loRect, lbUseLightColor ? loPaint2 : loPaint1);
             }
         }
