@@ -238,7 +238,7 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
                 }
             }
 
-            // Fix the PNG not loading issue DE21620
+            // Fix image elements that do not load
             cSvgHelper.FixNoImageXmlElements(loReturnList);
         }
 
@@ -763,9 +763,8 @@ namespace Valrolin.mylife.Client.PDFReport.PDF
         internal static void PurifyAndDrawWeeklyPage(SKCanvas poPDFPage, iSvgChartDrawer poSvgDrawer, int piAvailableWidthTotal, int piAvailableHeight, float pfSvgWidthChart, float pfSvgHeightChart, string ptWeeklySvg, int piViewPortX, int piViewPortY, int piViewPortWidth, int piViewPortHeight, float pfTranslationX, float pfTranslationY)
         {
             string ptWeeklySvgWoHTMLEntity = cSvgHelper.EscapeHtmlCharactersForXml(ptWeeklySvg);
-            // Start DE22145 NOTE: Here, the pie charts are removed, to be re-added as an image coming from Bitmap (View).
+            // The pie charts are removed here, to be re-added as an image coming from Bitmap (View).
             ptWeeklySvgWoHTMLEntity = RemovePieCharts(ptWeeklySvgWoHTMLEntity);
-            // End DE22145
             poPDFPage.Save();
             // Workaround for xml version instruction with encoding that cannot be converted by svg-library
             ptWeeklySvgWoHTMLEntity = ptWeeklySvgWoHTMLEntity.Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>",
