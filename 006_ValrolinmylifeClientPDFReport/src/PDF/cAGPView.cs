@@ -110,7 +110,7 @@ internal class cAGPView : aPDFPage
         // below, so both are drawn into the same space.
         // A missing chart, or one without a viewBox, is drawn as the no-data picture in the content space.
         var lhasViewBox = curChartImage?.Contains("viewBox=\"") == true;
-        var svgContentBounds = lhasViewBox ? GetSvgDimensions(curChartImage!) : ((float)chartContentWidth, (float)chartContentHeight);
+        var svgContentBounds = lhasViewBox ? GetSvgDimensions(curChartImage!) : (chartContentWidth, chartContentHeight);
         var svgContentWidth = svgContentBounds.Item1;
         var svgContentHeight = svgContentBounds.Item2;
         if (!lhasViewBox)

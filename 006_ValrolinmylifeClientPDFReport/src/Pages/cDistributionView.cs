@@ -63,7 +63,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 				{
 					// Width and Height are in PDF points. EndPage must run before the next
 					// BeginPage on the same document.
-					using (var page = poPDFDocument.BeginPage((float)Width, (float)Height))
+					using (var page = poPDFDocument.BeginPage(Width, Height))
 					{
 						CreateHeader(page, PageLogo.AsSkRect(), PageHeading.AsSkRect(), PageHeader.AsSkRect());
 						CreatePageContent(page, svgStartHeight, lYOffsetForPage, i);

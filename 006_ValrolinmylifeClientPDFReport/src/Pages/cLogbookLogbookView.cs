@@ -1232,7 +1232,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
             // The spacing matches CalculateHorizontalOffset (25 slots), so the labels line up with
             // values placed by the hour.
-            float lfPixelsPerHour = (float)(TimelineTimeXAxisRect.Width - poFirstNumberOffset - poLastNumberOffset) / (float)parrXAxisValueLabels.Length;
+            float lfPixelsPerHour = (float)(TimelineTimeXAxisRect.Width - poFirstNumberOffset - poLastNumberOffset) / parrXAxisValueLabels.Length;
 
             float lfFirstNumberWidthOffset = loTextPaint.MeasureText(parrXAxisValueLabels[0].ToString());
 
@@ -1431,7 +1431,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                     var ldtTwentyFour = new System.TimeSpan(0, 24, 0, 0, 0);
                     // The time of day is a share of 24 hours. For example, 06:00 is 0.25 of the
                     // draw width from the left edge.
-                    float lxCoordinate = lfXMin + ((float)ldtDrawingHelper.Ticks / (float)ldtTwentyFour.Ticks) * lfDrawWidth;
+                    float lxCoordinate = lfXMin + ((float)ldtDrawingHelper.Ticks / ldtTwentyFour.Ticks) * lfDrawWidth;
 
                     float loMgDlValue = (float)loCgmValuesOneCurve[i].CgmValue.AsMgDl;
                     float lyCoordinate = GetYCoordinateForMgDlValue(loMgDlValue, lfCgmMaxMgDl, lfDrawHeight);
@@ -1765,7 +1765,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
         {
             // The usable width is divided into 25 slots, one per hour label from 0 to 24. Minutes
             // are a linear share of one slot. The text width is halved so the text is centred.
-            float lfPixelsPerHour = (float)(poReferenceRect.Width - FirstNumberOffset - LastNumberOffset) / (float)HoursOfDayLabelCount;
+            float lfPixelsPerHour = (float)(poReferenceRect.Width - FirstNumberOffset - LastNumberOffset) / HoursOfDayLabelCount;
             return FirstNumberOffset + (lfPixelsPerHour * piHourOfTheDay) - (pfTextWidth / (float)2.0) + (lfPixelsPerHour / 60 * piMinutes);
         }
 

@@ -137,7 +137,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 				try
 				{
 					var avgGlucoseLabel = GetLabelForAverageGlucose(false, moPdfReportData.StatisticsResult);
-					lPCol1_Dict.Add(Translate("NumberOfBGReadings", "Number of BG readings:"), piFormatting.GetFormattedDecimal((decimal)poResult.BgReadingsCount));
+					lPCol1_Dict.Add(Translate("NumberOfBGReadings", "Number of BG readings:"), piFormatting.GetFormattedDecimal(poResult.BgReadingsCount));
 					lPCol1_Dict.Add(Translate("AvgReadingPerDay", "Ø Readings/day:"), piFormatting.GetFormattedDecimal(poResult.BgAverageReadingsPerDay, 1));
 					lPCol1_Dict.Add(avgGlucoseLabel, piFormatting.GetFormattedDecimal(poResult.BgAverageValue, 1));
 				}
