@@ -24,7 +24,7 @@ namespace Dorbetia.UI.SvgCharts.Model
 
         public virtual String Serialize()
         {
-            return JsonConvert.SerializeObject((Object)this);
+            return JsonConvert.SerializeObject(this);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Dorbetia.UI.SvgCharts.Model
                     {
                         return (
                             (a.x is IComparable && b.x is IComparable)  ? 
-                            ((IComparable)a.x).CompareTo((Object)b.x) :
+                            ((IComparable)a.x).CompareTo(b.x) :
                             0
                         );
                     }
