@@ -114,23 +114,23 @@ namespace Valrolin.mylife.Apps.Services.RestCloud.DTO
                 return false;
             }
 
-            using (var enmr1 = poObj1.GetEnumerator())
-            using (var enmr2 = poObj2.GetEnumerator())
+            using (var loEnumerator1 = poObj1.GetEnumerator())
+            using (var loEnumerator2 = poObj2.GetEnumerator())
             {
-                var b1HasData = enmr1.MoveNext();
-                var b2HasData = enmr2.MoveNext();
+                var b1HasData = loEnumerator1.MoveNext();
+                var b2HasData = loEnumerator2.MoveNext();
 
                 // Elements are compared pairwise in order; order matters and each sequence is
                 // enumerated only once.
                 while (b1HasData && b2HasData)
                 {
-                    if (!poComparer(enmr1.Current, enmr2.Current))
+                    if (!poComparer(loEnumerator1.Current, loEnumerator2.Current))
                     {
                         return false;
                     }
 
-                    b1HasData = enmr1.MoveNext();
-                    b2HasData = enmr2.MoveNext();
+                    b1HasData = loEnumerator1.MoveNext();
+                    b2HasData = loEnumerator2.MoveNext();
                 }
 
                 // return true if both enumerator-data-states are INVALID (so both lists are finished)
