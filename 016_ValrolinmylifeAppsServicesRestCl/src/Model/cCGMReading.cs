@@ -39,7 +39,7 @@ namespace Valrolin.mylife.Apps.Services.RestCloud.Model
         public double? RateNaNConverter
         {
             set => Rate = value ?? Double.NaN;
-            get => !double.IsNaN(Rate) ? (double?)Rate : null;
+            get => !double.IsNaN(Rate) ? Rate : null;
 
         }
 
