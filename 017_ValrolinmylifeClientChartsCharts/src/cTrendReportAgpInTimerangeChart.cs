@@ -110,13 +110,13 @@ namespace Valrolin.mylife.Client.Charts.Charts
         /// </summary>
         private void InitLabels()
         {
-            // mazTitle is a plain GetString result put into the JS-encoded pattern, so a quote in
+            // ltUnitLabel is a plain GetString result put into the JS-encoded pattern, so a quote in
             // the unit name is not escaped.
-            var mazTitle = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
+            var ltUnitLabel = this.ChartData.UserPreferences.PreferredBloodGlucoseUnit == eBloodGlucoseUnit.MG_DL ? MylifeTranslationDesigner.GetString("BloodGlucoseUnitmgdl") : MylifeTranslationDesigner.GetString("BloodGlucoseUnitmmol");
             // Average and standard deviation labels include the unit so the numbers can be read
             // without the axis.
-            this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "AVERAGE_U", string.Format(MylifeTranslationDesigner.GetJSEncodedString("AverageWithUnit"), mazTitle)));
-            this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "STAND_DIFF", string.Format(MylifeTranslationDesigner.GetJSEncodedString("SdtDevWithUnit"), mazTitle)));
+            this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "AVERAGE_U", string.Format(MylifeTranslationDesigner.GetJSEncodedString("AverageWithUnit"), ltUnitLabel)));
+            this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "STAND_DIFF", string.Format(MylifeTranslationDesigner.GetJSEncodedString("SdtDevWithUnit"), ltUnitLabel)));
 
             this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "BloodGlucoseValues", MylifeTranslationDesigner.GetJSEncodedString("BloodGlucoseValues")));
             this.BrowserControl.ExecuteScript(string.Format("ChartAdapter.setLabel('{0}', '{1}');", "PctWithinTargetWithoutColon", MylifeTranslationDesigner.GetJSEncodedString("PctWithinTargetWithoutColon")));
