@@ -56,7 +56,7 @@ namespace Valrolin.mylife.Client.Charts.Charts
             //Set unit to chart.
             cSeriesItemUnit poBgUnit = poBgUnitDataHelper.BgUnit;
             // The axis step depends on the unit in use: 50 for mg/dl and 3 otherwise.
-            poBgUnit.step = poBgUnitDataHelper.UsedBGRange == "mg/dl" ? (decimal)50 : (decimal)3;
+            poBgUnit.step = poBgUnitDataHelper.UsedBGRange == "mg/dl" ? 50m : 3m;
             // Unit and range are sent to both AGP chart objects, even when there is no comparison
             // period, so either one can render.
             this.BrowserControl.ExecuteScript(

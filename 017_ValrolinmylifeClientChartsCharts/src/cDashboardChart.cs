@@ -335,11 +335,11 @@ namespace Valrolin.mylife.Client.Charts.Charts
                 {
                     // Counts become whole percentages, for example 7 of 40 readings gives 17.5,
                     // which Convert.ToInt32 rounds to 18.
-                    inTargetRange = Convert.ToInt32((float)inTargetRange / (float)poItemList.Count * 100f);
+                    inTargetRange = Convert.ToInt32((float)inTargetRange / poItemList.Count * 100f);
                 }
                 if (aboveTargetRange > 0)
                 {
-                    aboveTargetRange = Convert.ToInt32((float)aboveTargetRange / (float)poItemList.Count * 100f);
+                    aboveTargetRange = Convert.ToInt32((float)aboveTargetRange / poItemList.Count * 100f);
                 }
 
                 //due to rounding values, in range plus above range may not be 100%

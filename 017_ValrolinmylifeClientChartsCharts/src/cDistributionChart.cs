@@ -228,8 +228,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
                     // Low and high are each rounded to whole percent, and normal takes whatever is
                     // left so the three add up to 100. For example, 3 low and 2 high out of 7 give
                     // 43 and 29, leaving 28 for normal.
-                    LowCounter = System.Convert.ToInt32(((float)LowCounter / (float)loCount) * 100f);
-                    HighCounter = System.Convert.ToInt32(((float)HighCounter / (float)loCount) * 100f);
+                    LowCounter = System.Convert.ToInt32(((float)LowCounter / loCount) * 100f);
+                    HighCounter = System.Convert.ToInt32(((float)HighCounter / loCount) * 100f);
                     NormalCounter = 100 - LowCounter - HighCounter;
                 }
 

@@ -20,8 +20,8 @@ namespace Valrolin.mylife.Client.Charts.Charts
         /// </summary>
         public cInsulinDayByDayPieData CalculatePieData(DateTime poCurrent, List<cEvent> pcolBolusEventList, List<cEvent> pcolBasalEventList, bool pbPenMode)
         {
-            decimal bolusPercentage = (decimal)0;
-            decimal basalPercentage = (decimal)0;
+            decimal bolusPercentage = 0m;
+            decimal basalPercentage = 0m;
             double basalSum = CalculateBasalInsulinSum(poCurrent, pcolBasalEventList, pbPenMode);
             double bolusSum = CalculateBolusInsulinSum(pcolBolusEventList);
 

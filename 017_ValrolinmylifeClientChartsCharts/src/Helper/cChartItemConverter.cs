@@ -449,14 +449,14 @@ namespace Valrolin.mylife.Client.Charts.Charts.Helper
                 if (moHourDic[i].Count > 1)
                 {
                     //calculate percentile
-                    double mdProductCheck = ((double)(moHourDic[i].Count + 1) * pdPercentile / 100);
+                    double mdProductCheck = ((moHourDic[i].Count + 1) * pdPercentile / 100);
                     double mdProductCheckLow = 0;
                     double mdProductCheckUp = 0;
                     double mdProductOpti = 0;
                     // The rank is p/100*(n-1)+1, which is 1-based. Example: n=5 and p=25 give
                     // 0.25*4+1 = 2, so the value is element index 1 plus 0 times the gap to index
                     // 2.
-                    double mdProduct = (((pdPercentile / 100) * (double)(moHourDic[i].Count - 1)) + 1);
+                    double mdProduct = (((pdPercentile / 100) * (moHourDic[i].Count - 1)) + 1);
 
                     // The (n+1)*p/100 check only picks between the ranked pair and the first two
                     // elements. The interpolation fraction always comes from the rank computed
