@@ -7,7 +7,6 @@ using Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization;
 
 namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
 {
-    using Entities = Valrolin.mylife.Data.Entities;
     /// <summary>
     /// Per-patient readout archive, stored as devicereadout_&lt;patientId&gt;_&lt;crc&gt;.mylife.
     /// </summary>
@@ -48,9 +47,9 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
             // Only the first entry's patient id is compared with the id taken from the entry name.
             if (this.ZipEntryDeviceReadout.TryGetObject(out loFirst))
             {
-                if (((Entities._1_0.cDeviceUploadDTO)loFirst).PatientId != loPatientId)
+                if (loFirst.PatientId != loPatientId)
                 {
-                    throw new InvalidOperationException("patient id " + loPatientId + " extracted from the zip entry name does not match the id in the first entry " + ((Entities._1_0.cDeviceUploadDTO)loFirst).PatientId);
+                    throw new InvalidOperationException("patient id " + loPatientId + " extracted from the zip entry name does not match the id in the first entry " + loFirst.PatientId);
                 }
             }
         }
@@ -103,16 +102,16 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
                         foreach (var loClientUpload in loDeviceReadoutList)
                         {
                             // SingleOrDefault throws if two local readouts share an Id.
-                            var loLocalUpload = loLocalGlucoseList.SingleOrDefault(x => ((Entities._1_0.cDeviceUploadDTO)x).Id == ((Entities._1_0.cDeviceUploadDTO)loClientUpload).Id);
+                            var loLocalUpload = loLocalGlucoseList.SingleOrDefault(x => x.Id == loClientUpload.Id);
                             if (loLocalUpload != null)
                             {
                                 // Uploads older than 1_5 lack the time delta, version and 1_5 pump
                                 // settings, so these are copied from the local readout.
                                 if (cArchiveEntryHelper.DataVersionIsLowerThan(lcEntryDataVersion, "1_5"))
                                 {
-                                    ((Entities._1_5.cDeviceUploadDTO)loClientUpload).TimeDeltaInSeconds = ((Entities._1_5.cDeviceUploadDTO)loLocalUpload).TimeDeltaInSeconds;
-                                    ((Entities._1_5.cDeviceUploadDTO)loClientUpload).Version = ((Entities._1_5.cDeviceUploadDTO)loLocalUpload).Version;
-                                    ((Entities._1_5.cDeviceUploadDTO)loClientUpload).YpsopumpSettings15 = ((Entities._1_5.cDeviceUploadDTO)loLocalUpload).YpsopumpSettings15;
+                                    loClientUpload.TimeDeltaInSeconds = loLocalUpload.TimeDeltaInSeconds;
+                                    loClientUpload.Version = loLocalUpload.Version;
+                                    loClientUpload.YpsopumpSettings15 = loLocalUpload.YpsopumpSettings15;
                                 }
 
                                 // Uploads older than 1_6 also lack the 1_5.1 settings and service

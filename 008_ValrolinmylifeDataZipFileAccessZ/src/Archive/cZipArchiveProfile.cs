@@ -427,8 +427,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
 
                 // IOBHandlingMode is copied only if both sides hold bolus settings and the data is
                 // older than "1_7".
-                if(ZipEntryBolusCalcSettings.TryGetObject(out var clientBolusCalc) && (object)clientBolusCalc != null)
-                    if (poLocalArchive.ZipEntryBolusCalcSettings.TryGetObject(out var serverBolusCalc) && (object)serverBolusCalc != null)
+                if(ZipEntryBolusCalcSettings.TryGetObject(out var clientBolusCalc) && clientBolusCalc != null)
+                    if (poLocalArchive.ZipEntryBolusCalcSettings.TryGetObject(out var serverBolusCalc) && serverBolusCalc != null)
                         if (cArchiveEntryHelper.DataVersionIsLowerThan(dataVersion, "1_7"))
                         {
                             clientBolusCalc.IOBHandlingMode = serverBolusCalc.IOBHandlingMode;

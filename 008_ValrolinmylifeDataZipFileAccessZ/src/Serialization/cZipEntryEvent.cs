@@ -79,8 +79,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
       // rules of the version being written.
       foreach (cEventDTO poEvent in poList)
       {
-        ((Entities._1_0.cEventDTO)poEvent).CalculateChecksum = Entities._1_0.cEventDTO.CalculateChecksumFn;
-        ((Entities._1_0.cEventDTO)poEvent).CRC32Checksum = ((Entities._1_0.cEventDTO)poEvent).CalculateCRC32checksum();
+        poEvent.CalculateChecksum = Entities._1_0.cEventDTO.CalculateChecksumFn;
+        poEvent.CRC32Checksum = poEvent.CalculateCRC32checksum();
       }
 
       // Casting to the 1_0 type serializes only the shape of that type, so files written as 1_0
@@ -94,8 +94,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
       // checksum and a 1_5 checksum for the same event can differ.
       foreach (cEventDTO poEvent in poList)
       {
-        ((Entities._1_0.cEventDTO)poEvent).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
-        ((Entities._1_0.cEventDTO)poEvent).CRC32Checksum = ((Entities._1_0.cEventDTO)poEvent).CalculateCRC32checksum();
+        poEvent.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        poEvent.CRC32Checksum = poEvent.CalculateCRC32checksum();
       }
 
       return poList.Cast<Entities._1_5.cEventDTO>().JsonSerialize();
@@ -105,8 +105,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
     {
       foreach (cEventDTO poEvent in poList)
       {
-        ((Entities._1_0.cEventDTO)poEvent).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
-        ((Entities._1_0.cEventDTO)poEvent).CRC32Checksum = ((Entities._1_0.cEventDTO)poEvent).CalculateCRC32checksum();
+        poEvent.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        poEvent.CRC32Checksum = poEvent.CalculateCRC32checksum();
       }
 
       // From 1_6 on the list is written in its current shape, with no cast to an older type.
@@ -117,8 +117,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
     {
       foreach (cEventDTO poEvent in poList)
       {
-        ((Entities._1_0.cEventDTO)poEvent).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
-        ((Entities._1_0.cEventDTO)poEvent).CRC32Checksum = ((Entities._1_0.cEventDTO)poEvent).CalculateCRC32checksum();
+        poEvent.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        poEvent.CRC32Checksum = poEvent.CalculateCRC32checksum();
       }
 
       return poList.JsonSerialize();
@@ -134,7 +134,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 
       foreach (cEventDTO toDTO in toList)
       {
-        ((Entities._1_0.cEventDTO)toDTO).CalculateChecksum = Entities._1_0.cEventDTO.CalculateChecksumFn;
+        toDTO.CalculateChecksum = Entities._1_0.cEventDTO.CalculateChecksumFn;
       }
 
       return toList;
@@ -146,7 +146,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 
       foreach (cEventDTO toDTO in toList)
       {
-        ((Entities._1_0.cEventDTO)toDTO).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        toDTO.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
       }
 
       return toList;
@@ -158,7 +158,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 
       foreach (cEventDTO toDTO in toList)
       {
-        ((Entities._1_0.cEventDTO)toDTO).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        toDTO.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
       }
 
       return toList;
@@ -170,7 +170,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Serialization
 
       foreach (cEventDTO toDTO in toList)
       {
-        ((Entities._1_0.cEventDTO)toDTO).CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
+        toDTO.CalculateChecksum = Entities._1_5.cEventDTO.CalculateChecksumFn;
       }
 
       return toList;
