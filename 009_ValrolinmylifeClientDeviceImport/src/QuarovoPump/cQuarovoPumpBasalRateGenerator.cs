@@ -386,7 +386,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 
 		private void GenerateBasalRatesEveryHour(Instant poNextEventDT)
 		{
-			/* PMODEV-248: 'pump status is toggled = pumpstatus on to off at the given point in time :
+			/* 'pump status is toggled = pumpstatus on to off at the given point in time :
 			 * If the pump is active and it's supposed to be inactive at this point in time, the basalents are still generated
 			 * in our original function GenerateBasalRatesEveryHour() because the code does not deny this case.
 			 * this results in basal events with isTemporary = false although the actual basalevent supposes to be temp=true
@@ -445,7 +445,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 				.Select(x => x.loEntry.UnitsPerHour)
 				.GetEnumerator())
 			{
-				//Fix for PMODEV-226 "Missing Basal events (at least after the shifting to time changes)" 
+				//Fix for missing basal events (at least after the shifting to time changes)
 				//if there is no basal rate programed for the hour return 0 otherwise return the programmed basal rate
 				if (loBasalProgramEntry.MoveNext() && loBasalProgramEntry.Current > 0)
 				{
