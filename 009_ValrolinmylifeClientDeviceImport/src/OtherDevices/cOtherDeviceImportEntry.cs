@@ -224,7 +224,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
             var oBolusMatch = oRegexBolus.Match(bolusValue);
             if (oBolusMatch.Success)
             {
-                piManufacturerEventTypeId = 5;
+                piManufacturerEventTypeId = cManufacturerEventTypes.MealBolusId;
                 decimal bolusAmount = decimal.Parse(oBolusMatch.Groups["bolus"].Value, oNFIDecimal);
                 // This is only the default: a bolus counts as a meal bolus when carbs share its
                 // minute. getCalculatedValues can overwrite it with the stored type.
@@ -247,7 +247,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
             var oBolusExtendedMatch = oRegexBolusExtended.Match(bolusValue);
             if (oBolusExtendedMatch.Success)
             {
-                piManufacturerEventTypeId = 6;
+                piManufacturerEventTypeId = cManufacturerEventTypes.BolusExtended;
                 decimal bolusAmount = decimal.Parse(oBolusExtendedMatch.Groups["bolus"].Value, oNFIDecimal);
                 var embType = eBolusType.Correction;
                 decimal embAmount = 0.0m;
@@ -277,7 +277,7 @@ namespace Valrolin.mylife.Client.DeviceImport.OtherDevices
             var oBolusROMSMatch = oRegexBolusROMS.Match(bolusValue);
             if (oBolusROMSMatch.Success)
             {
-                piManufacturerEventTypeId = 5;
+                piManufacturerEventTypeId = cManufacturerEventTypes.MealBolusId;
 
                 // corrections_amount + meal_amount
                 decimal bolusAmount = decimal.Parse(oBolusROMSMatch.Groups["corrBolus"].Value, oNFIDecimal) + decimal.Parse(oBolusROMSMatch.Groups["mealBolus"].Value, oNFIDecimal);

@@ -321,7 +321,7 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 					EventId = Guid.NewGuid(),
 					EventDateTime = poEventDateTime,
 					EventSourceIsManualEntry = false,
-					EventTypeId = 17,
+					EventTypeId = cManufacturerEventTypes.mcTypeIdBasalRate,
 					PatientId = moDeviceReadoutData.DeviceDataSet.PatientId,
 					UserComment = string.Empty,
 					IsRunning = IsRunning
