@@ -72,7 +72,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 
         private void UpdateTimeDifference()
         {
-            this.CurrentTimeDifference = Duration.FromTicks((long) (this.mdtPc.ToUnixTimeTicks() - this.mdtDevice.ToUnixTimeTicks()));
+            this.CurrentTimeDifference = Duration.FromTicks(this.mdtPc.ToUnixTimeTicks() - this.mdtDevice.ToUnixTimeTicks());
         }
     }
 }
