@@ -92,7 +92,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         private int FindRowIndex(DataGridRow poRow)
         {
             DataGrid myDataGrid = ItemsControl.ItemsControlFromItemContainer(poRow) as DataGrid;
-            int index = (int)myDataGrid.ItemContainerGenerator.IndexFromContainer(poRow);
+            int index = myDataGrid.ItemContainerGenerator.IndexFromContainer(poRow);
 
             return index;
         }

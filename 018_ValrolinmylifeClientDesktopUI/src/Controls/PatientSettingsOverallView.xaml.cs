@@ -30,7 +30,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             {
                 for(;nextRowIndex < ((ItemsControl)wrapPanel).Items.Count; nextRowIndex++)
                 {
-                    FrameworkElement firstRowElement = (FrameworkElement)((ItemContainerGenerator)((ItemsControl)wrapPanel).ItemContainerGenerator).ContainerFromIndex(nextRowIndex);
+                    FrameworkElement firstRowElement = (FrameworkElement)((ItemsControl)wrapPanel).ItemContainerGenerator.ContainerFromIndex(nextRowIndex);
                 }
             }
         }
@@ -46,9 +46,9 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             int itemPosition = 0;
             for(; itemPosition < ((ItemsControl)wrapPanel).Items.Count; itemPosition++)
             {
-                FrameworkElement itemElement = (FrameworkElement)((ItemContainerGenerator)((ItemsControl)wrapPanel).ItemContainerGenerator).ContainerFromIndex(itemPosition);
+                FrameworkElement itemElement = (FrameworkElement)((ItemsControl)wrapPanel).ItemContainerGenerator.ContainerFromIndex(itemPosition);
                 object userItem = ((ItemsControl)wrapPanel).Items[itemPosition];
-                double xPos = itemElement.TranslatePoint(new Point(), (UIElement)wrapPanel).X;
+                double xPos = itemElement.TranslatePoint(new Point(), wrapPanel).X;
                 if(xPos <= lastXPos)
                 {
                     break;

@@ -80,8 +80,8 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
         {
             // 20 pixels are subtracted from each side's size, e.g. a 600x300 control gets a
             // 580x280 plot area.
-            Chart.Data["ChartAdapter.plotAreaSettings.width"] = (int)piWidth - 20;
-            Chart.Data["ChartAdapter.plotAreaSettings.height"] = (int)piHeight - 20;
+            Chart.Data["ChartAdapter.plotAreaSettings.width"] = piWidth - 20;
+            Chart.Data["ChartAdapter.plotAreaSettings.height"] = piHeight - 20;
 
             // svgHeight is only exported when set, letting the chart be taller than the control.
             if (CustomChartHeight > 0)
@@ -127,7 +127,7 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
                     {
                         // Size is only re-exported once the chart has been prepared, using the
                         // same height fallback as on load.
-                        if (((aDorbetiaChart)larChart).IsPrepared)
+                        if (larChart.IsPrepared)
                         {
                             var customHeight = larChartControl.CustomControlHeight;
                             if (customHeight == 0)
