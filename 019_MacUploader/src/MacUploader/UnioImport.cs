@@ -253,20 +253,20 @@ namespace MacUploader
         */
         private String RealQueryMeterID()
         {
-            String tca = this.QueryMeterID();
+            String ltMeterId = this.QueryMeterID();
             // Drops five leading and two trailing characters: a 15-character id yields 15 - 7 = 8
             // characters from index 5. Ids shorter than 7 characters make Substring throw.
-            int len = tca.Length - 7;
-            return tca.Substring(5, len);
+            int len = ltMeterId.Length - 7;
+            return ltMeterId.Substring(5, len);
         }
 
         private String RealQueryMeterIDWithTag()
         {
-            String tca = this.QueryMeterID();
+            String ltMeterId = this.QueryMeterID();
             // Keeps the prefix and drops only the last two characters; ids shorter than 2
             // characters throw.
-            int len = tca.Length - 2;
-            return tca.Substring(0, len);
+            int len = ltMeterId.Length - 2;
+            return ltMeterId.Substring(0, len);
         }
 
         private String EnableReadMeterStatus()
@@ -470,9 +470,9 @@ namespace MacUploader
                     String pen = this.ReadUnio();
                     // Blocks until the send callback sets the event; if it never signals, this
                     // waits forever.
-                    System.Threading.ManualResetEventSlim mre = new System.Threading.ManualResetEventSlim();
-                    cSyncServices.Instance.SendUnioDataAsync(cUIPatientService.Instance.SelectedPatient.PatientId, pen, cSyncServices.Instance.AuthUser.AuthToken, mre);
-                    mre.Wait();
+                    System.Threading.ManualResetEventSlim loUploadDone = new System.Threading.ManualResetEventSlim();
+                    cSyncServices.Instance.SendUnioDataAsync(cUIPatientService.Instance.SelectedPatient.PatientId, pen, cSyncServices.Instance.AuthUser.AuthToken, loUploadDone);
+                    loUploadDone.Wait();
                 
                 // A server failure is only visible through this flag, so it is turned into an
                 // exception here.
