@@ -912,7 +912,6 @@ namespace MacUploader
             {
                 cUnioImport loUnioImport = cUnioImport.getImporter();
                 loNewDevice.DeviceTypeId = 3;
-                //Hotfix HMSN-826
                 loUnioImport.getRealUnioId();
                 loNewDevice.SerialNumber = loUnioImport.getCurrentDeviceNr();
                 loNewDevice.Version = "";
