@@ -105,7 +105,7 @@ namespace MacUploader
                 cboPatientChooser.AddItems(cUIPatientService.Instance.GetPatientNames());
                 // Preselects the patient chosen in the previous sheet; relies on the popup order
                 // matching the patient list.
-                cboPatientChooser.SelectItem((nint)cUIPatientService.Instance.GetIndexOfPatientDTO(cUIPatientService.Instance.SelectedPatient));
+                cboPatientChooser.SelectItem(cUIPatientService.Instance.GetIndexOfPatientDTO(cUIPatientService.Instance.SelectedPatient));
                 
             }
            
