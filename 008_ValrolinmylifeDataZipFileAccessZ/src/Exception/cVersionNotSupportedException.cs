@@ -15,22 +15,22 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Exception
 
     private static string CreateMessage(string ptVersion, aZipEntry<T, T_Archive> poZipEntry)
     {
-      string lt;
+      string ltArchivePath;
       try
       {
         // If the archive or its file info cannot be read, the path is left blank so building the
         // message never throws.
-        lt = poZipEntry.Archive.FileInfo.FullName;
+        ltArchivePath = poZipEntry.Archive.FileInfo.FullName;
       }
       catch (System.Exception)
       {
-        lt = "";
+        ltArchivePath = "";
       }
 
-      string lt1 = poZipEntry.ZipEntryPrefix;
-      string lt2 = poZipEntry.LatestVersion;
+      string ltEntryPrefix = poZipEntry.ZipEntryPrefix;
+      string ltLatestVersion = poZipEntry.LatestVersion;
       // Format arguments: entry prefix, archive path, found version, latest version.
-      return string.Format(MylifeTranslationDesigner.GetString("Error_VersionNotSupported"), lt1, lt, ptVersion, lt2);
+      return string.Format(MylifeTranslationDesigner.GetString("Error_VersionNotSupported"), ltEntryPrefix, ltArchivePath, ptVersion, ltLatestVersion);
     }
 
     public string Version { get; private set; }

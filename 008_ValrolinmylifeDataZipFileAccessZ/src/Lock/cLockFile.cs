@@ -94,8 +94,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Lock
         while (true)
         {
           string ltLockfile = ptLockfilePrefix + "." + liOrderNumber.ToString() + "." + LOCKFILE_EXTENSION;
-          string lt = Path.Combine(ptDirectory, ltLockfile);
-          if (TryCreateFile(lt, out loFileStreamLock))
+          string ltLockfilePath = Path.Combine(ptDirectory, ltLockfile);
+          if (TryCreateFile(ltLockfilePath, out loFileStreamLock))
           {
             loExistingOrderNumbers.Add(liOrderNumber);
             // Drops the 0 placeholder so it cannot count as the lowest queued number in the wait
@@ -141,12 +141,12 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Lock
                                                   .ToList();
         }
 
-        string lt2 = Path.Combine(ptDirectory, ptLockfilePrefix + "." + LOCKFILE_EXTENSION);
+        string ltMainLockfilePath = Path.Combine(ptDirectory, ptLockfilePrefix + "." + LOCKFILE_EXTENSION);
 
         FileStream loFileStreamMainLock;
         // This loop has no deadline check of its own; it ends only when TryCreateFile succeeds or
         // rethrows after the deadline.
-        while (!TryCreateFile(lt2, out loFileStreamMainLock))
+        while (!TryCreateFile(ltMainLockfilePath, out loFileStreamMainLock))
         {
           Thread.Sleep(SLEEP);
         }

@@ -49,9 +49,9 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Lock
       // called.
       if (pbProcessSync)
       {
-        string lt = Path.Combine(Path.Combine(ptDirectory, poPatientId.ToString()), FILENAME_SYNC);
-        moSyncTable = Load(lt);
-        mtSyncFileName = lt;
+        string ltSyncFileName = Path.Combine(Path.Combine(ptDirectory, poPatientId.ToString()), FILENAME_SYNC);
+        moSyncTable = Load(ltSyncFileName);
+        mtSyncFileName = ltSyncFileName;
       }
     }
 
@@ -164,12 +164,12 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Lock
     {
       if (File.Exists(ptSyncFileName))
       {
-        var lt = File.ReadAllText(ptSyncFileName, Encoding.UTF8);
-        if (!string.IsNullOrWhiteSpace(lt))
+        var ltSyncJson = File.ReadAllText(ptSyncFileName, Encoding.UTF8);
+        if (!string.IsNullOrWhiteSpace(ltSyncJson))
         {
           // Expired entries are pruned only on load, so the file keeps them until the next change
           // triggers a save.
-          return RemoveExpiredEntries(JsonConvert.DeserializeObject<Dictionary<string, Dictionary<Guid, DateTime>>>(lt));
+          return RemoveExpiredEntries(JsonConvert.DeserializeObject<Dictionary<string, Dictionary<Guid, DateTime>>>(ltSyncJson));
         }
       }
       return new Dictionary<string, Dictionary<Guid, DateTime>>();
@@ -177,8 +177,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Lock
 
     private void Save()
     {
-      var lt = JsonConvert.SerializeObject(moSyncTable);
-      File.WriteAllText(mtSyncFileName, lt, Encoding.UTF8);
+      var ltSyncJson = JsonConvert.SerializeObject(moSyncTable);
+      File.WriteAllText(mtSyncFileName, ltSyncJson, Encoding.UTF8);
     }
   }
 }
