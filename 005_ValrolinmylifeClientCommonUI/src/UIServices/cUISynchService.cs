@@ -103,21 +103,9 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
                     // Fire-and-forget: exceptions inside this task are not caught by the
                     // surrounding catch, so Successful is raised only if the fetch finishes
                     // without throwing, and Failed is raised by the task itself otherwise.
-                    _ = Task.Run(async () =>
-                    {
-                        try
-                        {
-                            // The fetch spans from the start of the second range to the end of the
-                            // first range.
-                            await moOnlineService.GetCGMReadingsAsync(llOnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
-                            PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
-                        }
-                        catch (Exception loTaskEx)
-                        {
-                            aLogger.LogException(this, loTaskEx);
-                            PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
-                        }
-                    });
+                    // The fetch spans from the start of the second range to the end of the first
+                    // range.
+                    _ = Task.Run(() => FetchCGMReadingsAsync(llOnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo));
                 }
                 else
                 {
@@ -157,17 +145,7 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
                         // to the UI thread themselves.
                         PatientSyncCompleted?.Invoke(eCloudSyncState.IsSynchronizing);
 
-                        try
-                        {
-                            await moOnlineService.GetCGMReadingsAsync(poPatientToSynch.Patient.OnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
-
-                            PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
-                        }
-                        catch (Exception loTaskEx)
-                        {
-                            aLogger.LogException(this, loTaskEx);
-                            PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
-                        }
+                        await FetchCGMReadingsAsync(poPatientToSynch.Patient.OnlineId, loSecondDataRange.DateFrom.Value, ldtDateTo);
                     });
                 }
                 else
@@ -178,6 +156,23 @@ namespace Valrolin.mylife.Client.CommonUI.UIServices
             catch (Exception loEx)
             {
                 aLogger.LogException(this, loEx);
+                PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
+            }
+        }
+
+        /// <summary>
+        /// Raises Successful when the fetch finishes and Failed, after logging, when it throws.
+        /// </summary>
+        private async Task FetchCGMReadingsAsync(Guid pgOnlineId, DateTime pdtFrom, DateTime pdtTo)
+        {
+            try
+            {
+                await moOnlineService.GetCGMReadingsAsync(pgOnlineId, pdtFrom, pdtTo);
+                PatientSyncCompleted?.Invoke(eCloudSyncState.Successful);
+            }
+            catch (Exception loTaskEx)
+            {
+                aLogger.LogException(this, loTaskEx);
                 PatientSyncCompleted?.Invoke(eCloudSyncState.Failed);
             }
         }
