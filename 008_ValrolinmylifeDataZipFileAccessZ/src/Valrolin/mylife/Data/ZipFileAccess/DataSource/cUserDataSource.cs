@@ -48,24 +48,10 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 				{
 					if (loCache.UserPreferences != null)
 					{
-						// Two MoveNext calls detect a duplicate entry for this user without
-						// materialising the whole filtered list; exactly one match is required.
-						using (IEnumerator<cUserPreferencesDTO> loEnumerator = loCache.UserPreferences.Where((loSetting) => { return loSetting.UserId == this.mtUserId; }).GetEnumerator())
-						{
-							if (loEnumerator.MoveNext())
-							{
-								cUserPreferencesDTO loResult = loEnumerator.Current;
-								if (loEnumerator.MoveNext())
-								{
-									throw new InvalidOperationException(String.Format(MylifeTranslationDesigner.GetString("Error_NoUniqueUserPreferences"), this.mtUserId));
-								}
-								poPreferences = loResult;
-								return true;
-							}
-						}
+						return TryFindUserPreferences(loCache.UserPreferences, out poPreferences);
 					}
 				}
-				// Reached when the cache has no list or no entry for this user.
+				// Reached when the cache has no list.
 				poPreferences = null;
 				return false;
 			}
@@ -78,21 +64,34 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
 					List<cUserPreferencesDTO> loList;
 					if (loArchive.ZipEntryUserPreferences.TryGetList(out loList) && loList != null)
 					{
-						List<cUserPreferencesDTO> loMatches = loList.Where((loSetting) => { return loSetting.UserId == this.mtUserId; }).ToList();
-						if (loMatches.Count > 1)
-						{
-							throw new InvalidOperationException(String.Format(MylifeTranslationDesigner.GetString("Error_NoUniqueUserPreferences"), this.mtUserId));
-						}
-						if (loMatches.Count == 1)
-						{
-							poPreferences = loMatches[0];
-							return true;
-						}
+						return TryFindUserPreferences(loList, out poPreferences);
 					}
 					poPreferences = null;
 					return false;
 				}
 			}
+		}
+
+		private bool TryFindUserPreferences(IEnumerable<cUserPreferencesDTO> poList, out cUserPreferencesDTO poPreferences)
+		{
+			// Two MoveNext calls detect a duplicate entry for this user without
+			// materialising the whole filtered list; exactly one match is required.
+			using (IEnumerator<cUserPreferencesDTO> loEnumerator = poList.Where((loSetting) => { return loSetting.UserId == this.mtUserId; }).GetEnumerator())
+			{
+				if (loEnumerator.MoveNext())
+				{
+					cUserPreferencesDTO loResult = loEnumerator.Current;
+					if (loEnumerator.MoveNext())
+					{
+						throw new InvalidOperationException(String.Format(MylifeTranslationDesigner.GetString("Error_NoUniqueUserPreferences"), this.mtUserId));
+					}
+					poPreferences = loResult;
+					return true;
+				}
+			}
+			// Reached when the list has no entry for this user.
+			poPreferences = null;
+			return false;
 		}
 
 		public cUserPreferencesDTO SaveUserPreferences(cUserPreferencesDTO poPreferences)
