@@ -113,6 +113,34 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Tests
         }
 
         [Fact]
+        public void OlderReadoutUploadKeepsReadoutsTheLocalArchiveLacks()
+        {
+            var loId = Guid.NewGuid();
+            Directory.CreateDirectory(Path.Combine(msDir, loId.ToString()));
+            Func<cDeviceUploadDTO[], byte[]> loArchiveOf = laReadouts =>
+            {
+                using (var loArchive = new cZipArchiveDeviceReadout(msDir, loId))
+                {
+                    loArchive.ZipEntryDeviceReadout.PutList(laReadouts);
+                    return loArchive.ToByteArray();
+                }
+            };
+            var loKnown = new cDeviceUploadDTO { Id = Guid.NewGuid(), PatientId = loId, DeviceName = "known" };
+            var loNew = new cDeviceUploadDTO { Id = Guid.NewGuid(), PatientId = loId, DeviceName = "new" };
+            byte[] laUpload = loArchiveOf(new[] { loKnown, loNew });
+
+            // A local archive with one of the two readouts, and one with no readout list at all.
+            foreach (var laLocal in new[] { new[] { loKnown }, null })
+            {
+                using (var loLocal = new cZipArchiveDeviceReadout(loArchiveOf(laLocal)))
+                using (var loMerged = new cZipArchiveDeviceReadout(laUpload, loLocal))
+                {
+                    Assert.Equal(new[] { loKnown.Id, loNew.Id }, loMerged.ZipEntryDeviceReadout.GetList().Select(loUpload => loUpload.Id));
+                }
+            }
+        }
+
+        [Fact]
         public void HeldLockIsRefusedUntilReleased()
         {
             using (new cLockFile(msDir, "onlineSync", 0))

@@ -97,8 +97,8 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
                 {
                     if (loLocalGlucoseList != null)
                     {
-                        // Only client readouts whose Id also exists locally are kept; readouts
-                        // with no local match are left out.
+                        // Every client readout is kept; those whose Id also exists locally take
+                        // the fields the older format lacks from the local readout.
                         foreach (var loClientUpload in loDeviceReadoutList)
                         {
                             // SingleOrDefault throws if two local readouts share an Id.
@@ -123,13 +123,16 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Archive
                                     loClientUpload.SettingsServiceVersion = loLocalUpload.SettingsServiceVersion;
                                     loClientUpload.HistoryServiceVersion = loLocalUpload.HistoryServiceVersion;
                                 }
-
-                                loUploadList.Add(loClientUpload);
                             }
+                            loUploadList.Add(loClientUpload);
                         }
                     }
-                    // Replaces the uploaded list with the merged one; with no local list, this
-                    // writes an empty list.
+                    else
+                    {
+                        loUploadList = loDeviceReadoutList;
+                    }
+                    // Replaces the uploaded list with the merged one; with no local list, the
+                    // client list is written back unchanged.
                     this.ZipEntryDeviceReadout.PutList(loUploadList);
                 }
             }
