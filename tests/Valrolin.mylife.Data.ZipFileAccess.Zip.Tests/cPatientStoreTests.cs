@@ -113,6 +113,14 @@ namespace Valrolin.mylife.Data.ZipFileAccess.Zip.Tests
         }
 
         [Fact]
+        public void MissingPatientFolderListsNoPatients()
+        {
+            var loPatients = new cPatientDataSource(Path.Combine(msDir, "missing"), moProfileEvents, cCacheEvent.EventCacheSinglePatient);
+            Assert.Empty(loPatients.GetPatientIds());
+            Assert.Empty(loPatients.GetPatients());
+        }
+
+        [Fact]
         public void OlderReadoutUploadKeepsReadoutsTheLocalArchiveLacks()
         {
             var loId = Guid.NewGuid();

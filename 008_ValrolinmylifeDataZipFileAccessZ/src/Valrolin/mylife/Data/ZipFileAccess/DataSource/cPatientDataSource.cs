@@ -336,7 +336,7 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
         public IEnumerable<cPatientDTO> GetPatients( Predicate<cPatientDTO> poFilter )
         {
             // Evaluation is deferred, so each patient is loaded while the caller enumerates the
-            // result. If GetGuidsFromDirectoryNames returns null, enumeration throws.
+            // result. A missing patient directory yields no patients.
             return ( from loPatientId
                          in GetGuidsFromDirectoryNames( this.mtDirectory )
                      let loPatient = this.GetPatientByIdOrNull( loPatientId )
@@ -414,10 +414,10 @@ namespace Valrolin.mylife.Data.ZipFileAccess.DataSource
             }
             catch ( Exception loException )
             {
-                aLogger.LogException( null, new Exception( $"public static IEnumerable<Guid> GetGuidsFromDirectoryNames( { ptDirectory } ) { loException.ToString() }\n\n Returns Null") ); 
+                aLogger.LogException( null, new Exception( $"public static IEnumerable<Guid> GetGuidsFromDirectoryNames( { ptDirectory } ) { loException.ToString() }\n\n Returns no ids") ); 
 
-                // Callers receive null rather than an empty sequence in this case.
-                return null;
+                // Callers receive an empty sequence in this case.
+                return Enumerable.Empty<Guid>();
             }
         }
 
