@@ -85,9 +85,11 @@ namespace Valrolin.mylife.Client.Entities
             }
             else if (poProfile != null)
             {
-                activity.NameOfPhysician = poPatient.PatientTherapy.NameOfPhysician;
-                activity.DiabetesTherapyType = poPatient.PatientTherapy.DiabetesTherapyType;
-                activity.DiabetesType = poPatient.PatientTherapy.DiabetesType;
+                // The profile holds none of these values, so without a therapy they keep their
+                // defaults.
+                activity.NameOfPhysician = poPatient.PatientTherapy?.NameOfPhysician;
+                activity.DiabetesTherapyType = poPatient.PatientTherapy?.DiabetesTherapyType ?? default;
+                activity.DiabetesType = poPatient.PatientTherapy?.DiabetesType ?? default;
             }
             return activity;
         }
