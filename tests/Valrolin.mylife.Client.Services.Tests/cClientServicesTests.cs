@@ -82,9 +82,9 @@ namespace Valrolin.mylife.Client.Services.Tests
             Assert.Equal(25.0m, loResult.HypoBgPercentage);
         }
 
-        private static cStatisticsResult Calculate(decimal[] paMgDl, int piDays, eStatisticsValue peOption)
+        private static cStatisticsResult Calculate(decimal[] paMgDl, int piDays, eStatisticsValue peOption, eBloodGlucoseUnit peUnit = eBloodGlucoseUnit.MG_DL)
         {
-            var loDateTimeService = new cDateTimeService(new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24)), SystemClock.Instance);
+            var loDateTimeService = new cDateTimeService(new cTestExecutionContext(GetPreferences(peUnit, eTimeFormat.Format24)), SystemClock.Instance);
             var ldtFrom = new LocalDate(2024, 3, 4);
             // One reading a day at 08:00, the first on the first day.
             var laEvents = paMgDl.Select((ldValue, liDay) => new cEventBg
@@ -97,9 +97,9 @@ namespace Valrolin.mylife.Client.Services.Tests
             {
                 InclusiveLower = ldtFrom,
                 InclusiveUpper = ldtFrom.PlusDays(piDays - 1),
-                PreferredBloodGlucoseUnit = eBloodGlucoseUnit.MG_DL,
+                PreferredBloodGlucoseUnit = peUnit,
                 DateTimeService = loDateTimeService,
-                Formatting = new cDefaultFormattingService(new cTestExecutionContext(GetPreferences(eBloodGlucoseUnit.MG_DL, eTimeFormat.Format24))),
+                Formatting = new cDefaultFormattingService(new cTestExecutionContext(GetPreferences(peUnit, eTimeFormat.Format24))),
                 PatientProfile = new cPatientProfile()
             };
             loOptions.SetOption(peOption);
@@ -134,6 +134,12 @@ namespace Valrolin.mylife.Client.Services.Tests
         {
             Assert.Equal(0m, Calculate(new decimal[0], 7, eStatisticsValue.HbA1c).HbA1c);
             Assert.Equal(7.0m, Calculate(new[] { 154m }, 7, eStatisticsValue.HbA1c).HbA1c);
+        }
+
+        [Fact]
+        public void StatisticsCalculator_EstimatesTheSameHbA1cWhenGlucoseIsShownInMmolL()
+        {
+            Assert.Equal(7.0m, Calculate(new[] { 154m }, 7, eStatisticsValue.HbA1c, eBloodGlucoseUnit.MmolL).HbA1c);
         }
 
         [Theory]

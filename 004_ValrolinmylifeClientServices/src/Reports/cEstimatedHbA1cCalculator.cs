@@ -6,8 +6,8 @@ using Valrolin.mylife.Core.Common.Tools;
 namespace Valrolin.mylife.Client.Services.Reports
 {
     /// <summary>
-    /// Estimates HbA1c from the mean of all readings, each converted to a decimal through
-    /// iFormatting.
+    /// Estimates HbA1c from the mean of all readings, each taken in mg/dL whatever the preferred
+    /// unit, as the formula expects.
     /// </summary>
     public class cEstimatedHbA1cCalculator : iBgCalculator
     {
@@ -27,7 +27,7 @@ namespace Valrolin.mylife.Client.Services.Reports
         {
             // The running counter serves as the key, so equal readings never collide in the
             // dictionary.
-            moBGEvents.Add(moCount, poBgEvent.GetValueAsDecimal(moFormatting));
+            moBGEvents.Add(moCount, poBgEvent.Value.AsMgDl);
             moCount++;
         }
         public void FillResult(cStatisticsResult poResult)
