@@ -68,7 +68,7 @@ namespace Valrolin.mylife.Client.Services
                 }
                 catch (Exception ee)
                 {
-                    aLogger.LogException(new cFileOperations().GetType(), ee, " File Delete Error.");
+                    aLogger.LogException(typeof(cFileOperations), ee, " File Delete Error.");
                 }
             }
         }
@@ -92,13 +92,13 @@ namespace Valrolin.mylife.Client.Services
                     }
                     catch (Exception ee)
                     {
-                        aLogger.LogException(new cFileOperations().GetType(), ee, " File Delete Error.");
+                        aLogger.LogException(typeof(cFileOperations), ee, " File Delete Error.");
                     }
                 }
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, " DeleteDirectoriesRecursively Error. Directory. ");
+                aLogger.LogException(typeof(cFileOperations), ee, " DeleteDirectoriesRecursively Error. Directory. ");
             }
         }
 
@@ -184,7 +184,7 @@ namespace Valrolin.mylife.Client.Services
                 }
                 catch (Exception ee)
                 {
-                    aLogger.LogException(new cFileOperations().GetType(), ee, " File Delete Error.");
+                    aLogger.LogException(typeof(cFileOperations), ee, " File Delete Error.");
                     return false;
                 }
             }
@@ -313,7 +313,7 @@ namespace Valrolin.mylife.Client.Services
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, "CopyDirectoryRecursive failed.");
+                aLogger.LogException(typeof(cFileOperations), ee, "CopyDirectoryRecursive failed.");
             }
         }
 
@@ -357,7 +357,7 @@ namespace Valrolin.mylife.Client.Services
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, "Could not detect the directory location.");
+                aLogger.LogException(typeof(cFileOperations), ee, "Could not detect the directory location.");
                 return new string[0];
             }
         }
@@ -377,7 +377,7 @@ namespace Valrolin.mylife.Client.Services
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, "Could not detect the directory location.");
+                aLogger.LogException(typeof(cFileOperations), ee, "Could not detect the directory location.");
             }
         }
 
@@ -403,7 +403,7 @@ namespace Valrolin.mylife.Client.Services
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, "Could not detect the directory location.");
+                aLogger.LogException(typeof(cFileOperations), ee, "Could not detect the directory location.");
             }
         }
 
@@ -424,7 +424,7 @@ namespace Valrolin.mylife.Client.Services
             }
             catch (Exception ee)
             {
-                aLogger.LogException(new cFileOperations().GetType(), ee, "Could not detect the directory location.");
+                aLogger.LogException(typeof(cFileOperations), ee, "Could not detect the directory location.");
             }
         }
 

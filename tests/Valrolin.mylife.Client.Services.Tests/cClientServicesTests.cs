@@ -12,6 +12,7 @@ using Valrolin.mylife.Client.Services.Reports;
 using Valrolin.mylife.Core.AppLanguage;
 using Valrolin.mylife.Core.Common;
 using Valrolin.mylife.Core.Common.Time;
+using Valrolin.mylife.Data.EntitiesWS;
 using Xunit;
 
 namespace Valrolin.mylife.Client.Services.Tests
@@ -245,6 +246,18 @@ namespace Valrolin.mylife.Client.Services.Tests
                 Directory.Delete(ltOldPath, true);
                 if (Directory.Exists(ltNewPath)) Directory.Delete(ltNewPath, true);
             }
+        }
+
+        [Fact]
+        public void FileOperations_KeepTheOnlinePatientListWhenAFailedReadIsLogged()
+        {
+            var loFileOperations = new cFileOperations();
+            var loOnlinePatients = new List<cPatientRightsDTO>();
+            loFileOperations.setOnlinePatientList(loOnlinePatients);
+
+            cFileOperations.TextFileReader(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+
+            Assert.Same(loOnlinePatients, cFileOperations.moInstance.getOnlinePatientList());
         }
 
         private static void WaitForTaskRun()
