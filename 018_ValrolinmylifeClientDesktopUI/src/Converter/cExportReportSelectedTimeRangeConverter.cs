@@ -36,17 +36,18 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
         }
 
         /// <summary>
-        /// An unchecked button returns null. A checked one returns the enum that matches its
-        /// parameter name.
+        /// An unchecked button leaves the source as it is. A checked one returns the enum that
+        /// matches its parameter name.
         /// </summary>
         public object ConvertBack(object poValue, Type poTargetType, object poParameter, CultureInfo poCulture)
         {
             bool? lbChecked = (bool?)poValue;
             string lsParameter = poParameter.ToString();
-            // Returning null for an unchecked button clears the nullable source value.
+            // An unchecked button writes nothing back, so the range the newly checked button set
+            // stays.
             if (!lbChecked.HasValue || !lbChecked.Value)
             {
-                return null;
+                return Binding.DoNothing;
             }
 
 
