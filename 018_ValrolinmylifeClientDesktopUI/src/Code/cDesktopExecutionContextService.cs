@@ -67,12 +67,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
             // on disk untouched.
             ExtractLanguagePacks(cOnlineService.GetAppVersionLong());
             // On first run this can open the setup wizard; if the user cancels, the application
-            // shutdown is requested but this constructor still continues.
+            // ends there.
             WriteDefaultUserSettingsIfNeeded(moDesktopUserLoginService.GetUserId());
             WriteDefaultGlobalSettingsIfNeeded();
             moPatientDataSource = poDataSources.GetPatientDataSource();
-            // Assumes user preferences now exist; the default-writing step above only guarantees
-            // that when the wizard was accepted.
+            // User preferences exist here: the default-writing step above saved them, or ended the
+            // application when the wizard was cancelled.
             var loLocale = new cLocale(moUserDataSource.GetUserPreferences().UiLanguage);
             moLanguageService.ChangeLocaleTo(loLocale);
 
@@ -183,9 +183,10 @@ namespace Valrolin.mylife.Client.DesktopUI.Code
                 }
                 else
                 {
-                    // Shutdown only queues the shutdown; loUserPreferences stays null here, so the
-                    // path and save steps below are skipped.
+                    // Shutdown only queues the shutdown, and the startup would go on to read the
+                    // missing preferences; the exit ends it here, as the wizard's close button does.
                     System.Windows.Application.Current.Shutdown();
+                    Environment.Exit(0);
                 }
             }
 
