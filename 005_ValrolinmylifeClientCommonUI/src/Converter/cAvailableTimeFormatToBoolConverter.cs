@@ -26,15 +26,17 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             string lsParameter = poParameter.ToString();
             var boolValue = poValue == null ? false : (bool)poValue;
 
-            // An unchecked button, or a null value, falls through to the 24-hour mode.
+            // An unchecked button, or a null value, leaves the mode alone; the checked button
+            // sets it.
             if (boolValue)
             {
                 // Only a checked button whose parameter is the twelve-hour name yields twelve-hour
                 // mode.
                 if (lsParameter == eTimeFormat.AmPm.ToString())
                     return eTimeFormat.AmPm;
+                return eTimeFormat.Format24;
             }
-            return eTimeFormat.Format24;
+            return Binding.DoNothing;
         }
     }
 }

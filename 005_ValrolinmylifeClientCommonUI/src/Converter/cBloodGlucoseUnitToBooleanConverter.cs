@@ -27,14 +27,15 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             string lsParameter = poParameter.ToString();
             var boolValue = poValue == null ? false : (bool)poValue;
 
-            // An unchecked or null state falls through to MgdL.
+            // An unchecked or null state leaves the unit alone; the checked button sets it.
             if (boolValue)
             {
                 // Only a checked MmolL button returns MmolL; any other parameter also gives MgdL.
                 if (lsParameter == eBloodGlucoseUnit.MmolL.ToString())
                     return eBloodGlucoseUnit.MmolL;
+                return eBloodGlucoseUnit.MG_DL;
             }
-            return eBloodGlucoseUnit.MG_DL;
+            return Binding.DoNothing;
         }
     }
 }

@@ -24,8 +24,12 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
         {
             var lbCheckboxState = (Boolean)poCheckboxState;
 
+            // An unchecked box leaves the scaling alone.
+            if (!lbCheckboxState)
+                return Binding.DoNothing;
+
             // The non-short-circuit & still evaluates both sides. Only a checked Automatic box
-            // gives Automatic; every other case gives Individual.
+            // gives Automatic; any other checked box gives Individual.
             if ((poParameter.ToString()).Equals(eChartScaling.Automatic.ToString()) & lbCheckboxState)
             {
                 return eChartScaling.Automatic;

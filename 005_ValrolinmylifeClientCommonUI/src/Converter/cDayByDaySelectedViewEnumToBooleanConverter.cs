@@ -31,7 +31,9 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
 
 
             // Converting back casts the parameter to the enum, so the parameter must be an enum
-            // value, not a string. The checkbox state is ignored.
+            // value, not a string. An unchecked box leaves the view alone.
+            if (!checkbox)
+                return Binding.DoNothing;
             if ((eDayByDaySelectedView)poParameter == eDayByDaySelectedView.TimeRange)
                 return eDayByDaySelectedView.TimeRange;
 

@@ -25,14 +25,15 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             string lsParameter = poParameter.ToString();
             var boolValue = poValue == null ? false : (bool)poValue;
 
-            // Only a checked CentiMeter button returns CentiMeter; an unchecked or null state
-            // gives Inch.
+            // Only a checked CentiMeter button returns CentiMeter, any other checked one Inch; an
+            // unchecked or null state leaves the unit alone.
             if (boolValue)
             {
                 if (lsParameter == eHeightUnit.METRIC.ToString())
                     return eHeightUnit.METRIC;
+                return eHeightUnit.IMPERIAL;
             }
-            return eHeightUnit.IMPERIAL;
+            return Binding.DoNothing;
         }
     }
 }

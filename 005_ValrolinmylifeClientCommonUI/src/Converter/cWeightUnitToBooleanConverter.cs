@@ -39,17 +39,18 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
             // A null value counts as unchecked.
             bool lbIsKG = (bool)(poValue ?? false);
             
-            // Only a checked box whose parameter names Kg gives Kg; every other case, including an
-            // unchecked Kg box, gives Lb.
+            // Only a checked box whose parameter names Kg gives Kg, any other checked box Lb; an
+            // unchecked box leaves the unit alone.
             if (lbIsKG)
             {                
                 if (leWeightUnit == eWeightUnit.METRIC.ToString())
                 {
                     return eWeightUnit.METRIC;
                 }
+                return eWeightUnit.IMPERIAL;
             }
             
-            return eWeightUnit.IMPERIAL;
+            return Binding.DoNothing;
         }
     }
 }
