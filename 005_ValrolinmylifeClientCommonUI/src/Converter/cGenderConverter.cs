@@ -41,15 +41,15 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
 
             if (string.CompareOrdinal(genderText, MylifeTranslationDesigner.GetString("Female")) == 0)
             {
-                return new object[] { eGender.Female };
+                return eGender.Female;
             }
 
             if (string.CompareOrdinal(genderText, MylifeTranslationDesigner.GetString("Male")) == 0)
             {
-                return new object[] { eGender.Male };
+                return eGender.Male;
             }
 
-            return new object[] { eGender.eUnknown };
+            return eGender.eUnknown;
         }
 
         #endregion
