@@ -2,6 +2,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
 {
     using System;
     using System.Globalization;
+    using System.Windows;
     using System.Windows.Data;
 
     using Valrolin.mylife.Core.Common;
@@ -82,7 +83,7 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 }
 
                 // AllowDecimalPoint rejects signs and thousands separators, so negative input
-                // falls through to NotImplementedException.
+                // falls through as invalid.
                 if (decimal.TryParse(lHeightText, NumberStyles.AllowDecimalPoint, culture, out lHeight))
                 {
                     switch (this.meHeightUnit)
@@ -107,7 +108,8 @@ namespace Valrolin.mylife.Client.CommonUI.Converter
                 }
             }
 
-            throw new NotImplementedException();
+            // Text that is no plain number is not written back and marks the field invalid.
+            return new[] { DependencyProperty.UnsetValue };
         }
 
         #endregion
