@@ -271,5 +271,35 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             Assert.Equal(Data.TypeConverters.EventValuesCodec.cPrimingEventCodec.Encode(2.5m, 1), loEntry.GetEntryDataValue().InformationFromDevice);
             Assert.Equal(Data.TypeConverters.EventValuesCodec.cPrimingEventCodec.Encode(2.5m, 1), loEntry.GetEntryDataValue().InformationFromDevice);
         }
+
+        [Fact]
+        public void PumpImport_TemporaryRateEndedHoursBeforeTheReadout_GivesItsEndBeforeTheFollowingHourlyRates()
+        {
+            var loDateTimeService = moContainer.Resolve<cDateTimeService>();
+            var loEventTypes = new cGenericTypeCollection<cEventType>(moContainer.Resolve<cManufacturerEventTypes>().GetManufacturerEventTypes());
+            Instant At(int piHour, int piMinute) => loDateTimeService.ConvertToInstant(new LocalDateTime(2024, 4, 30, piHour, piMinute));
+            // Program A: 1 U/h until 10:00, then 2 U/h.
+            var loProgram = new cBasalProgram { BasalProgramName = cQuarovoPumpImportEntry.BASAL_PROGRAM_A };
+            for (int liHour = 0; liHour < 24; liHour++)
+            {
+                loProgram.AddBasalProgramEntry(new cBasalProgramEntry(liHour, 0, liHour < 10 ? 1m : 2m));
+            }
+            var loUpload = new cDeviceUpload(Guid.NewGuid()) { PatientId = moPatientId, ActiveBasalProgramName = cQuarovoPumpImportEntry.BASAL_PROGRAM_A };
+            loUpload.BasalPrograms.Add(loProgram);
+            loUpload.InitializeYpsopumpSettingsByVersion(eQuarovoPumpVersion.QuarovoPump15);
+            var loData = new cDeviceImportData { DeviceDataSet = loUpload, Device = new cDevice { Version = "V02.01.05" }, DeviceDateTimeOnReadout = At(12, 30) };
+            // The pump is switched on at 07:00; a 50 % temporary rate runs from 08:00 for 90 minutes.
+            loData.LoadImportEntries(new[]
+            {
+                new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.PumpStop_2, At(7, 0), cQuarovoPumpImportEntry.DELIVERY_STATUS_ACTIVE, 0m, 0m, 1, loDateTimeService, moContainer.Resolve<iFormatting>(), loEventTypes),
+                new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.TempBasalStart, At(8, 0), 50m, 90m, 0m, 2, loDateTimeService, moContainer.Resolve<iFormatting>(), loEventTypes)
+            });
+
+            new cQuarovoPumpDataProcessor(moContainer.Resolve<cEventFactory>(), loDateTimeService).ProcessImportData(loData);
+
+            var laRates = loUpload.Events.OfType<cEventBasalRate>().ToArray();
+            Assert.Equal(new[] { At(7, 0), At(8, 0), At(9, 30), At(10, 0) }, laRates.Select(e => e.EventDateTime));
+            Assert.Equal(new[] { 1m, 0.5m, 1m, 2m }, laRates.Select(e => e.BasalRate));
+        }
     }
 }

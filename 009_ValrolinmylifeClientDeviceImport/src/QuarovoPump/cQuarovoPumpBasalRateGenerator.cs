@@ -243,10 +243,10 @@ namespace Valrolin.mylife.Client.DeviceImport.QuarovoPump
 				}		
 			}
 
-			// Fills hourly rates up to the readout time and closes a temporary rate that ended
-			// before the readout.
-			GenerateBasalRatesEveryHour(moDeviceReadoutData.DeviceDateTimeOnReadout);
+			// Closes a temporary rate that ended before the readout, then fills hourly rates up to
+			// the readout time, so the end of the temporary rate keeps its place in the list.
 			HandleTempBasalEndTimeStamp(moDeviceReadoutData.DeviceDateTimeOnReadout);
+			GenerateBasalRatesEveryHour(moDeviceReadoutData.DeviceDateTimeOnReadout);
 
 			var loSettings = moDeviceReadoutData.DeviceDataSet.YpsopumpSettings;
 			// The last matching suspend event decides the on state. With none, the state tracked
