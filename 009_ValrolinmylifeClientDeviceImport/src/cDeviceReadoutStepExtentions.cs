@@ -30,6 +30,8 @@ namespace Valrolin.mylife.Client.DeviceImport
 					return "Reading events";
 				case eDeviceReadoutStep.ReadAlerts:
 					return "Reading alerts";
+				case eDeviceReadoutStep.ReadSystemEntries:
+					return "Reading system entries";
 				case eDeviceReadoutStep.ReadingData:
 					return "Reading data";
 				default:

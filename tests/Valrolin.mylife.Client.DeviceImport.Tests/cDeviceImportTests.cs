@@ -273,6 +273,13 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         }
 
         [Fact]
+        public void PumpImport_ReadingSystemEntries_HasAStepLabelForTheReadoutErrorMessage()
+        {
+            // A failed pump call names the current step, the system entries among them.
+            Assert.Equal("Reading system entries", eDeviceReadoutStep.ReadSystemEntries.GetTranslation());
+        }
+
+        [Fact]
         public void PumpImport_TemporaryRateEndedHoursBeforeTheReadout_GivesItsEndBeforeTheFollowingHourlyRates()
         {
             var loDateTimeService = moContainer.Resolve<cDateTimeService>();
