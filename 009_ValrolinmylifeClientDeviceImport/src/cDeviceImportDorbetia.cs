@@ -1033,6 +1033,9 @@ namespace Valrolin.mylife.Client.DeviceImport
 							return true;
 						case 1:
 							throw new Exception(mtGetIniString(ltTransferFile, "Return", "Error", ""));
+						case 2:
+							liCommand = 0;
+							break;
 					}
 				}
 			}

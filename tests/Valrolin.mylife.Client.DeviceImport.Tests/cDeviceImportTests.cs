@@ -260,6 +260,30 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
             loImporter.Dispose();
         }
 
+        /// <summary>The driver list LayStandInMeter lays, read as the meter importer's factory reads it.</summary>
+        private cDeviceImportDorbetia NewDorbetia() => new cDeviceImportDorbetia(moApplication.Object, moContainer.Resolve<IExecutionContext>(), Path.Combine(msDir, "ApplicationAlive"),
+            Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), Path.Combine(msDir, "Device"));
+
+        [Fact]
+        public void MeterImport_StoppedWhileTheDriverRuns_EndsWithoutData()
+        {
+            var laTempFiles = new List<string>();
+            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() =>
+            {
+                laTempFiles.Add(Path.Combine(msDir, Guid.NewGuid().ToString("N")));
+                return laTempFiles.Last();
+            });
+            // The program's window is closed while the driver runs, which keeps its alive file (the second temporary file) there.
+            moApplication.Setup(a => a.DoEvents()).Callback(() =>
+            {
+                cDeviceImportDorbetia.StopDeviceImport();
+                File.WriteAllText(laTempFiles[1], "alive");
+            });
+
+            Assert.False(NewDorbetia().DownloadData(0, 138, false, 0, null, out _, out _, out var laData, out _, out _));
+            Assert.Empty(laData);
+        }
+
         [Fact]
         public void PumpImport_CartridgeChangeOfAQuarovoPump15_GivesTheSamePrimingAmountOnEveryRead()
         {
