@@ -1003,13 +1003,15 @@ namespace Valrolin.mylife.Client.DeviceImport
 					
 	
 				// After a selection step, Success 3 returns the path of the chosen file and starts
-				// a second run that imports it.
+				// a second run that imports it; the selection's transfer file is deleted, so that
+				// run waits for its own result.
 				if (mbyDriverCallingMode == 2)
 				{
 					switch (liReturnValue)
 					{
 						case 3:
 							ltSource = mtGetIniString(ltTransferFile, "Return", "Result", "");
+							mDeleteIfExists( ltTransferFile );
 							ltAction = "Import";
 							liCommand = 1;
 							this.mbyDriverCallingMode = 0;

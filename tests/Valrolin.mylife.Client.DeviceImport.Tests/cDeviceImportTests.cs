@@ -285,6 +285,19 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         }
 
         [Fact]
+        public void MeterImport_FromAChosenFileTheDriverCannotRead_EndsWithTheDriversError()
+        {
+            // A meter read from a file (connection type 2): the driver first lets the user choose it.
+            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;",
+                "1=138;Lifescan;OneTouch Ultra" + new string(';', 14) + "2" });
+            File.Delete(Path.Combine(msDir, "Device", "cfg", "StandInMeter.readings"));
+
+            var loError = Assert.Throws<Exception>(() => NewDorbetia().DownloadData(0, 138, false, 0, null, out _, out _, out _, out _, out _));
+
+            Assert.Contains("Cannot read", loError.Message);
+        }
+
+        [Fact]
         public void PumpImport_CartridgeChangeOfAQuarovoPump15_GivesTheSamePrimingAmountOnEveryRead()
         {
             var loEntry = new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.CartridgeChange,
