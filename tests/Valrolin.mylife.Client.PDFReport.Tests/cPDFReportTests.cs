@@ -208,6 +208,47 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             loReport.OpenedFiles.ForEach(File.Delete);
         }
 
+        /// <summary>
+        /// Each page's drawings as the rectangles they cover (PDF points from the bottom left): Skia draws the
+        /// timeline's notes and marker labels as outlines, one per text. With the top of the footer's date and page
+        /// number, the drawings that reach below the page's 23-point bottom margin.
+        /// </summary>
+        private static List<(double, List<UglyToad.PdfPig.Core.PdfRectangle>)> ReadPageDrawings(string ptPath)
+        {
+            using (var loDocument = PdfDocument.Open(ptPath))
+            {
+                return loDocument.GetPages().Select(loPage =>
+                {
+                    var lcolRects = loPage.ExperimentalAccess.Paths.Select(loPath => loPath.GetBoundingRectangle()).Where(loRect => loRect.HasValue).Select(loRect => loRect.Value).ToList();
+                    return (lcolRects.Where(loRect => loRect.Bottom < 23).Max(loRect => loRect.Top), lcolRects);
+                }).ToList();
+            }
+        }
+
+        /// <summary>A day with 24 meals, each with a note of 120 words: more note lines than fit on a page.</summary>
+        [Fact]
+        public void DailySummary_DayWithMoreNotesThanAPage_ContinuesThemAboveTheFooter()
+        {
+            var loFactory = new cEventFactory(new cDataTransportTypeConverters(), moDateTimeService);
+            var lcolEvents = Enumerable.Range(0, 24).Select(liHour =>
+            {
+                var loMeal = loFactory.FromImportDataValues(Guid.NewGuid(), moPatient.Id, moDateTimeService.ConvertToInstant(mdtFrom.At(new LocalTime(liHour, 10))),
+                    string.Empty, cManufacturerEventTypes.FoodId, sNutrition.FromCarb(60), string.Empty, true);
+                loMeal.UserComment = string.Join(" ", Enumerable.Range(0, 120).Select(liWord => "note" + liWord));
+                return loMeal;
+            }).ToList();
+            var loReport = new cTestReport(GetReportData(lcolEvents, ePDFReportPage.DailySummary));
+
+            loReport.Create();
+
+            Assert.Empty(loReport.Exceptions);
+            // A note line starts in the notes column, 97 points in (34 margin and 63 label column), and is wide.
+            var lcolPages = ReadPageDrawings(loReport.OpenedFiles[0]).Select(loPage => (loPage.Item1, loPage.Item2.Where(loRect => Math.Abs(loRect.Left - 97) < 1 && loRect.Width > 100).ToList())).ToList();
+            Assert.True(lcolPages.Count(loPage => loPage.Item2.Any()) > 1);
+            Assert.All(lcolPages, loPage => Assert.All(loPage.Item2, loLine => Assert.True(loLine.Bottom > loPage.Item1)));
+            loReport.OpenedFiles.ForEach(File.Delete);
+        }
+
         [Fact]
         public void CsvField_WithQuotes_DoublesThem()
         {

@@ -397,10 +397,9 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             float noteAreaHeight = 0f;
             if (poChartData.Data.DrawNotesArea)
             {
-                // The notes are wrapped again from NotesToBePrinted here, not taken from
-                // FormattedNoteLines. Continuation entries have an empty dictionary for that
-                // member.
-                noteAreaHeight = DrawNotesArea(poPageCanvas, poChartData.Layout.AsSkRect(), TimeLineChartNote.AsSkRect(), GetNoteLines(poChartData.Data.NotesToBePrinted), false);
+                // The lines come from FormattedNoteLines, which holds only this page's share of
+                // a split day's notes. Continuation entries have an empty NotesToBePrinted.
+                noteAreaHeight = DrawNotesArea(poPageCanvas, poChartData.Layout.AsSkRect(), TimeLineChartNote.AsSkRect(), poChartData.Data.FormattedNoteLines, false);
             }
 
             if (poChartData.Data.DrawMarkerArea)
@@ -527,7 +526,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
 
                 if (loChartData.DrawNotesArea)
                 {
-                    liTimeLineHeight += GetNoteAreaHeight(GetNoteLines(loChartData));
+                    liTimeLineHeight += GetNoteAreaHeight(loChartData.FormattedNoteLines);
                 }
 
                 if (loChartData.DrawMarkerArea)
@@ -774,8 +773,8 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             IEnumerable<string> lcolRemainingLines = poChartData.FormattedNoteLines;
             // Each pass takes enough lines that the rest no longer overflows, plus one extra line
             // of margin. For example, with 7-point rows and 20 points of overflow, 20/7 = 2 lines
-            // must move, so a page keeps count - 3 lines. Later pages are tested without the chart
-            // height, because continuation entries have no grid.
+            // must move, so a page keeps count - 3 lines. Later pages are tested with the chart
+            // height too, because continuation entries draw the grid as well.
             while (lfRemainingSpace > 0)
             {
                 int liLinesCountToFit = lfRemainingSpace / piNoteRowHeight;
@@ -786,7 +785,7 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                 lcolRemainingLines = lcolRemainingLines.Skip(liLinesCountForCurrentPage);
 
                 liNoteLinesHeight = lcolRemainingLines.Count() * piNoteRowHeight;
-                lfRemainingSpace = liNoteLinesHeight - piMaxAvailableFreePageSpace;
+                lfRemainingSpace = TimeLineChart.Height + liNoteLinesHeight - piMaxAvailableFreePageSpace;
             }
 
             lcolNoteLinesPerPage.Add(lcolRemainingLines.ToList());
