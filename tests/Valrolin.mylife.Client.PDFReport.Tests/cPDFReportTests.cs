@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Dorbetia.UI.SvgCharts.Common;
 using Dorbetia.UI.SvgCharts.Controller;
@@ -246,6 +248,44 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             var lcolPages = ReadPageDrawings(loReport.OpenedFiles[0]).Select(loPage => (loPage.Item1, loPage.Item2.Where(loRect => Math.Abs(loRect.Left - 97) < 1 && loRect.Width > 100).ToList())).ToList();
             Assert.True(lcolPages.Count(loPage => loPage.Item2.Any()) > 1);
             Assert.All(lcolPages, loPage => Assert.All(loPage.Item2, loLine => Assert.True(loLine.Bottom > loPage.Item1)));
+            loReport.OpenedFiles.ForEach(File.Delete);
+        }
+
+        /// <summary>A day with 20 readings an hour, each with 12 markers: more marker rows than fit on a page.</summary>
+        [Fact]
+        public void DailySummary_DayWithMoreMarkersThanAPage_KeepsEachOneAboveTheFooter()
+        {
+            var loFactory = new cEventFactory(new cDataTransportTypeConverters(), moDateTimeService);
+            var lcolEvents = Enumerable.Range(0, 24 * 20).Select(liReading =>
+            {
+                var loBg = loFactory.FromImportDataValues(Guid.NewGuid(), moPatient.Id, moDateTimeService.ConvertToInstant(mdtFrom.At(new LocalTime(liReading / 20, liReading % 20))),
+                    string.Empty, cManufacturerEventTypes.BloodGlucoseMeasurementId, sBloodGlucose.FromMgDl(100), string.Empty, true);
+                loBg.Marker = "P1,P2,T8,MM,EX,SI,FX,BV,++,S,M,AL";
+                return loBg;
+            }).ToList();
+            var loData = GetReportData(lcolEvents, ePDFReportPage.DailySummary);
+
+            // The view and its timelines are internal: its layout is read as aPDFReport gets it.
+            var loViewType = typeof(aPDFReport).Assembly.GetType("Valrolin.mylife.Client.PDFReport.Pages.cLogbookLogbookView");
+            var loPageFormat = Enum.Parse(typeof(aPDFReport).Assembly.GetTypes().Single(loType => loType.Name == "ePageFormat"), "DinA4");
+            var loView = Activator.CreateInstance(loViewType, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { loData, loPageFormat }, null);
+            loViewType.GetMethod("PrepareDataForReport").Invoke(loView, new object[] { 1 });
+            var lcolMarkerKeys = new List<object>();
+            foreach (object loTimeLine in (IEnumerable)loViewType.GetField("mcolTimeLines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loView))
+            {
+                object loChartData = loTimeLine.GetType().GetProperty("Data").GetValue(loTimeLine);
+                lcolMarkerKeys.AddRange(((IDictionary)loChartData.GetType().GetProperty("MarkersToBePrinted").GetValue(loChartData)).Keys.Cast<object>());
+            }
+            // Each reading's markers are listed once, under their hour's index and the reading's letter.
+            Assert.Equal(lcolEvents.Count, lcolMarkerKeys.Distinct().Count());
+            Assert.Equal(lcolEvents.Count, lcolMarkerKeys.Count);
+
+            var loReport = new cTestReport(loData);
+            loReport.Create();
+
+            Assert.Empty(loReport.Exceptions);
+            // The marker labels are small outlines; the footer's texts are wider.
+            Assert.All(ReadPageDrawings(loReport.OpenedFiles[0]), loPage => Assert.DoesNotContain(loPage.Item2, loRect => loRect.Width < 40 && loRect.Bottom < loPage.Item1));
             loReport.OpenedFiles.ForEach(File.Delete);
         }
 

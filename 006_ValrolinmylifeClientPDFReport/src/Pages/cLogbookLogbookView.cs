@@ -667,12 +667,13 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                         List<cChartDataTimeLine> lcolNewChartData = new List<cChartDataTimeLine>();
                         for (int j = 1; j < lcolMarkersToBePrintedPerPage.Count; j++)
                         {
-                            // Continuation entries made from markers get no markers here, so they
-                            // keep the default value of that member.
+                            // Each continuation entry made from markers carries that page's share
+                            // of the markers.
                             cChartDataTimeLine loNewChartData = new cChartDataTimeLine
                             {
                                 FormattedNoteLines = new List<string>(),
-                                NotesToBePrinted = new Dictionary<int, string>()
+                                NotesToBePrinted = new Dictionary<int, string>(),
+                                MarkersToBePrinted = lcolMarkersToBePrintedPerPage[j]
                             };
 
                             lcolNewChartData.Add(loNewChartData);
@@ -698,8 +699,8 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
             Dictionary<string, ISet<cImageData>> ldicRemainingMarkers = poChartData.MarkersToBePrinted;
 
             // Markers are packed page by page until the remainder fits in the free space. The
-            // first page starts below the chart and notes. Later pages start at the timeline start
-            // position, and every page ends at the footer.
+            // first page starts below the chart and notes. Later pages start below the grid that
+            // continuation entries draw too, and every page ends at the footer.
             while (liRemainingSpace > 0)
             {
                 int liCurrentMaxAmountOfMarkers = GetMaxSpaceBlocksPerLine(ldicRemainingMarkers);
@@ -712,8 +713,8 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                 ldicRemainingMarkers = loFittingMarkerData.LeftOverMarkers;
 
                 liMarkerAreaHeight = GetMarkerAreaHeight(ldicRemainingMarkers);
-                liRemainingSpace = liMarkerAreaHeight - piMaxAvailableFreePageSpace;
-                liYOffset = piTimeLinePosition; // new page therefore move to next page start position
+                liRemainingSpace = TimeLineChart.Height + liMarkerAreaHeight - piMaxAvailableFreePageSpace;
+                liYOffset = piTimeLinePosition + TimeLineChart.Height; // new page therefore move below the next page's grid
             }
 
             // The remainder that fits is always added as the last page, so the list has at least
