@@ -500,13 +500,10 @@ namespace Valrolin.mylife.Client.Charts.Charts
             // Comparing to 0 means FirstPeriodeAGP, the first enum member. Reordering the enum
             // would switch which chart object receives the data.
             string script = poSelectedChart == 0 ? "AgpReport" : "SecondAgpReport";
-            // The target object name is built from its parts. With TrendreportAGP off it becomes
-            // "AgpReportLast28d" or "SecondAgpReportLast28d"; with it on, the "Last28d" suffix is
-            // left off.
-            if (!this.ChartData.TrendreportAGP)
-            {
-                script += "Last28d";
-            }
+            // The target object name is built from its parts: "AgpReportLast28d" or
+            // "SecondAgpReportLast28d", the objects every other call of this chart addresses, with
+            // or without TrendreportAGP.
+            script += "Last28d";
 
             // The script name is built from ptPercentile, so the string passed in must match an
             // existing setter. For example, "TwentyFive" calls set TwentyFivePercentileItems.

@@ -310,6 +310,29 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
         }
 
         [Fact]
+        public void AgpReportChart_WithTrendComparison_SendsThePercentilesToTheChartsOfItsBands()
+        {
+            var lcolEvents = GetTwoWeeksOfEvents();
+            var loBrowser = new cRecordingBrowser();
+            var loChart = new cAgpReportChart
+            {
+                BrowserControl = loBrowser,
+                ChartData = new cMylifeChartData
+                {
+                    EventList = lcolEvents, SecondaryEventList = lcolEvents, DateTimeService = moDateTimeService, Formatting = moFormatting,
+                    UserPreferences = moContext.GetUserPreferences(), TrendreportAGP = true
+                }
+            };
+
+            loChart.ExportChartData();
+
+            // The chart objects a setter is called on, e.g. "AgpReportLast28d" for "AgpReportLast28d.setAgpItems(...)".
+            Func<string, IEnumerable<string>> lfObjects = ltSetter => loBrowser.Executed.Where(ltLine => ltLine.Contains("." + ltSetter + "(")).Select(ltLine => ltLine.Substring(0, ltLine.IndexOf('.'))).Distinct();
+            Assert.Equal(2, lfObjects("setAgpItems").Count());
+            Assert.All(new[] { "Five", "TwentyFive", "Median", "SeventyFive", "NinetyFive" }, ltPercentile => Assert.Equal(lfObjects("setAgpItems"), lfObjects("set" + ltPercentile + "PercentileItems")));
+        }
+
+        [Fact]
         public void StandardDayChart_TurnsTheGlucoseEventsIntoSeriesPoints()
         {
             var lcolEvents = GetTwoWeeksOfEvents();
