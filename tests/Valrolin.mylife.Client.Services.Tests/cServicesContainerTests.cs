@@ -118,5 +118,11 @@ namespace Valrolin.mylife.Client.Services.Tests
             var loMarch = loEventService.GetEventsMatching(loId, new LocalDate(2024, 3, 1), new LocalDate(2024, 3, 31), loE => true);
             Assert.Equal(laEvents[0].EventId, Assert.Single(loMarch).EventId);
         }
+
+        [Fact]
+        public void DesignTimeUserDataGivesPreferencesBeforeAnyAreSaved()
+        {
+            Assert.NotNull(moContainer.Resolve<IUserDataSource>().GetUserPreferences());
+        }
     }
 }

@@ -19,9 +19,8 @@ namespace Valrolin.mylife.Data.DesignTimeData
 		/// <returns>User settings</returns>
 		public cUserPreferencesDTO GetUserPreferences()
 		{
-			// Before the first SaveUserPreferences the store is null, so this throws.
-			// TryGetUserPreferences checks the flag instead.
-			return (cUserPreferencesDTO)this.mUserPreferenceStore.Clone();
+			// Before the first SaveUserPreferences this gives empty preferences.
+			return (cUserPreferencesDTO)(this.mUserPreferenceStore ?? new cUserPreferencesDTO()).Clone();
 		}
 
 		/// <summary>
