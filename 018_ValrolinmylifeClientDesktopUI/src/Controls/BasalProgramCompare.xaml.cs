@@ -77,10 +77,12 @@ namespace Valrolin.mylife.Client.DesktopUI.Controls
             }
 
             int i = 0;
-            // The second program must not have more entries than the first or the indexer throws;
-            // with fewer, the remaining rows keep UnitsPerHourB unset.
+            // Entries of the second program beyond the first's get rows of their own, with their
+            // own time; with fewer, the remaining rows keep UnitsPerHourB unset.
             foreach (var loEntry in SecondPumpSettings.ActiveBasalProgram.BasalProgramEntries)
             {
+                if (i == loEntries.Count)
+                    loEntries.Add(new cBasalProgramEntry { Time = loEntry.Model.Time });
                 loEntries[i].UnitsPerHourB = loEntry.Model.UnitsPerHour;
                 ++i;
             }
