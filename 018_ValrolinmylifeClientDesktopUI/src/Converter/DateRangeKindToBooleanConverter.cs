@@ -39,11 +39,13 @@ namespace Valrolin.mylife.Client.DesktopUI.Converter
     }
 
     /// <summary>
-    /// Ignores the incoming value and returns the kind named by the parameter. This is meant for
-    /// selecting a control: checking the "lastmonth" control gives LastMonth.
+    /// Returns the kind named by the parameter when the control is checked: checking the
+    /// "lastmonth" control gives LastMonth. An unchecked control leaves the kind alone.
     /// </summary>
     public object ConvertBack(object poValue, Type poTargetType, object poParameter, CultureInfo poCulture)
     {
+      if (!(poValue is bool) || !(bool)poValue)
+        return Binding.DoNothing;
       var ltParameter = poParameter.ToString();
 
       if (ltParameter.ToLower().Trim().Equals("today"))
