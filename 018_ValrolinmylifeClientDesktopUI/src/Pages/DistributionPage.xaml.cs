@@ -49,13 +49,14 @@ namespace Valrolin.mylife.Client.DesktopUI.Pages
 			if( e.NewValue != null )
 			{
 				var loViewModel = DataContext as cDistributionPage;
+				// if DataContext is exchanged, chart must be recreated; reset before the binding
+				// hands over the new data
+				mbWasChartCreated = false;
 				SetBinding( ChartDataProperty,
 				            new Binding( nameof( cDistributionPage.ChartData ) )
 				            {
 					            Source = loViewModel
 				            } );
-				// if DataContext is exchanged, chart must be recreated
-				mbWasChartCreated = false;
 			}
 			else
 			{
