@@ -227,10 +227,30 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             }
         }
 
-        /// <summary>A day with 24 meals, each with a note of 120 words: more note lines than fit on a page.</summary>
-        [Fact]
-        public void DailySummary_DayWithMoreNotesThanAPage_ContinuesThemAboveTheFooter()
+        /// <summary>The daily summary's timelines in page order, each one's day data. The view and its timelines are internal: its layout is read as aPDFReport gets it.</summary>
+        private static List<object> GetDailySummaryTimeLines(cPDFReportData poData)
         {
+            var loViewType = typeof(aPDFReport).Assembly.GetType("Valrolin.mylife.Client.PDFReport.Pages.cLogbookLogbookView");
+            var loPageFormat = Enum.Parse(typeof(aPDFReport).Assembly.GetTypes().Single(loType => loType.Name == "ePageFormat"), "DinA4");
+            var loView = Activator.CreateInstance(loViewType, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { poData, loPageFormat }, null);
+            loViewType.GetMethod("PrepareDataForReport").Invoke(loView, new object[] { 1 });
+            return ((IEnumerable)loViewType.GetField("mcolTimeLines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loView)).Cast<object>()
+                .Select(loTimeLine => loTimeLine.GetType().GetProperty("Data").GetValue(loTimeLine)).ToList();
+        }
+
+        /// <summary>
+        /// A day with 24 meals, each with a note of 120 words: more note lines than fit on a page. Each page repeats the
+        /// day's grid under its date, for a patient with a sensor (a Dexcom G6, type 140) without a curve too.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DailySummary_DayWithMoreNotesThanAPage_ContinuesThemAboveTheFooter(bool pbCgmMode)
+        {
+            if (pbCgmMode)
+            {
+                moPatient.Devices = new List<cDevice> { new cDevice { DeviceId = Guid.NewGuid(), DeviceTypeId = 140, MappedPatientId = moPatient.Id, Active = true } };
+            }
             var loFactory = new cEventFactory(new cDataTransportTypeConverters(), moDateTimeService);
             var lcolEvents = Enumerable.Range(0, 24).Select(liHour =>
             {
@@ -239,8 +259,14 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
                 loMeal.UserComment = string.Join(" ", Enumerable.Range(0, 120).Select(liWord => "note" + liWord));
                 return loMeal;
             }).ToList();
-            var loReport = new cTestReport(GetReportData(lcolEvents, ePDFReportPage.DailySummary));
+            var loData = GetReportData(lcolEvents, ePDFReportPage.DailySummary);
 
+            // Each timeline, in page order, is under a day of the report: a continuation under its own day.
+            var lcolDates = GetDailySummaryTimeLines(loData).Select(loChartData => (DateTime)loChartData.GetType().GetProperty("Date").GetValue(loChartData)).ToList();
+            Assert.All(lcolDates, ldtDate => Assert.InRange(ldtDate, mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified()));
+            Assert.Equal(lcolDates.OrderBy(ldtDate => ldtDate), lcolDates);
+
+            var loReport = new cTestReport(loData);
             loReport.Create();
 
             Assert.Empty(loReport.Exceptions);
@@ -265,17 +291,16 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
             }).ToList();
             var loData = GetReportData(lcolEvents, ePDFReportPage.DailySummary);
 
-            // The view and its timelines are internal: its layout is read as aPDFReport gets it.
-            var loViewType = typeof(aPDFReport).Assembly.GetType("Valrolin.mylife.Client.PDFReport.Pages.cLogbookLogbookView");
-            var loPageFormat = Enum.Parse(typeof(aPDFReport).Assembly.GetTypes().Single(loType => loType.Name == "ePageFormat"), "DinA4");
-            var loView = Activator.CreateInstance(loViewType, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { loData, loPageFormat }, null);
-            loViewType.GetMethod("PrepareDataForReport").Invoke(loView, new object[] { 1 });
             var lcolMarkerKeys = new List<object>();
-            foreach (object loTimeLine in (IEnumerable)loViewType.GetField("mcolTimeLines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loView))
+            var lcolDates = new List<DateTime>();
+            foreach (object loChartData in GetDailySummaryTimeLines(loData))
             {
-                object loChartData = loTimeLine.GetType().GetProperty("Data").GetValue(loTimeLine);
                 lcolMarkerKeys.AddRange(((IDictionary)loChartData.GetType().GetProperty("MarkersToBePrinted").GetValue(loChartData)).Keys.Cast<object>());
+                lcolDates.Add((DateTime)loChartData.GetType().GetProperty("Date").GetValue(loChartData));
             }
+            // Each timeline, in page order, is under a day of the report: a continuation under its own day.
+            Assert.All(lcolDates, ldtDate => Assert.InRange(ldtDate, mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified()));
+            Assert.Equal(lcolDates.OrderBy(ldtDate => ldtDate), lcolDates);
             // Each reading's markers are listed once, under their hour's index and the reading's letter.
             Assert.Equal(lcolEvents.Count, lcolMarkerKeys.Distinct().Count());
             Assert.Equal(lcolEvents.Count, lcolMarkerKeys.Count);

@@ -8,8 +8,8 @@ using NodaTime;
 namespace Valrolin.mylife.Client.PDFReport.Model.TimeLineChart
 {
     /// <summary>
-    /// All data for one timeline day. The value series and the notes and markers dictionaries start
-    /// empty, so they are never null. FormattedNoteLines and CgmDrawingData start as null.
+    /// All data for one timeline day. The value series, the CGM curves and the notes and markers
+    /// dictionaries start empty, so they are never null. FormattedNoteLines starts as null.
     /// </summary>
     internal class cChartDataTimeLine
     {
@@ -22,6 +22,7 @@ namespace Valrolin.mylife.Client.PDFReport.Model.TimeLineChart
             this.PrintableExerciseValues = new cValueData<decimal>();
             this.PrintablePenBasalValues = new cValueData<decimal>();
             this.PrintablePumpBasalValues = new cValueData<cBasalrateValue>();
+            this.CgmDrawingData = new List<List<cValueDataCgm>>();
 
             // notes and markers
             this.NotesToBePrinted = new Dictionary<int, string>();
