@@ -259,12 +259,17 @@ namespace Valrolin.mylife.Client.PDFReport.Tests
                 loMeal.UserComment = string.Join(" ", Enumerable.Range(0, 120).Select(liWord => "note" + liWord));
                 return loMeal;
             }).ToList();
+            lcolEvents.Add(loFactory.FromImportDataValues(Guid.NewGuid(), moPatient.Id, moDateTimeService.ConvertToInstant(mdtFrom.At(new LocalTime(7, 0))),
+                string.Empty, cManufacturerEventTypes.MealBolusId, new cEventBolus { AmountOfBolus = 4m }, string.Empty, true));
             var loData = GetReportData(lcolEvents, ePDFReportPage.DailySummary);
 
-            // Each timeline, in page order, is under a day of the report: a continuation under its own day.
-            var lcolDates = GetDailySummaryTimeLines(loData).Select(loChartData => (DateTime)loChartData.GetType().GetProperty("Date").GetValue(loChartData)).ToList();
+            // Each timeline, in page order, is under a day of the report: a continuation under its own day, with its insulin.
+            var lcolTimeLines = GetDailySummaryTimeLines(loData);
+            var lcolDates = lcolTimeLines.Select(loChartData => (DateTime)loChartData.GetType().GetProperty("Date").GetValue(loChartData)).ToList();
             Assert.All(lcolDates, ldtDate => Assert.InRange(ldtDate, mdtFrom.ToDateTimeUnspecified(), mdtTo.ToDateTimeUnspecified()));
             Assert.Equal(lcolDates.OrderBy(ldtDate => ldtDate), lcolDates);
+            Assert.All(lcolTimeLines.Where((loChartData, liIndex) => lcolDates[liIndex] == mdtFrom.ToDateTimeUnspecified()),
+                loChartData => Assert.Equal(4m, loChartData.GetType().GetProperty("InsulinSumPerDay").GetValue(loChartData)));
 
             var loReport = new cTestReport(loData);
             loReport.Create();

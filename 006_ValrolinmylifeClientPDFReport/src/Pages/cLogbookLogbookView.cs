@@ -601,12 +601,15 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                         List<cChartDataTimeLine> lcolNewChartData = new List<cChartDataTimeLine>();
                         for (int j = 1; j < lcolNoteLinesPerPage.Count(); j++)
                         {
-                            // Continuation entries carry only their day's date, note lines and
-                            // markers. Their value series are left empty, so the grid repeated for
-                            // them shows that day without a second copy of its values.
+                            // Continuation entries carry only their day's date, insulin summary,
+                            // note lines and markers. Their value series are left empty, so the
+                            // grid repeated for them shows that day without a second copy of its
+                            // values.
                             cChartDataTimeLine loNewChartData = new cChartDataTimeLine
                             {
                                 Date = loChartData.Date,
+                                InsulinSumPerDay = loChartData.InsulinSumPerDay,
+                                BolusPercentageForDay = loChartData.BolusPercentageForDay,
                                 FormattedNoteLines = lcolNoteLinesPerPage[j],
                                 NotesToBePrinted = new Dictionary<int, string>(),
                                 MarkersToBePrinted = new Dictionary<string, ISet<cImageData>>()
@@ -668,11 +671,13 @@ namespace Valrolin.mylife.Client.PDFReport.Pages
                         List<cChartDataTimeLine> lcolNewChartData = new List<cChartDataTimeLine>();
                         for (int j = 1; j < lcolMarkersToBePrintedPerPage.Count; j++)
                         {
-                            // Each continuation entry made from markers carries its day's date and
-                            // that page's share of the markers.
+                            // Each continuation entry made from markers carries its day's date,
+                            // insulin summary and that page's share of the markers.
                             cChartDataTimeLine loNewChartData = new cChartDataTimeLine
                             {
                                 Date = loCurrentChartData.Date,
+                                InsulinSumPerDay = loCurrentChartData.InsulinSumPerDay,
+                                BolusPercentageForDay = loCurrentChartData.BolusPercentageForDay,
                                 FormattedNoteLines = new List<string>(),
                                 NotesToBePrinted = new Dictionary<int, string>(),
                                 MarkersToBePrinted = lcolMarkersToBePrintedPerPage[j]
