@@ -914,6 +914,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 			ltSource = ptSourceFile;
 			ltAction = "Import";
 			liCommand = 1;
+			mbyDriverCallingMode = 0;
 
 			ltTransferFile = moAppService.GetTempFileNameWithAutoDeletion(false);
 			ltAliveFile = moAppService.GetTempFileNameWithAutoDeletion(false);

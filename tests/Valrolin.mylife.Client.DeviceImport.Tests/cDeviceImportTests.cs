@@ -298,6 +298,35 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         }
 
         [Fact]
+        public void MeterImport_OfAGivenFileAfterAStoppedFileSelection_ReadsThatFile()
+        {
+            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;",
+                "1=138;Lifescan;OneTouch Ultra" + new string(';', 14) + "2" });
+            string ltFile = Path.Combine(msDir, "Export.readings");
+            File.WriteAllLines(ltFile, new[] { "F2Y200", "02.05.2024 08:05;1;98" });
+            var laTempFiles = new List<string>();
+            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() =>
+            {
+                laTempFiles.Add(Path.Combine(msDir, Guid.NewGuid().ToString("N")));
+                return laTempFiles.Last();
+            });
+            // The program's window is closed while the driver shows its file selection.
+            moApplication.Setup(a => a.DoEvents()).Callback(() =>
+            {
+                cDeviceImportDorbetia.StopDeviceImport();
+                File.WriteAllText(laTempFiles[1], "alive");
+            });
+            var loDorbetia = NewDorbetia();
+            Assert.False(loDorbetia.DownloadData(0, 138, false, 0, null, out _, out _, out _, out _, out _));
+            moApplication.Setup(a => a.DoEvents());
+
+            Assert.True(loDorbetia.DownloadData(0, 138, false, 0, ltFile, out var ltSerial, out _, out var laData, out _, out _));
+
+            Assert.Equal("F2Y200", ltSerial);
+            Assert.Equal(new[] { "98" }, laData.Select(d => d.Value));
+        }
+
+        [Fact]
         public void PumpImport_CartridgeChangeOfAQuarovoPump15_GivesTheSamePrimingAmountOnEveryRead()
         {
             var loEntry = new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.CartridgeChange,
