@@ -106,8 +106,8 @@ namespace Valrolin.mylife.Client.DeviceImport
 	    }
 
 		/// <summary>
-		/// Writes with ASCII encoding, so any non-ASCII character in the content (for example in a
-		/// path) is replaced before the driver reads it.
+		/// Writes with the system's default encoding, the one mtGetFileContent reads the driver's
+		/// own files in, so paths it returns (Result) go back to it unchanged.
 		/// </summary>
 		void mWriteAsciiFileContent(string ptFile, string ptContent)
 		{
@@ -115,7 +115,7 @@ namespace Valrolin.mylife.Client.DeviceImport
                 catch (Exception ex) { aLogger.LogException(this, ex); }
 
             Stream stream = new FileStream(ptFile, FileMode.Create, FileAccess.Write);
-            TextWriter tw = new StreamWriter(stream, Encoding.ASCII);
+            TextWriter tw = new StreamWriter(stream, Encoding.Default);
 			tw.Write(ptContent);
 			tw.Close();
             stream.Close();

@@ -327,6 +327,19 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         }
 
         [Fact]
+        public void MeterImport_OfAGivenFileInAUserFolderWithAnUmlaut_ReadsThatFile()
+        {
+            string ltFile = Path.Combine(msDir, "Jürgen", "Export.readings");
+            Directory.CreateDirectory(Path.GetDirectoryName(ltFile));
+            File.WriteAllLines(ltFile, new[] { "F2Y200", "02.05.2024 08:05;1;98" });
+
+            Assert.True(NewDorbetia().DownloadData(0, 138, false, 0, ltFile, out var ltSerial, out _, out var laData, out _, out _));
+
+            Assert.Equal("F2Y200", ltSerial);
+            Assert.Equal(new[] { "98" }, laData.Select(d => d.Value));
+        }
+
+        [Fact]
         public void PumpImport_CartridgeChangeOfAQuarovoPump15_GivesTheSamePrimingAmountOnEveryRead()
         {
             var loEntry = new cQuarovoPumpImportEntry(eQuarovoPumpVersion.QuarovoPump15, cCommonContants.eQuarovoPumpEventType.CartridgeChange,
