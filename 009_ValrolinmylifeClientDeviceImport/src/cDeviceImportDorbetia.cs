@@ -939,6 +939,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 			while (liCommand > 0)
 			{
                     liAttempts--;
+                    liReturnValue = 0;
                     ltCommand = "Action=" + ltAction + sCrLf +                                     
 									"ComPort=" + pbyComPortNo + sCrLf +
 									"MeterIndex=" + loDevice.MeterIndex + sCrLf +
