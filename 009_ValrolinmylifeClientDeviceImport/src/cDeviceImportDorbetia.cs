@@ -478,7 +478,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 
 		/// <summary>
 		/// Puts quotes around a path that contains a space, so that Process.Start treats it as a
-		/// single executable path.
+		/// single executable path or argument.
 		/// </summary>
 		string mtPfadMitLeerzeichen( string ptPfad )
 		{
@@ -960,7 +960,7 @@ namespace Valrolin.mylife.Client.DeviceImport
 					ltPropertiesFile = mtGetPropertyBagFile(ltCommand);
 
 					
-					Process ltProcess = Process.Start( mtPfadMitLeerzeichen(ltDriverExe), ltPropertiesFile);
+					Process ltProcess = Process.Start( mtPfadMitLeerzeichen(ltDriverExe), mtPfadMitLeerzeichen(ltPropertiesFile));
 
 					SetFocus(ltProcess.MainWindowHandle);
 

@@ -327,11 +327,13 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         }
 
         [Fact]
-        public void MeterImport_OfAGivenFileInAUserFolderWithAnUmlaut_ReadsThatFile()
+        public void MeterImport_OfAGivenFileInAUserFolderWithAnUmlautAndASpace_ReadsThatFile()
         {
-            string ltFile = Path.Combine(msDir, "Jürgen", "Export.readings");
+            string ltFile = Path.Combine(msDir, "Jürgen Muster", "Export.readings");
             Directory.CreateDirectory(Path.GetDirectoryName(ltFile));
             File.WriteAllLines(ltFile, new[] { "F2Y200", "02.05.2024 08:05;1;98" });
+            // The driver's files are in the user's temporary folder.
+            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() => Path.Combine(Path.GetDirectoryName(ltFile), Guid.NewGuid().ToString("N")));
 
             Assert.True(NewDorbetia().DownloadData(0, 138, false, 0, ltFile, out var ltSerial, out _, out var laData, out _, out _));
 
