@@ -264,8 +264,8 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         private cDeviceImportDorbetia NewDorbetia() => new cDeviceImportDorbetia(moApplication.Object, moContainer.Resolve<IExecutionContext>(), Path.Combine(msDir, "ApplicationAlive"),
             Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), Path.Combine(msDir, "Device"));
 
-        [Fact]
-        public void MeterImport_StoppedWhileTheDriverRuns_EndsWithoutData()
+        /// <summary>The program's window is closed while the driver runs, which keeps its alive file (the second temporary file) there.</summary>
+        private void StopTheImportWhileTheDriverRuns()
         {
             var laTempFiles = new List<string>();
             moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() =>
@@ -273,12 +273,24 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
                 laTempFiles.Add(Path.Combine(msDir, Guid.NewGuid().ToString("N")));
                 return laTempFiles.Last();
             });
-            // The program's window is closed while the driver runs, which keeps its alive file (the second temporary file) there.
             moApplication.Setup(a => a.DoEvents()).Callback(() =>
             {
                 cDeviceImportDorbetia.StopDeviceImport();
                 File.WriteAllText(laTempFiles[1], "alive");
             });
+        }
+
+        /// <summary>A meter read from a file (connection type 2): without a given file, the driver first lets the user choose it.</summary>
+        private void UseAMeterReadFromAFile()
+        {
+            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;",
+                "1=138;Lifescan;OneTouch Ultra" + new string(';', 14) + "2" });
+        }
+
+        [Fact]
+        public void MeterImport_StoppedWhileTheDriverRuns_EndsWithoutData()
+        {
+            StopTheImportWhileTheDriverRuns();
 
             Assert.False(NewDorbetia().DownloadData(0, 138, false, 0, null, out _, out _, out var laData, out _, out _));
             Assert.Empty(laData);
@@ -287,9 +299,7 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         [Fact]
         public void MeterImport_FromAChosenFileTheDriverCannotRead_EndsWithTheDriversError()
         {
-            // A meter read from a file (connection type 2): the driver first lets the user choose it.
-            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;",
-                "1=138;Lifescan;OneTouch Ultra" + new string(';', 14) + "2" });
+            UseAMeterReadFromAFile();
             File.Delete(Path.Combine(msDir, "Device", "cfg", "StandInMeter.readings"));
 
             var loError = Assert.Throws<Exception>(() => NewDorbetia().DownloadData(0, 138, false, 0, null, out _, out _, out _, out _, out _));
@@ -300,22 +310,11 @@ namespace Valrolin.mylife.Client.DeviceImport.Tests
         [Fact]
         public void MeterImport_OfAGivenFileAfterAStoppedFileSelection_ReadsThatFile()
         {
-            File.WriteAllLines(Path.Combine(msDir, "Device", "cfg", "MeterDriver.ini"), new[] { "[Driver]", "NumDrivers=1", "1=StandInMeter", "[StandInMeter]", "NumMeters=1", "Details=1.0;0;",
-                "1=138;Lifescan;OneTouch Ultra" + new string(';', 14) + "2" });
+            UseAMeterReadFromAFile();
             string ltFile = Path.Combine(msDir, "Export.readings");
             File.WriteAllLines(ltFile, new[] { "F2Y200", "02.05.2024 08:05;1;98" });
-            var laTempFiles = new List<string>();
-            moApplication.Setup(a => a.GetTempFileNameWithAutoDeletion(It.IsAny<bool>())).Returns(() =>
-            {
-                laTempFiles.Add(Path.Combine(msDir, Guid.NewGuid().ToString("N")));
-                return laTempFiles.Last();
-            });
             // The program's window is closed while the driver shows its file selection.
-            moApplication.Setup(a => a.DoEvents()).Callback(() =>
-            {
-                cDeviceImportDorbetia.StopDeviceImport();
-                File.WriteAllText(laTempFiles[1], "alive");
-            });
+            StopTheImportWhileTheDriverRuns();
             var loDorbetia = NewDorbetia();
             Assert.False(loDorbetia.DownloadData(0, 138, false, 0, null, out _, out _, out _, out _, out _));
             moApplication.Setup(a => a.DoEvents());
